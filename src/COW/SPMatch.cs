@@ -1,0 +1,21 @@
+using COW.AI;
+using SolneZa;
+using SolneZa.BehaviorTrees;
+using ScriptableFramework;
+using TsiU;
+using UnityEngine;
+using UnityEngine.AI;
+using Winter;
+
+namespace COW
+{
+	/// <summary>
+	/// Single-player match; it adds nothing to Match.
+	/// </summary>
+	class SPMatch : Match
+	{
+		public SPMatch()
+		{
+		}
+	}
+}

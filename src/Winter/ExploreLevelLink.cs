@@ -1,0 +1,16 @@
+using SolneZa;
+using EvveMex;
+using UnityEngine;
+
+
+namespace Winter
+{
+    /// <summary>
+    /// A corridor piece placed between cells.
+    /// </summary>
+    public class ExploreLevelLink : Entity
+    {
+        public MatchGrid LocalGrid;
+        public Transform GroundTF;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Winter {
+    public class TutorialCenterPos : MonoBehaviour {
+    }
+}

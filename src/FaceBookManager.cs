@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook;
 using System.Collections.Generic;
 using Facebook.Unity;
 using COW;

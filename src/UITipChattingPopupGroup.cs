@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using COW;
 
 /// <summary>

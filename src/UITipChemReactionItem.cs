@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using COW;
 using Winter;
 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using Winter;
 using XLua;
 

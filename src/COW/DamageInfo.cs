@@ -1,4 +1,3 @@
-using Shrek;
 
 namespace COW
 {

@@ -1,4 +1,4 @@
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 namespace COW

@@ -1,7 +1,6 @@
 using System;
 
 using SolneZa;
-using SolneZa.Render;
 using UnityEngine;
 
 using TsiU;

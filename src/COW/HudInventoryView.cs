@@ -1,10 +1,5 @@
 using UnityEngine;
 using SolneZa;
-using GameProto;
-using Mobile.Farm;
-using GameData;
-using SoyEngine.Proto;
-using Security;
 
 namespace COW
 {

@@ -1,7 +1,5 @@
 using SolneZa;
-using Security;
 using UnityEngine;
-using Core;
 using DG.Tweening;
 
 namespace COW

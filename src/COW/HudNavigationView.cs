@@ -1,8 +1,5 @@
 using SolneZa;
 using UnityEngine;
-using GameData;
-using GameProto;
-using Mobile.Farm;
 
 namespace COW
 {

@@ -1,7 +1,5 @@
 using SolneZa;
-using Mobile.Farm;
 using UnityEngine;
-using GameProto;
 
 namespace COW
 {

@@ -1,8 +1,5 @@
 using SolneZa;
-using Mobile.Farm;
 using UnityEngine;
-using GameProto;
-using SoyEngine.Proto;
 
 namespace COW
 {

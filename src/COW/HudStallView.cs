@@ -1,5 +1,4 @@
 using SolneZa;
-using Mobile.Farm;
 using UnityEngine;
 
 namespace COW

@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TeldeviaU;
 using SolneZa;
-using SolneZa.LobbyCommunication;
 
 namespace COW
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using TeldeviaU;
 using SolneZa;
-using SolneZa.LobbyCommunication;
 
 namespace COW
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SolneZa;
-using Multiplayer;
 using message;
 
 namespace COW

@@ -6,7 +6,6 @@ using TsiU;
 using SolneZa;
 using System.Linq;
 using Winter;
-using GSurveyDef;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Core.Enums;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EvveMex;
+using TsiU;
 using Winter;
 
 namespace COW

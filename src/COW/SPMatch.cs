@@ -1,7 +1,4 @@
-using COW.AI;
 using SolneZa;
-using SolneZa.BehaviorTrees;
-using ScriptableFramework;
 using TsiU;
 using UnityEngine;
 using UnityEngine.AI;

@@ -36,13 +36,13 @@ namespace COW
 
         public void ShowNetworkErrorMessageBox()
         {
-            string text = EvveMex.TSingleton<SolneZa.LocManager>.instance.DoLoc("TXT_COMMON_NETWORKERROR");
+            string text = TsiU.TSingleton<SolneZa.LocManager>.instance.DoLoc("TXT_COMMON_NETWORKERROR");
             ShowStandardMessageBox(text, UIPopupMessageBoxController.EStandardMessageBoxType.Error);
         }
 
         public void OnSaveDataFailed()
         {
-            string text = EvveMex.TSingleton<SolneZa.LocManager>.instance.DoLoc("TXT_SAVEDATA_ERR_SAVEFAILED");
+            string text = TsiU.TSingleton<SolneZa.LocManager>.instance.DoLoc("TXT_SAVEDATA_ERR_SAVEFAILED");
             ShowStandardMessageBox(text, UIPopupMessageBoxController.EStandardMessageBoxType.Error);
         }
 

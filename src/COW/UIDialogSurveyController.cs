@@ -1,7 +1,6 @@
 using System;
 using SolneZa;
 using LitJson;
-using ProjectBlue;
 using TsiU;
 using Winter;
 

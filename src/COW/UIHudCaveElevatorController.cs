@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EvveMex;
+using TsiU;
 using SolneZa;
 using DG.Tweening;
 using Winter;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EvveMex;
+using TsiU;
 using SolneZa;
 using DG.Tweening;
 using Winter;

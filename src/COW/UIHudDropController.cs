@@ -1,6 +1,6 @@
 using COW;
 using SolneZa;
-using EvveMex;
+using TsiU;
 
 namespace COW
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using COW;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 namespace COW

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using AOD.Nk;
 using SolneZa;
 
 namespace COW

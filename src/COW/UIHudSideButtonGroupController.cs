@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SolneZa;
 using DG.Tweening;
 using Winter;
-using EvveMex;
+using TsiU;
 
 namespace COW
 {

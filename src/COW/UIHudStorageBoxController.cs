@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SolneZa;
-using SolneZa.ItemInfo;
 using UnityEngine;
 using Winter;
 

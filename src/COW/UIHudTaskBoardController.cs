@@ -66,7 +66,7 @@ namespace COW
             base.OnUIInit();
             m_View = CreateView<HudTaskBoardView>();
             SolneZa.UIScrollViewDragRepositionHelper.AddDragRepositionHelper(m_View.taskListScrollView);
-            m_objectItemPrefabRes = EvveMex.TSingleton<SolneZa.ResourceManager>.instance.GetResource(ResourceIDDef.UIHUDTASKBOARD_LISTITEM) as GameObject;
+            m_objectItemPrefabRes = TsiU.TSingleton<SolneZa.ResourceManager>.instance.GetResource(ResourceIDDef.UIHUDTASKBOARD_LISTITEM) as GameObject;
             EventDelegate.Add(m_View.BtnGetReward.onClick, OnGetRewardBtnClick);
             EventDelegate.Add(m_View.BtnClose.onClick, OnCloseBtnClick);
             m_RequirementItemSlots.Add(m_View.requirementSlotInst0);
@@ -148,7 +148,7 @@ namespace COW
 
         private void UpdateMainTaskData()
         {
-            _mainTaskDat = EvveMex.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.GameTaskData>(_currentPlayer.GetMainTaskID());
+            _mainTaskDat = TsiU.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.GameTaskData>(_currentPlayer.GetMainTaskID());
             if (_mainTaskDat != null)
             {
                 Debug.Log("mainTaskDat:" + _mainTaskDat.ID + "//" + _mainTaskDat.GetName());
@@ -185,7 +185,7 @@ namespace COW
                 }
                 if (i < 3 && _mainTaskDat.RewardUnlockChem > 0)
                 {
-                    Winter.ChemReactionData crDat = EvveMex.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.ChemReactionData>(_mainTaskDat.RewardUnlockChem);
+                    Winter.ChemReactionData crDat = TsiU.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.ChemReactionData>(_mainTaskDat.RewardUnlockChem);
                     // An unlocked chemical reaction is shown by the icon of the item it produces.
                     trySetRewardItem(crDat.TargetID, mainTaskRewardItems[i], 1,true);
                     ++i;
@@ -380,7 +380,7 @@ namespace COW
                 m_RewardItemSlots[i].SetVisible(false);
             }
 
-            m_View.TargetNameTitle.text = EvveMex.TSingleton<SolneZa.LocManager>.instance.DoLoc("UITXT_TASK_DAILY");
+            m_View.TargetNameTitle.text = TsiU.TSingleton<SolneZa.LocManager>.instance.DoLoc("UITXT_TASK_DAILY");
             m_View.LabelRewardMoney.text = lastSelectItem.taskDat.RewardGold.ToString();
             m_View.LabelRewardExp.text = lastSelectItem.taskDat.RewardExp.ToString();
             // The claim button is enabled only when the player reports this daily task as ready to
@@ -489,7 +489,7 @@ namespace COW
                 }
                 if (i < m_RewardItemSlots.Count && _mainTaskDat.RewardUnlockChem > 0)
                 {
-                    Winter.ChemReactionData crDat = EvveMex.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.ChemReactionData>(_mainTaskDat.RewardUnlockChem);
+                    Winter.ChemReactionData crDat = TsiU.TSingleton<ConfigDataManager>.instance.GetDataItemById<Winter.ChemReactionData>(_mainTaskDat.RewardUnlockChem);
                     m_RewardItemSlots[i].SetVisible(true);
                     m_RewardItemSlots[i].setIcon(getItemDataBaseByID(crDat.TargetID).Icon);
                     m_RewardItemSlots[i].setAmount(1);

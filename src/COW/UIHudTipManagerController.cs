@@ -1,6 +1,5 @@
 using UnityEngine;
 using SolneZa;
-using SolneZa.EventDispatcher;
 using System.Collections.Generic;
 using TsiU;
 using Winter;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using System.Linq;
 
 namespace COW

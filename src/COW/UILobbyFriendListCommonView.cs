@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 namespace COW

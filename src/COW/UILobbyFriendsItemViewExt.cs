@@ -1,6 +1,6 @@
 using System;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 namespace COW

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SolneZa;
-using SolneZa.TouchControl;
 
 namespace COW
 {

@@ -3,7 +3,7 @@ using LitJson;
 using message;
 using System;
 using System.Collections.Generic;
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 namespace COW

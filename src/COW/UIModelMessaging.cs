@@ -1,6 +1,6 @@
 using SolneZa;
 using message;
-using EvveMex;
+using TsiU;
 
 namespace COW
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using SolneZa;
-using EvveMex;
+using TsiU;
 using COW;
 using Winter;
 

@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using COW;
-using COW_UI;
 using PathFind;
 using SolneZa;
 using TsiU;
-using TFramework;
 
 namespace Winter
 {

@@ -1,6 +1,5 @@
 using COW;
 using SolneZa;
-using Net;
 using message;
 using System;
 using System.Collections;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EvveMex;
+using TsiU;
 using COW;
 using SolneZa;
 using message;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using SolneZa;
-using SolneZa.GameEvent;
 using COW;
 
 namespace Winter

@@ -1,5 +1,5 @@
 using SolneZa;
-using EvveMex;
+using TsiU;
 using UnityEngine;
 
 

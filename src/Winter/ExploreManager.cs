@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using EvveMex;
+using TsiU;
 using SolneZa;
 using COW;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using COW;
 using SolneZa;
-using GameProtocol;
 using UnityEngine;
 
 namespace Winter

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SolneZa;
-using GameProtocol;
 using COW;
-using won;
 
 namespace Winter
 {

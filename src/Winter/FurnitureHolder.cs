@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using SolneZa;
 using COW;
-using COW.Framework;
 
 namespace Winter
 {

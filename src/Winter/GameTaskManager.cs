@@ -1,7 +1,6 @@
 using UnityEngine;
 using SolneZa;
 using COW;
-using COW.Framework;
 
 namespace Winter
 {

@@ -1,5 +1,4 @@
 using COW;
-using COW.Framework;
 using SolneZa;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using COW;
 using SolneZa;
-using EvveMex;
+using TsiU;
 
 namespace Winter
 {

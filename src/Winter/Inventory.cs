@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using COW;
 using SolneZa;
-using TableConfig;
-using EvveMex;
+using TsiU;
 
 namespace Winter
 {

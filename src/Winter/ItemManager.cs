@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SolneZa;
-using GProto;
 using COW;
 using TsiU;
 

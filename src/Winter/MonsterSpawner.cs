@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using EvveMex;
+using TsiU;
 using SolneZa;
 using COW;
 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.AI;
-using EvveMex;
+using TsiU;
 using SolneZa;
 using COW;
 using PathFind;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using COW;
-using COW_UI;
 using SolneZa;
 using message;
 

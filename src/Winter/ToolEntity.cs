@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SolneZa;
 using COW;
-using COW.UI;
 
 namespace Winter
 {

@@ -1,6 +1,6 @@
 using SolneZa;
 using COW;
-using EvveMex;
+using TsiU;
 using UnitySteer.Behaviors;
 using System;
 using UnityEngine;

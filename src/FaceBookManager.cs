@@ -117,7 +117,7 @@ public class FaceBookManager {
         // request.
         if (MyProfilePic != null)
         {
-            LobbyManager.DispatchEvent(COW.EventID.UI_FB_PROFILE_PIC_DONE);
+            LobbyManager.DispatchEvent(SolneZa.EventID.UI_FB_PROFILE_PIC_DONE);
             return;
         }
         FB.API("/me/picture", HttpMethod.GET, HandleGetProfilePicResult);
@@ -206,14 +206,14 @@ public class FaceBookManager {
         // This runs after HandleResult, so its state wins.
         HandleResult(result);
         CheckLoginResult(result);
-        GameFacade.DispatchEvent(COW.EventID.UI_FB_LOG_IN_DONE, LoginReason.Login);
+        GameFacade.DispatchEvent(SolneZa.EventID.UI_FB_LOG_IN_DONE, LoginReason.Login);
     }
 
 	private void HandleLinkFacebookResult (IResult result)
 	{
         HandleResult(result);
         CheckLoginResult(result);
-		LobbyManager.DispatchEvent(COW.EventID.UI_FB_LOG_IN_DONE, LoginReason.LinkFacebook);
+		LobbyManager.DispatchEvent(SolneZa.EventID.UI_FB_LOG_IN_DONE, LoginReason.LinkFacebook);
 	}
 
     /// <summary>
@@ -229,7 +229,7 @@ public class FaceBookManager {
             SolneZa.BSLog.GeneralLog("profile pic size: "+ MyProfilePic.width +" : "+ MyProfilePic.height);
         }
         HandleResult(result);
-        LobbyManager.DispatchEvent(COW.EventID.UI_FB_PROFILE_PIC_DONE);
+        LobbyManager.DispatchEvent(SolneZa.EventID.UI_FB_PROFILE_PIC_DONE);
     }
 
     /// <summary>
@@ -246,7 +246,7 @@ public class FaceBookManager {
             {
                 LitJson.JsonData obj = LitJson.JsonMapper.ToObject(result.RawResult);
                 Name = obj["first_name"].ToString();
-                LobbyManager.DispatchEvent(COW.EventID.UI_FB_PROFILE_NAME_DONE, Name);
+                LobbyManager.DispatchEvent(SolneZa.EventID.UI_FB_PROFILE_NAME_DONE, Name);
             }
             catch (System.Exception ex)
             {

@@ -51,7 +51,7 @@ public class UITipChemReactionItem : UITipTextItem
             this.chemReactionBgNotComplete = uiIR.GetItem<UISprite>("chemReactionBgNotComplete");
         }
 
-        GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
+        GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
     }
 
     protected override void OnUpdate()
@@ -190,13 +190,13 @@ public class UITipChemReactionItem : UITipTextItem
     protected override void onTipHideComplete()
     {
         // Unsubscribes on hide as well as on destroy, so a hidden tip stops reacting to events.
-        GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
+        GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
         base.onTipHideComplete();
     }
 
     protected override void OnDestroy()
     {
-        GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
+        GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.CHEM_REACTION_CHANGED, OnChemReactionChanged);
         base.OnDestroy();
     }
 }

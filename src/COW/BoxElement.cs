@@ -170,7 +170,7 @@ namespace COW
 
         protected override void OnOnDestroy()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GEventDefine.BoxElementDestroyed, this);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.BOX_ELEMENT_DESTROYED, this);
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace COW
             if (GameFacade.CurrentGame != null)
             {
                 // Ping and packet loss are skipped for Platform games.
-                if (GameFacade.CurrentGame.GetGameType() != COWGameBase.GameType.Platform)
+                if ((COWGameBase.GameType)GameFacade.CurrentGame.GetGameType() != COWGameBase.GameType.Platform)
                 {
                     // The loss ratio is scaled to percent, so 0.025 displays as "2.50 %".
                     GUI.Label(new Rect(65f, 0f, 120f, 30f)
@@ -157,7 +157,7 @@ namespace COW
                         , NetworkStats.instance.GetPacketLostRatio() * 100f)
                         , m_Style);
 
-                    if (GameFacade.CurrentGame.GetGameType() == COWGameBase.GameType.Pioneer)
+                    if ((COWGameBase.GameType)GameFacade.CurrentGame.GetGameType() == COWGameBase.GameType.Pioneer)
                     {
                         GUI.Label(new Rect(185f, 0f, 100f, 30f)
                             , string.Format("{0:N2}", GameFacade.CurrentServerTime()), m_Style);

@@ -166,7 +166,7 @@ namespace COW
         void Start()
         {
 			Init();
-            GameFacade.RegisterEvent(EventID.CURRENT_MATCHGRID_CHANGE, OnMatchGridChange);
+            GameFacade.RegisterEvent(SolneZa.EventID.CURRENT_MATCHGRID_CHANGE, OnMatchGridChange);
         }
 
         /// 游戏初始化
@@ -492,7 +492,7 @@ namespace COW
             // onToggleViewStyleComplete, after the motion ends.
             if(hudPartState == EHudPartState.Hide)
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(MessageID.WindowHide, HUDParts.All, EHudPartState.Hide);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(SolneZa.EventID.HUD_PART_LOCK, HUDParts.All, EHudPartState.Hide);
             }
         }
 
@@ -511,7 +511,7 @@ namespace COW
                 // Restoring the HUD is skipped while a tutorial runs or a full-screen UI is open.
                 if (Winter.FarmManager.instance.GetCurrentTutorial() == null && !UIHudFullScreenBGController.IsFullScreenUIOn)
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(MessageID.WindowHide, HUDParts.All, EHudPartState.Enable);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(SolneZa.EventID.HUD_PART_LOCK, HUDParts.All, EHudPartState.Enable);
                 }
             }
 

@@ -378,7 +378,7 @@ namespace COW
                 MsgID = (byte)msgID,
             };
 
-            GameFacade.Send((uint)message.MessageID.C2S_RUDP_SEND_MESSAGE, req, 2);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_SEND_MESSAGE, req, 2);
         }
 
         public static float GetRespawnTime()

@@ -28,7 +28,7 @@ namespace COW
 
 
                     req.TickCount = GameFacade.CurrentGameSimulationTimer().TickCount;
-                    GameFacade.Send((uint)MessageId.C2S_UDP_PlayerState_Req, req, (int)MultiplayerRuntimeData.ServerType.Server_GameServer);
+                    GameFacade.Send((uint)MatchUDPMessageID.UDP_PLAYER_STATE_SYNC, req, (int)ChannelType.Unreliable);
                 }
             }
         }

@@ -745,7 +745,7 @@ namespace COW
 			{
 				// The ping is capped to fit the ushort message field.
 				message.C2S_UDP_PING_TIME msg = new message.C2S_UDP_PING_TIME() { TimeMs = (ushort)Mathf.Min(pingValue, 65535) };
-				GameFacade.Send((ushort)message.EMsgID.ID_C2S_UDP_PING_TIME, msg);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.UDP_UPDATE_PING_TIME, msg);
 			}
 			
 			m_LastPingMs = pingValue;

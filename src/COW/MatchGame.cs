@@ -328,7 +328,7 @@ internal abstract class MatchGame : COWGameBase
             // byte.MaxValue as map id with a zero position is what this client sends when leaving.
             req.MapID = byte.MaxValue;
             req.InitPosition = ProtoUtil.PackVector3(MathUnity.Vector3_0);
-            GameFacade.Send((uint)RudpMessageID.ID_C2S_RUDP_MapChange_Req, req, (int)DeliveryMethod.Unsequenced);
+            GameFacade.Send((uint)MatchUDPMessageID.RUDP_PLAYER_MAP_CHANGE, req, (int)ChannelType.Unsequenced);
         }
     }
 }

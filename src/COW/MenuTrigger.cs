@@ -50,7 +50,7 @@ namespace COW
                 string key = this.GetTipSaveKey();
                 if ((UnityEngine.PlayerPrefs.GetInt(key) == 0))
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(ConstInGameEvent.EIGE_FoldableTipStateChange)), new object[] {
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(EventID.TIP_ACTIVE)), new object[] {
                                 Winter.ETipType.FurnitureEvent,
                                 this.tipProvider});
                 }
@@ -73,35 +73,35 @@ namespace COW
             switch (this.mDestMenu)
             {
                 case EMenuID.Shop:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenShopMenu));
+                    gameEvent = ((uint)(EventID.ToggleShop));
                     showUi = true;
                     break;
                 case EMenuID.Storage:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenStorageMenu));
+                    gameEvent = ((uint)(EventID.ToggleStorageBox));
                     showUi = Winter.FarmManager.instance.IsFarmOwner(GameFacade.CurrentLocalPlayer());
                     break;
                 case EMenuID.Cooker:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenCookMenu));
+                    gameEvent = ((uint)(EventID.ToggleChemicalReaction));
                     showUi = true;
                     break;
                 case EMenuID.Forge:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenForgeMenu));
+                    gameEvent = ((uint)(EventID.ShowChemicalReaction));
                     showUi = true;
                     break;
                 case EMenuID.TaskBoard:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenTaskMenu));
+                    gameEvent = ((uint)(EventID.ToggleTaskBoard));
                     showUi = Winter.FarmManager.instance.IsFarmOwner(GameFacade.CurrentLocalPlayer());
                     break;
                 case EMenuID.TransferStation:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenTransferMenu));
+                    gameEvent = ((uint)(EventID.ToggleTransferStation));
                     showUi = true;
                     break;
                 case EMenuID.CaveElevator:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenCaveElevatorMenu));
+                    gameEvent = ((uint)(EventID.ToggleCaveElevator));
                     showUi = Winter.FarmManager.instance.IsFarmOwner(GameFacade.CurrentLocalPlayer());
                     break;
                 case EMenuID.MarketBooth:
-                    gameEvent = ((uint)(ConstInGameEvent.EIGE_MainUIOpenMarketBoothMenu));
+                    gameEvent = ((uint)(EventID.ToggleStall));
                     showUi = true;
                     break;
             }
@@ -116,13 +116,13 @@ namespace COW
                 {
                     string key = this.GetTipSaveKey();
                     UnityEngine.PlayerPrefs.SetInt(key, 1);
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(ConstInGameEvent.EIGE_FoldableTipStateRemove)), new object[] {
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(EventID.TIP_DESTROY)), new object[] {
                                 this.tipProvider});
                 }
             }
             else
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(ConstInGameEvent.EIGE_OpenMessageBox)), new object[] {
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(EventID.FLOATING_TEXT)), new object[] {
                             LocManager.instance.DoLoc("WTXT_NOT_HOST_FURNITURE")});
             }
         }
@@ -137,7 +137,7 @@ namespace COW
         /// </summary>
         protected override void OnOnDestroy()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(ConstInGameEvent.EIGE_FoldableTipStateRemove)), new object[] {
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(((uint)(EventID.TIP_DESTROY)), new object[] {
                         this.tipProvider});
             base.OnOnDestroy();
         }

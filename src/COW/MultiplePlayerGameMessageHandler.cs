@@ -22,115 +22,115 @@ namespace COW
         /// </summary>
         public void Init()
         {
-            m_GameClient.RegisterHandler<S2C_UDP_Ping_Res>((uint)EGameMessageID.MSG_UDP_PING_NEW_RES, OnMsgPingRes);
-            m_GameClient.RegisterHandler<S2C_RUDP_JoinMatch_Res>((uint)EGameMessageID.MSG_RUDP_JOIN_MATCH_RES, OnMsgJoinMatchRes);
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerJoin_Res>((uint)EGameMessageID.MSG_RUDP_PLAYER_JOIN_RES, OnMsgPlayerJoin);
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerJoin_Done_Res>((uint)EGameMessageID.MSG_RUDP_PLAYER_JOIN_DONE_RES, OnMsgPlayerJoinDone);
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerQuit_Res>((uint)EGameMessageID.MSG_RUDP_PLAYER_QUIT_RES, OnMsgPlayerQuit);
-            m_GameClient.RegisterHandler<S2C_RUDP_MatchEnd_Res>((uint)EGameMessageID.MSG_RUDP_MATCH_END_RES, OnMsgMatchEnd);
+            m_GameClient.RegisterHandler<S2C_UDP_Ping_Res>((uint)MatchUDPMessageID.UDP_PING, OnMsgPingRes);
+            m_GameClient.RegisterHandler<S2C_RUDP_JoinMatch_Res>((uint)MatchUDPMessageID.RUDP_JOIN_MATCH, OnMsgJoinMatchRes);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerJoin_Res>((uint)MatchUDPMessageID.RUDP_PLAYER_JOIN, OnMsgPlayerJoin);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerJoin_Done_Res>((uint)MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE, OnMsgPlayerJoinDone);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerQuit_Res>((uint)MatchUDPMessageID.RUDP_PLAYER_QUIT, OnMsgPlayerQuit);
+            m_GameClient.RegisterHandler<S2C_RUDP_MatchEnd_Res>((uint)MatchUDPMessageID.RUDP_MATCH_END, OnMsgMatchEnd);
 
-            m_GameClient.RegisterHandler<S2C_UDP_SyncServerTime_Req>((uint)EGameMessageID.MSG_UDP_SYNC_SERVER_TIME_REQ, OnMsgSyncServerTime);
-            m_GameClient.RegisterHandler<S2C_UDP_PlayerState_Res>((uint)EGameMessageID.MSG_UDP_PLAYER_STATE_RES, OnMsgSyncedPlayerState);
-            m_GameClient.RegisterHandler<S2C_RUDP_3P_Current_Item>((uint)EGameMessageID.MSG_RUDP_3P_CURRENT_ITEM, On3PCurrentItemChanged);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Pickup_Res>((uint)EGameMessageID.MSG_RUDP_FIRE_PICKUP_RES, OnMsgStartPickup);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Drop_Res>((uint)EGameMessageID.MSG_RUDP_FIRE_DROP_RES, OnMsgStartDrop);
-            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_PickEnd_Res>((uint)EGameMessageID.MSG_RUDP_PICKUP_PICKEND, OnMsgPickEnd);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Collect_Res>((uint)EGameMessageID.MSG_RUDP_FIRE_COLLECT_RES, OnMsgStartCollect);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Use_Res>((uint)EGameMessageID.MSG_RUDP_FIRE_USE_RES, OnMsgStartUse);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Fishing_Res>((uint)EGameMessageID.MSG_RUDP_FIRE_FISHING_RES, OnMsgStartFishing);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fishing_Success_Res>((uint)EGameMessageID.MSG_RUDP_FISHING_SUCCESS, OnFishSuccess);
-            m_GameClient.RegisterHandler<S2C_RUDP_Fishing_Failed_Res>((uint)EGameMessageID.MSG_RUDP_FISHING_FAILED, OnFishFailed);
-            m_GameClient.RegisterHandler<S2C_RUDP_INI_State_Map>((uint)EGameMessageID.MSG_RUDP_INI_STATE_MAP, OnSL_Map);
-            m_GameClient.RegisterHandler<S2C_RUDP_GroundInfo_NTF>((uint)EGameMessageID.MSG_RUDP_GROUNDINFO_NTF, OnInitGroundInfoNTF);
-            m_GameClient.RegisterHandler<SL_Player>((uint)EGameMessageID.MSG_RUDP_SINGLE_PLAYER, OnSL_Player);
-            m_GameClient.RegisterHandler<SL_SingleField>((uint)EGameMessageID.MSG_RUDP_SINGLE_INTERACT, OnSL_Field);
-            m_GameClient.RegisterHandler<SL_SingleFurniture>((uint)EGameMessageID.MSG_RUDP_SINGLE_FURNITURE, OnSL_Furniture);
-            m_GameClient.RegisterHandler<SL_SingleMineral>((uint)EGameMessageID.MSG_RUDP_SINGLE_MINERAL, OnSL_Mineral);
-            m_GameClient.RegisterHandler<SL_SingleAnimal>((uint)EGameMessageID.MSG_RUDP_SINGLE_ANIMAL, OnSL_Animal);
-            m_GameClient.RegisterHandler<SL_SingleBuilding>((uint)EGameMessageID.MSG_RUDP_SINGLE_BUILDING, OnSL_Building);
-            m_GameClient.RegisterHandler<SL_SinglePickup>((uint)EGameMessageID.MSG_RUDP_BEGIN_PICKUP, OnSL_PickupStatic);
-            m_GameClient.RegisterHandler<SL_SinglePickup_Throw>((uint)EGameMessageID.MSG_RUDP_BEGIN_PICKUP_THROW, OnSL_PickupDynamic);
-            m_GameClient.RegisterHandler<SL_SingleWildFish>((uint)EGameMessageID.MSG_RUDP_WILD_FISH_SINGLE, OnSL_WildFish);
-            m_GameClient.RegisterHandler<PWildFish_ID>((uint)EGameMessageID.MSG_RUDP_WILD_FISH_REMOVE, OnRemoveWildFish);
-            m_GameClient.RegisterHandler<S2C_WildFish_Fisherman_Info>((uint)EGameMessageID.MSG_RUDP_WILD_FISH_FISHERMAN_INFO, OnSetWildFishFishermanInfo);
-            m_GameClient.RegisterHandler<PWildFish_State_Change>((uint)EGameMessageID.MSG_RUDP_WILD_FISH_STATE_CHANGE, OnWildFishStateChange);
-            m_GameClient.RegisterHandler<S2C_RUDP_Single_Buff>((uint)EGameMessageID.MSG_RUDP_SINGLE_BUFF_ADD, OnAddBuffEntity);
+            m_GameClient.RegisterHandler<S2C_UDP_SyncServerTime_Req>((uint)MatchUDPMessageID.UDP_SYNC_SERVER_TIME, OnMsgSyncServerTime);
+            m_GameClient.RegisterHandler<S2C_UDP_PlayerState_Res>((uint)MatchUDPMessageID.UDP_PLAYER_STATE_SYNC, OnMsgSyncedPlayerState);
+            m_GameClient.RegisterHandler<S2C_RUDP_3P_Current_Item>((uint)MatchUDPMessageID.RUDP_3P_CURRENT_ITEM, On3PCurrentItemChanged);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Pickup_Res>((uint)MatchUDPMessageID.RUDP_FIRE_PICKUP, OnMsgStartPickup);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Drop_Res>((uint)MatchUDPMessageID.RUDP_FIRE_DROP, OnMsgStartDrop);
+            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_PickEnd_Res>((uint)MatchUDPMessageID.RUDP_PICKUP_PICK_END, OnMsgPickEnd);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Collect_Res>((uint)MatchUDPMessageID.RUDP_FIRE_COLLECT, OnMsgStartCollect);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Use_Res>((uint)MatchUDPMessageID.RUDP_FIRE_USE, OnMsgStartUse);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fire_Fishing_Res>((uint)MatchUDPMessageID.RUDP_FIRE_FISHING, OnMsgStartFishing);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fishing_Success_Res>((uint)MatchUDPMessageID.RUDP_FISH_SUCCESS, OnFishSuccess);
+            m_GameClient.RegisterHandler<S2C_RUDP_Fishing_Failed_Res>((uint)MatchUDPMessageID.RUDP_FISH_FAILED, OnFishFailed);
+            m_GameClient.RegisterHandler<S2C_RUDP_INI_State_Map>((uint)MatchUDPMessageID.RUDP_INISTATE_MAP, OnSL_Map);
+            m_GameClient.RegisterHandler<S2C_RUDP_GroundInfo_NTF>((uint)MatchUDPMessageID.RUDP_INISTATE_GROUNDINFO_NTF, OnInitGroundInfoNTF);
+            m_GameClient.RegisterHandler<SL_Player>((uint)MatchUDPMessageID.RUDP_SINGLE_PLAYER, OnSL_Player);
+            m_GameClient.RegisterHandler<SL_SingleField>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_FIELD, OnSL_Field);
+            m_GameClient.RegisterHandler<SL_SingleFurniture>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_FURNITURE, OnSL_Furniture);
+            m_GameClient.RegisterHandler<SL_SingleMineral>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_MINERAL, OnSL_Mineral);
+            m_GameClient.RegisterHandler<SL_SingleAnimal>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_ANIMAL, OnSL_Animal);
+            m_GameClient.RegisterHandler<SL_SingleBuilding>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_BUILDING, OnSL_Building);
+            m_GameClient.RegisterHandler<SL_SinglePickup>((uint)MatchUDPMessageID.RUDP_SPAWN_PICKUP_STATIC, OnSL_PickupStatic);
+            m_GameClient.RegisterHandler<SL_SinglePickup_Throw>((uint)MatchUDPMessageID.RUDP_SPAWN_PICKUP_DYNAMIC, OnSL_PickupDynamic);
+            m_GameClient.RegisterHandler<SL_SingleWildFish>((uint)MatchUDPMessageID.RUDP_SPAWN_WILDFISH, OnSL_WildFish);
+            m_GameClient.RegisterHandler<PWildFish_ID>((uint)MatchUDPMessageID.RUDP_WILDFISH_REMOVE, OnRemoveWildFish);
+            m_GameClient.RegisterHandler<S2C_WildFish_Fisherman_Info>((uint)MatchUDPMessageID.RUDP_WILDFISH_FISHERMAN_INFO, OnSetWildFishFishermanInfo);
+            m_GameClient.RegisterHandler<PWildFish_State_Change>((uint)MatchUDPMessageID.RUDP_WILDFISH_STATE, OnWildFishStateChange);
+            m_GameClient.RegisterHandler<S2C_RUDP_Single_Buff>((uint)MatchUDPMessageID.RUDP_ADD_BUFF_NTF, OnAddBuffEntity);
             // Buff add and buff remove share a message type and differ only by message ID.
-            m_GameClient.RegisterHandler<S2C_RUDP_Single_Buff>((uint)EGameMessageID.MSG_RUDP_SINGLE_BUFF_REMOVE, OnRemoveBuffEntity);
+            m_GameClient.RegisterHandler<S2C_RUDP_Single_Buff>((uint)MatchUDPMessageID.RUDP_REMOVE_BUFF_NTF, OnRemoveBuffEntity);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_TakeDamage_Res>((uint)EGameMessageID.MSG_RUDP_TAKE_DAMAGE, OnMsgTakeDamage);
-            m_GameClient.RegisterHandler<S2C_RUDP_Dead_Res>((uint)EGameMessageID.MSG_RUDP_DEAD, OnMsgDead);
-            m_GameClient.RegisterHandler<S2C_RUDP_BattleStart_Res>((uint)EGameMessageID.MSG_RUDP_BATTLE_START, OnMsgBattleStart);
-            m_GameClient.RegisterHandler<S2C_RUDP_BindPRI_Res>((uint)EGameMessageID.MSG_RUDP_BIND_REPLICATION, OnMsgBindPRI);
+            m_GameClient.RegisterHandler<S2C_RUDP_TakeDamage_Res>((uint)MatchUDPMessageID.RUDP_TAKE_DAMAGE, OnMsgTakeDamage);
+            m_GameClient.RegisterHandler<S2C_RUDP_Dead_Res>((uint)MatchUDPMessageID.RUDP_DEAD, OnMsgDead);
+            m_GameClient.RegisterHandler<S2C_RUDP_BattleStart_Res>((uint)MatchUDPMessageID.RUDP_BATTLE_START, OnMsgBattleStart);
+            m_GameClient.RegisterHandler<S2C_RUDP_BindPRI_Res>((uint)MatchUDPMessageID.RUDP_BIND_PRI, OnMsgBindPRI);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerRespawn_Res>((uint)EGameMessageID.MSG_RUDP_PLAYER_RESPAWN_RES, OnPlayerRespawn);
-            m_GameClient.RegisterHandler<S2C_RUDP_MatchStart_Res>((uint)EGameMessageID.MSG_RUDP_MATCH_START_RES, OnMatchStart);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerRespawn_Res>((uint)MatchUDPMessageID.RUDP_PLAYER_RESPAWN, OnPlayerRespawn);
+            m_GameClient.RegisterHandler<S2C_RUDP_MatchStart_Res>((uint)MatchUDPMessageID.RUDP_MATCH_START, OnMatchStart);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Add_AI>((uint)EGameMessageID.MSG_RUDP_ADD_AI, OnAddAI);
-            m_GameClient.RegisterHandler<S2C_RUDP_Del_AI>((uint)EGameMessageID.MSG_RUDP_Del_AI, OnDelAI);
+            m_GameClient.RegisterHandler<S2C_RUDP_Add_AI>((uint)MatchUDPMessageID.RUDP_ADD_AI, OnAddAI);
+            m_GameClient.RegisterHandler<S2C_RUDP_Del_AI>((uint)MatchUDPMessageID.RUDP_DEL_AI, OnDelAI);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Send_Message>((uint)EGameMessageID.MSG_RUDP_SEND_MESSAGE, OnGameMessageReceived);
-            m_GameClient.RegisterHandler<S2C_UDP_PING_TIME>((uint)EGameMessageID.MSG_UDP_PING_TIME, OnPingTime);
-            m_GameClient.RegisterHandler<S2C_RUDP_Player_InventoryChange_NTF>((uint)EGameMessageID.MSG_RUDP_PLAYER_INVENTORYCHANGE_NTF, OnPlayerInventoryChangeNTF);
-            m_GameClient.RegisterHandler<S2C_RUDP_Furniture_InventoryChange_NTF>((uint)EGameMessageID.MSG_RUDP_FURNITURE_INVENTORYCHANGE_NTF, OnFurnitureInventoryChangeNTF);
-            m_GameClient.RegisterHandler<S2C_Inventory_Durability_NTF>((uint)EGameMessageID.MSG_RUDP_SYNC_INVENTORY_DURABILITY_NTF, OnPlayerInventoryDurabilityChangeNTF);
-            m_GameClient.RegisterHandler<S2C_RUDP_SetNickName>((uint)EGameMessageID.MSG_RUDP_SET_NICK_NAME, OnSetNickName);
-            m_GameClient.RegisterHandler<S2C_RUDP_Ground_Update_NTF>((uint)EGameMessageID.MSG_RUDP_GROUND_UPDATE_NTF, OnGroundUpdated);
-            m_GameClient.RegisterHandler<S2C_RUDP_WaterCan_Filled_NTF>((uint)EGameMessageID.MSG_RUDP_WATERCAN_FILLED_NTF, OnPlayerWaterCanFilled);
-            m_GameClient.RegisterHandler<S2C_RUDP_HomeInfo_NTF>((uint)EGameMessageID.MSG_RUDP_HOMEINFO_NTF, OnHomeInfoNTF);
-            m_GameClient.RegisterHandler<S2C_RUDP_DropBuilding_Res>((uint)EGameMessageID.MSG_RUDP_DROP_BUILDING_RES, OnDropBuildingRes);
-            m_GameClient.RegisterHandler<SL_HomeMapInfo>((uint)EGameMessageID.MSG_RUDP_HOME_MAP_INFO_NTF, OnChangeBuildingMapNTF);
-            m_GameClient.RegisterHandler<S2C_RUDP_MapChange_Res>((uint)EGameMessageID.MSG_RUDP_MAP_CHANGE_RES, OnPlayerMapChange);
+            m_GameClient.RegisterHandler<S2C_RUDP_Send_Message>((uint)MatchUDPMessageID.RUDP_SEND_MESSAGE, OnGameMessageReceived);
+            m_GameClient.RegisterHandler<S2C_UDP_PING_TIME>((uint)MatchUDPMessageID.UDP_UPDATE_PING_TIME, OnPingTime);
+            m_GameClient.RegisterHandler<S2C_RUDP_Player_InventoryChange_NTF>((uint)MatchUDPMessageID.RUDP_PLAYER_INVENTORY_CHANGE_NTF, OnPlayerInventoryChangeNTF);
+            m_GameClient.RegisterHandler<S2C_RUDP_Furniture_InventoryChange_NTF>((uint)MatchUDPMessageID.RUDP_FURNITURE_INVENTORY_CHANGE_NTF, OnFurnitureInventoryChangeNTF);
+            m_GameClient.RegisterHandler<S2C_Inventory_Durability_NTF>((uint)MatchUDPMessageID.RUDP_PLAYER_INVENTORY_DURABILITY_NTF, OnPlayerInventoryDurabilityChangeNTF);
+            m_GameClient.RegisterHandler<S2C_RUDP_SetNickName>((uint)MatchUDPMessageID.RUDP_SET_NICK_NAME_NTF, OnSetNickName);
+            m_GameClient.RegisterHandler<S2C_RUDP_Ground_Update_NTF>((uint)MatchUDPMessageID.RUDP_GROUND_UPDATE_NTF, OnGroundUpdated);
+            m_GameClient.RegisterHandler<S2C_RUDP_WaterCan_Filled_NTF>((uint)MatchUDPMessageID.RUDP_WATERCAN_FILLED_NTF, OnPlayerWaterCanFilled);
+            m_GameClient.RegisterHandler<S2C_RUDP_HomeInfo_NTF>((uint)MatchUDPMessageID.RUDP_HOMEINFO_NTF, OnHomeInfoNTF);
+            m_GameClient.RegisterHandler<S2C_RUDP_DropBuilding_Res>((uint)MatchUDPMessageID.RUDP_DROP_BUILDING, OnDropBuildingRes);
+            m_GameClient.RegisterHandler<SL_HomeMapInfo>((uint)MatchUDPMessageID.RUDP_CHANGE_BUILDING_MAP_NTF, OnChangeBuildingMapNTF);
+            m_GameClient.RegisterHandler<S2C_RUDP_MapChange_Res>((uint)MatchUDPMessageID.RUDP_PLAYER_MAP_CHANGE, OnPlayerMapChange);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Animal_OutputStart>((uint)EGameMessageID.MSG_RUDP_ANIMAL_OUTPUTSTART, OnAnimalOutputStart);
-            m_GameClient.RegisterHandler<S2C_RUDP_Animal_OutputEnd>((uint)EGameMessageID.MSG_RUDP_ANIMAL_OUTPUTEND, OnAnimalOutputEnd);
-            m_GameClient.RegisterHandler<S2C_RUDP_Animal_Impression_NTF>((uint)EGameMessageID.MSG_RUDP_ANIMAL_IMPRESSIONCHANGE, OnAnimalImpressionChanged);
-            m_GameClient.RegisterHandler<S2C_RUDP_Animal_Eat>((uint)EGameMessageID.MSG_RUDP_ANIMAL_Eat, OnAnimalEat);
+            m_GameClient.RegisterHandler<S2C_RUDP_Animal_OutputStart>((uint)MatchUDPMessageID.RUDP_ANIMAL_OUTPUT_START, OnAnimalOutputStart);
+            m_GameClient.RegisterHandler<S2C_RUDP_Animal_OutputEnd>((uint)MatchUDPMessageID.RUDP_ANIMAL_OUTPUT_END, OnAnimalOutputEnd);
+            m_GameClient.RegisterHandler<S2C_RUDP_Animal_Impression_NTF>((uint)MatchUDPMessageID.RUDP_ANIMAL_IMPRESSION, OnAnimalImpressionChanged);
+            m_GameClient.RegisterHandler<S2C_RUDP_Animal_Eat>((uint)MatchUDPMessageID.RUDP_ANIMAL_EAT, OnAnimalEat);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_UpdateSkills>((uint)EGameMessageID.MSG_RUDP_UPDATE_PLAYER_SKILLS, OnPlayerSkillChange);
+            m_GameClient.RegisterHandler<S2C_RUDP_UpdateSkills>((uint)MatchUDPMessageID.RUDP_UPDATE_EXP_NTF, OnPlayerSkillChange);
 
-            m_GameClient.RegisterHandler<SL_StorageBox>((uint)EGameMessageID.MSG_RUDP_STORAGE_BOX_SINGLE, OnSL_StorageBox);
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerShow_Dance>((uint)EGameMessageID.MSG_RUDP_PLAYERDANCE, OnPlayerShowDance);
-            m_GameClient.RegisterHandler<S2C_RUDP_PlayerShow_Face>((uint)EGameMessageID.MSG_RUDP_PLAYERFACE, OnPlayerShowFace);
-            m_GameClient.RegisterHandler<C2S_RUDP_Inventory_Current_Slot>((uint)EGameMessageID.MSG_RUDP_PLAYER_INVENTORYCURRENTSLOT, OnPlayerInventoryCurrentSlot);
+            m_GameClient.RegisterHandler<SL_StorageBox>((uint)MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE, OnSL_StorageBox);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerShow_Dance>((uint)MatchUDPMessageID.RUDP_PlayerShow_Dance, OnPlayerShowDance);
+            m_GameClient.RegisterHandler<S2C_RUDP_PlayerShow_Face>((uint)MatchUDPMessageID.RUDP_PlayerShow_Face, OnPlayerShowFace);
+            m_GameClient.RegisterHandler<C2S_RUDP_Inventory_Current_Slot>((uint)MatchUDPMessageID.RUDP_PLAYER_INVENTORY_CURRENT_SLOT, OnPlayerInventoryCurrentSlot);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_GSTalk>((uint)EGameMessageID.MSG_RUDP_GSTALK, OnGSTalk);
-            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Attach>((uint)EGameMessageID.MSG_RUDP_PICKUP_ATTACH, OnPickupAttachInteract);
-            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Deattach>((uint)EGameMessageID.MSG_RUDP_PICKUP_DEATTACH, OnPickupDeattachInteract);
+            m_GameClient.RegisterHandler<S2C_RUDP_GSTalk>((uint)MatchUDPMessageID.RUDP_GS_TALK, OnGSTalk);
+            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Attach>((uint)MatchUDPMessageID.RUDP_PICKUP_ATTACH_INTERACT, OnPickupAttachInteract);
+            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Deattach>((uint)MatchUDPMessageID.RUDP_PICKUP_DEATTACH_INTERACT, OnPickupDeattachInteract);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Enable_HouseRoom_Res>((uint)EGameMessageID.MSG_RUDP_ENABLE_HOUSEROOM, OnEnableHouseRoom);
-            m_GameClient.RegisterHandler<S2C_RUDP_Change_WallPaper_NTF>((uint)EGameMessageID.MSG_RUDP_CHANGE_WALLPAPER, OnChangeHouseRoomWallPaper);
+            m_GameClient.RegisterHandler<S2C_RUDP_Enable_HouseRoom_Res>((uint)MatchUDPMessageID.RUDP_ENABLE_HOUSE_ROOM, OnEnableHouseRoom);
+            m_GameClient.RegisterHandler<S2C_RUDP_Change_WallPaper_NTF>((uint)MatchUDPMessageID.RUDP_CHANGE_WALLPAPER_NTF, OnChangeHouseRoomWallPaper);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_TASK_NTF>((uint)EGameMessageID.MSG_RUDP_TASKS_NTF, OnTaskUnlocked);
-            m_GameClient.RegisterHandler<S2C_RUDP_UNLOCK_ID>((uint)EGameMessageID.MSG_RUDP_UNLOCK_ITEM_ID, OnUnlockItem);
-            m_GameClient.RegisterHandler<S2C_RUDP_UNLOCK_ID>((uint)EGameMessageID.MSG_RUDP_UNLOCK_CHEM_ID, OnUnlockChem);
-            m_GameClient.RegisterHandler<S2C_RUDP_DAILY_TASK_NTF>((uint)EGameMessageID.MSG_RUDP_FINISH_DAILY_TASK_NTF, OnFinishDailyTask);
-            m_GameClient.RegisterHandler<SL_SingleDailyTask>((uint)EGameMessageID.MSG_RUDP_SINGLE_DAILY_TASK, OnAddDailyTask);
-            m_GameClient.RegisterHandler<S2C_RUDP_DAILY_TASK_FORCE_REFRESH_COUNT_NTF>((uint)EGameMessageID.MSG_RUDP_DAILY_TASK_FORCE_REFRESH_COUNT_NTF, OnDailyTaskRefreshCountChanged);
-            m_GameClient.RegisterHandler<SL_ActiveChemReaction>((uint)EGameMessageID.MSG_RUDP_CHEM_REACTION_SINGLE, OnChemReactionUpdate);
+            m_GameClient.RegisterHandler<S2C_RUDP_TASK_NTF>((uint)MatchUDPMessageID.RUDP_UNLOCK_MAIN_TASK, OnTaskUnlocked);
+            m_GameClient.RegisterHandler<S2C_RUDP_UNLOCK_ID>((uint)MatchUDPMessageID.RUDP_UNLOCK_ITEM, OnUnlockItem);
+            m_GameClient.RegisterHandler<S2C_RUDP_UNLOCK_ID>((uint)MatchUDPMessageID.RUDP_UNLOCK_CHEM, OnUnlockChem);
+            m_GameClient.RegisterHandler<S2C_RUDP_DAILY_TASK_NTF>((uint)MatchUDPMessageID.RUDP_FINISH_DAILY_TASK, OnFinishDailyTask);
+            m_GameClient.RegisterHandler<SL_SingleDailyTask>((uint)MatchUDPMessageID.RUDP_UNLOCK_DAILY_TASK, OnAddDailyTask);
+            m_GameClient.RegisterHandler<S2C_RUDP_DAILY_TASK_FORCE_REFRESH_COUNT_NTF>((uint)MatchUDPMessageID.RUDP_DAILY_TASK_FORCE_REFRESH_COUNT_NTF, OnDailyTaskRefreshCountChanged);
+            m_GameClient.RegisterHandler<SL_ActiveChemReaction>((uint)MatchUDPMessageID.RUDP_CHEM_REACTION_UPDATE, OnChemReactionUpdate);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Start_Tutorial_NTF>((uint)EGameMessageID.MSG_RUDP_START_TUTORIAL, OnStartTutorial);
-            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Landed_NTF>((uint)EGameMessageID.MSG_RUDP_PICKUP_LANDED, OnPickupLanded);
+            m_GameClient.RegisterHandler<S2C_RUDP_Start_Tutorial_NTF>((uint)MatchUDPMessageID.RUDP_START_TUTORIAL_NTF, OnStartTutorial);
+            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Landed_NTF>((uint)MatchUDPMessageID.RUDP_PICKUP_LANDED_NTF, OnPickupLanded);
 
-            m_GameClient.RegisterHandler<SL_Shop>((uint)EGameMessageID.MSG_RUDP_MARKET_SHOP_SINGLE, OnMarketShopSingle);
-            m_GameClient.RegisterHandler<S2C_RUDP_Shop_Open_NTF>((uint)EGameMessageID.MSG_RUDP_MARKET_SHOP_OPEN_NTF, OnMarketShopOpen);
-            m_GameClient.RegisterHandler<S2C_RUDP_Player_Inventory_Full_NTF>((uint)EGameMessageID.MSG_RUDP_PLAYER_INVENTORY_FULL_NTF, OnPlayerInventoryFullNTF);
-            m_GameClient.RegisterHandler<S2C_RUDP_Seed_Charge_DefItem_Change_NTF>((uint)EGameMessageID.MSG_RUDP_PLAYER_SEEDCHARGE_DEFITEM_NTF, OnPlayerSeedChargeDefChanged);
+            m_GameClient.RegisterHandler<SL_Shop>((uint)MatchUDPMessageID.RUDP_SHOP_SINGLE, OnMarketShopSingle);
+            m_GameClient.RegisterHandler<S2C_RUDP_Shop_Open_NTF>((uint)MatchUDPMessageID.RUDP_SHOP_OPEN_NTF, OnMarketShopOpen);
+            m_GameClient.RegisterHandler<S2C_RUDP_Player_Inventory_Full_NTF>((uint)MatchUDPMessageID.RUDP_PLAYER_INVENTORY_FULL, OnPlayerInventoryFullNTF);
+            m_GameClient.RegisterHandler<S2C_RUDP_Seed_Charge_DefItem_Change_NTF>((uint)MatchUDPMessageID.RUDP_SEED_CHARGE_DEF_ITEM_CHANGE_NTF, OnPlayerSeedChargeDefChanged);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_AI_Host_List_NTF>((uint)EGameMessageID.MSG_RUDP_AI_HOST_LIST_NTF, OnAIHostUpdate);
-            m_GameClient.RegisterHandler<S2C_RUDP_AI_Move_INFO>((uint)EGameMessageID.MSG_RUDP_AI_MOVE_INFO, OnAIMoveTo);
-            m_GameClient.RegisterHandler<S2C_RUDP_Interaction_Res>((uint)EGameMessageID.MSG_RUDP_INTERACTION_RES, OnInteractionPlayer);
-            m_GameClient.RegisterHandler<S2C_RUDP_Interact_StageChange_Res>((uint)EGameMessageID.MSG_RUDP_INTERACT_STAGE_CHANGE, OnInteractEntityStageChange);
-            m_GameClient.RegisterHandler<S2C_RUDP_Interact_Die_Res>((uint)EGameMessageID.MSG_RUDP_INTERACT_ENTITY_DIE, OnInteractEntityDie);
-            m_GameClient.RegisterHandler<S2C_RUDP_Interact_Spawn_NTF>((uint)EGameMessageID.MSG_RUDP_INTERACT_SPAWN, OnInteractEntitySpawn);
+            m_GameClient.RegisterHandler<S2C_RUDP_AI_Host_List_NTF>((uint)MatchUDPMessageID.RUDP_AI_HOST_LIST_NTF, OnAIHostUpdate);
+            m_GameClient.RegisterHandler<S2C_RUDP_AI_Move_INFO>((uint)MatchUDPMessageID.RUDP_AI_MOVE_TO_NTF, OnAIMoveTo);
+            m_GameClient.RegisterHandler<S2C_RUDP_Interaction_Res>((uint)MatchUDPMessageID.RUDP_INTERACTION_PLAYER, OnInteractionPlayer);
+            m_GameClient.RegisterHandler<S2C_RUDP_Interact_StageChange_Res>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_STAGE_CHANGE, OnInteractEntityStageChange);
+            m_GameClient.RegisterHandler<S2C_RUDP_Interact_Die_Res>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_DIE, OnInteractEntityDie);
+            m_GameClient.RegisterHandler<S2C_RUDP_Interact_Spawn_NTF>((uint)MatchUDPMessageID.RUDP_INTERACT_ENTITY_SPAWN_NTF, OnInteractEntitySpawn);
 
-            m_GameClient.RegisterHandler<S2C_RUDP_Field_Die_Res>((uint)EGameMessageID.MSG_RUDP_FIELD_DIE_RES, OnFieldDie);
-            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Die_Res>((uint)EGameMessageID.MSG_RUDP_PICKUP_DIE, OnPickupDie);
+            m_GameClient.RegisterHandler<S2C_RUDP_Field_Die_Res>((uint)MatchUDPMessageID.RUDP_FIELD_DIE, OnFieldDie);
+            m_GameClient.RegisterHandler<S2C_RUDP_Pickup_Die_Res>((uint)MatchUDPMessageID.RUDP_PICKUP_DIE, OnPickupDie);
 
             // These two IDs are handed to their handlers as raw binary readers instead of parsed
             // message objects.
-            m_GameClient.RegisterHandler<System.IO.BinaryReader>((uint)EGameMessageID.MSG_RUDP_REPLICATION_PLAYER_DATA, OnMsgSyncPRIData);
-            m_GameClient.RegisterHandler<System.IO.BinaryReader>((uint)EGameMessageID.MSG_RUDP_REPLICATION_GRI_DATA, OnMsgSyncGRIData);
+            m_GameClient.RegisterHandler<System.IO.BinaryReader>((uint)MatchUDPMessageID.RUDP_VAR_SYNC_PRI_DATA, OnMsgSyncPRIData);
+            m_GameClient.RegisterHandler<System.IO.BinaryReader>((uint)MatchUDPMessageID.RUDP_VAR_SYNC_GRI_DATA, OnMsgSyncGRIData);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace COW
             // Echoes the server's tick back unchanged so the server can time the round trip from
             // its own clock. The reply goes out under the same REQ message ID.
             res_msg.ServerGameTickCount = msg.ServerGameTickCount;
-            m_GameClient.Send((uint)EGameMessageID.MSG_UDP_SYNC_SERVER_TIME_REQ, res_msg);
+            m_GameClient.Send((uint)MatchUDPMessageID.UDP_SYNC_SERVER_TIME, res_msg);
 
             (GameFacade.CurrentGame as MultiplePlayerGame).SyncServerTime(msg.ServerGameTickCount);
         }

@@ -8,8 +8,6 @@ using System.Linq;
 using Winter;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Core.Enums;
-using DG.Tweening.Plugins.Options;
 
 namespace COW
 {
@@ -1156,7 +1154,7 @@ namespace COW
             set 
             { 
                 isStallOwner = value;
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent (GameEventID.STALL_SHOW_END, new object[]{});
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent (EventID.STALL_SHOW_END, new object[]{});
             }
 
             get { return isStallOwner; }
@@ -1568,7 +1566,7 @@ namespace COW
         {
             message.C2S_RUDP_Charge_Level req = new message.C2S_RUDP_Charge_Level();
             req.Level = (byte)GetUseChargeLevel();
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_CHARGE_LEVEL, req, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_TOOL_CHARGE_LEVEL, req, (int)message.ChannelType.ReliableSequenced);
         }
         #endregion
 
@@ -4590,7 +4588,7 @@ namespace COW
         {
             message.C2S_RUDP_GSTalk gsTalk = new message.C2S_RUDP_GSTalk();
             gsTalk.Content = content;
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_GSTALK, gsTalk, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_GS_TALK, gsTalk, (int)message.ChannelType.ReliableSequenced);
             GSTalkLocal(content);
         }
 
@@ -4632,9 +4630,9 @@ namespace COW
         {
             message.C2S_RUDP_Charge_Level req = new message.C2S_RUDP_Charge_Level();
             req.Level = (byte)level;
-            // Lift levels go out with the player move protocol code on the same channel as the use
+            // Lift levels go out with the raise charge code on the same channel as the use
             // charge.
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_PLAYER_MOVE, req, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_RAISE_CHARGE_LEVEL, req, (int)message.ChannelType.ReliableSequenced);
         }
 
         #region Charging
@@ -5142,7 +5140,7 @@ namespace COW
                 message.C2S_RUDP_Fishing_Success_Req req = new message.C2S_RUDP_Fishing_Success_Req();
                 req.FishItemDataID = (ushort)FishResultItemID;
                 req.FishLevel = (byte)FishLevel;
-                GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_FISHING_SUCCESS_REQ, req, RUDPChannelEnum.P2P_Channel4);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_FISH_SUCCESS, req, (int)message.ChannelType.ReliableSequenced);
             }
             else
             {
@@ -5215,7 +5213,7 @@ namespace COW
                 if (GameFacade.IsOnlineGame() == true)
                 {
                     message.C2S_RUDP_Fishing_Failed_Req req = new message.C2S_RUDP_Fishing_Failed_Req();
-                    GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_FISHING_FAILED_REQ, req, RUDPChannelEnum.P2P_Channel4);
+                    GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_FISH_FAILED, req, (int)message.ChannelType.ReliableSequenced);
                 }
                 OnFishFailed();
             }
@@ -5385,21 +5383,21 @@ namespace COW
         {
             message.C2S_RUDP_MAIN_TASK_NTF req = new message.C2S_RUDP_MAIN_TASK_NTF();
             req.TaskID = (mTaskInfo as PlayerTaskInfo).MainTaskID;
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_MAIN_TASK_NTF, req, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_FINISH_MAIN_TASK, req, (int)message.ChannelType.ReliableSequenced);
         }
 
         public void FinishDailyTask(int taskIdx)
         {
             message.C2S_RUDP_DAILY_TASK_NTF req = new message.C2S_RUDP_DAILY_TASK_NTF();
             req.DailyTaskIndex = (byte)taskIdx;
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_DAILY_TASK_NTF, req, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_FINISH_DAILY_TASK, req, (int)message.ChannelType.ReliableSequenced);
         }
 
         public void RefreshDailyTask(int taskIdx)
         {
             message.C2S_RUDP_DAILY_TASK_NTF req = new message.C2S_RUDP_DAILY_TASK_NTF();
             req.DailyTaskIndex = (byte)taskIdx;
-            GameFacade.Send((uint)message.EProtoCode.C2S_RUDP_DAILY_TASK_REFRESH_NTF, req, RUDPChannelEnum.P2P_Channel4);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_REFRESH_DAILY_TASK, req, (int)message.ChannelType.ReliableSequenced);
         }
 
         #endregion

@@ -174,7 +174,7 @@ namespace COW
                     {
                         // Unlike tools, ordinary items are attached through the hold group, and
                         // the hands stay at Tool_0H.
-                        Winter.ItemEntity item = Winter.ItemManager.instance.CreateItem(itemID, this, (uint)count, 1);
+                        Winter.ItemEntity item = Winter.ItemManager.instance.CreateItem(itemID, this, (short)count, 1);
                         mItemIn3PHand = item;
                         mHoldGroup.Hold(item);
                     }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using SolneZa;
-using UnityEngine.EventSystems;
 using Winter;
 
 namespace COW

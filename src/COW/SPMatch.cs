@@ -1,7 +1,6 @@
 using SolneZa;
 using TsiU;
 using UnityEngine;
-using UnityEngine.AI;
 using Winter;
 
 namespace COW

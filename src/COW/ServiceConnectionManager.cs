@@ -144,7 +144,7 @@ namespace COW
             if (m_NeedLogout)
             {
                 // 通知要退出游戏
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventDef.GE_AFTER_UPDATE, new object[] { 0f });
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.RETURN_TO_LOBBY, new object[] { 0f });
                 Winter.FarmManager.instance.ResetOnQuiteMatch();
                 m_Client = null;
                 m_NeedLogout = false;

@@ -1,6 +1,5 @@
 using SolneZa;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace COW
 {

@@ -110,7 +110,7 @@ public class UIHudAnnouncementController : UIBaseController
 
     void onCloseTweenComplete()
     {
-        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventDef.UI_CLOSE_ANNOUNCEMENT);
+        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.UI_CLOSE_ANNOUNCEMENT);
     }
 
 }

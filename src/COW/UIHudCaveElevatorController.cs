@@ -134,9 +134,9 @@ namespace COW
         /// </summary>
         private void OnExitBtnClick()
         {
-            GameEventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
+            EventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
 
-            dispatcher.DispatchEvent(GameEvent.UIC_HUD_CAVE_ELEVATOR_CLOSE);
+            dispatcher.DispatchEvent(EventID.ToggleCaveElevator);
         }
 
         private Player getPlayer()

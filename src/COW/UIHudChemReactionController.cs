@@ -151,7 +151,7 @@ namespace COW
             }
 
             // Registered on every open and unregistered in OnUIDestory; keep the two calls paired.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEvent.GLOBAL_GOLD_CHANGE, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
         }
 
         protected override void OnUIDestory()
@@ -159,7 +159,7 @@ namespace COW
             GameObject.Destroy(item3DModelGroup);
             base.OnUIDestory();
 
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEvent.GLOBAL_GOLD_CHANGE, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
         }
 
         /// <summary>
@@ -265,8 +265,8 @@ namespace COW
 
         private void OnCloseBtnClick()
         {
-            GameEventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
-            dispatcher.DispatchEvent(GameEvent.UIC_HUD_CHEMREACTION_CLOSE);
+            EventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
+            dispatcher.DispatchEvent(EventID.ToggleChemicalReaction);
         }
 
         /// <summary>
@@ -328,8 +328,8 @@ namespace COW
                 OnItemLineClick( lastSelectItem);
 
                 //Close UI
-                GameEventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
-                dispatcher.DispatchEvent(GameEvent.UIC_HUD_CHEMREACTION_CLOSE);
+                EventDispatcher dispatcher = GameFacade.CurrentGameEventDispatcher();
+                dispatcher.DispatchEvent(EventID.ToggleChemicalReaction);
             }
         }
 

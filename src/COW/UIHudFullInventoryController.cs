@@ -54,21 +54,21 @@ namespace COW
 			// open, and it also plays the slot sound.
 			OnSlotButtonClick(_currentPageSelectedSlotIdx);
 			UpdateMoney(_currentPlayer.Gold);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent(SceneEvent.INVENTORY_DATA_CHANGE, OnInventoryDataChange);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent(SceneEvent.PLAYER_GOLD_CHANGE, OnPlayerGoldChange);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, OnInventoryDataChange);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
 
 			ItemBase[] _itembases = _currentPlayer.GetInventory().GetAllItemSlots();
 			ItemBase tempItemBase = _itembases[_currentPageSelectedSlotIdx];
 
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.CHANGE_ITEMDESCRIPTION, tempItemBase, _currentPageSelectedSlotIdx);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_SLOT_INFO_UPDATE, tempItemBase, _currentPageSelectedSlotIdx);
 		}
 
 		protected override void OnUIDestory()
 		{
 			base.OnUIDestory();
 			// These unregister the two handlers that OnUIOpen registers.
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(SceneEvent.INVENTORY_DATA_CHANGE, OnInventoryDataChange);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(SceneEvent.PLAYER_GOLD_CHANGE, OnPlayerGoldChange);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, OnInventoryDataChange);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
 		}
 
 		public void SetMode(EFullInventoryStyle modeId)
@@ -185,7 +185,7 @@ namespace COW
 			// Player data is pushed to the server before the close event, so changes made in the
 			// backpack are sent when the window closes.
 			SaveLoadManager.instance.PushPlayerInfo2Server (_currentPlayer);
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.CLOSE_FULL_INVENTORY);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ToggleFullInventory);
 		}
 
 		private void OnSellOneClick()
@@ -211,7 +211,7 @@ namespace COW
 			ItemBase[] _itembases = _currentPlayer.GetInventory().GetAllItemSlots();
 			ItemBase tempItemBase = _itembases[_currentPageSelectedSlotIdx];
 
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.CHANGE_ITEMDESCRIPTION, tempItemBase, _currentPageSelectedSlotIdx);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_SLOT_INFO_UPDATE, tempItemBase, _currentPageSelectedSlotIdx);
 		}
 
 		public void OnSlotItemBtnDragStart(uint idx)
@@ -289,11 +289,11 @@ namespace COW
 										}
 										else//没有删除item,说明折加前target满了。
 										{
-											GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_DATA_CHANGE, (int)idx);
+											GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)idx);
 										}
 										// The target stall or box slot is refreshed after any
 										// merge, full or partial.
-										GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_STALL_UPDATE, targetSlotIdx);
+										GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, targetSlotIdx);
 									}
 									
 								}
@@ -344,9 +344,9 @@ namespace COW
 									}
 									else//没有删除item,说明加前target满了。
 									{
-										GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_DATA_CHANGE, (int)idx);
+										GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)idx);
 									}
-									GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_STALL_UPDATE, targetSlotIdx);
+									GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, targetSlotIdx);
 								}
 
 							}
@@ -442,7 +442,7 @@ namespace COW
 			{
 				Inventory pInventory = _currentPlayer.GetInventory();
 				pInventory.Select((int)_currentPageSelectedSlotIdx);
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_SELECT_CHANGE, _currentPageSelectedSlotIdx);			
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.INVENTORY_CHANGE_SELECT, _currentPageSelectedSlotIdx);			
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace COW
 			// slot to go to.
 			if (_currentPlayer.GetInventory().IsFull()) 
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.SHOW_AUTO_FLOAT_TEXT, TsiU.TSingleton<SolneZa.LocManager>.instance.DoLoc("WTXT_INVENTORY_FULL"));
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, TsiU.TSingleton<SolneZa.LocManager>.instance.DoLoc("WTXT_INVENTORY_FULL"));
 				return;
 			}
 			
@@ -504,7 +504,7 @@ namespace COW
 			
 			// The source slot's count changed, so that slot is refreshed here. AddItemToEmpty
 			// handles the new slot itself.
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(SceneEvent.INVENTORY_DATA_CHANGE, (int)_currentPageSelectedSlotIdx);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)_currentPageSelectedSlotIdx);
 		}
 
 		private SolneZa.ResourceID inventorySlotChangeSFXresID = ResourceIDDef.SFX_INVENTORYSLOT_CHANGE;

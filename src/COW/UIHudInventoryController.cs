@@ -152,36 +152,36 @@ namespace COW
 
 			
 			//evt
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Inventory_Update, OnInventoryDataChange);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Player_Joined, OnAddPlayer);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Inventory_SelectedItemChange, OnSelectedItemChange);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.ITEM_INVENTORY_SLOT_CHANGE, OnInventoryDataChange);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.PLAYER_JOIN_DONE, OnAddPlayer);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.INVENTORY_CHANGE_SELECT, OnSelectedItemChange);
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.LocalPlayer_LockControllerState, OnPlayerControllerLock);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.LocalPlayer_LimitControllerState, OnToggleHomeControllerLimit);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Illust_ToggleTiltShift_With_Mask, OnToggleTiltShift);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.HUD_PART_LOCK, OnPlayerControllerLock);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.INVENTORY_SELECT_TOGGLE, OnToggleHomeControllerLimit);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.ToggleTiltShift, OnToggleTiltShift);
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Currency_ChangeValue, OnPlayerGoldChange);			
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.GOLD_WITH_SELF, OnPlayerGoldChange);			
 			
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.LocalPlayer_ChargeStart, OnChargeStart);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.LocalPlayer_ChargeEnd, OnChargeEnd);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.PLAYER_CHARGE_START, OnChargeStart);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.PLAYER_CHARGE_END, OnChargeEnd);
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Currency_GetFlyingGoldPos, OnFlying2DGoldHandle);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Currency_RefreshAddGold, OnAddGoldHandle);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Player_LevelUp, OnPlayerLevelUpHandle);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Fishing_End, OnPlayerFishingEndHandle);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.System_Info, OnSystemInfoHandle);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EShareEventDef.Cave_ShowBestNumber, OnShowExploreLevelHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.UI_SHOW_SPAWN_2DGOLD, OnFlying2DGoldHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.ADD_GOLD, OnAddGoldHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.PLAYER_LEVEL_UP, OnPlayerLevelUpHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.PLAYER_FISHING_END, OnPlayerFishingEndHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.FLOATING_TEXT, OnSystemInfoHandle);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint) EventID.EXPLORE_LEVEL_GENERATED, OnShowExploreLevelHandle);
 
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Tips_TipActive, OnTipActive);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Tips_TipDestroy, OnTipDestroy);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.TIP_ACTIVE, OnTipActive);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.TIP_DESTROY, OnTipDestroy);
 
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Player_Struggle, OnPlayerFishingStruggling);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.PLAYER_FISHING_STRUGGLING, OnPlayerFishingStruggling);
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Player_ShopOwnerStateChanged, OnPlayerShopOwnerStateChanged);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.STALL_SHOW_END, OnPlayerShopOwnerStateChanged);
 			
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Player_TasksChanged, OnPlayerTasksChanged);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EShareEventDef.Survey_TrySurveyPage, OnTrySurveyPage);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.GAME_TASK_ADD, OnPlayerTasksChanged);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.TRIGGER_IN_GAME_SURVEY, OnTrySurveyPage);
 			
 			
 			_isUIInited = true;
@@ -194,34 +194,34 @@ namespace COW
 		{
 			base.OnUIDestory();
 
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Inventory_Update, OnInventoryDataChange);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Player_Joined, OnAddPlayer);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.LocalPlayer_LockControllerState, OnPlayerControllerLock);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.LocalPlayer_LimitControllerState, OnToggleHomeControllerLimit);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Illust_ToggleTiltShift_With_Mask, OnToggleTiltShift);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ITEM_INVENTORY_SLOT_CHANGE, OnInventoryDataChange);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_JOIN_DONE, OnAddPlayer);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.INVENTORY_SELECT_TOGGLE, OnToggleHomeControllerLimit);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ToggleTiltShift, OnToggleTiltShift);
 			
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Currency_ChangeValue, OnPlayerGoldChange);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
 			
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.LocalPlayer_ChargeStart, OnChargeStart);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.LocalPlayer_ChargeEnd, OnChargeEnd);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_CHARGE_START, OnChargeStart);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_CHARGE_END, OnChargeEnd);
 			
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Currency_GetFlyingGoldPos, OnFlying2DGoldHandle);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Currency_RefreshAddGold, OnAddGoldHandle);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.UI_SHOW_SPAWN_2DGOLD, OnFlying2DGoldHandle);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ADD_GOLD, OnAddGoldHandle);
 
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Player_LevelUp, OnPlayerLevelUpHandle);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_LEVEL_UP, OnPlayerLevelUpHandle);
 
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint) EShareEventDef.Fishing_End, OnPlayerFishingEndHandle);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint) EventID.PLAYER_FISHING_END, OnPlayerFishingEndHandle);
 
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint) EShareEventDef.System_Info, OnSystemInfoHandle);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint) EventID.FLOATING_TEXT, OnSystemInfoHandle);
 			
-			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Cave_ShowBestNumber, OnShowExploreLevelHandle);
-			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Tips_TipActive, OnTipActive);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Tips_TipDestroy, OnTipDestroy);
+			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.EXPLORE_LEVEL_GENERATED, OnShowExploreLevelHandle);
+			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.TIP_ACTIVE, OnTipActive);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.TIP_DESTROY, OnTipDestroy);
 			
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Player_ShopOwnerStateChanged, OnPlayerShopOwnerStateChanged);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.STALL_SHOW_END, OnPlayerShopOwnerStateChanged);
 			
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Player_TasksChanged, OnPlayerTasksChanged);
-			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EShareEventDef.Survey_TrySurveyPage, OnTrySurveyPage);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.GAME_TASK_ADD, OnPlayerTasksChanged);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.TRIGGER_IN_GAME_SURVEY, OnTrySurveyPage);
 		}
 		
 		

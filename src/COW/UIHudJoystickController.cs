@@ -90,7 +90,7 @@ namespace COW
             m_JoyStickSprite = m_View.Joystick.GetComponent<UISprite>();
             m_JoyStickBgSprite = m_View.JoystickBG.GetComponent<UISprite>();
 
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_STATEMACHINE_ENABLE, OnPlayerControllerLock);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
 
         }
 
@@ -98,7 +98,7 @@ namespace COW
         {
             base.OnUIDestory();
 
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)GameEvent.EVE_STATEMACHINE_ENABLE, OnPlayerControllerLock);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
         }
 
         /// <summary>

@@ -68,12 +68,12 @@ namespace COW
 		override protected void OnUIOpen()
 		{
 			base.OnUIOpen();
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_TOOLCHARGESTATUS, OnToolChargeStatus);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_TOOLSTARTCHARGE, OnToolChargeStart);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_TOOLSTOPCHARGE, OnToolChargeStop);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_LIFITNGITEMSTARTCHARGE, OnRaiseItemChargeStart);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_LIFITNGITEMSTOPCHARGE, OnRaiseItemChargeStop);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_LIFITNGITEMCHARGESTATUS, OnRaiseItemChargeChange);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.USE_CHARGE_STATUS, OnToolChargeStatus);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.USE_CHARGE_START, OnToolChargeStart);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.USE_CHARGE_STOP, OnToolChargeStop);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE_START, OnRaiseItemChargeStart);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE_STOP, OnRaiseItemChargeStop);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE, OnRaiseItemChargeChange);
 		}
 
 		override public void BindPlayer(PlayerID pID)

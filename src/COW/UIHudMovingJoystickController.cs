@@ -21,12 +21,12 @@ namespace COW
             // Set after base init, replacing the 0.15 default with a wider travel range.
             m_BGRangeRadius = 0.25f;
 
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVE_ON_GUIDINGUISTART, ONTutorialUIJobStart);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.INGAME_TUTORIAL_SetUIOperation, ONTutorialUIJobStart);
         }
 
         override protected void OnUIDestory()
         {
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)GameEvent.EVE_ON_GUIDINGUISTART, ONTutorialUIJobStart);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.INGAME_TUTORIAL_SetUIOperation, ONTutorialUIJobStart);
             base.OnUIDestory();
         }
 

@@ -117,13 +117,13 @@ namespace COW
 		private void OnConfirmBtnClick()
 		{
 			// The name is sent trimmed of surrounding whitespace.
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.EVE_C2L_NAMEDPETSTAR , m_View.nameInput.value.Trim());
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.PET_NAMED , m_View.nameInput.value.Trim());
 		}
 
 		private void OnCloseBtnClick()
 		{
 			
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent( (uint)GameEvent.EVE_C2L_NAMEDPETCLOSE);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent( (uint)EventID.TOGGLE_NAMEDPET);
 		}
 
 		private void OnPetNameChanged()

@@ -39,7 +39,7 @@ namespace COW
             // The portrait is raised by 1000 in NGUI depth so it draws over other HUD widgets.
             NGUITools.AdjustDepth(gameObject, 1000);
 
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)GameEvent.EVENT_HUD_MSG, OnReceivedGameMSg);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.RECEIVED_GAME_MESSAGE, OnReceivedGameMSg);
         }
 
         public void BindPlayer(PlayerID pID)
@@ -53,7 +53,7 @@ namespace COW
         {
             base.OnUIDestory();
 
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)GameEvent.EVENT_HUD_MSG, OnReceivedGameMSg);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.RECEIVED_GAME_MESSAGE, OnReceivedGameMSg);
         }
 
         private void LateUpdate()

@@ -198,7 +198,7 @@ namespace COW
 
         private void OnCloseClicked()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.GameEvent.EVENT_CLOSEUI, new object[] { });
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.EventID.ToggleRankinglist, new object[] { });
         }
 
         private void setMyRank(int rank) {

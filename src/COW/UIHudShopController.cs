@@ -138,9 +138,9 @@ namespace COW
 
             // These handlers are unregistered only in OnUIDestory, not on close, so they stay
             // registered until the window is destroyed.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EFarmEvent.EFEV_GoldIncrease, OnPlayerGoldChange);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EHudShopEvent.EHEV_SHOPCATEGORY_CHANGE, OnShopCategoryChange);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EHudShopEvent.EHPEV_UNLOCKROOM, OnRoomUnlockStatusChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.SHOP_CATEGORY_CHANGE, OnShopCategoryChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.HOUSE_EXPAND_COMPLETE, OnRoomUnlockStatusChange);
 
             _isUIinited = true;
         }
@@ -149,9 +149,9 @@ namespace COW
         {
             base.OnUIDestory();
             m_View.DestoryMe();
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EFarmEvent.EFEV_GoldIncrease, OnPlayerGoldChange);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EHudShopEvent.EHEV_SHOPCATEGORY_CHANGE, OnShopCategoryChange);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EHudShopEvent.EHPEV_UNLOCKROOM, OnRoomUnlockStatusChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.SHOP_CATEGORY_CHANGE, OnShopCategoryChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.HOUSE_EXPAND_COMPLETE, OnRoomUnlockStatusChange);
         }
         #endregion
 
@@ -410,7 +410,7 @@ namespace COW
             switch(idx)
             {
                 case 0:	
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EHudShopEvent.EHPEV_SHOW, new object[]{});
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleMinInventory, new object[]{});
                     
                     m_View.infoGroupPanel.SetVisible(true);
                     break;
@@ -418,7 +418,7 @@ namespace COW
                 case 1:
 
                 default:
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EHudShopEvent.EHPEV_SHOW, new object[]{EFullInventoryStyle.EShopMode});
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleMinInventory, new object[]{EFullInventoryStyle.EShopMode});
 
                     m_View.infoGroupPanel.SetVisible(false);
                     break;
@@ -428,7 +428,7 @@ namespace COW
 
         private void OnCloseBtnClick()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EHudShopEvent.EHPEV_OnHudShopViewClose, new object[]{});
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleShop, new object[]{});
         }
         #endregion
 

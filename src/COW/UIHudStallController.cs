@@ -115,11 +115,11 @@ namespace COW
             // whether to toggle.
             IsInEditMode = false;
 
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.STALL_UI_UPDATE_SHOP_INFO, OnShopInfoChanged);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.INVENTORY_ITEM_CHANGED, OnStorageboxDataChange);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.ON_MESSAGE_RECEIVED, OnStallMessageReceived);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.PLAYER_GOLD_CHANGE, OnPlayerGoldChange);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(GameEventID.SHOP_OPEN_STATUS_CHANGE, OnShopOpenChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.RECEIVED_SHOP_INFO, OnShopInfoChanged);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.STORAGE_BOX_DATA_CHANGED, OnStorageboxDataChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.MESSAGE_BOARD_NOTICE_OBTAIN, OnStallMessageReceived);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.SHOP_OPEN_SYNC_NTF, OnShopOpenChange);
 
             if (m_LocalPlayer == null)
             {
@@ -151,11 +151,11 @@ namespace COW
         {
             StopCoroutine(UpdateMsgEnumerator);
             base.OnUIDestory();
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.STALL_UI_UPDATE_SHOP_INFO, OnShopInfoChanged);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.INVENTORY_ITEM_CHANGED, OnStorageboxDataChange);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.ON_MESSAGE_RECEIVED, OnStallMessageReceived);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.PLAYER_GOLD_CHANGE, OnPlayerGoldChange);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(GameEventID.SHOP_OPEN_STATUS_CHANGE, OnShopOpenChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.RECEIVED_SHOP_INFO, OnShopInfoChanged);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.STORAGE_BOX_DATA_CHANGED, OnStorageboxDataChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.MESSAGE_BOARD_NOTICE_OBTAIN, OnStallMessageReceived);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.GOLD_WITH_SELF, OnPlayerGoldChange);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.SHOP_OPEN_SYNC_NTF, OnShopOpenChange);
             if (FurnitureBoxChangeEverHappended)
             {
                 SaveLoadManager.instance.PushPlayerInfo2Server(m_LocalPlayer);
@@ -480,8 +480,8 @@ namespace COW
             CURRENT_SHOP_INFO = MarketManager.instance.GetShopInfoByUserID(ownerUserID);
             if (ownerUserID != GameFacade.LocalPlayerUserID && CURRENT_SHOP_INFO != null && !CURRENT_SHOP_INFO.IsOpen)
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.SHOW_GENERAL_FLOAT_MSG, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.CLOSE_STALL_UI);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ToggleStall);
                 return;
             }
 
@@ -578,7 +578,7 @@ namespace COW
                         CURRENT_SHOP_INFO.InventoryBackup.RemoveItem(itemData1);
                         // The event makes OnStorageboxDataChange redraw the now empty stall slot
                         // from the backup.
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.INVENTORY_ITEM_CHANGED, (int)idx);
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, (int)idx);
 
                         m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
                     }
@@ -598,8 +598,8 @@ namespace COW
                             // redrawn only when the merge happened.
                             if (itemEntity1.Fold(itemEntity))
                             {
-                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.INVENTORY_ITEM_CHANGED, (int)idx);
-                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.ITEMSLOTBUTTON_REFRESH, targetIdx);
+                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, (int)idx);
+                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, targetIdx);
                             }
                         }
                     }
@@ -640,9 +640,9 @@ namespace COW
                                 }
                                 else
                                 {
-                                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.INVENTORY_ITEM_CHANGED, (int)idx);
+                                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, (int)idx);
                                 }
-                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.ITEMSLOTBUTTON_REFRESH, targetIdx); 
+                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, targetIdx); 
                             }
                         }
                     }
@@ -751,7 +751,7 @@ namespace COW
                 m_View.itemInfoGroupPanel.SetVisible(false);
                 m_View.msgBoardGroup.gameObject.SetActive(false);
                 GameFacade.CurrentGameEventDispatcher().DispatchEvent(
-                GameEventID.OPEN_FULLY_INVENTORY, EFullInventoryStyle.EStallMode, 1);
+                EventID.ToggleMinInventory, EFullInventoryStyle.EStallMode, 1);
             }
             else
             {
@@ -766,7 +766,7 @@ namespace COW
                 m_View.itemInfoGroupPanel.SetVisible(true);
                 m_View.msgBoardGroup.gameObject.SetActive(true);
                 GameFacade.CurrentGameEventDispatcher().DispatchEvent(
-                GameEventID.OPEN_FULLY_INVENTORY, null, 0);
+                EventID.ToggleMinInventory, null, 0);
             }
         }
 
@@ -905,9 +905,9 @@ namespace COW
         {
             if (IsShopOwner && FarmManager.instance.IsInBigMarket())
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.SHOW_GENERAL_FLOAT_MSG, LocManager.instance.DoLoc("UITXT_STALL_OWNER_CANNOTMOVE"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, LocManager.instance.DoLoc("UITXT_STALL_OWNER_CANNOTMOVE"));
             }
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.CLOSE_STALL_UI);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ToggleStall);
         }
 
         void OnPurchaseBtnClick()
@@ -1010,7 +1010,7 @@ namespace COW
             foreach (message.Notice msg in resp.data)
             {
                 // global message
-                if (msg.type == (uint)message.Notify.NT_GLOBAL)
+                if (msg.type == (uint)ENoticeType.BoardPublic)
                 {
                     if (!FarmManager.instance.IsInBigMarket())
                     {
@@ -1019,7 +1019,7 @@ namespace COW
                 }
 
                 // user private message
-                if (msg.type == (uint)message.Notify.NT_USER)
+                if (msg.type == (uint)ENoticeType.BoardVisit)
                 {
                     if (FarmManager.instance.IsInBigMarket())
                     {
@@ -1107,7 +1107,7 @@ namespace COW
             FurnitureBoxChangeEverHappended = false;
             MarketManager.instance.ClearMessages(CURRENT_SHOP_INFO.OwnerUserID);
             MarketManager.instance.EndShop(CURRENT_FURNITURE_BOX.GlobalUniqueID);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.CLOSE_STALL_UI);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ToggleStall);
         }
 
         /// <summary>
@@ -1123,7 +1123,7 @@ namespace COW
             bool shopOpenFlag = (bool)data[1];
             if (!shopOpenFlag)
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventID.SHOW_GENERAL_FLOAT_MSG, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
                 OnCloseBtnClick();
             }
         }

@@ -123,13 +123,13 @@ namespace COW
             UpdateMainTaskData();
             UpdateDailyTaskData();
             // This is registered on every open but unregistered only in OnUIDestory.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)SolneZa.EEventID.ChangeTaskBoardController, OnTaskboardChanged);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)SolneZa.EventID.GAME_TASK_ADD, OnTaskboardChanged);
         }
 
         protected override void OnUIDestory()
         {
             base.OnUIDestory();
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)SolneZa.EEventID.ChangeTaskBoardController, OnTaskboardChanged);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)SolneZa.EventID.GAME_TASK_ADD, OnTaskboardChanged);
         }
 
         void OnTaskboardChanged(params object[] data)
@@ -313,7 +313,7 @@ namespace COW
 
         private void OnCloseBtnClick()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((ushort)EEventID.DestroyTaskBoardController);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((ushort)EventID.ToggleTaskBoard);
         }
 
         private void OnGetRewardBtnClick()

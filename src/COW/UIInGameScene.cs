@@ -76,74 +76,74 @@ namespace COW
         public void RegisterGameEventHandler()
         {
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.MatchEvent_AddPlayer,
+                (uint)EventID.PLAYER_ADD,
                 new EventDispatcher.EventHandler(OnAddPlayer));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.MatchEvent_RemovePlayer,
+                (uint)EventID.PLAYER_DEL,
                 new EventDispatcher.EventHandler(OnRemovePlayer));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleViewStyle,
+                (uint)EventID.ToggleViewStyle,
                 new EventDispatcher.EventHandler(OnToggleViewStyle));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-               (uint)GameEvents.ToggleTiltShift,
+               (uint)EventID.ToggleTiltShift,
                 new EventDispatcher.EventHandler(OnToggleTiltShift));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleFullInventory,
+                (uint)EventID.ToggleFullInventory,
                 new EventDispatcher.EventHandler(OnToggleFullInventory));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                    (uint)GameEvents.ToggleMinInventory,
+                    (uint)EventID.ToggleMinInventory,
                     new EventDispatcher.EventHandler(OnToggleMiniInventory));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleCharacterInfo,
+                (uint)EventID.ToggleCharacterInfo,
                 new EventDispatcher.EventHandler(OnToggleCharacterInfo));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleChemicalReaction,
+                (uint)EventID.ToggleChemicalReaction,
                 new EventDispatcher.EventHandler(OnToggleChemreaction));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ShowChemicalReaction,
+                (uint)EventID.ShowChemicalReaction,
                 new EventDispatcher.EventHandler(OnToggleChemreaction));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-              (uint)GameEvents.ToggleStorageBox,
+              (uint)EventID.ToggleStorageBox,
                   new EventDispatcher.EventHandler(OnToggleStorageBox));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleShop,
+                (uint)EventID.ToggleShop,
                     new EventDispatcher.EventHandler(OnToggleShop));
             // 摊位
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleStall,
+                (uint)EventID.ToggleStall,
                     new EventDispatcher.EventHandler(OnToggleMarketBooth));
             //任务板
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleTaskBoard,
+                (uint)EventID.ToggleTaskBoard,
                     new EventDispatcher.EventHandler(OnToggleTaskBoard));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleNamedPet,
+                (uint)EventID.TOGGLE_NAMEDPET,
                     new EventDispatcher.EventHandler(OnToggleNamedPet));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-               (uint)GameEvents.ToggleCaveElevator,
+               (uint)EventID.ToggleCaveElevator,
                     new EventDispatcher.EventHandler(OnToggleCaveElevator));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-              (uint)GameEvents.ToggleFriend,
+              (uint)EventID.ToggleFriend,
                   new EventDispatcher.EventHandler(OnToggleFriendHud));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.TutrialUIJobDone,
+                (uint)EventID.INGAME_TUTORIAL_GetRespond,
                     new EventDispatcher.EventHandler(OnTutrialUIJobDone));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.TutorialUIJobStart,
+                (uint)EventID.INGAME_TUTORIAL_SetUIOperation,
                     new EventDispatcher.EventHandler(OnTutorialUIJobStart));
 
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.OnAnnouncementReceived,
+                (uint)EventID.ANNOUNCEMENT_FETCHED,
                     new EventDispatcher.EventHandler(OnAnnouncementReceived));
 
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.OnCloseAnnouncement,
+                (uint)EventID.UI_CLOSE_ANNOUNCEMENT,
                     new EventDispatcher.EventHandler(OnCloseAnnouncement));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-                (uint)GameEvents.ToggleRankinglist,
+                (uint)EventID.ToggleRankinglist,
                     new EventDispatcher.EventHandler(OnToggleRankinglist));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
-               (uint)GameEvents.ToggleAchievement,
+               (uint)EventID.ToggleAchievement,
                    new EventDispatcher.EventHandler(OnToggleAchievement));
         }
 
@@ -221,7 +221,7 @@ namespace COW
 
                 // The aim stick is opened only when a right-axis control type is set. Until then
                 // m_AimController stays null.
-                if (UserControlConfigs.RightAxixType != EUserControlType.None)
+                if (UserControlConfigs.RightAxixType != EAxisPositionType.None)
                 {
                     pos = new Vector3(-75.0f, 75.0f, 0);
 
@@ -244,10 +244,10 @@ namespace COW
             base.OnDestory();
             m_otherPlayerInfos.Clear();
             GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
-                (uint)GameEvents.MatchEvent_AddPlayer,
+                (uint)EventID.PLAYER_ADD,
                 new EventDispatcher.EventHandler(OnAddPlayer));
             GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
-                (uint)GameEvents.MatchEvent_RemovePlayer,
+                (uint)EventID.PLAYER_DEL,
                 new EventDispatcher.EventHandler(OnRemovePlayer));
         }
 
@@ -306,7 +306,7 @@ namespace COW
                         Vector3 pos = box.Position;
                         // The stall position goes in slot 1 and slot 0 is left null, because
                         // OnToggleMarketBooth reads the position from data[1].
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleStall, null, pos);
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleStall, null, pos);
                         // 如果之前是摊主下次登录是需要传送到自己摊位
                         var holder = box as FurnitureHolder;
                         Vector3 stallOwnerPos;
@@ -773,7 +773,7 @@ namespace COW
                 {
                     if (!FarmManager.instance.IsInBigMarket() && !FarmManager.instance.IsFarmOwner(GameFacade.CurrentLocalPlayer()))
                     {
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ReportTip, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
                         return ;
                     }
                     // 如果是摊主，也是new一个摆摊的窗口
@@ -796,7 +796,7 @@ namespace COW
                     // Other players can browse only when the shop is open.
                     if (!shopInfo.IsOpen)
                     {
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ReportTip, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_SHOP_IS_CLOSED"));
                         return ;
                     }
                     OpenBuyerStallUIContorller(holder);
@@ -828,7 +828,7 @@ namespace COW
                 ushort entityID = (ushort)(data[0]);
                 if (entityID != InteractEntity.InvalidID)
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleClickState, "namedpet");
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleClickState, "namedpet");
                     Transform uiHudPanelDynamic = UIBaseScene.SceneUIRoot.Find("UIHudPanelDynamic");
                     m_namedPetController = OpenUI<UIHudNamedPetController>(uiHudPanelDynamic, Vector3.zero, EUIAnchor.Center);
                     m_namedPetController.transform.localScale = GetUIScale();
@@ -838,7 +838,7 @@ namespace COW
             }
             else
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleClickState, "general");
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleClickState, "general");
                 CloseUI(m_fullScreenBGController);
                 CloseUI(m_namedPetController);
 
@@ -887,7 +887,7 @@ namespace COW
             }
             else
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleClickState, "general");
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleClickState, "general");
                 ToggleFullScreenBG();
                 CloseUI(m_fullScreenBGController);
                 CloseUI(m_CaveElevatorController);
@@ -907,7 +907,7 @@ namespace COW
             }
             else
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleClickState, "general");
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleClickState, "general");
                 ToggleFullScreenBG();
                 CloseUI(m_fullScreenBGController);
                 CloseUI(m_transferStationController);
@@ -932,7 +932,7 @@ namespace COW
             }
             else
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.ToggleClickState, "general");
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleClickState, "general");
                 CloseUI(m_fullScreenBGController);
                 CloseUI(m_friendController);
             }
@@ -962,12 +962,12 @@ namespace COW
                 Transform uiHudPanelDynamic = UIBaseScene.SceneUIRoot.Find("UIHudPanelDynamic");
                 m_fullScreenBGController = OpenUI<UIHudFullScreenBGController>(uiHudPanelDynamic, Vector3.zero, EUIAnchor.Center);
                 m_fullScreenBGController.transform.localScale = GetUIScale();
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.HudElementState, HUDParts.All, EHudPartState.Hide);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.HUD_PART_LOCK, HUDParts.All, EHudPartState.Hide);
             }
             else
             {
                 CloseUI(m_fullScreenBGController);
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvents.HudElementState, HUDParts.All, EHudPartState.Enable);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.HUD_PART_LOCK, HUDParts.All, EHudPartState.Enable);
 
             }
         }

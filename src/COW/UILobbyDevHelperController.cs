@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SolneZa;
+using TsiU;
 using System.Linq;
 using UnityEngine;
 
@@ -111,7 +112,7 @@ namespace COW
             
             EventDelegate.Add(m_View.BtnAvatarDone.onClick, OnClickRegisterNewCharacter);
 
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID2.UI_LOBBY_SET_NICK_NAME, OnSetNickName);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.UI_LOGIN_REG_USER_REQUEST, OnSetNickName);
             _uiInited = true;
             // Runs after _uiInited is set and the colour and cloth handlers are registered, so the
             // random picks reach the model and the login model.
@@ -145,7 +146,7 @@ namespace COW
             Destroy(item3DModelGroup);
             base.OnUIDestory();
             m_Model.UnRegisterDataChangedNotification(this);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID2.UI_LOBBY_SET_NICK_NAME, OnSetNickName);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(EventID.UI_LOGIN_REG_USER_REQUEST, OnSetNickName);
 
         }
 
@@ -319,7 +320,7 @@ namespace COW
 
         public void OnDataChanged(UIBaseModel model, uint propID, params object[] param)
         {
-            if (model.GetModelType() == UIModelTypeDef.UIMODEL_LOGIN)
+            if (model.GetModelType() == (uint)UIModelId.Login)
             {
                 UIModelLogin vLoginModel = (UIModelLogin) model;
                 // Both flags can arrive in one notification, so each is checked on its own and not
@@ -388,7 +389,7 @@ namespace COW
 
         public uint GetInterestedPropID(UIBaseModel model)
         {
-            if (model.GetModelType() == UIModelTypeDef.UIMODEL_LOGIN)
+            if (model.GetModelType() == (uint)UIModelId.Login)
             {
                 // Must cover every flag that OnDataChanged tests, or those notifications will not
                 // arrive.
@@ -400,10 +401,10 @@ namespace COW
 
         private void OnFacebookNotify(params object[] data)
         {
-            // data[0] must be a LoginReason. Only the Init reason carries on into the model's
+            // data[0] must be a LoginReason. Only the Login reason carries on into the model's
             // Facebook login.
             FaceBookManager.LoginReason vReason = (FaceBookManager.LoginReason) data[0];
-            if (vReason == FaceBookManager.LoginReason.Init)
+            if (vReason == FaceBookManager.LoginReason.Login)
             {
                 SingletonModule<UIModelManager>.instance.GetModel<UIModelLogin>().OnFacebookLogin();
             }

@@ -54,10 +54,10 @@ namespace COW
             String DescKey = "";
             // Any presence value other than Online, including unknown ones, shows the offline
             // text.
-            EnumAccountPresence Presence = (EnumAccountPresence) FriendAccountInfo.presence;
+            message.EPresence.AccountPresence Presence = (message.EPresence.AccountPresence) FriendAccountInfo.presence;
             switch (Presence)
             {
-                case EnumAccountPresence.Online:
+                case message.EPresence.AccountPresence.AccountPresence_ONLINE:
                     DescKey = "TXT_LOBBY_FRIEND_STATUS_ONLINE";
                     break;
                 default:
@@ -145,7 +145,7 @@ namespace COW
             {
                 // Offline entries are drawn at 0.4 alpha. Only the Gamer and GamerForBuildingTeam
                 // types take this path; all others stay at full alpha.
-                if (FriendAccountInfo.presence == (long)EnumAccountPresence.Online)
+                if (FriendAccountInfo.presence == (long)message.EPresence.AccountPresence.AccountPresence_ONLINE)
                 {
                     this.SpritePortraitImg.alpha = 1;
                 }

@@ -58,7 +58,7 @@ namespace COW
         {
             base.OnUIOpen();
             // This handler is registered on every open of the screen.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(VCEvent.login_reg_user_request, OnLoginRegUserRequest);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.UI_LOGIN_REG_USER_REQUEST, OnLoginRegUserRequest);
         }
 
         protected void Update()

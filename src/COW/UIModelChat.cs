@@ -28,7 +28,7 @@ namespace COW
 
         public override uint GetModelType()
         {
-            return (uint)UIModelType.UIModelType_Chat;
+            return (uint)UIModelId.Chat;
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace COW
 
             if(String.Empty != content)
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEvent.Type_AddFloatingIconContent, content);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, content);
             }
         }
 
@@ -115,7 +115,7 @@ namespace COW
 
         public override uint GetModelType()
         {
-            return (uint)UIModelType.UIModelType_Friend;
+            return (uint)UIModelId.Friend;
         }
 
         /// <summary>
@@ -285,7 +285,7 @@ namespace COW
                     Debugger.Log("RequestAddFriend(), errorcode = " + errorCode);
                 },
                 TIMEOUT_FRIEND_REQUEST);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEvent.Type_AddFloatingIconContent, LocManager.instance.DoLoc("UITXT_FRIEND_REQUEST_SENT"));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("UITXT_FRIEND_REQUEST_SENT"));
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace COW
                     }
                 },
                 TIMEOUT_FRIEND_REQUEST);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEvent.Type_AddFloatingIconContent, LocManager.instance.DoLoc("UITXT_FRIEND_CONFRIM_SENT"));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("UITXT_FRIEND_CONFRIM_SENT"));
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace COW
                     }
                 },
                 TIMEOUT_FRIEND_REQUEST);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEvent.Type_AddFloatingIconContent, LocManager.instance.DoLoc("UITXT_FRIEND_REJECT_SENT"));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("UITXT_FRIEND_REJECT_SENT"));
         }
 
         /// <summary>

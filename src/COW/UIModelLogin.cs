@@ -69,7 +69,7 @@ namespace COW
 
         public bool CatOrDog;
 
-        public ELanguage Language;
+        public LocLang Language;
 
         public string DeviceUniqueIdentifier => PlatformUtility.DeviceIdentifier;
 

@@ -1,3 +1,6 @@
+using System.Text;
+using LitJson;
+
 namespace SolneZa
 {
     /// <summary>
@@ -5,5 +8,12 @@ namespace SolneZa
     /// </summary>
     public class TCPClientMessageBase
     {
+        /// <summary>
+        /// The message's public fields as UTF-8 JSON.
+        /// </summary>
+        public byte[] Serialize()
+        {
+            return Encoding.UTF8.GetBytes(JsonMapper.ToJson(this));
+        }
     }
 }

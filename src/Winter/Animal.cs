@@ -58,7 +58,7 @@ namespace Winter
 			msg.UniqueID = GlobalUniqueID;
 			msg.NickName = _NickName;
 
-			GameFacade.Send((ushort)UIMessageDef.UI_C2S_RUDP_SET_ANIMAL_NICKNAME, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_SET_NICK_NAME_NTF, msg, 2);
 		}
 
 		/////////////////////////////////////
@@ -301,7 +301,7 @@ namespace Winter
 				msg.UniqueID = GlobalUniqueID;
 				msg.Impression = message.ProtoUtil.PackFloat(newImp);
 				msg.Method = (byte)method;
-				GameFacade.Send((ushort)UIMessageDef.UI_C2S_RUDP_ANIMAL_IMPRESSION_NTF, msg, 0);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_IMPRESSION, msg, 0);
 			}
 			else
 			{
@@ -330,7 +330,7 @@ namespace Winter
 			{
 				tipType = ETipType.MonsterFeedback;
 			}
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEventID.EGameEventID_TipUpdate, tipType, this);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_ACTIVE, tipType, this);
 
 			// 好感度到达最大值的时候触发物品发现
 			float max = GameFacade.GetGameConfig().MaxImpression;
@@ -386,7 +386,7 @@ namespace Winter
 
 		protected override void OnOnDestroy()
 		{
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEventID.EGameEventID_TipRemove, this);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_DESTROY, this);
 			BarnManager.instance.RemoveAnimal(this);
 			hungryTipProvider.Destroy();
 		}
@@ -529,7 +529,7 @@ namespace Winter
 					if (!TipIsMonsterBasicShown && TipIsValid(ETipType.MonsterBasic))
 					{
 						TipIsMonsterBasicShown = true;
-						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEventID.EGameEventID_TipUpdate,
+						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_ACTIVE,
 							ETipType.MonsterBasic, this);
 					}
 					yield return new WaitForSeconds(1f);
@@ -539,7 +539,7 @@ namespace Winter
 					if (!TipIsAnimalProductShown && TipIsValid(ETipType.AnimalProduct))
 					{
 						TipIsAnimalProductShown = true;
-						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEventID.EGameEventID_TipUpdate,
+						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_ACTIVE,
 							ETipType.AnimalProduct, this);
 					}
 					yield return new WaitForSeconds(0.1f);
@@ -611,7 +611,7 @@ namespace Winter
 			}
 			message.C2S_RUDP_Interact_Identity msg = new message.C2S_RUDP_Interact_Identity();
 			msg.UniqueID = GlobalUniqueID;
-			GameFacade.Send((ushort)UIMessageDef.UI_C2S_RUDP_SET_ANIMAL_FREE_START, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_START, msg, 2);
 
 		}
 
@@ -623,7 +623,7 @@ namespace Winter
 			}
 			message.C2S_RUDP_Interact_Identity msg = new message.C2S_RUDP_Interact_Identity();
 			msg.UniqueID = GlobalUniqueID;
-			GameFacade.Send((ushort)UIMessageDef.UI_C2S_RUDP_SET_ANIMAL_FREE_END, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_STOP, msg, 2);
 		}
 
 		private bool CheckSetFreeFacility()
@@ -716,7 +716,7 @@ namespace Winter
 				message.C2S_RUDP_AI_Move_INFO msg = new message.C2S_RUDP_AI_Move_INFO();
 				msg.AI_UniqueID = GlobalUniqueID;
 				msg.Target = message.ProtoUtil.PackVector3(vDest);
-				GameFacade.Send((ushort)MessageDef.UI_C2S_RUDP_AI_MOVE_NTF, msg, 2);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_MOVE_TO_NTF, msg, 2);
 			}
 		}
 
@@ -980,7 +980,7 @@ namespace Winter
 
 		public void OnTakeDamage(int damage)
 		{
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEventID.EGameEventID_Battle_MonsterDamageTip,
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ENEMY_TakeDamage,
 				Position, damage);
 		}
 
@@ -1072,7 +1072,7 @@ namespace Winter
 				message.C2S_RUDP_AI_Move_INFO msg = new message.C2S_RUDP_AI_Move_INFO();
 				msg.AI_UniqueID = GlobalUniqueID;
 				msg.Target = message.ProtoUtil.PackVector3(Position);
-				GameFacade.Send((ushort)MessageDef.UI_C2S_RUDP_AI_POSITION_NTF, msg, 2);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_SYNC_POSITION, msg, 2);
 			}
 		}
 

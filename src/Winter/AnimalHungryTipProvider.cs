@@ -43,16 +43,16 @@ namespace Winter
             // Sends the add or remove event on every call, so whatever handles these events has to
             // cope with repeats.
             if (ownerAnimal.IsHungry)
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGameEvent_AddTipInfoProvider, ETipType.AnimalHungry, this);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_ACTIVE, ETipType.AnimalHungry, this);
             else
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGameEvent_RemoveTipInfoProvider, this);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_DESTROY, this);
 
         }
         public void Destroy()
         {
             // Call this when the animal goes away, or the tip list keeps a reference to this
             // provider.
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGameEvent_RemoveTipInfoProvider, this);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_DESTROY, this);
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Winter
         SpawnPos = p.FocusPos.PackVector3()
       };
       MatchUDPMessageID id = MatchUDPMessageID.RUDP_EGG_SPAWN_ANIMAL;
-      GameFacade.Send((uint)id, data, (byte)NetWorkTransmitter.EUDPSendPolicy.Persist);
+      GameFacade.Send((uint)id, data, (byte)ChannelType.ReliableSequenced);
     }
 
     /// <summary>

@@ -61,7 +61,7 @@ namespace Winter
       }
       else
       {
-        Building b = FarmManager.instance.SpawnBuilding(0, Position, RotType, InteractID, InitStageIndex, BuildingDataID, CachedTransform.parent);
+        InteractEntity b = FarmManager.instance.SpawnBuilding(0, Position, RotType, InteractID, InitStageIndex, BuildingDataID, CachedTransform.parent);
         if (b != null)
         {
           Destroy(gameObject);
@@ -126,7 +126,7 @@ namespace Winter
 				return null;
 			}
 
-			SpawnInteract(InteractID, InitStageIndex);
+			SpawnInteract(InteractID, InitStageIndex, false);
 			return Content;
 
 		}
@@ -157,7 +157,7 @@ namespace Winter
       GameFacade.CurrentMatch().IteratePlayerDo(
         (_p) =>
         {
-          if (!playerInRoom && _p.CurrentMatchGrid != null && house.ContainMap(_p.CurrentMatchGrid.MapID))
+          if (!playerInRoom && _p.CurrentMatchGrid != null && house.ContainMap((uint)_p.CurrentMatchGrid.MapID))
             playerInRoom = true;
         }
       );
@@ -388,7 +388,7 @@ namespace Winter
           UniqueID = this.GlobalUniqueID,
           Position = mOldPos.PackVector3()
         };
-        GameFacade.Send((uint)MatchUDPMessageID.RUDP_DROP_BUILDING, req, (byte)NetWorkTransmitter.EUDPSendPolicy.Persist);
+        GameFacade.Send((uint)MatchUDPMessageID.RUDP_DROP_BUILDING, req, (byte)ChannelType.ReliableSequenced);
       }
     }
 

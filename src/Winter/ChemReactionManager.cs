@@ -232,7 +232,7 @@ namespace Winter
             if (!ret)
             {
                 string error_msg = LocManager.instance.DoLoc("WTXT_CHEM_REACTION_FAIL_INVENTORY_FULL");
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.ChemReactionMessageChange, new object[] { error_msg });
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, new object[] { error_msg });
                 return false;
             }
 
@@ -274,7 +274,7 @@ namespace Winter
             if (reactionData.TargetID == 0)
             {
                 string prod_msg = LocManager.instance.DoLoc("WTXT_CHEM_REACTION_GOT_GOLD", reactionData.TargetCount.ToString());
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.ChemReactionMessageChange, new object[] { prod_msg });
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, new object[] { prod_msg });
                 p.AddGold(reactionData.TargetCount * count);
             }
             else
@@ -297,7 +297,7 @@ namespace Winter
                      LocManager.instance.DoLoc("WTXT_CHEM_REACTION_FAIL_INVENTORY_FULL")
                     : LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", product.GetLocalizedName());
 
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.ChemReactionMessageChange, new object[] { prod_msg });
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, new object[] { prod_msg });
             }
 
             // Player state is pushed to the server on every reward, whichever branch ran.
@@ -403,7 +403,7 @@ namespace Winter
                     request.WorkStationID = workStationID;
                     request.ChemReactionID = (ushort)reactionData.ID;
                     request.ProductLevel = (byte)product_level;
-                    GameFacade.Send((ushort)SL_PI_Type.SM_ChemReaction_ID, request, (int)ServerType.Logic);
+                    GameFacade.Send((ushort)MatchUDPMessageID.RUDP_CHEM_REACTION_START, request, (int)ChannelType.ReliableSequenced);
                     return true;
                 }
             }
@@ -424,7 +424,7 @@ namespace Winter
             message.WorkStationID = workStationID;
             message.ChemReactionID = (ushort)chemReactionID;
 
-            GameFacade.Send((ushort)SL_PI_Type.SM_ChemReaction_Finish, message, (int)ServerType.Logic);
+            GameFacade.Send((ushort)MatchUDPMessageID.RUDP_CHEM_REACTION_FINISH, message, (int)ChannelType.ReliableSequenced);
             return true;
         }
 
@@ -451,7 +451,7 @@ namespace Winter
                     reaction.PendingCount = pendingCount;
                     reaction.FinishedCount = finishedCount;
 
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.ChemReactionFinished, new object[] { workStationID, chemReactionID });
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.CHEM_REACTION_CHANGED, new object[] { workStationID, chemReactionID });
 
                     // Finished entries are removed right after the event, so listeners can still
                     // look them up while handling it.
@@ -467,7 +467,7 @@ namespace Winter
             }
 
             mActiveReacitons.Add(new ActiveChemReaction(workStationID, chemReactionID, startTime, finishTime, pendingCount, finishedCount));
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.ChemReactionFinished, new object[] { workStationID, chemReactionID });
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.CHEM_REACTION_CHANGED, new object[] { workStationID, chemReactionID });
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Winter
             }
 
             // Don't show the HUDActionGo UI
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.OnHUDPartStateChange, 
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.HUD_PART_LOCK, 
                 new object[]{UInt32.MaxValue, EHudPartState.Disable});
 
             // CutScene
@@ -79,7 +79,7 @@ namespace Winter
         protected void OnCutOutComplete()
         {
             // show HUDActionGo UI again
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(GameEventDefine.OnHUDPartStateChange,
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.HUD_PART_LOCK,
                 new object[] { UInt32.MaxValue, EHudPartState.Enable });
         }
     }

@@ -27,7 +27,7 @@ namespace Winter
             var holdGroup = mOwnerPlayer.GetHoldGroup();
             if (holdGroup.IsHoldingSpecial())
             {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(GEventDefine.NotifyOnScreenText, LocManager.instance.DoLoc("WTXT_DOOR_WRONG_HOLDING"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_DOOR_WRONG_HOLDING"));
                 return;
             }
             Parent.Leave();

@@ -1,5 +1,6 @@
 using SolneZa;
 using TsiU;
+using COW;
 using UnityEngine;
 
 

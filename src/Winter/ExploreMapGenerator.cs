@@ -21,7 +21,7 @@ namespace Winter
 			if (bRet)
 			{
 				// A failed generation sends no event, so listeners never see a half-built level.
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGE_EXPLORE_LEVEL_GENERATED, level);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.EventID.EXPLORE_LEVEL_GENERATED, level);
 				return true;
 			}
             return false;

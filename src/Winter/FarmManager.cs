@@ -689,7 +689,7 @@ namespace Winter
             house.EnableRoom(floorIndex, (uint)roomIndex, mapID, 0, 0);
             
 
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEventType.HOUSE_EXPAND_COMPLETE);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.HOUSE_EXPAND_COMPLETE);
         }
 
         public void EnableHouseRoom(ushort buildingID, int floorIndex, int roomIndex) {
@@ -998,7 +998,7 @@ namespace Winter
             // Announcements stay hidden from the UI until Tutorial_0 is done. EndTutorial calls
             // this again once it finishes.
             if (!IsNewTutorial(ETutorialType.Tutorial_0)) {
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)UIEventType.ANNOUNCEMENT_FETCHED, mLastReadAnnouncementIndex, mAnnoucementQueue.Count);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ANNOUNCEMENT_FETCHED, mLastReadAnnouncementIndex, mAnnoucementQueue.Count);
             }
         }
 

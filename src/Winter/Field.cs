@@ -91,7 +91,7 @@ namespace Winter
         {
             base.OnAwake();
 
-            won.LogicConfig gconfig = GameFacade.GetGameConfig();
+            GameModeConfig gconfig = GameFacade.GetGameConfig();
             mLifeTime = gconfig.FieldLifeTime;
             IsBlocker = false; 
 
@@ -107,7 +107,7 @@ namespace Winter
         /// </summary>
         void UpdateScaleByLevel(InteractEntity _Plant)
         {
-            won.LogicConfig gconfig = GameFacade.GetGameConfig();
+            GameModeConfig gconfig = GameFacade.GetGameConfig();
             Transform mesh_container = TransformComponent.GetMeshContainer(_Plant.gameObject);
             if(mesh_container == null) return;
 
@@ -180,7 +180,7 @@ namespace Winter
                 if(!this.TipIsFieldStatusShown && this.Plant != null && Plant.GetInteractEntityType() != EInteractEntityType.ETree && this.TipIsValid(ETipType.CropStatus))
                 {
                     this.TipIsFieldStatusShown = true;
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGE_REGISTER_TIPINFO_PROVIDER, ETipType.CropStatus, this);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.TIP_ACTIVE, ETipType.CropStatus, this);
                 }
                 yield return new WaitForSeconds(1);
             }
@@ -396,7 +396,7 @@ namespace Winter
             {
                 if(interaction == EInteractType.OnIrrigate)
                 {
-                    p.SkillSet.AddSkillExp((int)ESkillType.ESKILL_WATERING, GameFacade.GetGameConfig().CharSkillGain_Irrigate);
+                    p.SkillSet.AddSkillExp((int)EPlayerSkillType.Character, GameFacade.GetGameConfig().CharSkillGain_Irrigate);
                     OnIrrigated(item);
                     handled = true;
                 }
@@ -431,7 +431,7 @@ namespace Winter
             {
                 if(showTip)
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGE_DISPLAY_FLOATING_MSG, 
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, 
                         LocManager.instance.DoLoc("WTXT_NOT_HOST_ITEM"));
                 }
                 return false;

@@ -27,7 +27,7 @@ namespace Winter
             else
             {
                 p.IsInFriendZone = true;
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGE_BACKUP_ARCHIVE);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.BACKUP_ARCHIVE);
             }
         }
 

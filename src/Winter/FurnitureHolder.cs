@@ -184,7 +184,7 @@ namespace Winter
                 //家具箱处于忙碌状态
 				if (showTip)
 				{
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.TipText, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_REACTION_BUSY"));
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_REACTION_BUSY"));
 				}
 				return false;
 			}
@@ -194,7 +194,7 @@ namespace Winter
 			{
 				if (showTip)
 				{
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.TipText, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_INVENTORY_FULL"));
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_INVENTORY_FULL"));
 				}
 				return false;
 			}
@@ -204,7 +204,7 @@ namespace Winter
 			{
 				if (showTip)
 				{
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.TipText, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_NOT_HOST_FURNITURE"));
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_NOT_HOST_FURNITURE"));
 				}
 				return false; 
 			}
@@ -221,7 +221,7 @@ namespace Winter
 				{
 					if (showTip)
 					{
-						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.TipText, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_ITEM_IN"));
+						GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_ITEM_IN"));
 					}
 					return false;
 				}
@@ -241,7 +241,7 @@ namespace Winter
 					{
 						if (showTip)
 						{
-							GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.TipText, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_PERSON_ON"));
+							GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TsiU.TSingleton<LocManager>.instance.DoLoc("WTXT_FURNITURE_PERSON_ON"));
 						}
 						return false;
 					}
@@ -338,7 +338,7 @@ namespace Winter
 		{
 			if (mInventoryImp.FoldItemToSlot(item, slot))
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, slot);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot);
 				DisplayInventory(slot);
 				return true;
 			}
@@ -350,7 +350,7 @@ namespace Winter
 			if (mInventoryImp.AddItemToEmptySlot(item, slot))
 			{
                 //触发库存刷新事件
-			    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, slot);
+			    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot);
 				DisplayInventory(slot);
 				return true;
 			}
@@ -395,7 +395,7 @@ namespace Winter
 			mInventoryImp[slot] = item;
 			DisplayInventory(slot);
             //这个方法给家具箱的道具的库存更新，触发更新方法，可以触发界面处理吧
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, slot);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot);
 		}
 		
         /** 移除家具箱道具
@@ -412,7 +412,7 @@ namespace Winter
 			int slot = mInventoryImp.RemoveItem(item);
 			if (slot != -1)
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, slot);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot);
 				RemovePickupEntityInSlot(slot);
                 //清除道具表现到家具箱中
 			}
@@ -432,8 +432,8 @@ namespace Winter
 				}
 				DisplayInventory(from);
 				DisplayInventory(to);	
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, from);
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, to);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, from);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, to);
 				return true;
 			}
 			return false;
@@ -479,7 +479,7 @@ namespace Winter
                     //返回下一个物品ID
                     ushort id = SaveLoadManager.GetNextGlobalUniqueID(EGlobalUniqueIDType.UniqueIDType_ClientPickup);
                     //创建pickup类型道具
-                    PickupEntity pickupEntity = PickupEntity.CreatePickup(id, (uint)item.GetDataID(), item.GetCount(0), null);
+                    PickupEntity pickupEntity = PickupEntity.CreatePickup(id, (uint)item.GetDataID(), item.GetCount(0), null, null);
 					pickupEntity.IsInventoryItemDisplay = true;
 					pickupEntity.SlotInInventory = slot;
 
@@ -570,7 +570,7 @@ namespace Winter
 				{
 					ToolEntity oldTool = oldItem as ToolEntity;
 					oldTool.Durability = param;
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_EntityEquipDurabilityChanged, slot, param);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot, param);
 				}
 				//针对道具，果实，狗粮等更新数量
 				else
@@ -584,7 +584,7 @@ namespace Winter
 						pickupEntity.Count = param;
 					}
 					//更新数量
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_EntityEquipDurabilityChanged, slot);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, slot);
 				}
 			}
 			else
@@ -620,7 +620,7 @@ namespace Winter
 		{
 			mInventoryImp.Sort();
 			// -1 is sent as the slot to mean the whole inventory changed.
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GameEvent.GEI_Inventory_Updated, -1);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.STORAGE_BOX_DATA_CHANGED, -1);
 		}
 
 		#region ITipInfoProvider

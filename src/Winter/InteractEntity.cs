@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using SolneZa;
+using TsiU;
 using COW;
 
 namespace Winter
@@ -510,10 +511,10 @@ namespace Winter
 
             Field growField = this.EntityHolder as Field;
             // Assumes EntityHolder is a Field. CacheNextHarvestTime only calls this when it is.
-            InteractBuff buff = growField.TryGetBuff(EInteractType.OnGrow);
+            InteractBuff buff = growField.TryGetBuff((ushort)EInteractType.OnGrow);
             if(buff == null)
             {
-                buff = growField.TryGetBuff(EInteractType.OnSpawnPickup);
+                buff = growField.TryGetBuff((ushort)EInteractType.OnSpawnPickup);
             }
 
             float param1 = 0;

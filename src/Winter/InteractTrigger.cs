@@ -74,7 +74,7 @@ namespace Winter
                     ItemCount = 0,
                 };
                 var id = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                GameFacade.Send((uint)id, req, MessageLogic.STransportDelegate.Reliable);
+                GameFacade.Send((uint)id, req, (byte)ChannelType.ReliableSequenced);
             }
         }
         public override void Activate()

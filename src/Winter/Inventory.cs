@@ -566,7 +566,7 @@ namespace Winter
 
 			if (this.Owner.IsLocalHosted)
 			{
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_ACTIVE, active);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.INVENTORY_SELECT_TOGGLE, active);
 			}
 		}
 
@@ -597,7 +597,7 @@ namespace Winter
 				if (mImp.FoldItemToSlot(newItem, i))
 				{
 					// Send add info.
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, i);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, i);
                     mChangedSlots.Add(i);
 
                     if (newItem.GetCount() == 0)
@@ -627,7 +627,7 @@ namespace Winter
 				if (mImp.AddItemToEmptySlot(item, i) == true)
 				{
 					// Send add info.
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, i);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, i);
                     mChangedSlots.Add(i);
 					// A foldable item may fill one slot only partly, so the search goes on to
 					// further empty slots until its count reaches 0.
@@ -652,7 +652,7 @@ namespace Winter
             {
                 FarmManager.instance.StartTutorialIfNew(ETutorialType.Tutorial_GetGoldTree_);
             }
-            GameFacade.CurrentGameEventDispatcher().DispatchSimpleEvent(EventConstant.ID.EID_ITEM_INVENTORY_TASK_UPDATED);
+            GameFacade.CurrentGameEventDispatcher().DispatchSimpleEvent(EventID.GAME_TASK_ADD);
             if (!mOwner.FarmDex.ContainItem((ushort)item.GetDataID()))
             {
                 mOwner.FarmDex.AddItem((ushort)item.GetDataID());
@@ -662,11 +662,11 @@ namespace Winter
 				// Reports how many were actually stored. For example, adding 10 with 3 left over
 				// shows 7.
 				uint addNum = oldCount - leftCount;
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_MULT_SIDEINFO, ESideInfoType.Item, addNum, item);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ADD_SIDE_INFO, ESideInfoType.Item, addNum, item);
 			}
 			else
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_MULT_SIDEINFO, ESideInfoType.Item, 1u, item);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ADD_SIDE_INFO, ESideInfoType.Item, 1u, item);
 			}
             // Earlier paths change slots through InventoryImp, so the cached count is checked
             // again here.
@@ -716,11 +716,11 @@ namespace Winter
                 if (item.GetItemType() == EItemType.ETool)
                 {
                     ToolEntity tool = item as ToolEntity;
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot, tool.Durability);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot, tool.Durability);
                 }
                 else
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot);
                 }
                 // A direct set reports the whole stack as added, since the left count is passed as
                 // 0.
@@ -752,7 +752,7 @@ namespace Winter
 			if (mImp.AddItemToEmptySlot(item, mCurrentSelect))
 			{
 				// Send add info.
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, mCurrentSelect);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, mCurrentSelect);
                 mChangedSlots.Add(mCurrentSelect);
                 this.Select(mCurrentSelect);
 
@@ -768,7 +768,7 @@ namespace Winter
 			if (mImp.FoldItemToSlot(item, mCurrentSelect))
 			{
 				// Send add info.
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, mCurrentSelect);
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, mCurrentSelect);
                 mChangedSlots.Add(mCurrentSelect);
                 this.Select(mCurrentSelect);
 
@@ -825,7 +825,7 @@ namespace Winter
 			int slot = mImp.GetItemIdx(item);
 			if (slot != -1)
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot, durability);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot, durability);
 			}
 			
 			return (slot != -1);
@@ -843,7 +843,7 @@ namespace Winter
 			if (slot != -1)
 			{
 				// Send remove info.
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot);
 
 				// Change selected item in holding.
 				if (slot == mCurrentSelect)
@@ -934,7 +934,7 @@ namespace Winter
                     int idx = mImp.GetItemIdx(item);
                     if (idx >= 0)
                     {
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, idx);
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, idx);
                     }
                 }
                 else
@@ -970,7 +970,7 @@ namespace Winter
 		{
 			mImp.Clear();
 			this.HoldSelected();
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, (int)-1);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)-1);
 		}
 
 		// Swap two items' position in inventory.
@@ -1013,8 +1013,8 @@ namespace Winter
                     this.RemoveItem(mImp[from]);
                 }
 
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, from);
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, to);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, from);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, to);
 				
 				return true;
 			}
@@ -1152,7 +1152,7 @@ namespace Winter
                 // An update is sent only if the effect changed the stack count.
                 if (originalCount != item.GetCount())
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, this.mCurrentSelect);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, this.mCurrentSelect);
                 }
 				return true;
 			}
@@ -1204,14 +1204,14 @@ namespace Winter
 					ToolEntity tool = oldItem as ToolEntity;
 					tool.Durability = param;
 
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot, param);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot, param);
 				}
 				else
 				{
 					ItemEntity item = oldItem as ItemEntity;
 					item.SetLevelCountList(levelList, countList, (int)param);
 
-					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, slot);
+					GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, slot);
 					if (slot == mCurrentSelect)
 						this.HoldSelected();
 				}
@@ -1304,7 +1304,7 @@ namespace Winter
                         // Only part of this stack is needed, so that part is split off from the
                         // front and the rest stays in the slot.
                         ItemEntity entityNew = entity.SeperateFromFront(countNeeded);
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, i);
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, i);
 
                         if (entityToAdd == null)
                         {
@@ -1357,7 +1357,7 @@ namespace Winter
             mImp.Sort();
             Select(mCurrentSelect);
 
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventConstant.ID.EID_ITEM_INVENTORY_UPDATE, (int)-1);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)-1);
         }
 
         // Find a specified by name item index in this inventory.

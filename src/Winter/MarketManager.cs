@@ -55,7 +55,7 @@ namespace Winter
                 BoxUniqueID = boxUniqueID,
                 ShopName = shopName,
             };
-            COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_Start, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+            COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_START, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
         }
 
         public void EndShop(ushort boxUniqueID)
@@ -70,7 +70,7 @@ namespace Winter
                 {
                     BoxUniqueID = boxUniqueID,
                 };
-                COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_End, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+                COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_END, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
             }
         }
 
@@ -85,7 +85,7 @@ namespace Winter
                 SlotIndex = (byte)slot,
                 Price = (ushort)price,
             };
-            COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_SetPrice, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+            COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_SET_PRICE, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Winter
                         BoxUniqueID = boxUniqueID,
                         SlotIndex = (byte)slot,
                     };
-                    COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_Buy, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+                    COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_BUY, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace Winter
                 {
                     IsOpen = open,
                 };
-                COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_Open_NTF, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+                COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_OPEN_NTF, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
             }
         }
 
@@ -267,7 +267,7 @@ namespace Winter
             {
                 BoxUniqueID = info.BoxGlobalUniqueID,
             };
-            COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_Collect_Money, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+            COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_COLLECT_MONEY, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
         }
 
         public void CollectMoneySingle(ulong userID, byte slotIndex)
@@ -278,7 +278,7 @@ namespace Winter
                 BoxUniqueID = info.BoxGlobalUniqueID,
                 SlotIndex = slotIndex,
             };
-            COW.GameFacade.Send((ushort)RUDP.C2S_RUDP_Shop_Collect_Money_Single, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
+            COW.GameFacade.Send((ushort)MatchUDPMessageID.RUDP_SHOP_COLLECT_MONEY_SINGLE, protocolObj, (int)ChannelType.ReliableSequenced); // rudp
         }
     }
 }

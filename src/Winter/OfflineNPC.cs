@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.AI;
 using TsiU;
 using SolneZa;
 using COW;

@@ -110,7 +110,7 @@ namespace Winter
                     Position = message.ProtoUtil.PackVector3(p.FocusPos),
                 };
 
-                COW.GameFacade.Send((ushort)message.RUDP.C2S_RUDP_DropBuilding_Req, protocolObj, (int)message.ChannelType.ReliableSequenced);
+                COW.GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_DROP_BUILDING, protocolObj, (int)message.ChannelType.ReliableSequenced);
             }
             return EInteractType.None;
         }

@@ -269,7 +269,7 @@ namespace Winter
 
             // The event is sent before mIsDead is set and before the object is destroyed, so
             // listeners still see a live pickup.
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)GlobalEventID.ON_PICKUP_DESTORY, this);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ON_PICKUP_DESTORY, this);
             mIsDead = true;
             GameObject.Destroy(base.gameObject);
         }
@@ -483,7 +483,7 @@ namespace Winter
                 req.InteractUniqueID = ushort.Parse(tree.GlobalUniqueID.ToString());
                 // 255 means the item went to a map target, not to an inventory slot.
                 req.SlotDropOn = (byte)255; //扔在地图目标用255占位
-                COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Touch_Interact_Req, req);
+                COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_TOUCH_INTERACT_NTF, req);
             }
             Count = item.GetCount(0);
             SetLevelCountList(item.LevelList.ToArray(), item.CountList.ToArray());
@@ -506,7 +506,7 @@ namespace Winter
                 req.ConsumeCount = (byte)(Count - item.GetCount(0));
                 req.InteractUniqueID = ushort.Parse(target.GlobalUniqueID.ToString());
                 req.SlotDropOn = (byte)255; //扔在地图目标用255占位
-                COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Touch_Interact_Req, req);
+                COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_TOUCH_INTERACT_NTF, req);
             }
             Count = item.GetCount(0);
             SetLevelCountList(item.LevelList.ToArray(), item.CountList.ToArray());
@@ -550,7 +550,7 @@ namespace Winter
                     if (slotIndex != -1)
                         req.SlotDropOn = (byte)slotIndex;
                 }
-                COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Touch_Interact_Req, req);
+                COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_TOUCH_INTERACT_NTF, req);
             }
 
             Count = item.GetCount(0);
@@ -579,7 +579,7 @@ namespace Winter
                 req.PickupUniqueID = GlobalUniqueID;
                 req.ConsumeCount = (byte)(Count - item.GetCount(0));
                 req.InteractUniqueID = ushort.Parse(targetAnimal.GlobalUniqueID.ToString());
-                COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Touch_Interact_Req, req); //发送动物的GlobalUniqueID到服务器
+                COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_TOUCH_INTERACT_NTF, req); //发送动物的GlobalUniqueID到服务器
             }
 
             Count = item.GetCount(0);
@@ -640,13 +640,13 @@ namespace Winter
                     ntf.MapID = (byte)grid.MapID;
                     ntf.UniqueID = GlobalUniqueID;
                     ntf.Position = ProtoUtil.PackVector3(position);
-                    COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Landed_NTF, ntf);
+                    COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_LANDED_NTF, ntf);
                 }
                 else
                 {
                     C2S_RUDP_Pickup_Die_Req ntf = new C2S_RUDP_Pickup_Die_Req();
                     ntf.UniqueID = GlobalUniqueID;
-                    COW.GameFacade.Send((uint)message.MessageTypes.MSG_RUDP_Pickup_Die_Req, ntf);
+                    COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PICKUP_DIE, ntf);
                 }
             }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using COW;
+using SolneZa;
 
 namespace Winter
 {

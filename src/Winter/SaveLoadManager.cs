@@ -804,7 +804,7 @@ namespace Winter
             {
                 pickup.OwnerEntity = p.gameObject;
             }
-            pickup.ThrowOut(pos,holdForward , isFar? PickupEntity.EFallingType.Far:PickupEntity.EFallingType.Near);
+            pickup.ThrowOut(pos,holdForward , isFar? PickupEntity.EFallingType.Throw:PickupEntity.EFallingType.Drop);
         }
 
         public ItemBase LoadItemBaseFromMsg(SL_InventoryItem sl_item)
@@ -1344,7 +1344,7 @@ namespace Winter
             p.CurHP = sl_player.HP;
             p.CurSP = sl_player.SP;
             p.Gold = sl_player.Gold;
-            p.LastEnergyGenTime = (double)sl_player.LastEnergyGenTime;
+            p.LastEnergyGenTime = sl_player.LastEnergyGenTime;
             p.InfoVersion = sl_player.Version;
             p.SkillSet.InitPlayerSkills(sl_player.SkillsExp);
 
@@ -1380,7 +1380,7 @@ namespace Winter
                 }
             }
             pInv.Select((int)sl_player.CurrentInventorySlot);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((UInt32)LocalGameEvent.ELGE_PLAYER_INV_INDEX_CHANGED, (UInt32)sl_player.CurrentInventorySlot);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((UInt32)EventID.INVENTORY_CHANGE_SELECT, (UInt32)sl_player.CurrentInventorySlot);
             p.InitUnlockedItemIDs(sl_player.UnlockedItemIDs);
             p.InitUnlockedChemReactionIDs(sl_player.UnlockedChemReactionIDs);
 
@@ -1396,7 +1396,7 @@ namespace Winter
                 p.SetDailyTaskForceRefreshTokenCount(sl_player.GameTasksInfo.DailyTaskInfo.ForceRefreshTokenCount);
                 if (p.IsLocalHosted)
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((UInt32)LocalGameEvent.ELGE_GAME_TASKS_LOADED);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((UInt32)EventID.GAME_TASK_ADD);
                 }
             }
 
@@ -1470,7 +1470,7 @@ namespace Winter
                             msg.AnimalMaxImpressions = BarnManager.instance.AnimalInventoryMaxImpressions;
                             msg.AnimalSizes = BarnManager.instance.AnimalInventorySizes;
                             BarnManager.instance.ClearAnimalInventory();
-                            GameFacade.Send((int)UDPMsgType.CS_RUDP_Offline_Earnings_NTF, msg,(int)RUDPPluginProxy.NQOS.RUDP_GTEAM_OPTION.RUDP_OPTION_HOST_DEFT);
+                            GameFacade.Send((int)MatchUDPMessageID.RUDP_OFFLINE_EARNINGS_NTF, msg,(int)ChannelType.ReliableSequenced);
                         }
                     }
                 }
@@ -1495,7 +1495,7 @@ namespace Winter
                 msg.AnimalNames = BarnManager.instance.AnimalInventoryNames;
                 msg.AnimalMaxImpressions = BarnManager.instance.AnimalInventoryMaxImpressions;
                 msg.AnimalSizes = BarnManager.instance.AnimalInventorySizes;
-                GameFacade.Send((int)UDPMsgType.CS_RUDP_Offline_Earnings_NTF, msg, (int)RUDPPluginProxy.NQOS.RUDP_GTEAM_OPTION.RUDP_OPTION_HOST_DEFT);
+                GameFacade.Send((int)MatchUDPMessageID.RUDP_OFFLINE_EARNINGS_NTF, msg, (int)ChannelType.ReliableSequenced);
 
                 BarnManager.instance.ClearAnimalInventory();
             }
@@ -1510,7 +1510,7 @@ namespace Winter
                 storagebox.UniqueID = fHolder.GlobalUniqueID;
                 storagebox.InventoryItems = new SL_InventoryItem[itemSlots.Length];
                 SaveInventory(storagebox.InventoryItems, itemSlots);
-                GameFacade.Send((int)UDPMsgType.CS_RUDP_Sync_StorageBox_NTF, storagebox, (int)RUDPPluginProxy.NQOS.RUDP_GTEAM_OPTION.RUDP_OPTION_HOST_DEFT);
+                GameFacade.Send((int)MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE, storagebox, (int)ChannelType.ReliableSequenced);
             }
         }
 

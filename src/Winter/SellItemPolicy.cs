@@ -1,4 +1,5 @@
 using COW;
+using SolneZa;
 using UnityEngine;
 
 namespace Winter

@@ -134,7 +134,7 @@ namespace Winter
             }
             SaveLoadManager.instance.PushPlayerInfo2Server(p);
             p.ConsumeGold(totalPrice);
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", name));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", name));
             GameEventLogger.LogBuyFromSystem((ushort)toolID, (ushort)count);
             return true;
         }
@@ -166,13 +166,13 @@ namespace Winter
             int totalPrice = itemData.PriceForBuying * (int)count;
             if (p.Gold < totalPrice)
             {// Not enough gold.
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_GOLD_NOT_ENOUGH"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_GOLD_NOT_ENOUGH"));
                 return false;
             }
             ItemEntity newItem = ItemManager.instance.CreateItem(itemID, p, (short)count);
             if (!p.GetInventory().CanFoldItem(newItem))
             {// Inventory full
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_INVENTORY_FULL"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_INVENTORY_FULL"));
                 newItem.Remove();
                 return false;
             }
@@ -183,7 +183,7 @@ namespace Winter
             p.ConsumeGold(totalPrice);
             p.AddItem(newItem);
             
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", newItem.GetLocalizedName()));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", newItem.GetLocalizedName()));
             SaveLoadManager.instance.PushPlayerInfo2Server(p);
             
             GameEventLogger.LogBuyFromSystem((ushort)itemID, (ushort)count);
@@ -241,7 +241,7 @@ namespace Winter
             Inventory inventory = p.GetInventory();
             if (inventory.IsFull())
             {// Inventory full
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_INVENTORY_FULL"));
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_INVENTORY_FULL"));
                 return false;
             }
             ItemBase[] slots = inventory.GetAllItemSlots();

@@ -194,14 +194,14 @@ namespace Winter
                         Animal targetAnimal = Owner.TargetAnimal;
                         if (mData.ID == 6 && targetAnimal != null && !targetAnimal.IsMonster && targetAnimal.CanGetMilk())
                         {
-                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_USE_NOTHOST"));
+                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_USE_NOTHOST"));
                             return false;
                         }
                     }
                     else
                     {
 
-                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_USE_NOTHOST"));
+                        GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_USE_NOTHOST"));
                         return false;
                     }
                 }
@@ -393,7 +393,7 @@ namespace Winter
 
         public void BreakTool()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_ITEM_DURABILITY_EXHAUSTED"));
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_ITEM_DURABILITY_EXHAUSTED"));
             mOwner.RemoveItem(this);
             Remove();
         }
@@ -439,7 +439,7 @@ namespace Winter
                         }
                         if (mSize == 0)
                         {
-                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_WATERCAN_EMPTY"));
+                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_WATERCAN_EMPTY"));
                             return;
                         }
                         break;
@@ -476,7 +476,7 @@ namespace Winter
                             {
                                 if (mSize == 0)
                                 {
-                                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGlobalEvent.EGlobalEvent_TipTextEnqueue, LocManager.instance.DoLoc("WTXT_WATERCAN_EMPTY"));
+                                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_WATERCAN_EMPTY"));
                                     return;
                                 }
                             }
@@ -606,7 +606,7 @@ namespace Winter
             }
             if (count > 0)
             {
-                Owner.SkillSet.AddSkillExp((int)ECharSkillType.ToolHoe, GameFacade.GetGameConfig().CharSkillGain_Hoe);
+                Owner.SkillSet.AddSkillExp((int)EPlayerSkillType.Character, GameFacade.GetGameConfig().CharSkillGain_Hoe);
                 return true;
             }
 
@@ -622,7 +622,7 @@ namespace Winter
                 grid.GrassMgr.CellGrassCut(cell.x, cell.z);
             }
             
-            Owner.SkillSet.AddSkillExp((int)ECharSkillType.ToolHoe, GameFacade.GetGameConfig().CharSkillGain_Sickle);
+            Owner.SkillSet.AddSkillExp((int)EPlayerSkillType.Character, GameFacade.GetGameConfig().CharSkillGain_Sickle);
             return true;
         }
 

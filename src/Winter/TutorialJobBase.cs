@@ -13,14 +13,14 @@ namespace Winter
         public virtual void OnJobBegin(TutorialDirector director)
         {
             mDirector = director;
-            SolneZa.GameEventQueue evtDispatcher = COW.GameFacade.CurrentGameEventDispatcher();
+            SolneZa.EventDispatcher evtDispatcher = COW.GameFacade.CurrentGameEventDispatcher();
             // Sends three events, one each for the parts marked Enable, Disable and Hide; parts
             // left NotSet are in none of the masks and keep their state.
-            evtDispatcher.DispatchEvent((uint)EGameEvent.EGameEvent_ChangeHudPartState,
+            evtDispatcher.DispatchEvent((uint)EventID.HUD_PART_LOCK,
                 GetHudPartFlags(COW.EHudPartState.Enable), COW.EHudPartState.Enable);
-            evtDispatcher.DispatchEvent((uint)EGameEvent.EGameEvent_ChangeHudPartState,
+            evtDispatcher.DispatchEvent((uint)EventID.HUD_PART_LOCK,
                 GetHudPartFlags(COW.EHudPartState.Disable), COW.EHudPartState.Disable);
-            evtDispatcher.DispatchEvent((uint)EGameEvent.EGameEvent_ChangeHudPartState,
+            evtDispatcher.DispatchEvent((uint)EventID.HUD_PART_LOCK,
                 GetHudPartFlags(COW.EHudPartState.Hide), COW.EHudPartState.Hide);
 
             // for debug
@@ -59,7 +59,7 @@ namespace Winter
             if (COW.UIHudFullScreenBGController.IsFullScreenUIOn)
                 return;
 
-            COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EGameEvent.EGameEvent_ChangeHudPartState,
+            COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.HUD_PART_LOCK,
                 GetHudPartAllFlags(), COW.EHudPartState.Enable);
         }
         // 前端高亮

@@ -239,7 +239,7 @@ namespace Winter
             {
                 message.PWildFish_ID protocol = new message.PWildFish_ID();
                 protocol.FishID = this.GlobalUniqueID;
-                GameFacade.Send((ushort)message.GameMessageType.eFLNotifyWildFishDisappear, protocol);
+                GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_WILDFISH_REMOVE, protocol);
             }
             else
             {

@@ -161,6 +161,8 @@ namespace message
         RUDP_PLAYER_INVENTORY_FULL = 597, // PlayerInventoryFullNTFS2C
         RUDP_EGG_SPAWN_ANIMAL = 598, // EggSpawnAnimalS2C
         RUDP_SEED_CHARGE_DEF_ITEM_CHANGE_NTF = 599, // SeedChargeLevelChangeNTFS2C
+        RUDP_SINGLE_PLAYER = 600, // SL_Player
+        RUDP_STORAGE_BOX_SINGLE = 601, // SL_StorageBox
 
         /// <summary>
         /// Members prefixed UDP_ rather than RUDP_ sit in their own 1000 range, so per-member
@@ -169,6 +171,7 @@ namespace message
         UDP_SYNC_SERVER_TIME = 1000,    // SyncSeverTimeC2S/SyncSeverTimeS2C
         UDP_PLAYER_STATE_SYNC = 1001,
         UDP_UPDATE_PING_TIME = 1002,
+        UDP_PING = 1003, // C2S_UDP_Ping_Req/S2C_UDP_Ping_Res
         /// <summary>
         /// Debug console traffic uses its own range starting at 2000.
         /// </summary>
@@ -222,12 +225,21 @@ namespace message
 
     /// <summary>
     /// Explicit values 12 and 13 fix these members' numbers regardless of declaration order; values
-    /// below 12 are unassigned here.
+    /// below 12 other than the channel's own 1 and 2 are unassigned here.
     /// </summary>
     internal enum ServiceMessageTypeTCP
     {
+        /// <summary>
+        /// Client to server, first after connecting: the session token as UTF-8.
+        /// </summary>
+        MTC_LoginChecking = 1,
+        /// <summary>
+        /// Server to client, before it closes the session: one byte, the DisconnectedReason.
+        /// </summary>
+        MTC_Disconnect = 2,
         PrivateChat = 12,
         Friend = 13,
+        FriendNotification = Friend,
     }
 
     /// <summary>

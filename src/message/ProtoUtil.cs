@@ -4,7 +4,7 @@ using COW;
 
 namespace message
 {
-    class ProtoUtil
+    static class ProtoUtil
     {
         //浮点压缩因子 - 网络传输时 为 缩小极小数值而牺牲 角色所在的地图大小
         private const float FLOAT_PACK_FACTOR = 100;
@@ -31,7 +31,7 @@ namespace message
             return result;
         }
 
-        public static PVector3Int PackVector3(Vector3 v)
+        public static PVector3Int PackVector3(this Vector3 v)
         {
             return new PVector3Int()
             {

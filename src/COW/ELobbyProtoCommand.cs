@@ -1,0 +1,11 @@
+namespace COW
+{
+    /// <summary>
+    /// Commands the lobby sends on the notification channel.
+    /// </summary>
+    public enum ELobbyProtoCommand
+    {
+        ProtoGroupInvite,
+        ProtoGroupPrepareMatch,
+    }
+}

@@ -1,0 +1,12 @@
+namespace COW
+{
+    /// <summary>
+    /// Which connection a disconnection log entry is about.
+    /// </summary>
+    public enum NetworkSessionType
+    {
+        LoginService,
+        NotificationChannel,
+        GameServer,
+    }
+}

@@ -1,0 +1,15 @@
+namespace COW
+{
+    /// <summary>
+    /// Model type ids, as the models' GetModelType return them.
+    /// </summary>
+    public enum UIModelId
+    {
+        Match = 0,
+        Login = 1,
+        Chat = 2,
+        Friend = 3,
+        Messaging = 4,
+        Ranking = 5,
+    }
+}

@@ -1,0 +1,257 @@
+// Stand-in for NGUI's value controls: UIProgressBar, UISlider and UIScrollBar (a value from 0 to 1
+// with onChange), UIInput (typed text with onChange and onSubmit), UIPopupList (a list of items and
+// the chosen one, with onChange) and UITextList (lines of text shown by a label).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIProgressBar : UIWidgetContainer
+{
+    /// <summary>The control whose onChange is running.</summary>
+    public static UIProgressBar current;
+
+    [SerializeField] protected float mValue = 1f;
+
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    /// <summary>The widgets the bar is drawn with: the fill and the back.</summary>
+    public UIWidget foregroundWidget;
+    public UIWidget backgroundWidget;
+
+    /// <summary>From 0 to 1; a change runs onChange.</summary>
+    public float value
+    {
+        get { return mValue; }
+        set
+        {
+            float v = Mathf.Clamp01(value);
+            if (mValue == v)
+            {
+                return;
+            }
+            mValue = v;
+            ShowValue();
+            if (current == null)
+            {
+                current = this;
+                try
+                {
+                    EventDelegate.Execute(onChange);
+                }
+                finally
+                {
+                    current = null;
+                }
+            }
+        }
+    }
+
+    /// <summary>The alpha of the widgets the bar is drawn with.</summary>
+    public float alpha
+    {
+        get
+        {
+            UIWidget w = foregroundWidget ?? backgroundWidget ?? GetComponent<UIWidget>();
+            return w != null ? w.alpha : 1f;
+        }
+        set
+        {
+            if (foregroundWidget == null && backgroundWidget == null)
+            {
+                UIWidget own = GetComponent<UIWidget>();
+                if (own != null)
+                {
+                    own.alpha = value;
+                }
+            }
+            if (foregroundWidget != null)
+            {
+                foregroundWidget.alpha = value;
+            }
+            if (backgroundWidget != null)
+            {
+                backgroundWidget.alpha = value;
+            }
+        }
+    }
+
+    void Start()
+    {
+        ShowValue();
+    }
+
+    // The fill covers the value's share of the back.
+    void ShowValue()
+    {
+        if (foregroundWidget != null && backgroundWidget != null)
+        {
+            foregroundWidget.width = Mathf.RoundToInt(backgroundWidget.width * mValue);
+        }
+    }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+public class UIScrollBar : UISlider
+{
+}
+
+public class UIInput : MonoBehaviour
+{
+    /// <summary>The input whose onChange or onSubmit is running.</summary>
+    public static UIInput current;
+
+    /// <summary>The input that has the keyboard focus.</summary>
+    public static UIInput selection;
+
+    /// <summary>Shows the typed text.</summary>
+    public UILabel label;
+
+    [SerializeField] protected string mValue = string.Empty;
+
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    public List<EventDelegate> onSubmit = new List<EventDelegate>();
+
+    public string value
+    {
+        get { return mValue; }
+        set
+        {
+            string v = value ?? string.Empty;
+            if (mValue == v)
+            {
+                return;
+            }
+            mValue = v;
+            if (label != null)
+            {
+                label.text = v;
+            }
+            Run(onChange);
+        }
+    }
+
+    public bool isSelected
+    {
+        get { return selection == this; }
+        set
+        {
+            if (value)
+            {
+                selection = this;
+            }
+            else if (selection == this)
+            {
+                selection = null;
+            }
+        }
+    }
+
+    /// <summary>Enter was pressed: runs onSubmit.</summary>
+    public void Submit()
+    {
+        Run(onSubmit);
+    }
+
+    void Run(List<EventDelegate> list)
+    {
+        if (current != null)
+        {
+            return;
+        }
+        current = this;
+        try
+        {
+            EventDelegate.Execute(list);
+        }
+        finally
+        {
+            current = null;
+        }
+    }
+}
+
+public class UIPopupList : UIWidgetContainer
+{
+    /// <summary>The list whose onChange is running.</summary>
+    public static UIPopupList current;
+
+    public List<string> items = new List<string>();
+
+    [SerializeField] string mSelectedItem;
+
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    /// <summary>The chosen item; a change runs onChange.</summary>
+    public string value
+    {
+        get { return mSelectedItem; }
+        set
+        {
+            if (mSelectedItem == value)
+            {
+                return;
+            }
+            mSelectedItem = value;
+            if (current == null)
+            {
+                current = this;
+                try
+                {
+                    EventDelegate.Execute(onChange);
+                }
+                finally
+                {
+                    current = null;
+                }
+            }
+        }
+    }
+
+    public void Clear()
+    {
+        items.Clear();
+    }
+
+    public void AddItem(string text)
+    {
+        items.Add(text);
+    }
+}
+
+public class UITextList : MonoBehaviour
+{
+    /// <summary>Shows the lines, newest last.</summary>
+    public UILabel textLabel;
+
+    /// <summary>How many lines are kept.</summary>
+    public int paragraphHistory = 100;
+
+    [NonSerialized] readonly List<string> mParagraphs = new List<string>();
+
+    public void Add(string text)
+    {
+        mParagraphs.Add(text);
+        if (mParagraphs.Count > paragraphHistory)
+        {
+            mParagraphs.RemoveRange(0, mParagraphs.Count - paragraphHistory);
+        }
+        Show();
+    }
+
+    public void Clear()
+    {
+        mParagraphs.Clear();
+        Show();
+    }
+
+    void Show()
+    {
+        if (textLabel != null)
+        {
+            textLabel.text = string.Join("\n", mParagraphs);
+        }
+    }
+}

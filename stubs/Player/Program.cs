@@ -1,0 +1,191 @@
+// Stand-in for the Unity player: boots COW.COWGameEntry, runs the frame loop on game time and, between
+// frames, takes typed commands (the input devices and the screen), one a line, from stdin or a script.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string script = null;
+            string data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else script = args[i];
+            }
+            TextReader input = script != null ? new StreamReader(script) : Console.In;
+            var player = new GamePlayer(data);
+            player.Boot();
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                if (!player.Execute(line, Console.Out)) return 0;
+            }
+            player.Execute("quit", Console.Out);
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The player's part, usable in-process by the tests: boot, frames, typed commands.
+    /// </summary>
+    public class GamePlayer
+    {
+        private GameObject m_Stick;
+
+        public GamePlayer(string dataFolder)
+        {
+            EngineLoop.Reset();
+            EngineLoop.DataFolder = dataFolder;
+        }
+
+        public void Boot()
+        {
+            new GameObject("COWGameEntry").AddComponent<COW.COWGameEntry>();
+            EngineLoop.RunSeconds(1f);
+        }
+
+        /// <summary>Runs one command; false after quit.</summary>
+        public bool Execute(string line, TextWriter output)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            string command = parts[0];
+            string target = parts.Length > 1 ? parts[1] : null;
+            string rest = parts.Length > 2 ? parts[2] : null;
+            try
+            {
+                switch (command)
+                {
+                    case "wait":
+                        EngineLoop.RunSeconds(float.Parse(target, CultureInfo.InvariantCulture));
+                        return true;
+                    case "ui":
+                        output.Write(DescribeUI());
+                        return true;
+                    case "quit":
+                        EngineLoop.Quit();
+                        return false;
+                    case "stick":
+                        Stick(float.Parse(target, CultureInfo.InvariantCulture), float.Parse(rest, CultureInfo.InvariantCulture));
+                        break;
+                    default:
+                        GameObject go = FindWidget(target);
+                        if (go == null)
+                        {
+                            output.WriteLine("no widget: " + target);
+                            return true;
+                        }
+                        Touch(command, go, rest);
+                        break;
+                }
+            }
+            catch (Exception e) when (!(e is OutOfMemoryException))
+            {
+                output.WriteLine("error: " + e.Message);
+            }
+            EngineLoop.RunFrame();
+            return true;
+        }
+
+        private static void Touch(string command, GameObject go, string text)
+        {
+            switch (command)
+            {
+                case "click": UICamera.SimulateClick(go); break;
+                case "press": UICamera.Notify(go, "OnPress", true); break;
+                case "release": UICamera.Notify(go, "OnPress", false); UICamera.Notify(go, "OnClick", null); break;
+                case "type": go.GetComponent<UIInput>().value = text ?? ""; break;
+                case "submit": go.GetComponent<UIInput>().Submit(); break;
+                case "toggle": UICamera.SimulateClick(go); break;
+                case "slide": go.GetComponent<UIProgressBar>().value = float.Parse(text, CultureInfo.InvariantCulture); break;
+                case "select": go.GetComponent<UIPopupList>().value = text; break;
+                default: throw new ArgumentException("unknown command " + command);
+            }
+        }
+
+        /// <summary>The move joystick as a held touch: pressed and dragged to (x, y), let go at 0 0.</summary>
+        private void Stick(float x, float y)
+        {
+            if (m_Stick == null) m_Stick = FindWidget("Joystick");
+            if (m_Stick == null) throw new ArgumentException("no joystick on screen");
+            if (x == 0f && y == 0f)
+            {
+                UICamera.Notify(m_Stick, "OnPress", false);
+                return;
+            }
+            UICamera.Notify(m_Stick, "OnPress", true);
+            UICamera.Notify(m_Stick, "OnDrag", new Vector2(x, y));
+        }
+
+        private static IEnumerable<GameObject> UIObjects()
+        {
+            List<GameObject> roots = EngineLoop.AllObjects.Where(o => o.activeInHierarchy && o.GetComponent<UIRoot>() != null).ToList();
+            if (roots.Count == 0) roots = EngineLoop.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy).ToList();
+            foreach (GameObject root in roots)
+                foreach (Transform t in root.GetComponentsInChildren<Transform>())
+                    yield return t.gameObject;
+        }
+
+        public static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>An active widget by its hierarchy path, or by a name that only one active object has.</summary>
+        public static GameObject FindWidget(string path)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            List<GameObject> objects = UIObjects().Where(o => o.activeInHierarchy).ToList();
+            GameObject byPath = objects.FirstOrDefault(o => PathOf(o.transform) == path || PathOf(o.transform).EndsWith("/" + path));
+            if (byPath != null) return byPath;
+            List<GameObject> byName = objects.Where(o => o.name == path).ToList();
+            return byName.Count == 1 ? byName[0] : null;
+        }
+
+        /// <summary>Every active widget under the UI roots: path, type and text, value, sprite or state.</summary>
+        public static string DescribeUI()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject go in UIObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
+                {
+                    string state = Describe(c);
+                    if (state != null) sb.AppendLine(PathOf(go.transform) + " [" + c.GetType().Name + "]" + state);
+                }
+            }
+            return sb.ToString();
+        }
+
+        private static string Describe(MonoBehaviour c)
+        {
+            UILabel label = c as UILabel;
+            if (label != null) return " \"" + label.text + "\"";
+            UIInput input = c as UIInput;
+            if (input != null) return " value=\"" + input.value + "\"";
+            UIToggle toggle = c as UIToggle;
+            if (toggle != null) return " value=" + toggle.value;
+            UIProgressBar bar = c as UIProgressBar;
+            if (bar != null) return " value=" + bar.value.ToString("0.##", CultureInfo.InvariantCulture);
+            UIPopupList popup = c as UIPopupList;
+            if (popup != null) return " value=\"" + popup.value + "\" items=" + string.Join("|", popup.items);
+            UIButton button = c as UIButton;
+            if (button != null) return button.isEnabled ? "" : " disabled";
+            UISprite sprite = c as UISprite;
+            if (sprite != null) return " sprite=" + sprite.spriteName;
+            if (c is UIWidget) return "";
+            return null;
+        }
+    }
+}

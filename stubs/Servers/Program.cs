@@ -1,0 +1,63 @@
+// Starts the stand-in servers on 127.0.0.1:
+//   Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]
+// --ban makes logins of that account answer Forbidden; --min-client-version makes logins of older
+// clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION. Runs until the process is stopped.
+using System;
+using System.Threading;
+
+namespace Servers
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int httpPort = 18080;
+            int tcpPort = 18081;
+            Version minClientVersion = null;
+            AccountStore store = new AccountStore();
+            for (int i = 0; i < args.Length; i++)
+            {
+                string value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--http-port":
+                        httpPort = int.Parse(value);
+                        i++;
+                        break;
+                    case "--tcp-port":
+                        tcpPort = int.Parse(value);
+                        i++;
+                        break;
+                    case "--ban":
+                        store.Ban(value);
+                        i++;
+                        break;
+                    case "--min-client-version":
+                        minClientVersion = Version.Parse(value);
+                        i++;
+                        break;
+                    default:
+                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]");
+                        return 2;
+                }
+            }
+
+            NotificationService notification = new NotificationService(store, tcpPort);
+            notification.Start();
+            LoginService login = new LoginService(store, httpPort, notification.Port, minClientVersion);
+            login.Start();
+            Console.WriteLine("Servers listening: login http://127.0.0.1:" + login.Port + ", notification tcp 127.0.0.1:" + notification.Port);
+
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            stop.WaitOne();
+            login.Stop();
+            notification.Stop();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are not written, so loading one gives an empty scene
+// (only DontDestroyOnLoad objects stay), its AsyncOperation completing over the next frames.
+using System;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        internal string sceneName;
+
+        public string name { get { return sceneName ?? ""; } }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        static Scene active = new Scene { sceneName = "Main" };
+
+        public static Scene GetActiveScene() { return active; }
+
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+        // As in Unity, the scene is switched on the next frame.
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            op.onDone = () => Switch(sceneName, mode);
+            EngineLoop.Track(op, 1);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            op.onDone = () => Switch(sceneName, mode);
+            EngineLoop.Track(op, 3);
+            return op;
+        }
+
+        static void Switch(string sceneName, LoadSceneMode mode)
+        {
+            if (mode == LoadSceneMode.Single) EngineLoop.ClearScene();
+            active = new Scene { sceneName = sceneName };
+        }
+
+        internal static void Reset()
+        {
+            active = new Scene { sceneName = "Main" };
+        }
+    }
+}

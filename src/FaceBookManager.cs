@@ -27,6 +27,11 @@ public class FaceBookManager {
     {
         Login,
         LinkFacebook,
+        /// <summary>
+        /// The sign-in that starts a session from the login screen, as against linking from the
+        /// settings: the same reason as Login, which HandleLoginResult reports.
+        /// </summary>
+        Init = Login,
     }
 
     public EState m_EState = EState.Initial;

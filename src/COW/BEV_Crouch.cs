@@ -22,7 +22,7 @@ namespace COW
 
             Player.PhysXData PhysXData = StateCtx.PhysXdata;
 
-            if (PhysXData.PhysXState != EPlayerPhysXState.NORMAL)
+            if (PhysXData.PhysXState != AttackableEntity.EPhysXState.Walking)
             {
                 return TBTReturnCode.SUCCEED;
             }

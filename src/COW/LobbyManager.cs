@@ -122,12 +122,16 @@ namespace COW
 
         public static void UnregisterHandler<T>(uint cmd, NetworkMessageDispatcher.NetworkMessageHandler<T> handler)
         {
-            throw new Exception("UnregisterHandler() not implemented.");
+            ServiceClient client = SingletonModule<ServiceConnectionManager>.instance.Client;
+            if (client != null)
+            {
+                client.UnregisterHandler(cmd, handler);
+            }
         }
 
         public static bool ParseUrlAddrAndPort(string InUrl, out string OutAddr, out int OutPort)
         {
-            throw new Exception("ParseUrlAddrAndPort() not implemented.");
+            return NetworkUtils.ParseUrlAddrAndPort(InUrl, out OutAddr, out OutPort);
         }
 
         public bool IsLobbyDevOfflineVersion()
@@ -143,7 +147,17 @@ namespace COW
 
         public bool SetLobbyLoginInfo(HTTP_LoginRes InLogRes)
         {
-            throw new Exception("SetLobbyLoginInfo() not implemented.");
+            if (InLogRes == null)
+            {
+                return false;
+            }
+            HTTP_AccountInfo accountInfo = new HTTP_AccountInfo();
+            accountInfo.account_id = InLogRes.account_id;
+            accountInfo.nickname = InLogRes.nickname;
+            accountInfo.level = (int)InLogRes.level;
+            accountInfo.experience = (int)InLogRes.exp;
+            accountInfo.gender = InLogRes.gender;
+            return SetAccountInfo(accountInfo, true);
         }
 
         public void LobbyLogout(string InStrPopupMsgLocId = "", bool force = false)
@@ -183,19 +197,34 @@ namespace COW
             }
         }
 
+        HTTP_AccountInfo m_AccountInfo;
+
+        /// <summary>
+        /// Keeps the local account; from a login it also becomes the local player's id and name.
+        /// </summary>
         public bool SetAccountInfo(HTTP_AccountInfo InAccountInfo, bool InFromLogin = false, bool InRefreshBackpack = false)
         {
-            throw new Exception("SetAccountInfo() not implemented.");
+            if (InAccountInfo == null)
+            {
+                return false;
+            }
+            m_AccountInfo = InAccountInfo;
+            if (InFromLogin)
+            {
+                UserNickname = InAccountInfo.nickname;
+                UpdateLocalUserID();
+            }
+            return true;
         }
 
         public HTTP_AccountInfo GetAccountInfo()
         {
-            throw new Exception("GetAccountInfo() not implemented.");
+            return m_AccountInfo;
         }
 
         public UInt64 GetAccountId()
         {
-            throw new Exception("GetAccountId() not implemented.");
+            return m_AccountInfo != null ? m_AccountInfo.account_id : 0uL;
         }
 
         public void UpdateLocalUserID()
@@ -211,7 +240,7 @@ namespace COW
 
         public string GenerateRandomNickname()
         {
-            throw new Exception("GenerateRandomNickname() not implemented.");
+            return PlayerNickNameGen.GetRandomNickName();
         }
         
         public void SetSelectHero(HeroData InHeroData)
@@ -224,19 +253,22 @@ namespace COW
             return UserSelectedHeroData;
         }
         
+        UInt64 m_TeamGroupId;
+        HTTP_AccountInfo[] m_ArrTeamAccountInfo;
+
         public UInt64 GetTeamGroupId()
         {
-            throw new Exception("GetTeamGroupId() not implemented.");
+            return m_TeamGroupId;
         }
         
         public void SetTeamGroupId(UInt64 InId)
         {
-            throw new Exception("SetTeamGroupId() not implemented.");
+            m_TeamGroupId = InId;
         }
         
         public void SetTeamAccountInfo(HTTP_AccountInfo[] InArrTeamAccountInfo)
         {
-            throw new Exception("SetTeamAccountInfo() not implemented.");
+            m_ArrTeamAccountInfo = InArrTeamAccountInfo;
         }
 
         public class TeamMemberInfo
@@ -490,7 +522,7 @@ namespace COW
             throw new Exception("Friend_GetList() not implemented.");
         }
 
-        public bool Friend_DoItemAction(FriendItemAction InAction, Action<FriendItemAction> InActionDoneCallback)
+        public bool Friend_DoItemAction(FriendItemAction InAction, Action<FriendItemAction> InActionDoneCallback = null)
         {
             throw new Exception("Friend_DoItemAction() not implemented.");
         }
@@ -568,9 +600,19 @@ namespace COW
         #endregion
         #region Network Requests
 
+        /// <summary>
+        /// Posts a request already written as JSON to the login service under the command
+        /// InStrCmd; the answer reaches onFinished as JSON data.
+        /// </summary>
         public static void SendHttpRequest(string InStrCmd, string InStrReq, System.Action<HttpErrorCode, object> onFinished = null, uint InHeaderFlags = 7u)
         {
-            throw new Exception("SendHttpRequest() not implemented");
+            object req = string.IsNullOrEmpty(InStrReq) ? null : LitJson.JsonMapper.ToObject(InStrReq);
+            if (onFinished == null)
+            {
+                HttpManager.instance.RequestPost(GameConfig.ServerAddr, InStrCmd, req);
+                return;
+            }
+            HttpManager.instance.RequestPost<LitJson.JsonData>(GameConfig.ServerAddr, InStrCmd, req, onFinished);
         }
 
         public static void SendTcpRequest(ELobbyProtoCommand InProtoEnum, object InObject)

@@ -146,11 +146,11 @@ namespace COW
                 {
                     if (mCurrentGrid.MapType == EMapType.Barn || mCurrentGrid.MapType == EMapType.House)
                     {
-                        FollowCamera.instance.ToggleViewStyle((int)EViewStyle.FrontView, null, true);
+                        FollowCamera.instance.ToggleViewStyle(FollowCamera.VIEWSTYLE_INDOOR, null, true);
                     }
                     else
                     {
-                        FollowCamera.instance.ToggleViewStyle((int)EViewStyle.Default, null, true);
+                        FollowCamera.instance.ToggleViewStyle(FollowCamera.VIEWSTYLE_GENERAL, null, true);
                     }
                 }
             }

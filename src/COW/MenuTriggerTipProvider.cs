@@ -22,7 +22,7 @@ namespace COW
 
 		public Vector3 GetScreenSpacePosition(ETipType tipType)
 		{
-			Camera observerCam = GameFacade.GetLocalCamera();
+			FollowCamera observerCam = GameFacade.GetLocalCamera();
 			return observerCam.WorldToScreenPoint(ownerMenuTrigger.Position);
 		}
 	}

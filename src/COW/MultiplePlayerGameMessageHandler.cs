@@ -433,7 +433,7 @@ namespace COW
         private void OnSL_Field(SL_SingleField sl_single_field)
         {
             MatchGrid mg = MatchGridManager.instance.FindMatchGridByMapID(sl_single_field.MapID);
-            Winter.SaveLoadManager.instance.CreateAndLoadField(mg, sl_single_field.FieldInfo, load_interact: true);
+            Winter.SaveLoadManager.instance.CreateAndLoadField(mg, sl_single_field.FieldInfo, spawnEffect: true);
         }
         private void OnSL_Furniture(SL_SingleFurniture sl_single_furniture)
         {

@@ -839,7 +839,7 @@ namespace COW
 		{
 			if (param != string.Empty)
 			{
-                Player player = Winter.GameFacade.CurrentLocalPlayer();
+                Player player = GameFacade.CurrentLocalPlayer();
                 player.GSTalk(param);
 			}
 		}

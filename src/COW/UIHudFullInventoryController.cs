@@ -266,7 +266,7 @@ namespace COW
 							else if(targetitem.GetDataID() == myitem.GetDataID())
 							{
 								// Cards with the same data id are swapped, not merged.
-								if(myitem.GetItemType() == ItemType.Card)
+								if(!myitem.IsFoldable())
 								{
 									pInventory.SetItemDirect(targetitem, (int)idx);
 									_shopinfo.SetItemDirect(myitem, targetSlotIdx);
@@ -326,7 +326,7 @@ namespace COW
 						}
 						else if (targetitem.GetDataID () == myitem.GetDataID ()) 
 						{
-							if (myitem.GetItemType () == ItemType.Card) {
+							if (!myitem.IsFoldable ()) {
 								pInventory.SetItemDirect(targetitem, (int)idx);
 								pFHolder.SetItemDirect(myitem, targetSlotIdx);
 							}

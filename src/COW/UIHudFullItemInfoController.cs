@@ -282,7 +282,7 @@ namespace COW
                         m_View.itemPlusInfoLabel.text = powerRange;
                         m_View.itemLevelTitleLabel.text = SolneZa.LocManager.instance.DoLoc("UITXT_ITEM_DURABILITY");
                         // Remaining durability as a floored percentage: 37 of 50 gives 74%.
-                        m_View.itemLevelListLabel.text = System.Math.Floor(100f * ((float)(_itemEntity as Winter.ToolEntity).Durability / toolData.Durability)) + "%";
+                        m_View.itemLevelListLabel.text = System.Math.Floor(100f * ((float)(item as Winter.ToolEntity).Durability / toolData.Durability)) + "%";
                         m_View.BtnOpenSplitPanel.SetVisible(false);
                         break;
                     default:

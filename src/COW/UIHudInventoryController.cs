@@ -1766,7 +1766,7 @@ namespace COW
 					
 					ushort _itemId = _gameTask.ContentConsumeIDArray[j];
 					ItemDataBase data = getItemDataBaseByID(_itemId);
-					uint _amount = _player.GetInventory().GetItemCount(_itemId, isConsume: true, reqLevel: _gameTask.ContentConsumeLevelArray[j]);
+					uint _amount = _player.GetInventory().GetItemCount(_itemId, inludingElites: true, levelInclusive: _gameTask.ContentConsumeLevelArray[j]);
 					// The data from getItemDataBaseByID is used without a null check on main-task
 					// rows.
 					m_View.mainTask.setItemDat(_v1,data.Icon,_gameTask.ContentConsumeCountArray[j],_amount );
@@ -1778,7 +1778,7 @@ namespace COW
 					
 					ushort _itemId = _gameTask.ContentCheckIDArray[j];
 					ItemDataBase data = getItemDataBaseByID(_itemId);
-					uint _amount = _player.GetInventory().GetItemCount(_itemId, isConsume: true, reqLevel: _gameTask.ContentCheckLevelArray[j]);
+					uint _amount = _player.GetInventory().GetItemCount(_itemId, inludingElites: true, levelInclusive: _gameTask.ContentCheckLevelArray[j]);
 					m_View.mainTask.setItemDat(_v1,data.Icon,_gameTask.ContentCheckCountArray[j],_amount );
 					_v1++;
 				}
@@ -1801,7 +1801,7 @@ namespace COW
 						// A missing item ID skips its row, so _v counts only shown rows, 0 to 2.
 						if (_data != null)
 						{
-							uint _amount = _player.GetInventory().GetItemCount(_singleDailytask.P1ID, isConsume: true, reqLevel: _singleDailytask.P1Level);
+							uint _amount = _player.GetInventory().GetItemCount(_singleDailytask.P1ID, inludingElites: true, levelInclusive: _singleDailytask.P1Level);
 							_dailyTasks[i].setItemDat(_v, _data.Icon, _singleDailytask.P1Count, _amount);
 							_v++;
 						}
@@ -1810,7 +1810,7 @@ namespace COW
 						
 						if (_data != null)
 						{
-							uint _amount = _player.GetInventory().GetItemCount(_singleDailytask.P2ID, isConsume: true,reqLevel: _singleDailytask.P2Level);
+							uint _amount = _player.GetInventory().GetItemCount(_singleDailytask.P2ID, inludingElites: true,levelInclusive: _singleDailytask.P2Level);
 							_dailyTasks[i].setItemDat(_v,_data.Icon,_singleDailytask.P2Count,_amount);
 							_v++;
 						} 

@@ -62,7 +62,7 @@ namespace COW
         {
             if (model.GetModelType() == (uint)UIModelId.Friend)
             {
-                return (uint)UIModelFriend.PropID.FriendList;
+                return UIModelFriend.PropID_FriendListUpdate;
             }
 
             return 0;
@@ -74,7 +74,7 @@ namespace COW
             {
                 UIModelFriend uiModelFriend = (UIModelFriend)model;
 
-                if (BitArray.HasFlag(propID, (uint)UIModelFriend.PropID.FriendList))
+                if (BitArray.HasFlag(propID, UIModelFriend.PropID_FriendListUpdate))
                 {
                     foreach(var item in m_lstItems)
                     {

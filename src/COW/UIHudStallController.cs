@@ -584,7 +584,7 @@ namespace COW
                     }
                     else if (itemData.GetDataID() == itemData1.GetDataID())
                     {
-                        if (itemData1.GetItemType() != ItemType.StackItem)
+                        if (!itemData1.IsFoldable())
                         {
                             m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
                             CURRENT_SHOP_INFO.SetItemDirect(itemData, (int)idx);
@@ -620,7 +620,7 @@ namespace COW
                     }
                     else if (itemData.GetDataID() == itemData1.GetDataID())
                     {
-                        if (itemData1.GetItemType() != ItemType.StackItem)
+                        if (!itemData1.IsFoldable())
                         {
                             m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
                             CURRENT_FURNITURE_BOX.SetItemDirect(itemData, (int)idx);

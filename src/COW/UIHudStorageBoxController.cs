@@ -253,7 +253,7 @@ namespace COW
 						if (selfItem.GetDataID()==boxItem.GetDataID())
 						{
 							//不可堆叠的先调换位置
-							if (boxItem.GetItemType() == Config.eBaseItemType.Equip)
+							if (!boxItem.IsFoldable())
 							{
 								_currentPlayer.GetInventory().SetItemDirect(boxItem, originIdx);
 								CURRENT_FURNITURE_BOX.SetItemDirect(selfItem, (int)idx);

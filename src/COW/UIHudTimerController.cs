@@ -34,7 +34,7 @@ namespace COW
         /// </summary>
         public void OnDataChanged(SolneZa.UIBaseModel model, uint propID, params object[] param)
         {
-            if (model.GetModelType() == (uint)SolneZa.EMODELTYPE.ENM_MATCH)
+            if (model.GetModelType() == (uint)UIModelId.Match)
             {
                 if (BitArray.HasFlag(propID, (uint)(SolneZa.EMATCH_DATA_TYPE.ENM_MATCH_DATA_TYPE__TIME_MS | SolneZa.EMATCH_DATA_TYPE.ENM_MATCH_DATA_TYPE__ALL)))
                 {
@@ -49,7 +49,7 @@ namespace COW
         /// </summary>
         public uint GetInterestedPropID(UIBaseModel model)
         {
-            if (model.GetModelType() == (uint)SolneZa.EMODELTYPE.ENM_MATCH)
+            if (model.GetModelType() == (uint)UIModelId.Match)
                 return (uint)SolneZa.EMATCH_DATA_TYPE.ENM_MATCH_DATA_TYPE__TIME_MS;
             return 0;
         }

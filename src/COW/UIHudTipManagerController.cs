@@ -152,7 +152,7 @@ namespace COW
                         }
 
                         var cropStatusData = data[1] as ITipInfoProvider_CropStatus;
-                        if (cropStatusData.TipGetStatus() == ECropStatus.ECrop_NeedWater)
+                        if (cropStatusData.TipGetStatus() == ETipCropStatus.WaterPlease)
                         {
                             (existTipItem as UITipIconItem).setIcon("water");
                         }
@@ -189,7 +189,7 @@ namespace COW
                         }
 
                         var animalFeedbackData = data[1] as ITipInfoProvider_AnimalFeedback;
-                        if (animalFeedbackData.TipGetFeedback() == EAnimalFeedback.Like)
+                        if (animalFeedbackData.TipGetFeedback() == ETipAnimalFeedback.Like)
                         {
                             (existTipItem as UITipIconItem).setIcon("other_like");
                         }
@@ -230,7 +230,7 @@ namespace COW
                             existTipItem = createTipInst(m_baseIconTipPrefabRes, data[1] as ITipInfoProvider_Common, tipType, 0f, false);
                         }
                         var monsterFeedbackData = data[1] as ITipInfoPorvider_MonsterFeedback;
-                        if (monsterFeedbackData.TipGetMonsterFeedback() == EAnimalFeedback.Like)
+                        if (monsterFeedbackData.TipGetMonsterFeedback() == ETipAnimalFeedback.Like)
                         {
                             (existTipItem as UITipIconItem).setIcon("other_like");
                         }

@@ -325,7 +325,7 @@ namespace COW
                 UIModelLogin vLoginModel = (UIModelLogin) model;
                 // Both flags can arrive in one notification, so each is checked on its own and not
                 // as else-if.
-                if (BitArray.HasFlag(propID, UIModelLogin.EUIModelProp.SMGWEBSERVER_ONLINE))
+                if (BitArray.HasFlag(propID, UIModelLogin.PropID_LoginRetOK))
                 {
                     // param[0] must be a boxed UInt64, or the unboxing cast throws.
                     UInt64 webServerAddr = (UInt64) param[0];
@@ -333,7 +333,7 @@ namespace COW
                 }
 
                 // login server success, but new user
-                if (BitArray.HasFlag(propID, UIModelLogin.EUIModelProp.LOGGIN_SERVER_NONE))
+                if (BitArray.HasFlag(propID, UIModelLogin.PropID_LoginRetNewUser))
                 {
                     Debug.Log("new user, trying to register");
                     ShowCharacterCreationUI();
@@ -393,7 +393,7 @@ namespace COW
             {
                 // Must cover every flag that OnDataChanged tests, or those notifications will not
                 // arrive.
-                return UIModelLogin.EUIModelProp.SMGWEBSERVER_ONLINE | UIModelLogin.EUIModelProp.LOGGIN_SERVER_NONE | 128u;
+                return UIModelLogin.PropID_LoginRetOK | UIModelLogin.PropID_LoginRetNewUser | 128u;
             }
 
             return 0;
@@ -401,10 +401,10 @@ namespace COW
 
         private void OnFacebookNotify(params object[] data)
         {
-            // data[0] must be a LoginReason. Only the Login reason carries on into the model's
+            // data[0] must be a LoginReason. Only the Init reason carries on into the model's
             // Facebook login.
             FaceBookManager.LoginReason vReason = (FaceBookManager.LoginReason) data[0];
-            if (vReason == FaceBookManager.LoginReason.Login)
+            if (vReason == FaceBookManager.LoginReason.Init)
             {
                 SingletonModule<UIModelManager>.instance.GetModel<UIModelLogin>().OnFacebookLogin();
             }

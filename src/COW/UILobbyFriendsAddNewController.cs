@@ -134,7 +134,7 @@ namespace COW
 		    
 		    // When cancelled, the Add button is re-enabled and Update dequeues the action next
 		    // frame.
-		    if (InDlgResult != EUIDialogResult.OK)  // if canceled, done
+		    if (InDlgResult != EUIDialogResult.UIDialogResult_OK)  // if canceled, done
 		    {
 			    itemAction.IsDone = true;	
 			    itemAction.ItemExt.BtnAdd.enabled = true;

@@ -233,7 +233,7 @@ namespace COW
 
         public void OnLanguageChange(params object[] ps)
         {
-            CheckAndUpdateLanguage();
+            InitLanguage();
         }
 
         private void UpdateLanguageUI()

@@ -76,6 +76,7 @@ namespace COW
         public UIModelLogin()
         {
             TSingleton<HttpManager>.instance.SetImpl(this);
+            FaceBookManager.Instance().Init();
             m_IsLoginInProgress = false;
         }
 
@@ -360,6 +361,7 @@ namespace COW
                 // The account ID is set before ProcessSuccessfulLogin because the code reached
                 // from there uses the local player's identity.
                 GameFacade.LocalPlayerUserID = loginRes.account_id;
+                LobbyManager.instance.SetLobbyLoginInfo(loginRes);
                 ProcessSuccessfulLogin(loginRes);
                 LobbyManager.instance.LocalSaveUserInfo();
                 // Listeners get PropID_LoginRetOK (2) with the location_id as the single argument.

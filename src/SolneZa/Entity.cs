@@ -80,6 +80,40 @@ namespace SolneZa
             set { CachedTransform.rotation = value; }
         }
 
+        public Vector3 Forward
+        {
+            get { return CachedTransform.forward; }
+            set { CachedTransform.forward = value; }
+        }
+
+        public Vector3 Right
+        {
+            get { return CachedTransform.right; }
+        }
+
+        /// <summary>
+        /// Plays a pooled bone effect attached to the bone named InBoneName.
+        /// </summary>
+        public void PlayEffectOnBoneWithNames(ResourceID InResID, string InBoneName)
+        {
+            Transform bone = FindTransformByName(InBoneName);
+            if (bone == null)
+            {
+                BSLog.GeneralWarning("[Entity] " + name + " has no bone " + InBoneName);
+                return;
+            }
+            GameObject go = ResourceManager.instance.PoolGetRes(InResID) as GameObject;
+            CommonBoneEffect effect = go == null ? null : go.GetComponent<CommonBoneEffect>();
+            if (effect == null)
+            {
+                return;
+            }
+            go.transform.parent = bone;
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localRotation = Quaternion.identity;
+            effect.Play();
+        }
+
         private void Awake()
         {
             OnAwake();

@@ -48,6 +48,7 @@ namespace SolneZa
     {
         public string player_name;
         public int game_wins;
+        public int game_played;
         public float fWinRate;
         public float fScore;
     }

@@ -53,9 +53,9 @@ namespace SolneZa
             m_Handler = handler;
         }
 
-        public bool IsConnected
+        public bool IsConnected()
         {
-            get { return m_Connected; }
+            return m_Connected;
         }
 
         private double Now

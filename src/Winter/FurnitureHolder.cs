@@ -229,7 +229,7 @@ namespace Winter
 
 			// Walkable furniture is blocked while another player stands on it; the collector
 			// standing on it is blocked only when the cell under them is empty ground or water.
-			if (mLayer != ELayerType.NonTrigger)
+			if (mLayer != EBoxElementLayer.Normal)
 			{
 				//家具上有人
 				Match match = GameFacade.CurrentMatch();
@@ -630,7 +630,7 @@ namespace Winter
 			if (tipType == ETipType.FurnitureBasic)
 			{
 				// The basic tip shows whenever the local player is focused on this; the use tip
-				// additionally needs the NonTrigger layer.
+				// additionally needs the Normal layer.
 				if (localPlayer != null && localPlayer.IsFocusedOn(this))
 					return true;
 				else
@@ -638,7 +638,7 @@ namespace Winter
 			}
 			else if (tipType == ETipType.UseTip)
 			{
-				if (mLayer != ELayerType.NonTrigger)
+				if (mLayer != EBoxElementLayer.Normal)
 				{
 					return false;
 				}
@@ -667,9 +667,9 @@ namespace Winter
         //返回提示用的工具类型
 		public override EToolType TipGetToolDataID()
 		{
-            // Furniture on the NonTrigger layer hints the pickaxe; every other layer gets no tool
+            // Furniture on the Normal layer hints the pickaxe; every other layer gets no tool
             // hint.
-            if (mLayer == ELayerType.NonTrigger)
+            if (mLayer == EBoxElementLayer.Normal)
             {
                 return EToolType.ETool_Pickaxe;
             }

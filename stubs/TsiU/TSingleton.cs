@@ -15,9 +15,17 @@ namespace TsiU
                 if (s_Instance == null)
                 {
                     s_Instance = Create();
+                    // A new boot (EngineLoop.Reset) starts from fresh singletons.
+                    EngineLoop.Resetting += Forget;
                 }
                 return s_Instance;
             }
+        }
+
+        static void Forget()
+        {
+            s_Instance = null;
+            EngineLoop.Resetting -= Forget;
         }
 
         static T Create()

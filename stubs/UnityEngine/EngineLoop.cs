@@ -129,8 +129,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live()) if (mb.go.activeInHierarchy) Messages.Call(mb, "OnApplicationPause", paused, true);
         }
 
+        /// <summary>Raised first by Reset, for stand-ins that keep state of their own (singletons).</summary>
+        public static event System.Action Resetting;
+
         public static void Reset()
         {
+            if (Resetting != null) Resetting();
             foreach (GameObject root in roots.ToArray())
             {
                 if (!root.destroyed) root.DestroyNow();

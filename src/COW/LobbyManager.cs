@@ -87,7 +87,7 @@ namespace COW
 
         public void LocalSaveUserInfo()
         {
-            PlayerPrefs.SetString("local_user_name", UserNickname);
+            PlayerPrefs.SetString(PERF_STR_NICKNAME_KEY, UserNickname);
             PlayerPrefs.SetString("local_password", UserPassword);
         }
 

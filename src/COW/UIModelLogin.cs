@@ -149,6 +149,7 @@ namespace COW
                     model.RequestLogout(ELogoutType.Exception);
                     GameEngine.instance.LoadAndRun<FrontEndGame>(null);
                 };
+                GameFacade.CurrentUIScene().ShowUIController<UIPopupMessageBoxController>().ShowMessageBox(messageBoxInfo);
             }
         }
 
@@ -540,6 +541,7 @@ namespace COW
             {
                 Application.OpenURL(GameConfig.AppStoreAddr);
             };
+            GameFacade.CurrentUIScene().ShowUIController<UIPopupMessageBoxController>().ShowMessageBox(messageBoxInfo);
         }
 
         public void LoadAndConnectToGameServer(ulong locationId)

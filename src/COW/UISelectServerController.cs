@@ -4,9 +4,10 @@ using UnityEngine;
 namespace COW
 {
     /// <summary>
-    /// The game server the direct multiplayer entry connects to: the label shows it as
-    /// "address:port" (the saved choice, else GameConfig's), and the select button saves the
-    /// label's server under SERVER_IP_KEY and SERVER_PORT_KEY.
+    /// The server choice on the dev helper screen: the scroll view lists Dev.json's game servers,
+    /// a click on one puts it in the label as "address:port" (shown at first: the saved choice,
+    /// else Dev.json's first, else GameConfig's), and the select button saves the label's server
+    /// under SERVER_IP_KEY and SERVER_PORT_KEY. The backend address is Dev.json's.
     /// </summary>
     public class UISelectServerController : UIBaseController
     {
@@ -25,12 +26,27 @@ namespace COW
             base.OnUIInit();
             m_View = CreateView<UISelectServerView>();
             EventDelegate.Add(m_View.SelectButton.onClick, OnSelectClick);
+            foreach (DevConfig.GameServerInfo info in DevConfig.Instance().GameServers)
+            {
+                GameObject row = new GameObject(info.ip + ":" + info.port);
+                row.transform.parent = m_View.ScrollView.transform;
+                UILabel rowLabel = row.AddComponent<UILabel>();
+                rowLabel.text = row.name;
+                EventDelegate.Add(row.AddComponent<UIButton>().onClick,
+                    delegate { m_View.Label.text = rowLabel.text; });
+            }
         }
 
         protected override bool OnUIShow()
         {
+            GameConfig.ServerAddr = DevConfig.Instance().GetBackendAddress();
             string addr = GameConfig.GameServerAddr;
             int port = GameConfig.GameServerPort;
+            if (DevConfig.Instance().GameServers.Count > 0)
+            {
+                addr = DevConfig.Instance().GameServers[0].ip;
+                port = DevConfig.Instance().GameServers[0].port;
+            }
             if (PlayerPrefs.HasKey(SERVER_IP_KEY) && PlayerPrefs.HasKey(SERVER_PORT_KEY))
             {
                 addr = PlayerPrefs.GetString(SERVER_IP_KEY);

@@ -133,7 +133,9 @@ namespace SolneZa
                 }
                 m_Task = Send(m_Current, m_Token);
             }
-            if (!m_Task.IsCompleted)
+            // The frame waits for the answer up to its own length: while a request is under way
+            // the game runs on the clock the service answers on.
+            if (!m_Task.Wait(TimeSpan.FromSeconds(Time.unscaledDeltaTime)))
             {
                 return;
             }

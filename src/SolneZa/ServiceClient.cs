@@ -100,7 +100,9 @@ namespace SolneZa
         {
             if (m_ConnectTask != null)
             {
-                if (!m_ConnectTask.IsCompleted)
+                // The frame waits for the connection up to its own length, as HttpManager does
+                // for its answers.
+                if (!((IAsyncResult)m_ConnectTask).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(Time.unscaledDeltaTime)))
                 {
                     return;
                 }

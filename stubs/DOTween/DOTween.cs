@@ -81,6 +81,9 @@ namespace DG.Tweening
         static readonly List<Tween> s_Tweens = new List<Tween>();
         static GameObject s_Runner;
 
+        // A new boot (EngineLoop.Reset) starts with none of the previous boot's tweens.
+        static TweenManager() { EngineLoop.Resetting += s_Tweens.Clear; }
+
         internal static T Add<T>(T t) where T : Tween
         {
             if (s_Runner == null)

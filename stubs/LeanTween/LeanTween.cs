@@ -26,6 +26,9 @@ public static class LeanTween
     static readonly List<LTDescr> s_Pending = new List<LTDescr>();
     static GameObject s_Runner;
 
+    // A new boot (EngineLoop.Reset) starts with none of the previous boot's calls.
+    static LeanTween() { EngineLoop.Resetting += s_Pending.Clear; }
+
     public static LTDescr delayedCall(float delayTime, Action callback)
     {
         if (s_Runner == null)

@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using SolneZa;
 using UnityEngine;
 
 namespace Player
@@ -43,8 +45,34 @@ namespace Player
 
         public GamePlayer(string dataFolder)
         {
+            EndProcess();
             EngineLoop.Reset();
             EngineLoop.DataFolder = dataFolder;
+        }
+
+        /// <summary>
+        /// A boot is a process of its own: what the game keeps for the whole process ends as at
+        /// process exit and starts fresh (TSingleton forgets itself on EngineLoop.Reset). The
+        /// SingletonModule instances run OnCleanup and are forgotten; the logger, held in a static
+        /// readonly field, is shut down and put back as constructed.
+        /// </summary>
+        private static void EndProcess()
+        {
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+            foreach (Type type in typeof(SingletonModule<>).Assembly.GetTypes())
+            {
+                Type module = type.BaseType;
+                if (module == null || !module.IsGenericType || module.GetGenericTypeDefinition() != typeof(SingletonModule<>)) continue;
+                FieldInfo field = module.GetField("s_Instance", all);
+                object instance = field.GetValue(null);
+                if (instance == null) continue;
+                module.GetMethod("OnCleanup", all).Invoke(instance, null);
+                field.SetValue(null, null);
+            }
+            BSLog.Instance.Shutdown();
+            object fresh = Activator.CreateInstance(typeof(BSLog), true);
+            foreach (FieldInfo field in typeof(BSLog).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+                field.SetValue(BSLog.Instance, field.GetValue(fresh));
         }
 
         public void Boot()

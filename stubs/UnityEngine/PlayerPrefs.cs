@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: key/value settings kept in a file (PlayerPrefs.json) in the data folder.
+// Stand-in for UnityEngine.PlayerPrefs: key/value settings kept in a file (PlayerPrefs.txt) in the data folder.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -149,7 +149,7 @@ namespace COW.Tests
             UILobbyDevHelperController helper = Controller<UILobbyDevHelperController>();
             helper.OnDataChanged(SingletonModule<UIModelManager>.instance.GetModel<UIModelLogin>(), UIModelLogin.PropID_LoginRetNewUser);
             Run(player, "click BtnAvatarDone", "wait 1");
-            Assert.Equal("Please enter a name.", Text("UIDialogInfo/DialogPanel/LabelDesc"));
+            Assert.Equal(LocManager.instance.DoLoc("TXT_ACCOUNT_BAD_NAME"), Text("UIDialogInfo/DialogPanel/LabelDesc"));
             Run(player, "click btnOK", "wait 1");
             Assert.Null(GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc"));
 

@@ -5,8 +5,5 @@ namespace COW
     /// </summary>
     public enum NetworkSessionType
     {
-        LoginService,
-        NotificationChannel,
-        GameServer,
     }
 }

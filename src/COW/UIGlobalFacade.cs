@@ -1,8 +1,8 @@
 namespace COW
 {
     /// <summary>
-    /// The UI's way into the game: forwards to the implementation the game sets at start
-    /// (COWGameEntry sets UIGlobalCOWImpl); does nothing before one is set.
+    /// The UI's way into the game: holds the implementation the game sets at start
+    /// (COWGameEntry sets UIGlobalCOWImpl).
     /// </summary>
     public static class UIGlobalFacade
     {
@@ -11,14 +11,6 @@ namespace COW
         public static void SetImpl(UIGlobalFacadeInterface impl)
         {
             s_Impl = impl;
-        }
-
-        public static void PlayButtonClickSound(int soundID)
-        {
-            if (s_Impl != null)
-            {
-                s_Impl.PlayButtonClickSound(soundID);
-            }
         }
     }
 }

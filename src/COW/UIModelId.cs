@@ -9,7 +9,5 @@ namespace COW
         Login = 1,
         Chat = 2,
         Friend = 3,
-        Messaging = 4,
-        Ranking = 5,
     }
 }

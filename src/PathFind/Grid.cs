@@ -52,11 +52,6 @@ namespace PathFind
         public int GridSizeX { get; private set; }
         public int GridSizeY { get; private set; }
 
-        public int MaxSize
-        {
-            get { return GridSizeX * GridSizeY; }
-        }
-
         public void Init(IGridInfoProvider provider)
         {
             mProvider = provider;

@@ -2,13 +2,12 @@ namespace SolneZa
 {
     /// <summary>
     /// Ids of the events sent through EventDispatcher (the game's and the lobby's). The values
-    /// that the code also writes as numbers (1u, 2u, 58, 65u, ...) are fixed here; a member set
+    /// that the code also writes as numbers (2u, 58, 65u, ...) are fixed here; a member set
     /// equal to another is a second name of that event.
     /// </summary>
     public enum EventID : uint
     {
         // ---- fixed by the numbers written in the code ----
-        APPLICATION_QUIT = 1,
         /// <summary>(float delay, [string message])</summary>
         RETURN_TO_LOBBY = 2,
         /// <summary>(S2C_RUDP_JoinMatch_Res)</summary>
@@ -37,7 +36,6 @@ namespace SolneZa
         FLOATING_TEXT = 94,
         /// <summary>(int level, EPlayerSkillType)</summary>
         PLAYER_LEVEL_UP = 97,
-        TOGGLE_CHATTING_UI = 103,
         /// <summary>the player closed the tutorial text</summary>
         INGAME_TUTORIAL_GetRespond = 111,
         INGAME_CAVE_ADDNEWITEM = 112,

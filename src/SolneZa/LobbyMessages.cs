@@ -15,7 +15,6 @@ namespace SolneZa
         public int cur_level_exp;
         public int next_level_exp;
         public uint gender;
-        public long popularity;
     }
 
     /// <summary>

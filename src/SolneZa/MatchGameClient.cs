@@ -12,7 +12,7 @@ namespace SolneZa
     /// CONNECT / CONNECT_ACK open the session; DATA carries one message (UInt32 id, then its
     /// bytes) that may be lost; RELIABLE carries a UInt16 sequence number before the id, is acked
     /// (ACK, the number) and resent until acked, and is handed over in sequence order;
-    /// HEARTBEAT keeps a quiet session alive; DISCONNECT ends it (one byte, the reason).
+    /// a quiet session sends a ping message to stay alive; DISCONNECT ends it (one byte, the reason).
     /// Everything, the handlers' calls too, happens in Update, on the engine loop.
     /// </summary>
     public class MatchGameClient
@@ -22,7 +22,6 @@ namespace SolneZa
         public const byte DATA = 3;
         public const byte RELIABLE = 4;
         public const byte ACK = 5;
-        public const byte HEARTBEAT = 6;
         public const byte DISCONNECT = 7;
 
         private const double RESEND_INTERVAL = 0.2;
@@ -94,11 +93,6 @@ namespace SolneZa
         public void RegisterHandler<T>(uint msgId, NetworkMessageDispatcher.NetworkMessageHandler<T> handler)
         {
             m_Dispatcher.RegisterHandler(msgId, handler);
-        }
-
-        public void UnregisterHandler<T>(uint msgId, NetworkMessageDispatcher.NetworkMessageHandler<T> handler)
-        {
-            m_Dispatcher.UnregisterHandler(msgId, handler);
         }
 
         /// <summary>

@@ -40,12 +40,6 @@ namespace SolneZa
             }
         }
 
-        public bool HasHandler(uint id)
-        {
-            List<Entry> list;
-            return m_Handlers.TryGetValue(id, out list) && list.Count > 0;
-        }
-
         /// <summary>
         /// Calls every handler of id with the payload decoded into its type. False when no handler
         /// wants the id.

@@ -25,11 +25,6 @@ namespace SolneZa
             get { return m_Items.Length; }
         }
 
-        public int Count
-        {
-            get { return m_Count; }
-        }
-
         public bool Push(T item)
         {
             if (m_Count == m_Items.Length)

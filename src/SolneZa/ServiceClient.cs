@@ -34,11 +34,6 @@ namespace SolneZa
             m_Handler = handler;
         }
 
-        public bool IsConnected
-        {
-            get { return m_Connected; }
-        }
-
         /// <summary>
         /// Starts connecting; the result reaches the handler's OnConnected from Update. False when
         /// the attempt cannot even start.

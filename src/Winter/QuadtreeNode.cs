@@ -23,8 +23,6 @@ namespace Winter
             mLevel = level;
         }
 
-        public Bounds AABB { get { return mBounds; } }
-
         /// <summary>Splits into four until maxLevel or until a child would be under minSize.</summary>
         public void Divide(float minSize, int maxLevel)
         {

@@ -6,7 +6,6 @@ namespace message
     internal enum MatchUDPMessageErrorCode : byte
     {
         SUCCESS = 0,
-        ERR_JOINMATCH_FAILED = 1,
         ERR_JOINMATCH_FAILED_ROOM_FULL = 2,
     }
 }

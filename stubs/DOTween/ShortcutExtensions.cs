@@ -8,39 +8,39 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localPosition, x => target.localPosition = x, endValue, duration), target, snapping);
+            return Targeted(DOTween.To(() => target.localPosition, x => target.localPosition = x, endValue, duration), target);
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localPosition.x, x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration), target, snapping);
+            return Targeted(DOTween.To(() => target.localPosition.x, x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration), target);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return Targeted(DOTween.To(() => target.localPosition.y, y => target.localPosition = new Vector3(target.localPosition.x, y, target.localPosition.z), endValue, duration), target, snapping);
+            return Targeted(DOTween.To(() => target.localPosition.y, y => target.localPosition = new Vector3(target.localPosition.x, snapping ? Mathf.Round(y) : y, target.localPosition.z), endValue, duration), target);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localScale, x => target.localScale = x, new Vector3(endValue, endValue, endValue), duration), target, false);
+            return Targeted(DOTween.To(() => target.localScale, x => target.localScale = x, new Vector3(endValue, endValue, endValue), duration), target);
         }
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localScale.x, x => target.localScale = new Vector3(x, target.localScale.y, target.localScale.z), endValue, duration), target, false);
+            return Targeted(DOTween.To(() => target.localScale.x, x => target.localScale = new Vector3(x, target.localScale.y, target.localScale.z), endValue, duration), target);
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localScale.y, y => target.localScale = new Vector3(target.localScale.x, y, target.localScale.z), endValue, duration), target, false);
+            return Targeted(DOTween.To(() => target.localScale.y, y => target.localScale = new Vector3(target.localScale.x, y, target.localScale.z), endValue, duration), target);
         }
 
         public static Tweener DOScaleZ(this Transform target, float endValue, float duration)
         {
-            return Targeted(DOTween.To(() => target.localScale.z, z => target.localScale = new Vector3(target.localScale.x, target.localScale.y, z), endValue, duration), target, false);
+            return Targeted(DOTween.To(() => target.localScale.z, z => target.localScale = new Vector3(target.localScale.x, target.localScale.y, z), endValue, duration), target);
         }
 
         /// <summary>Turns the local rotation to the given euler angles the shortest way round.</summary>
@@ -53,14 +53,14 @@ namespace DG.Tweening
                 from = target.localRotation;
                 return 0f;
             }, x => target.localRotation = Quaternion.SlerpUnclamped(from, to, x), 1f, duration);
-            return Targeted(t, target, false);
+            return Targeted(t, target);
         }
 
         /// <summary>
         /// Moves to endValue while hopping numJumps times, each hop jumpPower high above the
         /// straight path.
         /// </summary>
-        public static Tweener DOLocalJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
+        public static Tweener DOLocalJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration)
         {
             Vector3 from = Vector3.zero;
             int jumps = numJumps < 1 ? 1 : numJumps;
@@ -72,16 +72,15 @@ namespace DG.Tweening
             {
                 Vector3 p = from + (endValue - from) * x;
                 p.y += jumpPower * Mathf.Abs(Mathf.Sin(x * jumps * Mathf.PI));
-                target.localPosition = snapping ? new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z)) : p;
+                target.localPosition = p;
             }, 1f, duration);
             t.ease = Ease.Linear;
-            return Targeted(t, target, false);
+            return Targeted(t, target);
         }
 
-        static Tweener Targeted<T>(TweenerCore<T> t, Transform target, bool snapping)
+        static Tweener Targeted<T>(TweenerCore<T> t, Transform target)
         {
             t.target = target;
-            t.snapping = snapping;
             return t;
         }
     }

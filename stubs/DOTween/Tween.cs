@@ -24,17 +24,10 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal Sequence sequenceParent;
         internal bool active = true;
-        internal bool isPlaying = true;
         internal bool started;
         internal bool isComplete;
         internal float elapsed;
         int m_CompletedLoops;
-
-        /// <summary>Length of one loop, or of all loops (an endless tween counts one).</summary>
-        public float Duration(bool includeLoops = true)
-        {
-            return includeLoops && loops > 1 ? duration * loops : duration;
-        }
 
         /// <summary>Stops the tween for good; with complete it first jumps to its end.</summary>
         public void Kill(bool complete = false)
@@ -45,7 +38,7 @@ namespace DG.Tweening
             }
             if (complete)
             {
-                Complete();
+                Complete(true);
             }
             if (sequenceParent != null)
             {
@@ -58,12 +51,6 @@ namespace DG.Tweening
         internal virtual void Deactivate()
         {
             active = false;
-            isPlaying = false;
-        }
-
-        public void Complete()
-        {
-            Complete(true);
         }
 
         /// <summary>Jumps to the end (of the last loop) and calls OnComplete.</summary>
@@ -76,19 +63,9 @@ namespace DG.Tweening
             GotoTime(delay + duration * loops, withCallbacks);
         }
 
-        public bool IsActive()
-        {
-            return active;
-        }
-
-        public bool IsPlaying()
-        {
-            return active && isPlaying && !isComplete;
-        }
-
         internal void Advance(float dt)
         {
-            if (!active || !isPlaying || isComplete)
+            if (!active || isComplete)
             {
                 return;
             }

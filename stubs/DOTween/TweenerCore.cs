@@ -2,7 +2,6 @@
 // through a getter and written through a setter (DOGetter/DOSetter), from its value at start to an
 // end value.
 using System;
-using UnityEngine;
 
 namespace DG.Tweening.Core
 {
@@ -17,7 +16,6 @@ namespace DG.Tweening.Core
         readonly Func<T, T, float, T> m_Lerp;
         internal T startValue;
         internal T endValue;
-        internal bool snapping;
 
         internal TweenerCore(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp)
         {
@@ -36,32 +34,12 @@ namespace DG.Tweening.Core
         internal override void ApplyPosition(float position, bool callbacks)
         {
             float t = duration <= 0f ? 1f : EaseManager.Evaluate(ease, position, duration, overshootOrAmplitude, period);
-            T value = m_Lerp(startValue, endValue, t);
-            if (snapping)
-            {
-                value = Snap(value);
-            }
-            m_Setter(value);
+            m_Setter(m_Lerp(startValue, endValue, t));
         }
 
         internal override void Rewind()
         {
             m_Setter(startValue);
-        }
-
-        static T Snap(T value)
-        {
-            object v = value;
-            if (v is float)
-            {
-                return (T)(object)Mathf.Round((float)v);
-            }
-            if (v is Vector3)
-            {
-                Vector3 p = (Vector3)v;
-                return (T)(object)new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), Mathf.Round(p.z));
-            }
-            return value;
         }
     }
 }

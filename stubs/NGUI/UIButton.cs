@@ -111,16 +111,13 @@ public class UIToggle : UIWidgetContainer
     /// <summary>The toggle whose onChange is running.</summary>
     public static UIToggle current;
 
-    /// <summary>Toggles sharing a group other than 0 are exclusive: turning one on turns the others off.</summary>
+    /// <summary>
+    /// Toggles sharing a group other than 0 are exclusive: turning one on turns the others off, and
+    /// the one that is on stays on until another is turned on.
+    /// </summary>
     public int group;
 
     public bool startsActive;
-
-    /// <summary>In a group: whether the one that is on may be turned off (leaving none on).</summary>
-    public bool optionCanBeNone;
-
-    /// <summary>Shown (alpha 1) while the toggle is on, hidden (alpha 0) while off.</summary>
-    public UIWidget activeSprite;
 
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
@@ -136,7 +133,7 @@ public class UIToggle : UIWidgetContainer
             {
                 startsActive = value;
             }
-            else if (group == 0 || value || optionCanBeNone)
+            else if (group == 0 || value)
             {
                 Set(value);
             }
@@ -161,7 +158,6 @@ public class UIToggle : UIWidgetContainer
         }
         mStarted = true;
         mIsActive = false;
-        ShowState();
         if (startsActive)
         {
             Set(true);
@@ -193,7 +189,6 @@ public class UIToggle : UIWidgetContainer
             }
         }
         mIsActive = state;
-        ShowState();
         UIToggle previous = current;
         current = this;
         try
@@ -203,14 +198,6 @@ public class UIToggle : UIWidgetContainer
         finally
         {
             current = previous;
-        }
-    }
-
-    void ShowState()
-    {
-        if (activeSprite != null)
-        {
-            activeSprite.alpha = mIsActive ? 1f : 0f;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for NGUI's UICamera (the UI camera that turns touches into messages), NGUITools and
 // NGUIMath. A touch reaches a widget as NGUI delivers it: the messages OnPress(true), OnPress(false)
 // and OnClick sent to the touched GameObject. There is no screen to touch, so the start (Player) and
-// the tests deliver touches through UICamera.Press/Release/SimulateClick/Notify.
+// the tests deliver touches through UICamera.SimulateClick/Notify.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -72,26 +72,12 @@ public class UICamera : MonoBehaviour
         }
     }
 
-    /// <summary>A finger goes down on go: OnPress(true).</summary>
-    public static void Press(GameObject go)
-    {
-        Touch(go);
-        Notify(go, "OnPress", true);
-    }
-
-    /// <summary>The finger lifts from go: OnPress(false).</summary>
-    public static void Release(GameObject go)
-    {
-        Touch(go);
-        Notify(go, "OnPress", false);
-    }
-
     /// <summary>A tap on go: OnPress(true), OnPress(false), then OnClick.</summary>
     public static void SimulateClick(GameObject go)
     {
-        Press(go);
-        Release(go);
         Touch(go);
+        Notify(go, "OnPress", true);
+        Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);
     }
 

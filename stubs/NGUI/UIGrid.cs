@@ -7,32 +7,11 @@ using UnityEngine;
 
 public class UIGrid : UIWidgetContainer
 {
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
-
-    public enum Sorting
-    {
-        None,
-        Alphabetic,
-    }
-
-    /// <summary>Horizontal fills rows (maxPerLine to a row), Vertical fills columns.</summary>
-    public Arrangement arrangement = Arrangement.Horizontal;
-
-    /// <summary>Alphabetic orders the children by name; None keeps their order in the hierarchy.</summary>
-    public Sorting sorting = Sorting.None;
-
-    /// <summary>Cells to a line; 0 puts every child on one line.</summary>
+    /// <summary>Cells to a row; 0 puts every child on one row.</summary>
     public int maxPerLine;
 
     public float cellWidth = 200f;
     public float cellHeight = 200f;
-
-    /// <summary>Inactive children take no cell.</summary>
-    public bool hideInactive = true;
 
     /// <summary>NGUI slides the children into place; here they are placed at once either way.</summary>
     public bool animateSmoothly;
@@ -42,7 +21,7 @@ public class UIGrid : UIWidgetContainer
         Reposition();
     }
 
-    /// <summary>The children that take a cell, in cell order.</summary>
+    /// <summary>The children that take a cell (the active ones), in hierarchy order.</summary>
     List<Transform> GetChildList()
     {
         List<Transform> list = new List<Transform>();
@@ -50,14 +29,10 @@ public class UIGrid : UIWidgetContainer
         for (int i = 0; i < t.childCount; ++i)
         {
             Transform child = t.GetChild(i);
-            if (!hideInactive || child.gameObject.activeSelf)
+            if (child.gameObject.activeSelf)
             {
                 list.Add(child);
             }
-        }
-        if (sorting == Sorting.Alphabetic)
-        {
-            list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
         }
         return list;
     }
@@ -86,10 +61,8 @@ public class UIGrid : UIWidgetContainer
         {
             int line = maxPerLine > 0 ? i / maxPerLine : 0;
             int cell = maxPerLine > 0 ? i % maxPerLine : i;
-            float x = arrangement == Arrangement.Horizontal ? cell * cellWidth : line * cellWidth;
-            float y = arrangement == Arrangement.Horizontal ? -line * cellHeight : -cell * cellHeight;
             Transform t = list[i];
-            t.localPosition = new Vector3(x, y, t.localPosition.z);
+            t.localPosition = new Vector3(cell * cellWidth, -line * cellHeight, t.localPosition.z);
         }
     }
 }

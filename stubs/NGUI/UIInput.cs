@@ -1,6 +1,6 @@
 // Stand-in for NGUI's value controls: UIProgressBar, UISlider and UIScrollBar (a value from 0 to 1
 // with onChange), UIInput (typed text with onChange and onSubmit), UIPopupList (a list of items and
-// the chosen one, with onChange) and UITextList (lines of text shown by a label).
+// the chosen one, with onChange) and UITextList (the lines of text it holds).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,10 +14,6 @@ public class UIProgressBar : UIWidgetContainer
 
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    /// <summary>The widgets the bar is drawn with: the fill and the back.</summary>
-    public UIWidget foregroundWidget;
-    public UIWidget backgroundWidget;
-
     /// <summary>From 0 to 1; a change runs onChange.</summary>
     public float value
     {
@@ -30,7 +26,6 @@ public class UIProgressBar : UIWidgetContainer
                 return;
             }
             mValue = v;
-            ShowValue();
             if (current == null)
             {
                 current = this;
@@ -46,46 +41,21 @@ public class UIProgressBar : UIWidgetContainer
         }
     }
 
-    /// <summary>The alpha of the widgets the bar is drawn with.</summary>
+    /// <summary>The alpha of the widget the bar is drawn with, on its own object.</summary>
     public float alpha
     {
         get
         {
-            UIWidget w = foregroundWidget ?? backgroundWidget ?? GetComponent<UIWidget>();
+            UIWidget w = GetComponent<UIWidget>();
             return w != null ? w.alpha : 1f;
         }
         set
         {
-            if (foregroundWidget == null && backgroundWidget == null)
+            UIWidget w = GetComponent<UIWidget>();
+            if (w != null)
             {
-                UIWidget own = GetComponent<UIWidget>();
-                if (own != null)
-                {
-                    own.alpha = value;
-                }
+                w.alpha = value;
             }
-            if (foregroundWidget != null)
-            {
-                foregroundWidget.alpha = value;
-            }
-            if (backgroundWidget != null)
-            {
-                backgroundWidget.alpha = value;
-            }
-        }
-    }
-
-    void Start()
-    {
-        ShowValue();
-    }
-
-    // The fill covers the value's share of the back.
-    void ShowValue()
-    {
-        if (foregroundWidget != null && backgroundWidget != null)
-        {
-            foregroundWidget.width = Mathf.RoundToInt(backgroundWidget.width * mValue);
         }
     }
 }
@@ -223,9 +193,6 @@ public class UIPopupList : UIWidgetContainer
 
 public class UITextList : MonoBehaviour
 {
-    /// <summary>Shows the lines, newest last.</summary>
-    public UILabel textLabel;
-
     /// <summary>How many lines are kept.</summary>
     public int paragraphHistory = 100;
 
@@ -238,20 +205,10 @@ public class UITextList : MonoBehaviour
         {
             mParagraphs.RemoveRange(0, mParagraphs.Count - paragraphHistory);
         }
-        Show();
     }
 
     public void Clear()
     {
         mParagraphs.Clear();
-        Show();
-    }
-
-    void Show()
-    {
-        if (textLabel != null)
-        {
-            textLabel.text = string.Join("\n", mParagraphs);
-        }
     }
 }

@@ -7,58 +7,19 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-    public enum Overflow
-    {
-        ShrinkContent,
-        ClampContent,
-        ResizeFreely,
-        ResizeHeight,
-    }
-
     [SerializeField] string mText = string.Empty;
     [SerializeField] int mFontSize = 16;
-
-    /// <summary>ResizeFreely sizes the label to its text, ResizeHeight its height to the wrapped text.</summary>
-    public Overflow overflowMethod = Overflow.ShrinkContent;
 
     public string text
     {
         get { return mText; }
-        set
-        {
-            mText = value ?? string.Empty;
-            FitToText();
-        }
+        set { mText = value ?? string.Empty; }
     }
 
     public int fontSize
     {
         get { return mFontSize; }
-        set
-        {
-            mFontSize = Math.Max(1, value);
-            FitToText();
-        }
-    }
-
-    void FitToText()
-    {
-        if (overflowMethod == Overflow.ResizeFreely)
-        {
-            string[] lines = mText.Split('\n');
-            float widest = 0f;
-            foreach (string line in lines)
-            {
-                widest = Math.Max(widest, Measure(line));
-            }
-            SetDimensions(Mathf.CeilToInt(widest), lines.Length * mFontSize);
-        }
-        else if (overflowMethod == Overflow.ResizeHeight)
-        {
-            string wrapped;
-            WrapLines(mText, int.MaxValue, out wrapped);
-            SetDimensions(mWidth, (wrapped.Split('\n').Length) * mFontSize);
-        }
+        set { mFontSize = Math.Max(1, value); }
     }
 
     /// <summary>
@@ -67,12 +28,8 @@ public class UILabel : UIWidget
     /// </summary>
     public bool Wrap(string text, out string final, int height)
     {
+        text = text ?? string.Empty;
         int maxLines = Math.Max(1, height / mFontSize);
-        return WrapLines(text ?? string.Empty, maxLines, out final);
-    }
-
-    bool WrapLines(string text, int maxLines, out string final)
-    {
         StringBuilder sb = new StringBuilder();
         int lines = 1;
         float x = 0f;
@@ -106,22 +63,6 @@ public class UILabel : UIWidget
         }
         final = sb.ToString();
         return true;
-    }
-
-    float Measure(string line)
-    {
-        float w = 0f;
-        for (int i = 0; i < line.Length; ++i)
-        {
-            int tag = TagLength(line, i);
-            if (tag > 0)
-            {
-                i += tag - 1;
-                continue;
-            }
-            w += GlyphWidth(line[i]);
-        }
-        return w;
     }
 
     float GlyphWidth(char c)

@@ -1,15 +1,11 @@
-// Stand-in for NGUI's sprites: UIBasicSprite, UISprite (a named sprite of a UIAtlas), UITexture (a
-// whole texture with its uv rectangle), UIAtlas and UISpriteData. Atlases are art: an atlas answers
+// Stand-in for NGUI's sprites: UISprite (a named sprite of a UIAtlas), UITexture (a whole texture
+// with its uv rectangle), UIAtlas and UISpriteData. Atlases are art: an atlas answers
 // the sprites its spriteList names and, for a name it does not list, a blank 100x100 sprite.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class UIBasicSprite : UIWidget
-{
-}
-
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
     [SerializeField] UIAtlas mAtlas;
     [SerializeField] string mSpriteName;
@@ -33,7 +29,7 @@ public class UISprite : UIBasicSprite
     }
 }
 
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
     [SerializeField] Texture mTexture;
     [SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
@@ -56,7 +52,6 @@ public class UISpriteData
 {
     public string name;
     public int x;
-    public int y;
     public int width;
     public int height;
 }

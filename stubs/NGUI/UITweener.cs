@@ -1,83 +1,32 @@
-// Stand-in for NGUI's tweens: UITweener runs a factor from 0 to 1 over duration (after delay, in
-// real time unless ignoreTimeScale is off) each frame while enabled, once, looping or ping-ponging;
-// TweenAlpha, TweenScale and TweenPosition apply it between their from and to values. Reaching
-// the end of a Once tween disables it and runs onFinished.
+// Stand-in for NGUI's tweens: UITweener runs a factor from 0 to 1 over duration, in real time, each
+// frame while enabled; TweenAlpha, TweenScale and TweenPosition apply it between their from and to
+// values. Reaching the end disables the tween and runs onFinished.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style
-    {
-        Once,
-        Loop,
-        PingPong,
-    }
-
     /// <summary>The tween whose onFinished is running.</summary>
     public static UITweener current;
 
-    public Style style = Style.Once;
-    public float delay;
     public float duration = 1f;
-    public bool ignoreTimeScale = true;
 
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     [NonSerialized] bool mStarted;
-    [NonSerialized] float mStartTime;
     [NonSerialized] float mFactor;
-    [NonSerialized] float mDirection = 1f;
-
-    /// <summary>How far the tween is, from 0 (from) to 1 (to).</summary>
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
 
     void Update()
     {
-        float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
-        if (!mStarted)
-        {
-            mStarted = true;
-            mStartTime = time + delay;
-            delta = 0f;
-        }
-        if (time < mStartTime)
-        {
-            return;
-        }
-        mFactor += duration <= 0f ? mDirection : mDirection * delta / duration;
+        // The first frame of a run applies where the tween is, without advancing.
+        float delta = mStarted ? Time.unscaledDeltaTime : 0f;
+        mStarted = true;
+        mFactor += duration <= 0f ? 1f : delta / duration;
 
-        if (style == Style.Loop)
+        if (duration <= 0f || mFactor > 1f)
         {
-            if (mFactor > 1f)
-            {
-                mFactor -= Mathf.Floor(mFactor);
-            }
-        }
-        else if (style == Style.PingPong)
-        {
-            if (mFactor > 1f)
-            {
-                mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-                mDirection = -mDirection;
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor = -mFactor;
-                mFactor -= Mathf.Floor(mFactor);
-                mDirection = -mDirection;
-            }
-        }
-
-        if (style == Style.Once && (duration <= 0f || mFactor > 1f || mFactor < 0f))
-        {
-            mFactor = Mathf.Clamp01(mFactor);
+            mFactor = 1f;
             Sample(mFactor, true);
             enabled = false;
             if (current == null)
@@ -107,20 +56,9 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float factor, bool isFinished);
 
+    /// <summary>Runs towards to, from where it is now.</summary>
     public void PlayForward()
     {
-        Play(true);
-    }
-
-    public void PlayReverse()
-    {
-        Play(false);
-    }
-
-    /// <summary>Runs towards to (forward) or back towards from, from where it is now.</summary>
-    public void Play(bool forward)
-    {
-        mDirection = forward ? 1f : -1f;
         if (!enabled)
         {
             enabled = true;
@@ -128,11 +66,11 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    /// <summary>Back to the start of the way it runs (from when forward), without running.</summary>
+    /// <summary>Back to from, without running.</summary>
     public void ResetToBeginning()
     {
         mStarted = false;
-        mFactor = mDirection < 0f ? 1f : 0f;
+        mFactor = 0f;
         Sample(mFactor, false);
     }
 
@@ -144,12 +82,9 @@ public abstract class UITweener : MonoBehaviour
         {
             comp = go.AddComponent<T>();
         }
-        comp.style = Style.Once;
-        comp.delay = 0f;
         comp.duration = duration;
         comp.mStarted = false;
         comp.mFactor = 0f;
-        comp.mDirection = 1f;
         comp.enabled = true;
         return comp;
     }

@@ -33,11 +33,6 @@ public abstract class UIRect : MonoBehaviour
         get { return gameObject; }
     }
 
-    public Transform cachedTransform
-    {
-        get { return transform; }
-    }
-
     protected virtual void OnUpdate()
     {
     }

@@ -129,12 +129,12 @@ namespace Player
         {
             switch (command)
             {
-                case "click": UICamera.SimulateClick(go); break;
+                case "click":
+                case "toggle": UICamera.SimulateClick(go); break;
                 case "press": UICamera.Notify(go, "OnPress", true); break;
                 case "release": UICamera.Notify(go, "OnPress", false); UICamera.Notify(go, "OnClick", null); break;
                 case "type": go.GetComponent<UIInput>().value = text ?? ""; break;
                 case "submit": go.GetComponent<UIInput>().Submit(); break;
-                case "toggle": UICamera.SimulateClick(go); break;
                 case "slide": go.GetComponent<UIProgressBar>().value = float.Parse(text, CultureInfo.InvariantCulture); break;
                 case "select": go.GetComponent<UIPopupList>().value = text; break;
                 default: throw new ArgumentException("unknown command " + command);
@@ -173,7 +173,7 @@ namespace Player
         public static GameObject FindWidget(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
-            List<GameObject> objects = UIObjects().Where(o => o.activeInHierarchy).ToList();
+            List<GameObject> objects = UIObjects().ToList();
             GameObject byPath = objects.FirstOrDefault(o => PathOf(o.transform) == path || PathOf(o.transform).EndsWith("/" + path));
             if (byPath != null) return byPath;
             List<GameObject> byName = objects.Where(o => o.name == path).ToList();
@@ -186,7 +186,6 @@ namespace Player
             var sb = new StringBuilder();
             foreach (GameObject go in UIObjects())
             {
-                if (!go.activeInHierarchy) continue;
                 foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
                 {
                     string state = Describe(c);

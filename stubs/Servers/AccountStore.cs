@@ -12,7 +12,6 @@ namespace Servers
         public ulong Id;
         public string Nickname;
         public uint ExternalType;
-        public string ExternalId;
         public byte Gender;
         public byte EyeId;
         public byte SkinId;
@@ -31,7 +30,6 @@ namespace Servers
         private ulong m_NextId = 2000001;
 
         private readonly Dictionary<string, Account> m_ByIdentity = new Dictionary<string, Account>();
-        private readonly Dictionary<ulong, Account> m_ById = new Dictionary<ulong, Account>();
         private readonly Dictionary<string, Account> m_ByNickname = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Account> m_ByToken = new Dictionary<string, Account>();
         private readonly HashSet<string> m_BannedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -59,12 +57,6 @@ namespace Servers
             return m_ByIdentity.TryGetValue(Identity(externalType, externalId), out account) ? account : null;
         }
 
-        public Account FindById(ulong id)
-        {
-            Account account;
-            return m_ById.TryGetValue(id, out account) ? account : null;
-        }
-
         /// <summary>
         /// Makes the account of a registration, or gives the BadRequest code that refuses it.
         /// </summary>
@@ -89,7 +81,6 @@ namespace Servers
                 Id = m_NextId++,
                 Nickname = name,
                 ExternalType = externalType,
-                ExternalId = externalId,
                 Gender = req.gender,
                 EyeId = req.eye_id,
                 SkinId = req.skin_id,
@@ -98,7 +89,6 @@ namespace Servers
                 CreatedAt = (ulong)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
             };
             m_ByIdentity.Add(Identity(externalType, externalId), account);
-            m_ById.Add(account.Id, account);
             m_ByNickname.Add(name, account);
             return null;
         }

@@ -32,18 +32,14 @@ namespace TsiU
 
     public static class TAIToolkit
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init()
         {
-            IsInitialized = true;
             TSingleton<TLogger>.instance.Log("TAIToolkit init");
         }
 
         public static void Uninit()
         {
             TSingleton<TLogger>.instance.Log("TAIToolkit uninit");
-            IsInitialized = false;
         }
     }
 

@@ -30,7 +30,6 @@ namespace UnityEngine
 
         // the prefab's short names
         public string function { get { return functionName; } set { functionName = value; } }
-        public override string ToString() { return functionName + "(" + stringParameter + ")@" + time; }
     }
 
     public struct AnimatorStateInfo
@@ -96,10 +95,6 @@ namespace UnityEngine
         {
             Enter(stateName);
             if (fixedTime > 0f) stateTime = fixedTime;
-        }
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Play(stateName, layer, normalizedTime);
         }
 
         public bool IsInTransition(int layerIndex) { return false; }
@@ -190,60 +185,31 @@ namespace UnityEngine
             {
                 if (a.isActiveAndEnabled) a.Tick(dt);
             }
-            foreach (Animation a in Animation.all.ToArray())
-            {
-                if (a.isActiveAndEnabled) a.Tick(dt);
-            }
         }
 
-        internal static void Reset()
-        {
-            all.Clear();
-            Animation.all.Clear();
-        }
+        internal static void Reset() { all.Clear(); }
     }
 
     public class AnimationState
     {
-        public string name { get; internal set; }
         public float length { get; internal set; }
     }
 
-    // The legacy Animation component: plays a clip by name for the clip's length.
+    // The legacy Animation component: its clips by name (nothing plays).
     public class Animation : Behaviour
     {
-        internal static readonly List<Animation> all = new List<Animation>();
         public AnimationClip clip;
         public AnimationClip[] clips = new AnimationClip[0];
-        string playing;
-        float left;
 
-        public Animation() { all.Add(this); }
-
-        public bool isPlaying { get { return playing != null; } }
         public AnimationState this[string name]
         {
             get
             {
                 AnimationClip c = Clip(name);
-                return c == null ? null : new AnimationState { name = name, length = c.length };
+                return c == null ? null : new AnimationState { length = c.length };
             }
         }
         AnimationClip Clip(string name) { return clip != null && clip.name == name ? clip : clips.FirstOrDefault(x => x != null && x.name == name); }
-        public bool Play(string animation)
-        {
-            AnimationClip c = Clip(animation);
-            playing = animation;
-            left = c != null ? c.length : 0f;
-            return true;
-        }
-        public void Stop() { playing = null; }
-
-        internal void Tick(float dt)
-        {
-            if (playing == null) return;
-            left -= dt;
-            if (left <= 0f) playing = null;
-        }
+        public bool Play(string animation) { return Clip(animation) != null; }
     }
 }

@@ -25,16 +25,13 @@ namespace UnityEngine
             }
         }
         public static string persistentDataPath { get { return EngineLoop.DataFolder; } }
-        public static string temporaryCachePath { get { return EngineLoop.DataFolder; } }
         public static string dataPath { get { return EngineLoop.DataFolder; } }
         public static string version { get { return "1.0"; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void Quit()
-        {
-            EngineLoop.quitRequested = true;
-        }
+        // The start ends the player (its quit command).
+        public static void Quit() { }
 
         internal static void Report(string text, string stack, LogType type)
         {
@@ -50,7 +47,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Screen

@@ -48,7 +48,6 @@ namespace UnityEngine
         internal Action onDone;
         public bool isDone { get { return finished; } }
         public virtual float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Finish()
         {

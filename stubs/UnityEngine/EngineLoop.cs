@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        class PendingInvoke { public MonoBehaviour owner; public string method; public float time; public float repeat; }
+        class PendingInvoke { public MonoBehaviour owner; public string method; public float time; }
         class PendingDestroy { public Object target; public float time; }
 
         static readonly List<GameObject> roots = new List<GameObject>();
@@ -20,12 +20,7 @@ namespace UnityEngine
         static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
         static readonly List<KeyValuePair<AsyncOperation, int>> operations = new List<KeyValuePair<AsyncOperation, int>>();
         internal static float levelLoadTime;
-        internal static bool quitRequested;
-
-        // True once the game called Application.Quit.
-        public static bool QuitRequested { get { return quitRequested; } }
         static string dataFolder;
-        static string resourcesFolder;
 
         public static string DataFolder
         {
@@ -41,11 +36,7 @@ namespace UnityEngine
             }
         }
 
-        public static string ResourcesFolder
-        {
-            get { return resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set { resourcesFolder = value; }
-        }
+        public static string ResourcesFolder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         // Live scene objects, each root before its children.
         public static IEnumerable<GameObject> AllObjects
@@ -63,7 +54,6 @@ namespace UnityEngine
             list.Add(t.go);
             foreach (Transform c in t.children) Collect(c, list);
         }
-        internal static List<GameObject> Roots { get { return roots; } }
 
         internal static void AddRoot(GameObject go) { if (!go.isTemplate && !roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) { roots.Remove(go); }
@@ -102,7 +92,6 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDestroys();
             RunOperations();
-            Input.EndFrame();
             Time.frameCount++;
         }
 
@@ -112,11 +101,7 @@ namespace UnityEngine
             do RunFrame(); while (Time.unscaledTime < end);
         }
 
-        // A finger on the screen at a position in pixels (from the bottom left): pressed when new, else moved.
-        public static void SetTouch(int fingerId, Vector2 position) { Input.SetTouch(fingerId, position); }
 
-        // The finger leaves the screen (its touch ends in the next frame).
-        public static void EndTouch(int fingerId) { Input.EndTouch(fingerId); }
 
         public static void Quit()
         {
@@ -145,7 +130,6 @@ namespace UnityEngine
             invokes.Clear();
             destroys.Clear();
             operations.Clear();
-            quitRequested = false;
             PlayerPrefs.Reset();
             Resources.Reset();
             Application.Reset();
@@ -153,7 +137,6 @@ namespace UnityEngine
             Cloner.prefabFields.Clear();
             levelLoadTime = 0f;
             Time.Reset();
-            Input.Reset();
             Camera.Reset();
             Physics.Reset();
             Animator.Reset();
@@ -288,19 +271,9 @@ namespace UnityEngine
         }
 
         // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new PendingInvoke { owner = owner, method = method, time = Time.time + delay, repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
+            invokes.Add(new PendingInvoke { owner = owner, method = method, time = Time.time + delay });
         }
 
         static void RunInvokes()
@@ -308,14 +281,12 @@ namespace UnityEngine
             foreach (PendingInvoke inv in invokes.OrderBy(i => i.time).ToArray())
             {
                 if (!invokes.Contains(inv) || inv.time > Time.time + 1e-5f) continue;
-                if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0f) inv.time += inv.repeat;
-                else invokes.Remove(inv);
-                Messages.Call(inv.owner, inv.method);
+                invokes.Remove(inv);
+                if (!inv.owner.destroyed) Messages.Call(inv.owner, inv.method);
             }
         }
 
-        // ---- async operations: done after the given number of frames (a scene waits for allowSceneActivation) ----
+        // ---- async operations: done after the given number of frames ----
         internal static void Track(AsyncOperation op, int frames)
         {
             operations.Add(new KeyValuePair<AsyncOperation, int>(op, frames));
@@ -328,7 +299,7 @@ namespace UnityEngine
                 AsyncOperation op = operations[i].Key;
                 int left = operations[i].Value - 1;
                 op.progress = Math.Max(op.progress, Math.Min(0.9f, 0.9f / (left + 1)));
-                if (left <= 0 && op.allowSceneActivation)
+                if (left <= 0)
                 {
                     operations.RemoveAt(i--);
                     op.Finish();

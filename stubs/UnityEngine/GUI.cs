@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public static class GUI
     {
-        static GUISkin currentSkin = new GUISkin();
-
-        public static GUISkin skin { get { return currentSkin; } set { currentSkin = value ?? new GUISkin(); } }
+        public static GUISkin skin { get; } = new GUISkin();
         public static Color contentColor { get; set; } = Color.white;
 
         public static void Label(Rect position, string text, GUIStyle style) { }
@@ -19,7 +17,7 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
+        public GUIStyleState normal { get; } = new GUIStyleState();
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
     }

@@ -10,25 +10,18 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { c = center; e = size * 0.5f; }
 
-        public Vector3 center { get { return c; } set { c = value; } }
+        public Vector3 center { get { return c; } }
         public Vector3 extents { get { return e; } set { e = value; } }
-        public Vector3 size { get { return e * 2f; } set { e = value * 0.5f; } }
-        public Vector3 min { get { return c - e; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return c + e; } set { SetMinMax(min, value); } }
+        public Vector3 size { get { return e * 2f; } }
+        public Vector3 min { get { return c - e; } }
+        public Vector3 max { get { return c + e; } }
 
         public void SetMinMax(Vector3 min, Vector3 max) { e = (max - min) * 0.5f; c = min + e; }
         public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
         public bool Intersects(Bounds b)
         {
             return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
         }
-        internal float SqrDistance(Vector3 p) { return (Vector3.Max(min, Vector3.Min(max, p)) - p).sqrMagnitude; }
 
         // Slab test: the distance along the ray where it enters the box, with the face's normal.
         internal bool Cast(Vector3 origin, Vector3 dir, out float enter, out Vector3 normal)
@@ -69,8 +62,8 @@ namespace UnityEngine
 
         public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
 
-        public Vector3 origin { get { return o; } set { o = value; } }
-        public Vector3 direction { get { return d; } set { d = value.normalized; } }
+        public Vector3 origin { get { return o; } }
+        public Vector3 direction { get { return d; } }
         public Vector3 GetPoint(float distance) { return o + d * distance; }
         public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", o, d); }
     }
@@ -83,8 +76,8 @@ namespace UnityEngine
 
         public Plane(Vector3 inNormal, Vector3 inPoint) { n = inNormal.normalized; dist = -Vector3.Dot(n, inPoint); }
 
-        public Vector3 normal { get { return n; } set { n = value; } }
-        public float distance { get { return dist; } set { dist = value; } }
+        public Vector3 normal { get { return n; } }
+        public float distance { get { return dist; } }
 
         public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(n, p) + dist; }
         public bool Raycast(Ray ray, out float enter)
@@ -212,15 +205,12 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys;
-
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
         // Linear between keys, held at the ends.
         public float Evaluate(float time)

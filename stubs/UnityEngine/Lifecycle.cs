@@ -139,7 +139,6 @@ namespace UnityEngine
                 Sleep(mb);
                 if (mb.awoken) Messages.Call(mb, "OnDestroy");
                 EngineLoop.StopCoroutines(mb, null);
-                EngineLoop.CancelInvokes(mb, null);
             }
             c.destroyed = true;
             if (c.go != null) c.go.components.Remove(c);

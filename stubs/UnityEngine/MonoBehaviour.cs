@@ -23,17 +23,9 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutine(this, routine); }
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, methodName); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
 
-        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }
     }
 }

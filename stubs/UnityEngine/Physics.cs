@@ -194,10 +194,6 @@ namespace UnityEngine
         {
             return First(Cast(origin, direction, Vector3.zero, maxDistance, layerMask), out hitInfo);
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(origin, direction, Vector3.zero, maxDistance, layerMask).ToArray();
-        }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return First(Cast(origin, direction, Vector3.one * radius, maxDistance, layerMask), out hitInfo);
@@ -207,10 +203,6 @@ namespace UnityEngine
             Vector3 ax = orientation * new Vector3(halfExtents.x, 0f, 0f), ay = orientation * new Vector3(0f, halfExtents.y, 0f), az = orientation * new Vector3(0f, 0f, halfExtents.z);
             var grow = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
             return Cast(center, direction, grow, maxDistance, layerMask).ToArray();
-        }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            return Collider.Active(layerMask).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
         }
 
         // ---- triggers ----

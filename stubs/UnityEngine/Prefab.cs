@@ -53,11 +53,7 @@ namespace UnityEngine
             if (parent != null) go.transform.SetParent(parent, false);
             JsonElement v;
             if (e.TryGetProperty("active", out v)) go.SetActiveRaw(v.GetBoolean());
-            if (e.TryGetProperty("tag", out v)) go.tag = v.GetString();
-            if (e.TryGetProperty("layer", out v)) go.layer = v.ValueKind == JsonValueKind.Number ? v.GetInt32() : LayerMask.NameToLayer(v.GetString());
             if (e.TryGetProperty("position", out v)) go.transform.localPosition = (Vector3)Convert(v, typeof(Vector3), go);
-            if (e.TryGetProperty("rotation", out v)) go.transform.localEulerAngles = (Vector3)Convert(v, typeof(Vector3), go);
-            if (e.TryGetProperty("scale", out v)) go.transform.localScale = (Vector3)Convert(v, typeof(Vector3), go);
             if (e.TryGetProperty("components", out v))
             {
                 foreach (JsonElement c in v.EnumerateArray())
@@ -188,11 +184,7 @@ namespace UnityEngine
             if (v.ValueKind == JsonValueKind.Array && t.IsValueType && t.Assembly == typeof(Object).Assembly)
             {
                 if (t == typeof(Vector3)) return new Vector3(F(v, 0), F(v, 1), F(v, 2));
-                if (t == typeof(Vector2)) return new Vector2(F(v, 0), F(v, 1));
-                if (t == typeof(Vector4)) return new Vector4(F(v, 0), F(v, 1), F(v, 2), F(v, 3));
-                if (t == typeof(Quaternion)) return Quaternion.Euler(F(v, 0), F(v, 1), F(v, 2));
                 if (t == typeof(Color)) return new Color(F(v, 0), F(v, 1), F(v, 2), v.GetArrayLength() > 3 ? F(v, 3) : 1f);
-                if (t == typeof(Rect)) return new Rect(F(v, 0), F(v, 1), F(v, 2), F(v, 3));
             }
             if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, root);
             if (t.IsArray)

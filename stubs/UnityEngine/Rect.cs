@@ -15,8 +15,8 @@ namespace UnityEngine
 
         public float x { get { return mx; } set { mx = value; } }
         public float y { get { return my; } set { my = value; } }
-        public float width { get { return mw; } set { mw = value; } }
-        public float height { get { return mh; } set { mh = value; } }
+        public float width { get { return mw; } }
+        public float height { get { return mh; } }
         public Vector2 position { get { return new Vector2(mx, my); } set { mx = value.x; my = value.y; } }
         public Vector2 size { get { return new Vector2(mw, mh); } set { mw = value.x; mh = value.y; } }
 

@@ -31,14 +31,13 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } }
         public Vector2 mainTextureOffset { get { return (Vector3)GetVector("_MainTex_Offset"); } set { SetVector("_MainTex_Offset", value); } }
 
         T Get<T>(string name, T fallback) { object v; return props.TryGetValue(name, out v) && v is T ? (T)v : fallback; }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetFloat(string name, float value) { props[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
         public void SetVector(string name, Vector4 value) { props[name] = value; }
         public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetMatrix(string name, Matrix4x4 value) { props[name] = value; }
@@ -52,8 +51,8 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) { props[name] = value; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, Default = 7, RHalf = 15, R8 = 16 }
+    public enum FilterMode { Point, Bilinear }
+    public enum RenderTextureFormat { Depth = 1, Default = 7 }
 
     public class Texture : Object
     {
@@ -78,13 +77,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
         }
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return Color.clear;
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
-        }
         public void Apply() { }
     }
 
@@ -92,7 +84,6 @@ namespace UnityEngine
     {
         static readonly List<RenderTexture> pool = new List<RenderTexture>();
 
-        RenderTexture() : this(256, 256, 0) { }
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
@@ -135,7 +126,6 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Color[] colors { get; set; } = new Color[0];
         public int[] triangles { get; set; } = new int[0];
-        public Bounds bounds { get; private set; }
 
         public void GetUVs(int channel, List<Vector4> list)
         {
@@ -145,13 +135,7 @@ namespace UnityEngine
         }
         public void SetUVs(int channel, List<Vector4> list) { uvs[channel] = new List<Vector4>(list); }
 
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
+        public void RecalculateBounds() { }
     }
 
     public class Renderer : Component
@@ -163,11 +147,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible { get { return enabled && go != null && go.activeInHierarchy; } }
 
-        public Material sharedMaterial
-        {
-            get { return shared.Length > 0 ? shared[0] : null; }
-            set { shared = new[] { value }; instanced = false; }
-        }
+        public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } }
         // As in Unity, the first time a renderer is asked for its materials it gets its own copies of them,
         // which from then on are also its shared materials (and what a copy of the renderer starts with).
         public Material[] materials

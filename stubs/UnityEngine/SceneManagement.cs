@@ -21,16 +21,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return active; }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        // As in Unity, the scene is switched on the next frame.
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            var op = new AsyncOperation();
-            op.onDone = () => Switch(sceneName, mode);
-            EngineLoop.Track(op, 1);
-        }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();

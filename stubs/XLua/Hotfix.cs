@@ -1,14 +1,12 @@
 // Stand-in for XLua's hotfix marking: [Hotfix(HotfixFlag...)] tags a class that Lua patches may replace.
-// Nothing is patched here; the attribute only records its flag.
+// Nothing is patched here; the attribute only marks the class.
 using System;
 
 namespace XLua
 {
-    [Flags]
     public enum HotfixFlag
     {
         Stateless = 0,
-        Stateful = 1,
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
@@ -16,9 +14,6 @@ namespace XLua
     {
         public HotfixAttribute(HotfixFlag flag = HotfixFlag.Stateless)
         {
-            Flag = flag;
         }
-
-        public HotfixFlag Flag { get; private set; }
     }
 }

@@ -10,8 +10,6 @@ namespace behaviac
     public enum EBTStatus
     {
         BT_INVALID,
-        BT_SUCCESS,
-        BT_FAILURE,
         BT_RUNNING,
     }
 
@@ -77,8 +75,6 @@ namespace behaviac
         public enum EFileFormat
         {
             EFF_xml = 1,
-            EFF_bson = 2,
-            EFF_cs = 4,
         }
 
         static readonly Workspace s_Instance = new Workspace();

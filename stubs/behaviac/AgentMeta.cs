@@ -95,11 +95,6 @@ namespace behaviac
 
         public string Name { get; private set; }
 
-        public T GetValue(Agent self)
-        {
-            return m_Getter(self);
-        }
-
         public void SetValue(Agent self, T value)
         {
             m_Setter(self, value);
@@ -240,10 +235,7 @@ namespace behaviac
 
         public AgentMeta(uint signature)
         {
-            Signature = signature;
         }
-
-        public uint Signature { get; private set; }
 
         public void RegisterMethod(uint methodId, IMethod method)
         {

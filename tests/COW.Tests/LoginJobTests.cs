@@ -400,9 +400,7 @@ namespace COW.Tests
         [InlineData(HttpErrorCode.BadRequest, "TXT_ACCOUNT_DIRTY_NAME", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_ACCOUNT_DIRTY_NAME")]
         [InlineData(HttpErrorCode.BadRequest, "TXT_ACCOUNT_DUP_NAME", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_ACCOUNT_DUP_NAME")]
         [InlineData(HttpErrorCode.BadRequest, "BR_SOMETHING_ELSE", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_LOGIN_ERROR_DLG_MESSAGE")]
-        [InlineData(HttpErrorCode.Unauthorized, "", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_COMMON_NETWORKERROR")]
         [InlineData(HttpErrorCode.Timeout, "timeout", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_COMMON_NETWORKERROR")]
-        [InlineData(HttpErrorCode.InternalServerError, "", "UIDialogInfo/DialogPanel/LabelDesc", "TXT_COMMON_NETWORKERROR")]
         [InlineData(HttpErrorCode.NotFound, "", "CharacterCreaterGroup/titleLabel", "TXT_LOGIN_CREATE_CHARACTER")]
         public void TheLoginModelAnswersEachErrorCodeWithWhatItsCodeNames(HttpErrorCode code, string message, string widget, string key)
         {

@@ -41,7 +41,7 @@ namespace Player
     /// </summary>
     public class GamePlayer
     {
-        private GameObject m_Stick;
+        private bool m_StickHeld;
 
         public GamePlayer(string dataFolder)
         {
@@ -141,18 +141,27 @@ namespace Player
             }
         }
 
-        /// <summary>The move joystick as a held touch: pressed and dragged to (x, y), let go at 0 0.</summary>
+        /// <summary>
+        /// The move joystick as a held touch (finger 0): pressed on the move stick's area, which the
+        /// in-game scene puts at (0.12, 0.27) of the screen, then dragged (X, Y) times a tenth of the
+        /// screen width from there; stick 0 0 lets go.
+        /// </summary>
         private void Stick(float x, float y)
         {
-            if (m_Stick == null) m_Stick = FindWidget("Joystick");
-            if (m_Stick == null) throw new ArgumentException("no joystick on screen");
             if (x == 0f && y == 0f)
             {
-                UICamera.Notify(m_Stick, "OnPress", false);
+                if (m_StickHeld) EngineLoop.EndTouch(0);
+                m_StickHeld = false;
                 return;
             }
-            UICamera.Notify(m_Stick, "OnPress", true);
-            UICamera.Notify(m_Stick, "OnDrag", new Vector2(x, y));
+            Vector2 centre = new Vector2(0.12f * Screen.width, 0.27f * Screen.height);
+            if (!m_StickHeld)
+            {
+                EngineLoop.SetTouch(0, centre);
+                EngineLoop.RunFrame();
+                m_StickHeld = true;
+            }
+            EngineLoop.SetTouch(0, centre + new Vector2(x, y) * (0.1f * Screen.width));
         }
 
         private static IEnumerable<GameObject> UIObjects()

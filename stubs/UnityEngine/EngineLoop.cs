@@ -92,6 +92,7 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDestroys();
             RunOperations();
+            Input.EndFrame();
             Time.frameCount++;
         }
 
@@ -102,6 +103,12 @@ namespace UnityEngine
         }
 
 
+
+        // A finger on the screen at a position in pixels (from the bottom left): pressed when new, else moved.
+        public static void SetTouch(int fingerId, Vector2 position) { Input.SetTouch(fingerId, position); }
+
+        // The finger leaves the screen (its touch ends in the next frame).
+        public static void EndTouch(int fingerId) { Input.EndTouch(fingerId); }
 
         public static void Quit()
         {
@@ -137,6 +144,7 @@ namespace UnityEngine
             Cloner.prefabFields.Clear();
             levelLoadTime = 0f;
             Time.Reset();
+            Input.Reset();
             Camera.Reset();
             Physics.Reset();
             Animator.Reset();

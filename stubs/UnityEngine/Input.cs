@@ -1,21 +1,64 @@
-// Stand-in for UnityEngine.Input: the device's sensors and touches. No sensor moves here, and the screen is not
-// touched: the start sends its touches to the widgets as NGUI's UICamera does.
-using System;
+// Stand-in for UnityEngine.Input: the device's sensors and touches. No sensor moves here; touches are put in
+// by the start (EngineLoop.SetTouch/EndTouch) and move on through their phases from frame to frame.
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Input
     {
+        static readonly List<Touch> touches = new List<Touch>();
+
         public static Gyroscope gyro { get; } = new Gyroscope();
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        public static int touchCount { get { return touches.Count; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
+
+        internal static void SetTouch(int fingerId, Vector2 position)
+        {
+            int i = touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0)
+            {
+                touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
+                return;
+            }
+            Touch touch = touches[i];
+            touch.deltaPosition = position - touch.position;
+            touch.position = position;
+            if (touch.phase != TouchPhase.Began) touch.phase = touch.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+            touches[i] = touch;
+        }
+
+        internal static void EndTouch(int fingerId)
+        {
+            int i = touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0) return;
+            Touch touch = touches[i];
+            touch.phase = TouchPhase.Ended;
+            touch.deltaPosition = Vector2.zero;
+            touches[i] = touch;
+        }
+
+        // After a frame: ended touches are gone, the others hold still until moved again.
+        internal static void EndFrame()
+        {
+            touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < touches.Count; i++)
+            {
+                Touch touch = touches[i];
+                touch.phase = TouchPhase.Stationary;
+                touch.deltaPosition = Vector2.zero;
+                touches[i] = touch;
+            }
+        }
+
+        internal static void Reset() { touches.Clear(); }
     }
 
     public struct Touch
     {
-        public int fingerId { get; }
-        public Vector2 position { get; }
-        public TouchPhase phase { get; }
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
     }
 
     public class Gyroscope

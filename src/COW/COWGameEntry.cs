@@ -51,6 +51,7 @@ namespace COW
             gameObject.AddComponent<SolneZa.FPSCounter>();
             gameObject.AddComponent<PingCounter>();
             gameObject.AddComponent<NetworkStats>();
+            gameObject.AddComponent<RemoteConsole>();
 
             UnityAITookit.Init();
 

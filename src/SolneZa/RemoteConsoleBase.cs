@@ -10,11 +10,13 @@ namespace SolneZa
 {
     /// <summary>
     /// Debug console: a text line "name param" runs the console's Cmd&lt;name&gt;(string param)
-    /// method (name in any case). Lines come over TCP to LocalAddr (127.0.0.1 and a free port). The
-    /// console is the game's one subclass of this, made on first use of instance.
+    /// method (name in any case). Lines come over TCP to LocalAddr (127.0.0.1 and Port, 0 for a free
+    /// port). The console is the game's one subclass of this, made at start or on first use of instance.
     /// </summary>
     public abstract class RemoteConsoleBase : MonoBehaviour
     {
+        public static int Port = 18085;
+
         private static RemoteConsoleBase s_Instance;
 
         private TcpListener m_Listener;
@@ -65,6 +67,7 @@ namespace SolneZa
                 null, new Type[] { typeof(string) }, null);
             if (method == null)
             {
+                Debug.LogWarning("[RemoteConsole] Unknown command: " + parts[0]);
                 Send("Unknown command: " + parts[0]);
                 return false;
             }
@@ -74,6 +77,7 @@ namespace SolneZa
             }
             catch (TargetInvocationException e)
             {
+                Debug.LogWarning("[RemoteConsole] " + parts[0] + " failed: " + e.InnerException.Message);
                 Send("Command failed: " + e.InnerException.Message);
             }
             return true;
@@ -85,15 +89,16 @@ namespace SolneZa
             InitializeConsoleCommands();
             try
             {
-                m_Listener = new TcpListener(IPAddress.Loopback, 0);
+                m_Listener = new TcpListener(IPAddress.Loopback, Port);
                 m_Listener.Start();
                 LocalAddr = m_Listener.LocalEndpoint.ToString();
+                Debug.Log("[RemoteConsole] Listening on " + LocalAddr);
             }
             catch (SocketException e)
             {
                 m_Listener = null;
                 LocalAddr = "-";
-                BSLog.GeneralWarning("[RemoteConsole] No listener: {0}", e.Message);
+                Debug.LogWarning("[RemoteConsole] No listener: " + e.Message);
             }
         }
 
@@ -112,8 +117,10 @@ namespace SolneZa
             for (int i = m_Clients.Count - 1; i >= 0; i--)
             {
                 TcpClient client = m_Clients[i];
-                if (!client.Connected)
+                // A client that has left reads as ready with nothing to read.
+                if (!client.Connected || (client.Available == 0 && client.Client.Poll(0, SelectMode.SelectRead)))
                 {
+                    client.Close();
                     m_Clients.RemoveAt(i);
                     m_Lines.Remove(client);
                     continue;
@@ -134,7 +141,21 @@ namespace SolneZa
             }
         }
 
+        private void OnApplicationQuit()
+        {
+            Stop();
+        }
+
         private void OnDestroy()
+        {
+            Stop();
+            if (s_Instance == this)
+            {
+                s_Instance = null;
+            }
+        }
+
+        private void Stop()
         {
             foreach (TcpClient client in m_Clients)
             {
@@ -145,10 +166,6 @@ namespace SolneZa
             {
                 m_Listener.Stop();
                 m_Listener = null;
-            }
-            if (s_Instance == this)
-            {
-                s_Instance = null;
             }
         }
     }

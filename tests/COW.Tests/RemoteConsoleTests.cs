@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Player;
+using SolneZa;
+using TsiU;
+using UnityEngine;
+using Xunit;
+
+namespace COW.Tests
+{
+    /// <summary>
+    /// The remote console's jobs: lines sent over TCP to the console the start creates, run between
+    /// the frames of the game booted in-process.
+    /// </summary>
+    [Collection("Player")]
+    public class RemoteConsoleTests : IDisposable
+    {
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-console-" + Path.GetRandomFileName());
+        readonly int m_Port = RemoteConsoleBase.Port;
+        readonly List<string> m_Log = new List<string>();
+        TcpClient m_Client;
+
+        public RemoteConsoleTests()
+        {
+            // A free port: the README's may be held by a running game.
+            RemoteConsoleBase.Port = 0;
+        }
+
+        public void Dispose()
+        {
+            if (m_Client != null) m_Client.Close();
+            EngineLoop.Quit();
+            RemoteConsoleBase.Port = m_Port;
+            try { Directory.Delete(m_Data, true); } catch (IOException) { }
+        }
+
+        /// <summary>Boots to the dev helper screen and connects to the console at the address it logged.</summary>
+        GamePlayer Boot()
+        {
+            var player = new GamePlayer(m_Data);
+            Application.logMessageReceived += (text, stack, type) => m_Log.Add(text);
+            player.Boot();
+            string listening = m_Log.Find(l => l.StartsWith("[RemoteConsole] Listening on "));
+            Assert.NotNull(listening);
+            m_Client = new TcpClient();
+            m_Client.Connect(IPEndPoint.Parse(listening.Substring("[RemoteConsole] Listening on ".Length)));
+            Run(player, "click btnSkip", "wait 1");
+            return player;
+        }
+
+        static void Run(GamePlayer player, params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                var output = new StringWriter();
+                Assert.True(player.Execute(line, output), line);
+                Assert.Equal("", output.ToString());
+            }
+        }
+
+        /// <summary>Sends the text over the console's connection, then runs frames.</summary>
+        void Send(GamePlayer player, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            m_Client.GetStream().Write(bytes, 0, bytes.Length);
+            Run(player, "wait 0.1");
+        }
+
+        List<string> ConsoleWarnings()
+        {
+            return m_Log.FindAll(l => l.StartsWith("[RemoteConsole] ") && !l.StartsWith("[RemoteConsole] Listening"));
+        }
+
+        static bool Shown(string path)
+        {
+            return GamePlayer.FindWidget(path) != null;
+        }
+
+        [Fact]
+        public void Job1_LoginScreenCommandsChangeLanguageDialogsButtonsAndPrefs()
+        {
+            GamePlayer player = Boot();
+
+            Send(player, "setlang id\n");
+            Assert.Equal("Tamu", GamePlayer.FindWidget("BtnGuestLogin/Label").GetComponent<UILabel>().text);
+            Assert.Equal(LocLang.Indonesia, TSingleton<LocManager>.instance.GetLocLangSetting());
+
+            Send(player, "showinfo Hello there\n");
+            Assert.Equal("Hello there", GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+            Run(player, "click btnOK", "wait 1");
+            Assert.False(Shown("UIDialogInfo/DialogPanel"));
+            Send(player, "showconfirm Sure?\n");
+            Assert.Equal("Sure?", GamePlayer.FindWidget("UIDialogConfirm/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+            Run(player, "click btnNo", "wait 1");
+            Assert.False(Shown("UIDialogConfirm/DialogPanel"));
+            Send(player, "showtimed Bye\n");
+            Assert.True(Shown("UIDialogTimedMessage/Content/LabelDesc"));
+            Run(player, "wait 2");
+            Assert.False(Shown("UIDialogTimedMessage/Content/LabelDesc"));
+
+            Send(player, "toggleserverselection\n");
+            Assert.False(Shown("loginPanel/BtnShowDebugInfo"));
+            Send(player, "toggleserverselection\n");
+            Assert.True(Shown("loginPanel/BtnShowDebugInfo"));
+
+            Send(player, "nosuch 1\ndeleteplayerprefs\n");
+            Assert.Contains("[RemoteConsole] Unknown command: nosuch", m_Log);
+            Assert.False(PlayerPrefs.HasKey("Loc.Language"));
+            PlayerPrefs.SetString("Loc.Language", "en");
+            Send(player, "playerprefsclear\n");
+            Assert.False(PlayerPrefs.HasKey("Loc.Language"));
+
+            // The console stops with the game.
+            Assert.False(player.Execute("quit", new StringWriter()));
+            Assert.Throws<SocketException>(() => new TcpClient().Connect((IPEndPoint)m_Client.Client.RemoteEndPoint));
+        }
+
+        [Fact]
+        public void Job3_OnlineOnlyCommandsDoNothingOffline()
+        {
+            GamePlayer player = Boot();
+            string ui = GamePlayer.DescribeUI();
+            BaseGame game = GameFacade.CurrentGame;
+            ulong match = GameConfig.GameServerMatchID;
+
+            Send(player, "servercommand addgold 100\nsl_pushplayerinfo2server\nvisitfriend 42\n");
+            Run(player, "wait 1");
+
+            Assert.Same(game, GameFacade.CurrentGame);
+            Assert.Equal(match, GameConfig.GameServerMatchID);
+            Assert.Equal(ui, GamePlayer.DescribeUI());
+            Assert.Empty(ConsoleWarnings());
+        }
+
+        [Fact]
+        public void LinesRunInAnyCaseSkipEmptyOnesAndOutliveAFailingCommand()
+        {
+            GamePlayer player = Boot();
+
+            // A line may come in pieces; an empty line is no command; a command that throws is logged.
+            Send(player, "\r\n   \nSetWindForce not-a-number\nSHOW");
+            Send(player, "INFO after\r\n");
+
+            Assert.Contains("[RemoteConsole] SetWindForce failed: The input string 'not-a-number' was not in a correct format.", m_Log);
+            Assert.Single(ConsoleWarnings());
+            Assert.Equal("after", GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+        }
+    }
+}

@@ -662,7 +662,7 @@ namespace COW
 
         /// <summary>
         /// HUD lock events carry a part mask and a state; only the move axis part is handled.
-        /// Disabling that HUD part unlocks the controller, and any other state locks it.
+        /// Enabling that HUD part unlocks the controller, and any other state locks it.
         /// </summary>
         void OnPlayerControllerLock(params object[] data)
         {
@@ -670,7 +670,7 @@ namespace COW
             EHudPartState state = (EHudPartState)data[1];
             if (HUDParts.HasFlag(partsMask, HUDParts.MoveAxis))
             {
-                if (state == EHudPartState.Disable)
+                if (state == EHudPartState.Enable)
                     m_UserControl.isPlayerControllerLocked = false;
                 else
                     m_UserControl.isPlayerControllerLocked = true;

@@ -34,6 +34,9 @@ namespace COW
             if (player != null)
             {
                 player.TeleportTo(GetSpawnerPosition(), Quaternion.identity);
+                // Online the server's PlayerJoin_Done reaches Match once the match has started.
+                m_Match.RegisterMatchStartCallback(() => m_Match.OnPlayerJoinDone(
+                    new message.S2C_RUDP_PlayerJoin_Done_Res { PlayerID = (byte)player.PlayerID }));
             }
 
             LobbyManager.instance.OnNotifyGameSceneLoaded(this);

@@ -272,7 +272,7 @@ namespace SolneZa
         /// </summary>
         public T CreateResInstance<T>(ResourceID id, Transform parent = null) where T : UnityEngine.Object
         {
-            UnityEngine.Object obj = GetResource(id);
+            UnityEngine.Object obj = GetResource(id, false, typeof(T));
             if (parent == null)
             {
                 parent = NonPooledGameObjectRootTF;

@@ -21,6 +21,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return active; }
 
+        /// <summary>Raised as a loaded scene becomes active, before the loading operation reports done.</summary>
+        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -34,11 +37,13 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single) EngineLoop.ClearScene();
             active = new Scene { sceneName = sceneName };
+            if (sceneLoaded != null) sceneLoaded(active, mode);
         }
 
         internal static void Reset()
         {
             active = new Scene { sceneName = "Main" };
+            sceneLoaded = null;
         }
     }
 }

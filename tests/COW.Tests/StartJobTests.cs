@@ -131,13 +131,35 @@ namespace COW.Tests
 
             // The screen hides its group button on open: a developer shows it to reach the group.
             Assert.Null(GamePlayer.FindWidget("BtnToggleDebugGroup"));
-            Assert.Null(GamePlayer.FindWidget("UserIDInput"));
+            GameObject group = Controller<UILobbyDevHelperController>().transform.Find("loginPanel/DebugUIGroup").gameObject;
+            Assert.False(group.activeSelf);
             Controller<UILobbyDevHelperController>().transform.Find("loginPanel/BtnToggleDebugGroup").gameObject.SetActive(true);
             Run(player, "click BtnToggleDebugGroup");
-            Assert.Equal(PlayerPrefs.GetInt("local_user_id").ToString(), Text("UserIDInput/UserIDLabel"));
-            Assert.NotNull(GamePlayer.FindWidget("BtnEnterGameSG"));
+            Assert.True(group.activeSelf);
             Run(player, "click BtnToggleDebugGroup");
+            Assert.False(group.activeSelf);
+        }
+
+        [Fact]
+        public void TheDevHelperShowsTheGameButtonsAndKeepsTheUserIdInPrefs()
+        {
+            GamePlayer player = Boot();
+            Run(player, "click btnSkip", "wait 1");
+            foreach (string item in new[] { "BtnEnterGameSG", "BtnEnterGameMG" })
+                Assert.NotNull(GamePlayer.FindWidget(item));
+            Assert.Equal(PlayerPrefs.GetInt("local_user_id").ToString(), Text("UserIDInput/UserIDLabel"));
+            Assert.Equal(4, Text("RoomIDInput/RoomIDLabel").Length);
+            Run(player, "type UserIDInput 4242");
+            Assert.Equal(4242, PlayerPrefs.GetInt("local_user_id"));
+
+            Boot();
+            Run(player, "click btnSkip", "wait 1");
+            Assert.Equal("4242", Text("UserIDInput/UserIDLabel"));
+            GameFacade.GetGameConfig().EnableServerSelection = false;
+            Run(player, "wait 0.1");
+            Assert.Null(GamePlayer.FindWidget("BtnEnterGameSG"));
             Assert.Null(GamePlayer.FindWidget("UserIDInput"));
+            GameFacade.GetGameConfig().EnableServerSelection = true;
         }
 
         [Fact]

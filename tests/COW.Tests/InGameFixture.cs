@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace COW.Tests
+{
+    /// <summary>
+    /// The scene objects that the unwritten farm scene ("Brawler") would hold, made as the scene
+    /// loads (before the game's own OnSceneLoaded runs): the follow-camera rig with the main camera,
+    /// the match's UI root with its HUD panels and UI camera, the ground and a spawner. A job adds
+    /// what else it needs through OnSceneLoaded.
+    /// </summary>
+    public class InGameFixture
+    {
+        public static readonly Vector3 SpawnPoint = new Vector3(5f, 0f, 5f);
+
+        public GameObject CameraRig;
+        public GameObject UIRoot;
+        public GameObject Ground;
+        public GameObject SpawnerObject;
+        public int ScenesLoaded;
+
+        /// <summary>More scene objects of a job, made right after the fixture's own.</summary>
+        public Action<InGameFixture> OnSceneLoaded;
+
+        public InGameFixture()
+        {
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name.IndexOf("brawler", StringComparison.OrdinalIgnoreCase) < 0) return;
+                ScenesLoaded++;
+                Build();
+                if (OnSceneLoaded != null) OnSceneLoaded(this);
+            };
+        }
+
+        void Build()
+        {
+            CameraRig = new GameObject("FollowCameraRig");
+            var pivot = new GameObject("CameraPivot");
+            pivot.transform.SetParent(CameraRig.transform, false);
+            var camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.SetParent(pivot.transform, false);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<ScreenEffectPlayer>();
+            CameraRig.AddComponent<FollowCamera>();
+
+            UIRoot = new GameObject("UIRootMatch");
+            UIRoot.AddComponent<UIRoot>();
+            UIRoot.AddComponent<UIPanel>();
+            var uiCamera = new GameObject("UICamera");
+            uiCamera.transform.SetParent(UIRoot.transform, false);
+            uiCamera.AddComponent<Camera>().cullingMask = ~0;
+            uiCamera.AddComponent<UICamera>();
+            new GameObject("UIHudPanel").transform.SetParent(UIRoot.transform, false);
+            new GameObject("UIHudPanelDynamic").transform.SetParent(UIRoot.transform, false);
+
+            Ground = new GameObject("Ground");
+            BoxCollider ground = Ground.AddComponent<BoxCollider>();
+            ground.size = new Vector3(200f, 1f, 200f);
+            ground.center = new Vector3(0f, -0.5f, 0f);
+
+            SpawnerObject = new GameObject("Spawner");
+            SpawnerObject.transform.position = SpawnPoint;
+            SpawnerObject.AddComponent<Spawner>();
+        }
+
+        /// <summary>
+        /// Boots the game on a fresh data folder, leaves the login screen for the dev helper and
+        /// starts the offline game by its button, with this fixture making the scene.
+        /// </summary>
+        public static GamePlayer StartOfflineGame(string dataFolder, out InGameFixture fixture, Action<InGameFixture> sceneObjects = null)
+        {
+            var player = new GamePlayer(dataFolder);
+            fixture = new InGameFixture { OnSceneLoaded = sceneObjects };
+            player.Boot();
+            Run(player, "click btnSkip", "wait 1", "click BtnEnterGameSG", "wait 5");
+            Assert.Equal(1, fixture.ScenesLoaded);
+            return player;
+        }
+
+        public static void Run(GamePlayer player, params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                var output = new StringWriter();
+                Assert.True(player.Execute(line, output), line);
+                Assert.Equal("", output.ToString());
+            }
+        }
+    }
+}

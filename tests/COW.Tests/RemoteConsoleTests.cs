@@ -21,6 +21,7 @@ namespace COW.Tests
     {
         readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-console-" + Path.GetRandomFileName());
         readonly int m_Port = RemoteConsoleBase.Port;
+        readonly float m_Speed = GameConfig.PlayerSpeedFactor;
         readonly List<string> m_Log = new List<string>();
         TcpClient m_Client;
 
@@ -35,6 +36,7 @@ namespace COW.Tests
             if (m_Client != null) m_Client.Close();
             EngineLoop.Quit();
             RemoteConsoleBase.Port = m_Port;
+            GameConfig.PlayerSpeedFactor = m_Speed;
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
@@ -44,12 +46,17 @@ namespace COW.Tests
             var player = new GamePlayer(m_Data);
             Application.logMessageReceived += (text, stack, type) => m_Log.Add(text);
             player.Boot();
-            string listening = m_Log.Find(l => l.StartsWith("[RemoteConsole] Listening on "));
-            Assert.NotNull(listening);
-            m_Client = new TcpClient();
-            m_Client.Connect(IPEndPoint.Parse(listening.Substring("[RemoteConsole] Listening on ".Length)));
+            Assert.Contains("[RemoteConsole] Listening on " + Connect(), m_Log);
             Run(player, "click btnSkip", "wait 1");
             return player;
+        }
+
+        string Connect()
+        {
+            string address = RemoteConsoleBase.instance.LocalAddr;
+            m_Client = new TcpClient();
+            m_Client.Connect(IPEndPoint.Parse(address));
+            return address;
         }
 
         static void Run(GamePlayer player, params string[] lines)
@@ -73,6 +80,16 @@ namespace COW.Tests
         List<string> ConsoleWarnings()
         {
             return m_Log.FindAll(l => l.StartsWith("[RemoteConsole] ") && !l.StartsWith("[RemoteConsole] Listening"));
+        }
+
+        static float Slider(string path)
+        {
+            return GamePlayer.FindWidget(path).GetComponent<UISlider>().value;
+        }
+
+        static string Text(string path)
+        {
+            return GamePlayer.FindWidget(path).GetComponent<UILabel>().text;
         }
 
         static bool Shown(string path)
@@ -117,6 +134,49 @@ namespace COW.Tests
             // The console stops with the game.
             Assert.False(player.Execute("quit", new StringWriter()));
             Assert.Throws<SocketException>(() => new TcpClient().Connect((IPEndPoint)m_Client.Client.RemoteEndPoint));
+        }
+
+        [Fact]
+        public void Job2_OfflineGameCommandsShowOnTheHudAndInTheSave()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            Connect();
+
+            Send(player, "addgold 100\nadditem 5101 3\naddexp 0 50\n");
+            Run(player, "wait 2");
+            Assert.Equal("100", Text("UIHudInventory/moneyLabel"));
+            Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
+            Assert.Equal("+3", Text("sideInfoBanner/countLabel"));
+            Assert.Equal(0.5f, Slider("UIHudInventory/expBarSlider"));
+
+            float hp = Slider("hpBarSlider"), sp = Slider("spBarSlider");
+            Send(player, "takedamage 10\naddsp -3\n");
+            Assert.True(Slider("hpBarSlider") < hp);
+            Assert.True(Slider("spBarSlider") < sp);
+            hp = Slider("hpBarSlider");
+            sp = Slider("spBarSlider");
+            Send(player, "addhp 5\naddsp 2\n");
+            Assert.True(Slider("hpBarSlider") > hp);
+            Assert.True(Slider("spBarSlider") > sp);
+            hp = Slider("hpBarSlider");
+            Send(player, "toggleinvincible\ntakedamage 10\n");
+            Assert.Equal(hp, Slider("hpBarSlider"));
+
+            Player local = GameFacade.CurrentLocalPlayer();
+            float x = local.Position.x;
+            Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
+            float walked = local.Position.x - x;
+            Send(player, "setplayerspeed " + (2f * GameConfig.PlayerSpeedFactor) + "\n");
+            x = local.Position.x;
+            Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
+            Assert.True(local.Position.x - x > 1.5f * walked, walked + " then " + (local.Position.x - x));
+
+            string save = Path.Combine(m_Data, "Data", "Player.s");
+            Assert.False(File.Exists(save));
+            Send(player, "sl_save\n");
+            Assert.True(File.Exists(save));
+            Assert.Empty(ConsoleWarnings());
         }
 
         [Fact]

@@ -400,7 +400,7 @@ namespace COW
                 return;
             }
 
-			player.StartFire_Drop();
+			player.StartFire(Player.EFireType.DropPick);
 		}
 
 		void CmdPickup(string param)
@@ -411,7 +411,7 @@ namespace COW
                 return;
             }
 
-            player.StartFire_Pickup();
+            player.StartFire(Player.EFireType.DropPick);
 		}
 
         /// <summary>

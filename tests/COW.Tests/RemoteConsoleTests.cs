@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Player;
 using SolneZa;
@@ -20,14 +21,14 @@ namespace COW.Tests
     public class RemoteConsoleTests : IDisposable
     {
         readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-console-" + Path.GetRandomFileName());
-        readonly int m_Port = RemoteConsoleBase.Port;
         readonly float m_Speed = GameConfig.PlayerSpeedFactor;
         readonly List<string> m_Log = new List<string>();
         TcpClient m_Client;
 
-        public RemoteConsoleTests()
+        /// <summary>Every boot of the tests listens at a free port: the README's may be held by a running game.</summary>
+        [ModuleInitializer]
+        internal static void FreePort()
         {
-            // A free port: the README's may be held by a running game.
             RemoteConsoleBase.Port = 0;
         }
 
@@ -35,7 +36,6 @@ namespace COW.Tests
         {
             if (m_Client != null) m_Client.Close();
             EngineLoop.Quit();
-            RemoteConsoleBase.Port = m_Port;
             GameConfig.PlayerSpeedFactor = m_Speed;
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }

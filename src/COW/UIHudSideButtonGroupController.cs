@@ -60,6 +60,7 @@ namespace COW
             EventDelegate.Add(m_View.btnFacebook.onClick, OnFacebookBtnClick);
             EventDelegate.Add(m_View.btnTeleToHome.onClick, OnTeleHomeBtnClick);
             EventDelegate.Add(m_View.btnSpec.onClick, OnToggleSpecGroupBtnClick);
+            EventDelegate.Add(m_View.btnViewStyle.onClick, OnViewStyleBtnClick);
 
             EventDelegate.Add(m_View.btnChattingClose.onClick, OnChattingCloseBtnClick);
             // Pressing Enter in the input and clicking the general chat button both go through the

@@ -61,6 +61,7 @@ namespace COW
 		public GameObject rightSideGroup;
 		public UIButton btnSpec;
 		public UIButton btnChattingEmotion;
+		public UIButton btnViewStyle;
 
 		public UIButton InventoryBtn;
 
@@ -119,6 +120,7 @@ namespace COW
 			rightSideGroup = itemReference.GetItem<GameObject>("rightSideGroup");
 			btnSpec = itemReference.GetItem<UIButton>("btnSpec");
 			btnChattingEmotion = itemReference.GetItem<UIButton>("btnChattingEmotion");
+			btnViewStyle = itemReference.GetItem<UIButton>("btnViewStyle");
 
 			InventoryBtn = itemReference.GetItem<UIButton>("InventoryBtn");
 

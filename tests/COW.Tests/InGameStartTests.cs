@@ -32,7 +32,7 @@ namespace COW.Tests
             string ui = GamePlayer.DescribeUI();
             foreach (string item in new[] { "UIHudInventory/itemSlotGroup/slotInst_4 [UIButton]", "UIHudInventory/moneyLabel [UILabel] \"0\"",
                 "UIHudInventory/hpBarSlider [UISlider]", "UIHudInventory/spBarSlider [UISlider]", "UIHudInventory/btnActionB [UIButton]",
-                "UIHudSideButtonGroup/InventoryBtn [UIButton]", "UIHudJoystick/MainWidget/JoystickBG [UISprite]" })
+                "UIHudSideButtonGroup/rightSideGroup/InventoryBtn [UIButton]", "UIHudJoystick/MainWidget/JoystickBG [UISprite]" })
                 Assert.Contains(item, ui);
             Player local = GameFacade.CurrentLocalPlayer();
             Assert.Equal(InGameFixture.SpawnPoint, local.Position);
@@ -50,6 +50,52 @@ namespace COW.Tests
             Assert.True(local.Position.x > InGameFixture.SpawnPoint.x + 0.5f, local.Position.ToString());
             Assert.Equal(InGameFixture.SpawnPoint.z, local.Position.z, 2);
             Assert.True(fixture.CameraRig.transform.position.x > camera.x + 0.5f);
+        }
+    
+        [Fact]
+        public void AViewStyleChangeTurnsTheCameraAndTheControlsAreFreeOnceTheGeneralViewIsBack()
+        {
+            InGameFixture fixture;
+            GamePlayer player = Start(out fixture);
+            Player local = GameFacade.CurrentLocalPlayer();
+            Transform pivot = fixture.CameraRig.transform.Find("CameraPivot");
+            Assert.Equal(75f, pivot.eulerAngles.x, 1);
+
+            // Bird view hides the HUD: the controls lock and the stick does not move the player.
+            InGameFixture.Run(player, "click btnViewStyle", "wait 1.5");
+            Assert.Equal(89.99f, pivot.eulerAngles.x, 1);
+            Assert.Null(GamePlayer.FindWidget("InventoryBtn"));
+            InGameFixture.Run(player, "stick 1 0", "wait 0.5", "stick 0 0");
+            Assert.Equal(InGameFixture.SpawnPoint, local.Position);
+
+            // Close-up, then the general view again, whose end enables the HUD and frees the controls.
+            InGameFixture.Run(player, "click btnViewStyle", "wait 1.5", "click btnViewStyle", "wait 1.5");
+            Assert.Equal(75f, pivot.eulerAngles.x, 1);
+            Assert.NotNull(GamePlayer.FindWidget("InventoryBtn"));
+            InGameFixture.Run(player, "stick 1 0", "wait 0.5", "stick 0 0");
+            Assert.True(local.Position.x > InGameFixture.SpawnPoint.x + 0.2f, local.Position.ToString());
+        }
+    
+        [Fact]
+        public void TheSideButtonsSwitchMusicAndSoundAndSendAnEmotion()
+        {
+            InGameFixture fixture;
+            GamePlayer player = Start(out fixture);
+            InGameFixture.Run(player, "click btnSpec", "wait 0.5", "toggle btnMusicToggle", "toggle btnSfxToggle");
+            Assert.False(AudioManager.instance.MusicOn);
+            Assert.False(AudioManager.instance.SoundEffectOn);
+
+            InGameFixture.Run(player, "click btnChattingEmotion");
+            Assert.Null(GamePlayer.FindWidget("InventoryBtn"));
+            GameObject first = GamePlayer.FindWidget("emotionListGrid").transform.GetChild(0).gameObject;
+            string phrase = first.GetComponentInChildren<UILabel>().text;
+            Assert.Equal(LocManager.instance.DoLoc("UITXT_CHAT_HI"), phrase);
+            UICamera.SimulateClick(first.GetComponentInChildren<UIButton>().gameObject);
+            InGameFixture.Run(player, "wait 0.1");
+            Assert.Contains("UIHudTipManager/tipGroup/UITipChattingPopupGroup(Clone)/chattingPopup/LabelChattingTxt [TextFxNGUI] \"" + phrase + "\"", GamePlayer.DescribeUI());
+
+            InGameFixture.Run(player, "toggle btnMusicToggle");
+            Assert.True(AudioManager.instance.MusicOn);
         }
     }
 }

@@ -44,11 +44,16 @@ namespace COW.Tests
         GamePlayer Boot()
         {
             var player = new GamePlayer(m_Data);
-            Application.logMessageReceived += (text, stack, type) => m_Log.Add(text);
+            Listen();
             player.Boot();
             Assert.Contains("[RemoteConsole] Listening on " + Connect(), m_Log);
             Run(player, "click btnSkip", "wait 1");
             return player;
+        }
+
+        void Listen()
+        {
+            Application.logMessageReceived += (text, stack, type) => m_Log.Add(text);
         }
 
         string Connect()
@@ -103,15 +108,15 @@ namespace COW.Tests
             GamePlayer player = Boot();
 
             Send(player, "setlang id\n");
-            Assert.Equal("Tamu", GamePlayer.FindWidget("BtnGuestLogin/Label").GetComponent<UILabel>().text);
+            Assert.Equal("Tamu", Text("BtnGuestLogin/Label"));
             Assert.Equal(LocLang.Indonesia, TSingleton<LocManager>.instance.GetLocLangSetting());
 
             Send(player, "showinfo Hello there\n");
-            Assert.Equal("Hello there", GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+            Assert.Equal("Hello there", Text("UIDialogInfo/DialogPanel/LabelDesc"));
             Run(player, "click btnOK", "wait 1");
             Assert.False(Shown("UIDialogInfo/DialogPanel"));
             Send(player, "showconfirm Sure?\n");
-            Assert.Equal("Sure?", GamePlayer.FindWidget("UIDialogConfirm/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+            Assert.Equal("Sure?", Text("UIDialogConfirm/DialogPanel/LabelDesc"));
             Run(player, "click btnNo", "wait 1");
             Assert.False(Shown("UIDialogConfirm/DialogPanel"));
             Send(player, "showtimed Bye\n");
@@ -120,8 +125,10 @@ namespace COW.Tests
             Assert.False(Shown("UIDialogTimedMessage/Content/LabelDesc"));
 
             Send(player, "toggleserverselection\n");
+            Assert.False(Shown("loginPanel/BtnEnterGameSG"));
             Assert.False(Shown("loginPanel/BtnShowDebugInfo"));
             Send(player, "toggleserverselection\n");
+            Assert.True(Shown("loginPanel/BtnEnterGameSG"));
             Assert.True(Shown("loginPanel/BtnShowDebugInfo"));
 
             Send(player, "nosuch 1\ndeleteplayerprefs\n");
@@ -141,6 +148,7 @@ namespace COW.Tests
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            Listen();
             Connect();
 
             Send(player, "addgold 100\nadditem 5101 3\naddexp 0 50\n");
@@ -207,7 +215,7 @@ namespace COW.Tests
 
             Assert.Contains("[RemoteConsole] SetWindForce failed: The input string 'not-a-number' was not in a correct format.", m_Log);
             Assert.Single(ConsoleWarnings());
-            Assert.Equal("after", GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc").GetComponent<UILabel>().text);
+            Assert.Equal("after", Text("UIDialogInfo/DialogPanel/LabelDesc"));
         }
     }
 }

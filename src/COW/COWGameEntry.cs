@@ -51,6 +51,7 @@ namespace COW
             gameObject.AddComponent<SolneZa.FPSCounter>();
             gameObject.AddComponent<PingCounter>();
             gameObject.AddComponent<NetworkStats>();
+            // The debug console, listening from the start (OnGUI shows its address too).
             gameObject.AddComponent<RemoteConsole>();
 
             UnityAITookit.Init();

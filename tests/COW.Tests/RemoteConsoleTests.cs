@@ -47,7 +47,7 @@ namespace COW.Tests
             Listen();
             player.Boot();
             Assert.Contains("[RemoteConsole] Listening on " + Connect(), m_Log);
-            Run(player, "click btnSkip", "wait 1");
+            InGameFixture.Run(player, "click btnSkip", "wait 1");
             return player;
         }
 
@@ -64,22 +64,12 @@ namespace COW.Tests
             return address;
         }
 
-        static void Run(GamePlayer player, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                var output = new StringWriter();
-                Assert.True(player.Execute(line, output), line);
-                Assert.Equal("", output.ToString());
-            }
-        }
-
         /// <summary>Sends the text over the console's connection, then runs frames.</summary>
         void Send(GamePlayer player, string text)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(text);
             m_Client.GetStream().Write(bytes, 0, bytes.Length);
-            Run(player, "wait 0.1");
+            InGameFixture.Run(player, "wait 0.1");
         }
 
         List<string> ConsoleWarnings()
@@ -113,15 +103,15 @@ namespace COW.Tests
 
             Send(player, "showinfo Hello there\n");
             Assert.Equal("Hello there", Text("UIDialogInfo/DialogPanel/LabelDesc"));
-            Run(player, "click btnOK", "wait 1");
+            InGameFixture.Run(player, "click btnOK", "wait 1");
             Assert.False(Shown("UIDialogInfo/DialogPanel"));
             Send(player, "showconfirm Sure?\n");
             Assert.Equal("Sure?", Text("UIDialogConfirm/DialogPanel/LabelDesc"));
-            Run(player, "click btnNo", "wait 1");
+            InGameFixture.Run(player, "click btnNo", "wait 1");
             Assert.False(Shown("UIDialogConfirm/DialogPanel"));
             Send(player, "showtimed Bye\n");
             Assert.True(Shown("UIDialogTimedMessage/Content/LabelDesc"));
-            Run(player, "wait 2");
+            InGameFixture.Run(player, "wait 2");
             Assert.False(Shown("UIDialogTimedMessage/Content/LabelDesc"));
 
             Send(player, "toggleserverselection\n");
@@ -152,7 +142,7 @@ namespace COW.Tests
             Connect();
 
             Send(player, "addgold 100\nadditem 5101 3\naddexp 0 50\n");
-            Run(player, "wait 2");
+            InGameFixture.Run(player, "wait 2");
             Assert.Equal("100", Text("UIHudInventory/moneyLabel"));
             Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
             Assert.Equal("+3", Text("sideInfoBanner/countLabel"));
@@ -173,11 +163,11 @@ namespace COW.Tests
 
             Player local = GameFacade.CurrentLocalPlayer();
             float x = local.Position.x;
-            Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
+            InGameFixture.Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
             float walked = local.Position.x - x;
             Send(player, "setplayerspeed " + (2f * GameConfig.PlayerSpeedFactor) + "\n");
             x = local.Position.x;
-            Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
+            InGameFixture.Run(player, "stick 1 0", "wait 1", "stick 0 0", "wait 1");
             Assert.True(local.Position.x - x > 1.5f * walked, walked + " then " + (local.Position.x - x));
 
             string save = Path.Combine(m_Data, "Data", "Player.s");
@@ -196,7 +186,7 @@ namespace COW.Tests
             ulong match = GameConfig.GameServerMatchID;
 
             Send(player, "servercommand addgold 100\nsl_pushplayerinfo2server\nvisitfriend 42\n");
-            Run(player, "wait 1");
+            InGameFixture.Run(player, "wait 1");
 
             Assert.Same(game, GameFacade.CurrentGame);
             Assert.Equal(match, GameConfig.GameServerMatchID);

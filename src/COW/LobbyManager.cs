@@ -61,6 +61,7 @@ namespace COW
             m_dictIdToStage.Add(ELobbyStage.ELobbyStage_Main, gameObject.AddComponent<LobbyStageMain>());
             m_dictIdToStage.Add(ELobbyStage.ELobbyStage_InGame, gameObject.AddComponent<LobbyStageInGame>());
             m_dictIdToStage.Add(ELobbyStage.ELobbyStage_DevHelper, gameObject.AddComponent<LobbyStageDevHelper>());
+            m_dictIdToStage.Add(ELobbyStage.ELobbyStage_MatchMaking, gameObject.AddComponent<LobbyStageMatchMaking>());
 
             LobbyStageId = ELobbyStage.ELobbyStage_None;
             LastLobbyStageId = ELobbyStage.ELobbyStage_None;
@@ -498,9 +499,15 @@ namespace COW
         #endregion
 
         #region Network & Lobby Messages
+        /// <summary>
+        /// Asks for a map's leaderboard, answered by UI_LOBBY_LEADERBOARD_RESULT_READY; false when no
+        /// request went out, and the page then shows its no-content message. The login service has
+        /// no leaderboard command (GetRankings ranks accounts by popularity, with no map, wins or
+        /// games played), so none goes out.
+        /// </summary>
         public bool LeaderBoard_GetResult(string InMapName)
         {
-            throw new Exception("LeaderBoard_GetResult() not implemented.");
+            return false;
         }
 
         public enum EFriendListType

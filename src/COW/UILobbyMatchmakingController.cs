@@ -25,7 +25,7 @@ namespace COW
 
         private void OnBtnCancelClick()
         {
-
+            LobbyManager.instance.RequestChangeStage(ELobbyStage.ELobbyStage_Main);
         }
     }
 }

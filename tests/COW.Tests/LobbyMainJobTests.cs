@@ -28,7 +28,11 @@ namespace COW.Tests
             GameFacade.IsOnlineGameFlag = false;
             UserControlConfigs.RightAxisMoveTypeL = m_AxisMoveType;
             FB.LogOut();
+            // The language stays in the singleton; later tests expect the default.
+            if (LocManager.instance.CurrentLanguage != LocLang.English) LocManager.instance.SetAndSaveLocLang(LocLang.English);
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
+            // Tests that write prefs without a boot of their own find the default data folder.
+            EngineLoop.DataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
         }
 
         /// <summary>

@@ -31,31 +31,36 @@ namespace COW.Tests
             // The language stays in the singleton; later tests expect the default.
             if (LocManager.instance.CurrentLanguage != LocLang.English) LocManager.instance.SetAndSaveLocLang(LocLang.English);
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
-            // Tests that write prefs without a boot of their own find the default data folder.
-            EngineLoop.DataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
         }
 
         /// <summary>
-        /// The dev helper screen, then the main stage as LobbyManager.EnterLobby asks for it from a match.
+        /// The offline game on the in-game fixture, left by the HUD's drop button and its confirm dialog.
         /// </summary>
+        GamePlayer EnterMain(out InGameFixture fixture)
+        {
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            Drop(player);
+            return player;
+        }
+
         GamePlayer EnterMain()
         {
-            var player = new GamePlayer(m_Data);
-            player.Boot();
-            Run(player, "click btnSkip", "wait 1");
-            LobbyManager.instance.RequestChangeStage(ELobbyStage.ELobbyStage_Main, typeof(FrontEndGame));
-            Run(player, "wait 1");
-            return player;
+            InGameFixture fixture;
+            return EnterMain(out fixture);
+        }
+
+        static void Drop(GamePlayer player)
+        {
+            // The HUD hides its drop button on open: a developer shows it.
+            GameFacade.CurrentGame.UIScene.GetUIController<UIHudDropController>().transform.Find("BtnDrop").gameObject.SetActive(true);
+            Run(player, "click BtnDrop", "wait 1");
+            Assert.Equal(Loc("TXT_INGAME_DROP_CONFIRM_QUESTION"), Text("UIDialogConfirm/DialogPanel/LabelDesc"));
+            Run(player, "click btnYes", "wait 3");
         }
 
         static void Run(GamePlayer player, params string[] lines)
         {
-            foreach (string line in lines)
-            {
-                var output = new StringWriter();
-                Assert.True(player.Execute(line, output), line);
-                Assert.Equal("", output.ToString());
-            }
+            InGameFixture.Run(player, lines);
         }
 
         static string Text(string path)
@@ -77,6 +82,23 @@ namespace COW.Tests
             var pages = new UIBaseController[] { scene.GetUIController<UILobbyGameModeController>(),
                 scene.GetUIController<UILobbyLeaderboardController>(), scene.GetUIController<UILobbySettingsController>() };
             return pages.Where(p => p != null && p.IsVisible()).Select(p => p.GetType().Name).ToArray();
+        }
+
+        [Fact]
+        public void Job1_TheDropButtonLeavesTheMatchForTheNavBarAndTheGameModesOfMapDef()
+        {
+            EnterMain();
+            Assert.Equal(ELobbyStage.ELobbyStage_Main, LobbyManager.instance.LobbyStageId);
+            Assert.IsType<FrontEndGame>(GameFacade.CurrentGame);
+            foreach (string button in new[] { "BtnMine", "BtnGame", "BtnSocial", "BtnSetting" })
+                Assert.NotNull(GamePlayer.FindWidget("UILobbyNav/NavBar/" + button));
+            Assert.Equal(new[] { "UILobbyGameModeController" }, ShownPages());
+            foreach (GameMap map in GameMapsManager.instance.GetGameMaps())
+            {
+                Assert.Equal(map.Name, Text(map.Name + "/widgetItemContainer/ButtonItem/LabelSmall"));
+                Assert.Equal(GameMapsManager.instance.GetLocalizedGameModeName(map.ModeType), Text(map.Name + "/widgetItemContainer/ButtonItem/LabelBig"));
+            }
+            Assert.Equal(new[] { "Brawler", "Cave" }, GameMapsManager.instance.GetGameMaps().Select(m => m.Name));
         }
 
         [Fact]
@@ -118,22 +140,32 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_TheFarmMapStartsTheOfflineGameAndOnlineAMapGoesThroughMatchmaking()
+        public void Job3_TheFarmMapStartsTheOfflineGameAgainAndOnlineAMapGoesThroughMatchmaking()
         {
-            GamePlayer player = EnterMain();
-            Assert.Equal(new[] { "Farm", "Cave" }, new[] { Text("Brawler/widgetItemContainer/ButtonItem/LabelBig"), Text("Cave/widgetItemContainer/ButtonItem/LabelBig") });
+            InGameFixture fixture;
+            GamePlayer player = EnterMain(out fixture);
 
+            // Online (as a login sets it), a map waits in matchmaking until its cancel.
             GameFacade.IsOnlineGameFlag = true;
             Run(player, "click Cave/widgetItemContainer/ButtonItem", "wait 1");
             Assert.Equal(1, GameMapsManager.instance.SelectedMapIndex);
             Assert.Equal(ELobbyStage.ELobbyStage_MatchMaking, LobbyManager.instance.LobbyStageId);
-            Assert.NotNull(GamePlayer.FindWidget("btnCancel"));
+            Assert.Null(GamePlayer.FindWidget("BtnGame"));
             Run(player, "click btnCancel", "wait 1");
+            Assert.Equal(ELobbyStage.ELobbyStage_Main, LobbyManager.instance.LobbyStageId);
 
+            // Offline, the farm map is the match again, and its drop button the lobby again.
             GameFacade.IsOnlineGameFlag = false;
-            Run(player, "click Brawler/widgetItemContainer/ButtonItem", "wait 1");
+            Run(player, "click Brawler/widgetItemContainer/ButtonItem", "wait 5");
             Assert.Equal(0, GameMapsManager.instance.SelectedMapIndex);
+            Assert.Equal(2, fixture.ScenesLoaded);
             Assert.IsType<SingleplayerGame>(GameFacade.CurrentGame);
+            Assert.Equal(ELobbyStage.ELobbyStage_InGame, LobbyManager.instance.LobbyStageId);
+            Assert.True(GameFacade.CurrentMatch().IsStartedOrRunning());
+            Assert.Null(GamePlayer.FindWidget("BtnGame"));
+            Drop(player);
+            Assert.Equal(ELobbyStage.ELobbyStage_Main, LobbyManager.instance.LobbyStageId);
+            Assert.Equal(new[] { "UILobbyGameModeController" }, ShownPages());
         }
 
         [Fact]
@@ -141,15 +173,16 @@ namespace COW.Tests
         {
             GamePlayer player = EnterMain();
             Run(player, "click BtnSetting", "wait 1");
-            Assert.Equal("English", Text("CurrentLanguage"));
-            Assert.Equal(Loc("TXT_LOBBY_SETTING_FACEBOOK_LINK"), Text("LinkFacebookLabel"));
-
-            Run(player, "select LocSelector Chinese", "wait 1");
-            Assert.Equal(LocLang.TraditionalChinese, LocManager.instance.CurrentLanguage);
-            Assert.Equal(LocLang.TraditionalChinese, LocManager.instance.GetLocLangSetting());
+            // The dev helper's start left Chinese.
             Assert.Equal("中文", Text("CurrentLanguage"));
-            Assert.Equal(new[] { "中文", "英文", "泰文" }, GamePlayer.FindWidget("LocSelector").GetComponent<UIPopupList>().items);
             Assert.Equal("連結 Facebook", Text("LinkFacebookLabel"));
+
+            Run(player, "select LocSelector 英文", "wait 1");
+            Assert.Equal(LocLang.English, LocManager.instance.CurrentLanguage);
+            Assert.Equal(LocLang.English, LocManager.instance.GetLocLangSetting());
+            Assert.Equal("English", Text("CurrentLanguage"));
+            Assert.Equal(new[] { "English", "Thai", "Chinese" }, GamePlayer.FindWidget("LocSelector").GetComponent<UIPopupList>().items);
+            Assert.Equal("Link Facebook", Text("LinkFacebookLabel"));
 
             Run(player, "click LinkFacebook");
             Assert.True(FB.IsLoggedIn);

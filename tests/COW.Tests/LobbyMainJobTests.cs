@@ -10,7 +10,8 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The lobby after a match: the main stage's nav bar and its pages, each job from a boot of its own.
+    /// The lobby after a match: the main stage's nav bar and its pages, each job from an offline
+    /// match of its own, left by the HUD's drop button.
     /// </summary>
     [Collection("Player")]
     public class LobbyMainJobTests : IDisposable
@@ -28,8 +29,6 @@ namespace COW.Tests
             GameFacade.IsOnlineGameFlag = false;
             UserControlConfigs.RightAxisMoveTypeL = m_AxisMoveType;
             FB.LogOut();
-            // The language stays in the singleton; later tests expect the default.
-            if (LocManager.instance.CurrentLanguage != LocLang.English) LocManager.instance.SetAndSaveLocLang(LocLang.English);
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 

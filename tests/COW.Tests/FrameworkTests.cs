@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using SolneZa;
 using TsiU;
 using UnityEngine;
@@ -118,8 +116,6 @@ namespace COW.Tests
         public void LocManagerAnswersInTheChosenLanguage()
         {
             ParsedResources();
-            // The choice is saved in the prefs: a data folder of its own (a job test's is gone).
-            EngineLoop.DataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
             LocManager loc = LocManager.instance;
             LocLang before = loc.CurrentLanguage;
             try

@@ -8,7 +8,9 @@ namespace COW
         House,
         Barn,
         Cave,
-        InsidePlayerHouse,
+
+        // The player's own home farm, where the tools work the ground: the farm under another name.
+        InsidePlayerHouse = Farm,
     }
 
     /// <summary>Facing of a box element, clockwise from +z.</summary>

@@ -42,6 +42,8 @@ namespace Winter
     public enum ETUT_UIOperation
     {
         StoryTelling = 0,
+        /// <summary>The navigation panel with the job's tip text.</summary>
+        Navigation = 1,
     }
 
     /// <summary>

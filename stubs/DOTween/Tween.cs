@@ -30,7 +30,7 @@ namespace DG.Tweening
         int m_CompletedLoops;
 
         /// <summary>Stops the tween for good; with complete it first jumps to its end.</summary>
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (!active)
             {
@@ -146,7 +146,7 @@ namespace DG.Tweening
                 }
                 if (sequenceParent == null)
                 {
-                    Kill();
+                    KillTween(false);
                 }
             }
         }
@@ -176,5 +176,17 @@ namespace DG.Tweening
     /// <summary>A tween of one value.</summary>
     public abstract class Tweener : Tween
     {
+    }
+
+    /// <summary>The controls as DOTween gives them: extensions, so that a tween never made (null) is let be.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.KillTween(complete);
+            }
+        }
     }
 }

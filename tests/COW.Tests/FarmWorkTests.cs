@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Globalization;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using Player;
+using SolneZa;
+using UnityEngine;
+using Winter;
+using Xunit;
+
+namespace COW.Tests
+{
+    /// <summary>
+    /// The farm work issue's jobs, offline, on the in-game fixture with a farm MatchGrid (as the
+    /// farm scene holds it) and the scene's tree and rock. Items come from the remote console,
+    /// the game's own way to give them (a new offline player starts with none).
+    /// </summary>
+    [Collection("Player")]
+    public class FarmWorkTests : IDisposable
+    {
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-farm-" + Path.GetRandomFileName());
+        GamePlayer m_Player;
+        MatchGrid m_Grid;
+
+        public void Dispose()
+        {
+            try { Directory.Delete(m_Data, true); } catch (IOException) { }
+        }
+
+        /// <summary>The farm scene's grid and ground, with a tree and a rock placed in it.</summary>
+        void FarmScene(InGameFixture fixture)
+        {
+            Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); };
+            var farm = new GameObject("Farm");
+            m_Grid = farm.AddComponent<MatchGrid>();
+            m_Grid.MapType = EMapType.Farm;
+            m_Grid.XHalf = 10;
+            m_Grid.ZHalf = 10;
+            farm.AddComponent<GrassManager>();
+            Place("Tree", 3, new Vector3(5.5f, 0f, 8.5f));
+            Place("Rock", 2, new Vector3(8.5f, 0f, 5.5f));
+        }
+
+        static void Place(string name, ushort interactID, Vector3 position)
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            BoxElement box = go.AddComponent<BoxElement>();
+            box.InteractID = interactID;
+            box.AutoSceneSpawn = true;
+        }
+
+        Player Start()
+        {
+            InGameFixture fixture;
+            m_Player = InGameFixture.StartOfflineGame(m_Data, out fixture, FarmScene);
+            return GameFacade.CurrentLocalPlayer();
+        }
+
+        void Run(params string[] lines)
+        {
+            InGameFixture.Run(m_Player, lines);
+        }
+
+        /// <summary>Lines to the remote console, as a developer gives items.</summary>
+        void Console(params string[] lines)
+        {
+            string[] addr = RemoteConsoleBase.instance.LocalAddr.Split(':');
+            using (var client = new TcpClient(addr[0], int.Parse(addr[1])))
+            {
+                byte[] text = Encoding.UTF8.GetBytes(string.Join("\n", lines) + "\n");
+                client.GetStream().Write(text, 0, text.Length);
+                Run("wait 0.5");
+            }
+        }
+
+        /// <summary>Turns to face along the stick's direction and lets go; the focus is the cell ahead.</summary>
+        void Face(string stick)
+        {
+            Run("stick " + stick, "wait 0.05", "stick 0 0", "wait 0.5");
+        }
+
+        /// <summary>A short press on an action button (A: pick up and drop, B: use).</summary>
+        void Press(string button, float seconds = 1.5f)
+        {
+            Run("press " + button, "release " + button, "wait " + seconds.ToString(CultureInfo.InvariantCulture));
+        }
+
+        void Slot(int slot)
+        {
+            Run("click slotInst_" + slot, "wait 0.2");
+        }
+
+        /// <summary>Job 1's way to a field ahead: the sickle (slot 0) cuts the grass, the hoe (slot 1) tills.</summary>
+        Field HoeAhead(Player local)
+        {
+            Slot(0);
+            Press("btnActionB");
+            Slot(1);
+            Press("btnActionB");
+            return local.FocusedCell.boxElement as Field;
+        }
+
+        static int Count(Player local, int itemID)
+        {
+            return (int)local.GetInventory().GetItemCount(itemID, false);
+        }
+
+        [Fact]
+        public void HoeingACellAfterCuttingItsGrassMakesAFieldAndSpendsTheToolsSp()
+        {
+            Player local = Start();
+            Console("addtool 1005", "addtool 1001");
+            Face("0 1");
+            MatchGrid.Cell cell = local.FocusedCell;
+            Assert.Equal(EGrassType.ELong, cell.curGrassType);
+            Slot(1);
+            Press("btnActionB");
+            Assert.Null(cell.boxElement);
+            Slot(0);
+            Press("btnActionB");
+            Assert.Equal(EGrassType.EShort, cell.curGrassType);
+            int sp = local.CurSP;
+            Slot(1);
+            Press("btnActionB");
+            Field field = cell.boxElement as Field;
+            Assert.NotNull(field);
+            Assert.False(field.IsDummy);
+            Assert.Equal(EGroundType.EHoedField, cell.groundType);
+            Assert.Equal(sp - 1, local.CurSP);
+        }
+    }
+}

@@ -34,13 +34,14 @@ namespace COW.Tests
         {
             Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); };
             var farm = new GameObject("Farm");
+            farm.transform.position = new Vector3(0.25f, 0f, 0.25f);
             m_Grid = farm.AddComponent<MatchGrid>();
             m_Grid.MapType = EMapType.Farm;
             m_Grid.XHalf = 10;
             m_Grid.ZHalf = 10;
             farm.AddComponent<GrassManager>();
-            Place("Tree", 3, new Vector3(5.5f, 0f, 8.5f));
-            Place("Rock", 2, new Vector3(8.5f, 0f, 5.5f));
+            Place("Tree", 3, new Vector3(5f, 0f, 3.5f));
+            Place("Rock", 2, new Vector3(6.5f, 0f, 5f));
         }
 
         static void Place(string name, ushort interactID, Vector3 position)
@@ -130,6 +131,41 @@ namespace COW.Tests
             Assert.False(field.IsDummy);
             Assert.Equal(EGroundType.EHoedField, cell.groundType);
             Assert.Equal(sp - 1, local.CurSP);
+        }
+
+        [Fact]
+        public void TheCanFillsAtWaterAndWatersAFieldWhichGrowsFaster()
+        {
+            Player local = Start();
+            Console("addtool 1005", "addtool 1001", "addtool 1002", "additem 5101 5");
+            Face("-1 0");
+            m_Grid.GrassMgr.CellSvrGroundChange(local.FocusedCell, EServerGroundType.EWater, EServerGroundChangeReason.Init);
+            Face("0 1");
+            Field field = HoeAhead(local);
+            var can = (ToolEntity)local.GetInventory().GetBySlot(2);
+
+            // The first time the can is taken, its tutorial shows a tip; closing it ends the tutorial.
+            Slot(2);
+            Assert.NotNull(GamePlayer.FindWidget("UIHudNavigation/tutrialInfoGroup/infoLabel"));
+            Run("click BtnClose", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("UIHudNavigation/tutrialInfoGroup/infoLabel"));
+            Assert.False(FarmManager.instance.IsNewTutorial(ETutorialType.Tutorial_HoldWaterCan_));
+
+            Press("btnActionB");
+            Assert.False(field.IsWatered());
+            Face("-1 0");
+            Press("btnActionB");
+            Assert.Equal(10u, can.Size);
+            Face("0 1");
+            Press("btnActionB");
+            Assert.Equal(9u, can.Size);
+            Assert.True(field.IsWatered());
+            Assert.Equal(2f, field.GrowSpeed);
+
+            Slot(3);
+            Press("btnActionB");
+            Run("wait 11");
+            Assert.Equal("sprout", field.Content.CurrentStage.mStageDefData.name);
         }
     }
 }

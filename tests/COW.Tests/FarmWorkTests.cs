@@ -167,5 +167,64 @@ namespace COW.Tests
             Run("wait 11");
             Assert.Equal("sprout", field.Content.CurrentStage.mStageDefData.name);
         }
+    
+        static string Amount(int slot)
+        {
+            return GamePlayer.FindWidget("itemSlotGroup/slotInst_" + slot + "/amountLabel").GetComponent<UILabel>().text;
+        }
+
+        [Fact]
+        public void ASeedSownLeavesTheHotbarOnceAndTheCropsFirstStageIsFertilized()
+        {
+            Player local = Start();
+            Console("addtool 1005", "addtool 1001", "additem 5101 5", "additem 5401 3");
+            Face("0 1");
+            Field field = HoeAhead(local);
+            Slot(2);
+            Assert.Equal("x5", Amount(2));
+            Press("btnActionB");
+            Assert.Equal(4, Count(local, 5101));
+            Assert.Equal("x4", Amount(2));
+            Assert.Equal("seed", field.Content.CurrentStage.mStageDefData.name);
+            Assert.Equal(1, field.Content.DataID);
+
+            Slot(3);
+            Press("btnActionB");
+            Assert.Equal(2, Count(local, 5401));
+            Assert.NotNull(field.TryGetBuff(5));
+            Assert.Equal(3f, field.GrowSpeed);
+        }
+    
+        static string Stage(Field field)
+        {
+            return field.Content.CurrentStage.mStageDefData.name;
+        }
+
+        [Fact]
+        public void TheCropGrowsThroughItsStagesOnItsTimerAndAnEmptyFieldDiesAfterItsLifetime()
+        {
+            Player local = Start();
+            Console("addtool 1005", "addtool 1001", "additem 5101 5");
+            Face("-1 0");
+            MatchGrid.Cell emptyCell = local.FocusedCell;
+            Field empty = HoeAhead(local);
+            Face("0 1");
+            Field field = HoeAhead(local);
+            Slot(2);
+            Press("btnActionB");
+            Assert.Equal("seed", Stage(field));
+            Run("wait 14");
+            Assert.Equal("seed", Stage(field));
+            Run("wait 6");
+            Assert.Equal("sprout", Stage(field));
+            Assert.True(empty);
+            Run("wait 10");
+            Assert.False(empty);
+            Assert.Null(emptyCell.boxElement);
+            Assert.Equal(EGroundType.EGrass, emptyCell.groundType);
+            Run("wait 11");
+            Assert.Equal("ripe", Stage(field));
+            Assert.Equal(5201, field.Content.HarvestItemID);
+        }
     }
 }

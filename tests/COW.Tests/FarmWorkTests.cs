@@ -226,5 +226,34 @@ namespace COW.Tests
             Assert.Equal("ripe", Stage(field));
             Assert.Equal(5201, field.Content.HarvestItemID);
         }
+    
+        [Fact]
+        public void ARipeCropHarvestedByHandOrSickleEntersTheInventoryAndLeavesTheFieldEmpty()
+        {
+            Player local = Start();
+            Console("addtool 1005", "addtool 1001", "additem 5101 5");
+            Face("-1 0");
+            Field bySickle = HoeAhead(local);
+            Slot(2);
+            Press("btnActionB");
+            Face("0 1");
+            Field byHand = HoeAhead(local);
+            Slot(2);
+            Press("btnActionB");
+            Run("wait 41");
+            Assert.Equal("ripe", Stage(byHand));
+
+            Slot(4);
+            Press("btnActionB");
+            Assert.Equal(1, Count(local, 5201));
+            Assert.Null(byHand.Content);
+            Assert.True(byHand);
+
+            Face("-1 0");
+            Slot(0);
+            Press("btnActionB");
+            Assert.Equal(2, Count(local, 5201));
+            Assert.Null(bySickle.Content);
+        }
     }
 }

@@ -34,11 +34,11 @@ namespace COW.Tests
         {
             Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); };
             var farm = new GameObject("Farm");
-            farm.transform.position = new Vector3(0.25f, 0f, 0.25f);
             m_Grid = farm.AddComponent<MatchGrid>();
             m_Grid.MapType = EMapType.Farm;
-            m_Grid.XHalf = 10;
-            m_Grid.ZHalf = 10;
+            m_Grid.CellSize = 2f;
+            m_Grid.XHalf = 6;
+            m_Grid.ZHalf = 6;
             farm.AddComponent<GrassManager>();
             Place("Tree", 3, new Vector3(5f, 0f, 3.5f));
             Place("Rock", 2, new Vector3(6.5f, 0f, 5f));
@@ -77,10 +77,14 @@ namespace COW.Tests
             }
         }
 
-        /// <summary>Turns to face along the stick's direction and lets go; the focus is the cell ahead.</summary>
-        void Face(string stick)
+        /// <summary>
+        /// Turns on the spot to face along the stick's direction (a small push turns without
+        /// walking) and lets go; the focus is then the cell ahead.
+        /// </summary>
+        void Face(string direction)
         {
-            Run("stick " + stick, "wait 0.05", "stick 0 0", "wait 0.5");
+            string[] xy = direction.Split(' ');
+            Run("stick " + int.Parse(xy[0]) * 0.2f + " " + int.Parse(xy[1]) * 0.2f, "wait 0.3", "stick 0 0", "wait 0.3");
         }
 
         /// <summary>A short press on an action button (A: pick up and drop, B: use).</summary>
@@ -254,6 +258,47 @@ namespace COW.Tests
             Press("btnActionB");
             Assert.Equal(2, Count(local, 5201));
             Assert.Null(bySickle.Content);
+        }
+    
+        static PickupEntity[] Pickups(uint itemID)
+        {
+            return UnityEngine.Object.FindObjectsOfType<PickupEntity>().Where(p => p.ItemID == itemID).ToArray();
+        }
+
+        /// <summary>Takes the tool in the slot, closing the tip its first taking shows.</summary>
+        void TakeTool(int slot)
+        {
+            Slot(slot);
+            Assert.NotNull(GamePlayer.FindWidget("UIHudNavigation/tutrialInfoGroup/infoLabel"));
+            Run("click BtnClose", "wait 1");
+        }
+
+        [Fact]
+        public void ChoppingATreeAndMiningARockLowerTheirHpPerHitAndDropWoodAndOre()
+        {
+            Player local = Start();
+            Console("addtool 1003", "addtool 1004");
+            Face("0 -1");
+            BoxElement tree = local.FocusedCell.boxElement;
+            Assert.Equal(EInteractEntityType.ETree, tree.Content.GetInteractEntityType());
+            TakeTool(0);
+            Press("btnActionB");
+            Assert.Equal(2, tree.Content.CurrentStage.HP);
+            Press("btnActionB");
+            Press("btnActionB");
+            Assert.False(tree);
+            Assert.Single(Pickups(5501));
+
+            Face("1 0");
+            BoxElement rock = local.FocusedCell.boxElement;
+            Assert.Equal(EBoxElementType.Mineral, rock.BoxType);
+            TakeTool(1);
+            Press("btnActionB");
+            Assert.Equal(2, rock.Content.CurrentStage.HP);
+            Press("btnActionB");
+            Press("btnActionB");
+            Assert.False(rock);
+            Assert.Single(Pickups(5502));
         }
     }
 }

@@ -32,7 +32,7 @@ namespace COW.Tests
         /// <summary>The farm scene's grid and ground, with a tree and a rock placed in it.</summary>
         void FarmScene(InGameFixture fixture)
         {
-            Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); };
+            fixture.Ground.layer = Layers.Scene;
             var farm = new GameObject("Farm");
             m_Grid = farm.AddComponent<MatchGrid>();
             m_Grid.MapType = EMapType.Farm;
@@ -287,7 +287,8 @@ namespace COW.Tests
             Press("btnActionB");
             Press("btnActionB");
             Assert.False(tree);
-            Assert.Single(Pickups(5501));
+            Run("wait 1");
+            Assert.Equal(m_Grid, Pickups(5501).Single().OwnerGrid);
 
             Face("1 0");
             BoxElement rock = local.FocusedCell.boxElement;
@@ -298,7 +299,44 @@ namespace COW.Tests
             Press("btnActionB");
             Press("btnActionB");
             Assert.False(rock);
-            Assert.Single(Pickups(5502));
+            Run("wait 1");
+            Assert.Equal(m_Grid, Pickups(5502).Single().OwnerGrid);
+        }
+    
+        [Fact]
+        public void APickupIsPickedUpDroppedAndThrownAndATurnipIsEatenOnlyWhenNotFull()
+        {
+            Player local = Start();
+            Console("additem 5201 3");
+            Face("0 1");
+            Press("btnActionA");
+            Assert.Equal(0, Count(local, 5201));
+            PickupEntity dropped = Pickups(5201).Single();
+            Assert.Equal(3u, dropped.Count);
+            Assert.Contains(dropped, local.FocusedCell.DroppedPickup);
+
+            Press("btnActionA");
+            Assert.Equal(3, Count(local, 5201));
+            Assert.False(dropped);
+
+            // While walking, A throws the stack far ahead, where it lands on the farm.
+            Run("stick 0 1", "wait 0.5", "press btnActionA", "release btnActionA", "wait 0.3", "stick 0 0", "wait 2");
+            Assert.Equal(0, Count(local, 5201));
+            PickupEntity thrown = Pickups(5201).Single();
+            Assert.Equal(m_Grid, thrown.OwnerGrid);
+            Assert.True(thrown.Position.z > local.Position.z + 3f);
+
+            Console("additem 5201 2", "takedamage -100", "addsp 100");
+            Assert.Equal(local.MaxHP, local.CurHP);
+            Assert.Equal(local.MaxSP, local.CurSP);
+            Press("btnActionB");
+            Assert.Equal(2, Count(local, 5201));
+            Console("takedamage 10", "addsp -10");
+            int hp = local.CurHP, sp = local.CurSP;
+            Press("btnActionB");
+            Assert.Equal(1, Count(local, 5201));
+            Assert.Equal(hp + 5, local.CurHP);
+            Assert.Equal(sp + 5, local.CurSP);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace COW.Tests
         void Face(string direction)
         {
             string[] xy = direction.Split(' ');
-            Run("stick " + int.Parse(xy[0]) * 0.2f + " " + int.Parse(xy[1]) * 0.2f, "wait 0.3", "stick 0 0", "wait 0.3");
+            Run(string.Format(CultureInfo.InvariantCulture, "stick {0} {1}", int.Parse(xy[0]) * 0.2f, int.Parse(xy[1]) * 0.2f), "wait 0.3", "stick 0 0", "wait 0.3");
         }
 
         /// <summary>A short press on an action button (A: pick up and drop, B: use).</summary>
@@ -142,6 +142,7 @@ namespace COW.Tests
         {
             Player local = Start();
             Console("addtool 1005", "addtool 1001", "addtool 1002", "additem 5101 5");
+            // The farm's pond, as the scene's ground data has it: the cell to the west is water.
             Face("-1 0");
             m_Grid.GrassMgr.CellSvrGroundChange(local.FocusedCell, EServerGroundType.EWater, EServerGroundChangeReason.Init);
             Face("0 1");

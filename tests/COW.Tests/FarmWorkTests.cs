@@ -231,7 +231,7 @@ namespace COW.Tests
             Assert.Equal("ripe", Stage(field));
             Assert.Equal(5201, field.Content.HarvestItemID);
         }
-    
+
         [Fact]
         public void ARipeCropHarvestedByHandOrSickleEntersTheInventoryAndLeavesTheFieldEmpty()
         {
@@ -274,6 +274,19 @@ namespace COW.Tests
             Run("click BtnClose", "wait 1");
         }
 
+        /// <summary>Three hits with the tool in the slot: HP 3 falls by one a hit, and at zero the drop lands.</summary>
+        void HitThrice(BoxElement box, int toolSlot, uint dropID)
+        {
+            TakeTool(toolSlot);
+            Press("btnActionB");
+            Assert.Equal(2, box.Content.CurrentStage.HP);
+            Press("btnActionB");
+            Press("btnActionB");
+            Assert.False(box);
+            Run("wait 1");
+            Assert.Equal(m_Grid, Pickups(dropID).Single().OwnerGrid);
+        }
+
         [Fact]
         public void ChoppingATreeAndMiningARockLowerTheirHpPerHitAndDropWoodAndOre()
         {
@@ -282,28 +295,13 @@ namespace COW.Tests
             Face("0 -1");
             BoxElement tree = local.FocusedCell.boxElement;
             Assert.Equal(EInteractEntityType.ETree, tree.Content.GetInteractEntityType());
-            TakeTool(0);
-            Press("btnActionB");
-            Assert.Equal(2, tree.Content.CurrentStage.HP);
-            Press("btnActionB");
-            Press("btnActionB");
-            Assert.False(tree);
-            Run("wait 1");
-            Assert.Equal(m_Grid, Pickups(5501).Single().OwnerGrid);
-
+            HitThrice(tree, 0, 5501);
             Face("1 0");
             BoxElement rock = local.FocusedCell.boxElement;
             Assert.Equal(EBoxElementType.Mineral, rock.BoxType);
-            TakeTool(1);
-            Press("btnActionB");
-            Assert.Equal(2, rock.Content.CurrentStage.HP);
-            Press("btnActionB");
-            Press("btnActionB");
-            Assert.False(rock);
-            Run("wait 1");
-            Assert.Equal(m_Grid, Pickups(5502).Single().OwnerGrid);
+            HitThrice(rock, 1, 5502);
         }
-    
+
         [Fact]
         public void APickupIsPickedUpDroppedAndThrownAndATurnipIsEatenOnlyWhenNotFull()
         {

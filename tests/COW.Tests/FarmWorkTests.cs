@@ -172,7 +172,7 @@ namespace COW.Tests
             Run("wait 11");
             Assert.Equal("sprout", field.Content.CurrentStage.mStageDefData.name);
         }
-    
+
         static string Amount(int slot)
         {
             return GamePlayer.FindWidget("itemSlotGroup/slotInst_" + slot + "/amountLabel").GetComponent<UILabel>().text;
@@ -199,7 +199,7 @@ namespace COW.Tests
             Assert.NotNull(field.TryGetBuff(5));
             Assert.Equal(3f, field.GrowSpeed);
         }
-    
+
         static string Stage(Field field)
         {
             return field.Content.CurrentStage.mStageDefData.name;
@@ -260,7 +260,7 @@ namespace COW.Tests
             Assert.Equal(2, Count(local, 5201));
             Assert.Null(bySickle.Content);
         }
-    
+
         static PickupEntity[] Pickups(uint itemID)
         {
             return UnityEngine.Object.FindObjectsOfType<PickupEntity>().Where(p => p.ItemID == itemID).ToArray();

@@ -53,8 +53,8 @@ namespace UnityEngine
             if (parent != null) go.transform.SetParent(parent, false);
             JsonElement v;
             if (e.TryGetProperty("active", out v)) go.SetActiveRaw(v.GetBoolean());
-            if (e.TryGetProperty("layer", out v)) go.layer = LayerMask.NameToLayer(v.GetString());
             if (e.TryGetProperty("position", out v)) go.transform.localPosition = (Vector3)Convert(v, typeof(Vector3), go);
+            if (e.TryGetProperty("layer", out v)) go.layer = LayerMask.NameToLayer(v.GetString());
             if (e.TryGetProperty("components", out v))
             {
                 foreach (JsonElement c in v.EnumerateArray())

@@ -28,6 +28,11 @@ namespace Servers
 
         public int Port { get; private set; }
 
+        /// <summary>
+        /// The game server FindGameServer names ("host:port"); Dev.json's game server by default.
+        /// </summary>
+        public string GameServerAddress = "127.0.0.1:18082";
+
         public LoginService(AccountStore store, int port, int notificationPort, Version minClientVersion)
         {
             m_Store = store;
@@ -143,6 +148,22 @@ namespace Servers
                     }
                     caller.PushToken = req.token;
                     answer = new GeneralRes { result = 0 };
+                    return 200;
+                }
+                case ServiceMessageTypeHTTP.FindGameServer:
+                {
+                    Account caller = m_Store.AccountOfToken(token);
+                    if (caller == null)
+                    {
+                        return 401;
+                    }
+                    // The match is the home of the account asked for (a friend's for a visit).
+                    ulong owner = JsonMapper.ToObject<AccountIDReq>(body).account_id;
+                    if (owner == 0)
+                    {
+                        owner = caller.Id;
+                    }
+                    answer = new HTTP_FindGameServerRes { server_addr = GameServerAddress, match_id = owner, match_user_id = owner };
                     return 200;
                 }
                 default:

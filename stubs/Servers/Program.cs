@@ -1,6 +1,7 @@
 // Starts the stand-in servers on 127.0.0.1:
-//   Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]
-// --ban makes logins of that account answer Forbidden; --min-client-version makes logins of older
+//   Servers --http-port N --tcp-port M [--game-port G] [--room-size R] [--ban NICKNAME]... [--min-client-version V]
+// --game-port is the game server's UDP port (18082, Dev.json's game server), --room-size the
+// players a room takes (8). --ban makes logins of that account answer Forbidden; --min-client-version makes logins of older
 // clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION. Runs until the process is stopped.
 using System;
 using System.Threading;
@@ -13,6 +14,8 @@ namespace Servers
         {
             int httpPort = 18080;
             int tcpPort = 18081;
+            int gamePort = 18082;
+            int roomSize = 8;
             Version minClientVersion = null;
             AccountStore store = new AccountStore();
             for (int i = 0; i < args.Length; i++)
@@ -28,6 +31,14 @@ namespace Servers
                         tcpPort = int.Parse(value);
                         i++;
                         break;
+                    case "--game-port":
+                        gamePort = int.Parse(value);
+                        i++;
+                        break;
+                    case "--room-size":
+                        roomSize = int.Parse(value);
+                        i++;
+                        break;
                     case "--ban":
                         store.Ban(value);
                         i++;
@@ -37,7 +48,7 @@ namespace Servers
                         i++;
                         break;
                     default:
-                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]");
+                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--game-port G] [--room-size R] [--ban NICKNAME]... [--min-client-version V]");
                         return 2;
                 }
             }
@@ -45,8 +56,11 @@ namespace Servers
             NotificationService notification = new NotificationService(store, tcpPort);
             notification.Start();
             LoginService login = new LoginService(store, httpPort, notification.Port, minClientVersion);
+            GameServer game = new GameServer(gamePort, roomSize);
+            game.Start();
+            login.GameServerAddress = "127.0.0.1:" + game.Port;
             login.Start();
-            Console.WriteLine("Servers listening: login http://127.0.0.1:" + login.Port + ", notification tcp 127.0.0.1:" + notification.Port);
+            Console.WriteLine("Servers listening: login http://127.0.0.1:" + login.Port + ", notification tcp 127.0.0.1:" + notification.Port + ", game udp 127.0.0.1:" + game.Port);
 
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) =>
@@ -57,6 +71,7 @@ namespace Servers
             stop.WaitOne();
             login.Stop();
             notification.Stop();
+            game.Stop();
             return 0;
         }
     }

@@ -11,7 +11,9 @@ namespace SolneZa
     /// The game server connection over UDP, reliable where asked. A datagram starts with its kind:
     /// CONNECT / CONNECT_ACK open the session; DATA carries one message (UInt32 id, then its
     /// bytes) that may be lost; RELIABLE carries a UInt16 sequence number before the id, is acked
-    /// (ACK, the number) and resent until acked, and is handed over in sequence order;
+    /// (ACK, the number) and resent until acked, and is handed over in sequence order; CONNECT and
+    /// a reliable message are resent every RESEND_INTERVAL up to UDPParameters.MAX_RESEND_COUNT
+    /// times, then the session is lost, as it is after DEFAULT_DEACTIVE_TIME without a datagram;
     /// a quiet session sends a ping message to stay alive; DISCONNECT ends it (one byte, the reason).
     /// Everything, the handlers' calls too, happens in Update, on the engine loop.
     /// </summary>
@@ -39,6 +41,7 @@ namespace SolneZa
         private readonly Stopwatch m_Clock = Stopwatch.StartNew();
         private UdpClient m_Udp;
         private bool m_Connecting;
+        private int m_ConnectResends;
         private bool m_Connected;
         private double m_LastReceivedAt;
         private double m_LastSentAt;
@@ -81,6 +84,7 @@ namespace SolneZa
                 return false;
             }
             m_Connecting = true;
+            m_ConnectResends = 0;
             m_NextSendSeq = 0;
             m_NextRecvSeq = 0;
             m_Pending.Clear();
@@ -163,6 +167,13 @@ namespace SolneZa
             {
                 if (now - m_LastSentAt > RESEND_INTERVAL)
                 {
+                    // CONNECT is resent as a reliable message is, within the same limit.
+                    if (UDPParameters.MAX_RESEND_COUNT >= 0 && m_ConnectResends >= UDPParameters.MAX_RESEND_COUNT)
+                    {
+                        Lose(DisconnectedReason.TimeOut);
+                        return;
+                    }
+                    m_ConnectResends++;
                     SendRaw(new byte[] { CONNECT });
                 }
                 return;

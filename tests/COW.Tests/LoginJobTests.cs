@@ -26,7 +26,7 @@ namespace COW.Tests
     public class LoginJobTests : IDisposable
     {
         /// <summary>The stand-in login service and notification channel on free ports.</summary>
-        sealed class LoginServer : IDisposable
+        internal sealed class LoginServer : IDisposable
         {
             public readonly AccountStore Store = new AccountStore();
             public readonly NotificationService Channel;

@@ -30,6 +30,84 @@ namespace COW.Tests
             public void OnDisconnected(DisconnectedReason reason) { Lost.Add(reason); }
         }
 
+        /// <summary>The login service and the game server on free ports.</summary>
+        sealed class Online : IDisposable
+        {
+            public readonly LoginJobTests.LoginServer Login = new LoginJobTests.LoginServer();
+            public readonly GameServer Game;
+
+            public Online(int roomSize = 8)
+            {
+                Game = new GameServer(0, roomSize);
+                Game.Start();
+                Login.Login.GameServerAddress = "127.0.0.1:" + Game.Port;
+            }
+
+            public void Dispose()
+            {
+                Game.Stop();
+                Login.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// What a game client receives, in order: a handler beside the game's own for every id.
+        /// </summary>
+        sealed class Received
+        {
+            public readonly List<KeyValuePair<uint, byte[]>> All = new List<KeyValuePair<uint, byte[]>>();
+            public MatchGameClient Client;
+
+            public void Attach(MatchGameClient client)
+            {
+                Client = client;
+                foreach (uint id in Enum.GetValues(typeof(MatchUDPMessageID)))
+                    client.RegisterHandler<BinaryReader>(id, r => All.Add(new KeyValuePair<uint, byte[]>(id, r.ReadBytes(ushort.MaxValue))));
+            }
+
+            public IEnumerable<uint> Ids { get { return All.Select(m => m.Key); } }
+
+            public bool Has(MatchUDPMessageID id) { return All.Any(m => m.Key == (uint)id); }
+
+            public List<T> Of<T>(MatchUDPMessageID id) where T : UDPClientMessageBase, new()
+            {
+                return All.Where(m => m.Key == (uint)id).Select(m =>
+                {
+                    T msg = new T();
+                    msg.UnSerialize(new BinaryReader(new MemoryStream(m.Value)));
+                    return msg;
+                }).ToList();
+            }
+        }
+
+        /// <summary>Another player's game, as a bare client of the game's own class.</summary>
+        sealed class Peer : IDisposable
+        {
+            public readonly Session Session = new Session();
+            public readonly Received Received = new Received();
+            public readonly MatchGameClient Client;
+
+            public Peer(Online online)
+            {
+                Client = new MatchGameClient(Session);
+                Received.Attach(Client);
+                Client.Connect("127.0.0.1", online.Game.Port);
+                Until(() => Session.Connected.Count > 0, "the peer's connect", Client.Update);
+            }
+
+            public void Join(ulong room, ulong user, ulong host)
+            {
+                Client.Send((uint)MatchUDPMessageID.RUDP_JOIN_MATCH, new C2S_RUDP_JoinMatch_Req { UserID = user, RoomID = room, HostUserID = host, NickName = "Peer" + user, MapID = 1, HeroID = 102 }, 2);
+                Until(() => Received.Has(MatchUDPMessageID.RUDP_JOIN_MATCH), "the peer's join", Client.Update);
+            }
+
+            public void Dispose() { Client.Close(); }
+        }
+
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-online-" + Path.GetRandomFileName());
+        readonly List<DevConfig.GameServerInfo> m_Backends = new List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
+        readonly List<DevConfig.GameServerInfo> m_GameServers = new List<DevConfig.GameServerInfo>(DevConfig.Instance().GameServers);
+        readonly Received m_Game = new Received();
         readonly int m_MaxResends = UDPParameters.MAX_RESEND_COUNT;
         readonly double m_DeactiveTime = UDPParameters.DEFAULT_DEACTIVE_TIME;
         readonly UdpClient m_Raw = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -40,6 +118,65 @@ namespace COW.Tests
             UDPParameters.MAX_RESEND_COUNT = m_MaxResends;
             UDPParameters.DEFAULT_DEACTIVE_TIME = m_DeactiveTime;
             m_Raw.Close();
+            DevConfig.Instance().BackendServers.Clear();
+            DevConfig.Instance().BackendServers.AddRange(m_Backends);
+            DevConfig.Instance().GameServers.Clear();
+            DevConfig.Instance().GameServers.AddRange(m_GameServers);
+            try { Directory.Delete(m_Data, true); } catch (IOException) { }
+        }
+
+        GamePlayer Boot(Online online)
+        {
+            var player = new GamePlayer(m_Data);
+            player.Boot();
+            GameConfig.GameServerMatchOwnerID = 0;
+            DevConfig.Instance().BackendServers.Clear();
+            DevConfig.Instance().BackendServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)online.Login.Login.Port, desc = "test" });
+            DevConfig.Instance().GameServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)online.Game.Port, desc = "test" });
+            return player;
+        }
+
+        static void Run(GamePlayer player, params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                var output = new StringWriter();
+                Assert.True(player.Execute(line, output), line);
+                Assert.Equal("", output.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Frames until the condition holds (the servers answer on the real clock), the game's
+        /// client watched and the peers updated meanwhile.
+        /// </summary>
+        void RunUntil(Func<bool> done, string what, params Peer[] peers)
+        {
+            Until(done, what, () =>
+            {
+                EngineLoop.RunFrame();
+                MultiplePlayerGame game = GameFacade.CurrentGame as MultiplePlayerGame;
+                if (game != null && game.GetOnlineMatchClient() != null && game.GetOnlineMatchClient() != m_Game.Client)
+                    m_Game.Attach(game.GetOnlineMatchClient());
+                foreach (Peer peer in peers) peer.Client.Update();
+            });
+        }
+
+        /// <summary>A guest login of a new device account, up to the end of its join.</summary>
+        ulong GuestLogin(Online online, GamePlayer player, string name)
+        {
+            Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+            RunUntil(() => GamePlayer.FindWidget("BtnAvatarDone") != null, "character creation");
+            Run(player, "type nicknameIpt " + name, "click BtnAvatarDone");
+            RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join");
+            return online.Login.Find(0, SystemInfo.deviceUniqueIdentifier).Id;
+        }
+
+        static string Text(string path)
+        {
+            GameObject go = GamePlayer.FindWidget(path);
+            Assert.True(go != null, "no widget " + path);
+            return go.GetComponent<UILabel>().text;
         }
 
         static void Until(Func<bool> done, string what, Action each)
@@ -84,6 +221,117 @@ namespace COW.Tests
             Until(() => session.Connected.Count > 0, "the connect", client.Update);
             Assert.Equal(new[] { true }, session.Connected);
             return client;
+        }
+
+        /// <summary>
+        /// The join sequence as the client got it: the result, its own player, its SL_Player, the
+        /// home and its farm map, the match start and the join's end, then the time sync.
+        /// </summary>
+        byte AssertJoined(ulong user, ulong owner)
+        {
+            var sequence = new[] { MatchUDPMessageID.RUDP_JOIN_MATCH, MatchUDPMessageID.RUDP_PLAYER_JOIN, MatchUDPMessageID.RUDP_SINGLE_PLAYER,
+                MatchUDPMessageID.RUDP_HOMEINFO_NTF, MatchUDPMessageID.RUDP_INISTATE_MAP, MatchUDPMessageID.RUDP_MATCH_START, MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE };
+            Assert.Equal(sequence.Select(id => (uint)id), m_Game.Ids.Where(id => sequence.Contains((MatchUDPMessageID)id)));
+            Assert.Equal(MatchUDPMessageErrorCode.SUCCESS, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
+            PPlayerJoinInfo self = m_Game.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN).Single().Player;
+            Assert.Equal(user, self.UserID);
+            Assert.InRange(self.PlayerID, 1, 127);
+            Assert.Equal(user, m_Game.Of<SL_Player>(MatchUDPMessageID.RUDP_SINGLE_PLAYER).Single().UserID);
+            S2C_RUDP_HomeInfo_NTF home = m_Game.Of<S2C_RUDP_HomeInfo_NTF>(MatchUDPMessageID.RUDP_HOMEINFO_NTF).Single();
+            Assert.Equal(owner, home.UserID);
+            Assert.Equal(0, home.HomeHouseInfo.Single().BuildingID);
+            byte farm = (byte)GameMapsManager.instance.GetMapIDFromName("Brawler");
+            Assert.Equal(farm, home.HomeHouseInfo[0].FloorList[0].MapIDList[0]);
+            Assert.Equal(farm, m_Game.Of<S2C_RUDP_INI_State_Map>(MatchUDPMessageID.RUDP_INISTATE_MAP).Single().MapID);
+            Assert.Equal(self.PlayerID, m_Game.Of<S2C_RUDP_PlayerJoin_Done_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE).Single().PlayerID);
+            RunUntil(() => m_Game.Has(MatchUDPMessageID.UDP_SYNC_SERVER_TIME), "the time sync");
+            Assert.True(((MultiplePlayerGame)GameFacade.CurrentGame).ServerTickCountArrived());
+            return self.PlayerID;
+        }
+
+        [Fact]
+        public void Job1_AGuestLoginFindsTheGameServerAndJoinsItsHome()
+        {
+            using (var online = new Online())
+            {
+                GamePlayer player = Boot(online);
+                ulong user = GuestLogin(online, player, "Alice");
+                Assert.Equal(user, GameConfig.GameServerMatchID);
+                Assert.Equal(online.Game.Port, GameConfig.GameServerPort);
+                AssertJoined(user, user);
+            }
+        }
+
+        [Fact]
+        public void Job2_EnterGameMGJoinsTheChosenServerWithTheDevHelpersRoomAndUser()
+        {
+            using (var online = new Online())
+            using (var peer = new Peer(online))
+            {
+                GamePlayer player = Boot(online);
+                Run(player, "click btnSkip", "wait 1", "click ScrollView/127.0.0.1:" + online.Game.Port, "click SelectButton",
+                    "type RoomIDInput 4321", "type UserIDInput 777", "click BtnEnterGameMG");
+                RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", peer);
+                AssertJoined(777, 777);
+
+                // The room is the one typed: a player joining room 4321 meets this one.
+                peer.Join(4321, 5, 5);
+                Assert.Equal(777ul, peer.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[1].Player.UserID);
+            }
+        }
+
+        static string Loc(string key, params object[] args)
+        {
+            return TsiU.TSingleton<LocManager>.instance.DoLoc(key, args);
+        }
+
+        /// <summary>The device's guest account, made before the game logs in so its id is known.</summary>
+        static ulong RegisterDevice(Online online, string name)
+        {
+            Account account;
+            lock (online.Login.Store.Lock)
+            {
+                Assert.Null(online.Login.Store.Register(new HTTP_RegisterReq { nickname = name }, 0, SystemInfo.deviceUniqueIdentifier, out account));
+            }
+            return account.Id;
+        }
+
+        [Fact]
+        public void Job5_AFullRoomRefusesTheJoinWithTheRoomFullDialogAndGoesBack()
+        {
+            using (var online = new Online(1))
+            using (var peer = new Peer(online))
+            {
+                GamePlayer player = Boot(online);
+                ulong user = RegisterDevice(online, "Fiona");
+                peer.Join(user, 9, user);
+                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_JOIN_MATCH), "the join", peer);
+                Assert.Equal(MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
+                Assert.False(m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN));
+                RunUntil(() => GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc") != null, "the dialog", peer);
+                Assert.Equal(Loc("UITXT_GENERAL_ROOM_FULL", 2), Text("UIDialogInfo/DialogPanel/LabelDesc"));
+                Run(player, "click UIDialogInfo/DialogPanel/btnOK");
+                RunUntil(() => GameFacade.CurrentGame is FrontEndGame && LobbyManager.instance.LobbyStageId == ELobbyStage.ELobbyStage_Main, "the lobby", peer);
+            }
+        }
+
+        [Fact]
+        public void Job5_AServerGoneSilentDropsTheSessionWithTheNetworkDialog()
+        {
+            using (var online = new Online())
+            {
+                GamePlayer player = Boot(online);
+                RegisterDevice(online, "Gina");
+                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                RunUntil(() => m_Game.Has(MatchUDPMessageID.UDP_SYNC_SERVER_TIME), "the join");
+                online.Game.Answering = false;
+                Stopwatch silent = Stopwatch.StartNew();
+                RunUntil(() => GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc") != null, "the dialog");
+                Assert.InRange(silent.Elapsed.TotalSeconds, 9, 12);
+                Assert.False(m_Game.Client.IsConnected());
+                Assert.Equal(Loc("TXT_COMMON_NETWORKE_FAIL_AND_TRY"), Text("UIDialogInfo/DialogPanel/LabelDesc"));
+            }
         }
 
         [Fact]

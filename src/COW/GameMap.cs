@@ -248,7 +248,8 @@ namespace COW
         {
             for (int i = 0; i < maps.Count; ++i)
             {
-                if (maps[i].Name == name)
+                // The name is a scene's, which the loader asks for by its lowercased path.
+                if (string.Equals(maps[i].Name, name, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return maps[i].ID;
                 }

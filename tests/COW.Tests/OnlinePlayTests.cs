@@ -108,6 +108,7 @@ namespace COW.Tests
         readonly List<DevConfig.GameServerInfo> m_Backends = new List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
         readonly List<DevConfig.GameServerInfo> m_GameServers = new List<DevConfig.GameServerInfo>(DevConfig.Instance().GameServers);
         readonly Received m_Game = new Received();
+        InGameFixture m_Farm;
         readonly int m_MaxResends = UDPParameters.MAX_RESEND_COUNT;
         readonly double m_DeactiveTime = UDPParameters.DEFAULT_DEACTIVE_TIME;
         readonly UdpClient m_Raw = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -128,12 +129,21 @@ namespace COW.Tests
         GamePlayer Boot(Online online)
         {
             var player = new GamePlayer(m_Data);
+            m_Farm = new InGameFixture { OnSceneLoaded = FarmGrid };
             player.Boot();
             GameConfig.GameServerMatchOwnerID = 0;
             DevConfig.Instance().BackendServers.Clear();
             DevConfig.Instance().BackendServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)online.Login.Login.Port, desc = "test" });
             DevConfig.Instance().GameServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)online.Game.Port, desc = "test" });
             return player;
+        }
+
+        /// <summary>The farm scene's grid of the home's farm (under a parent, as the scene's grids are).</summary>
+        static void FarmGrid(InGameFixture fixture)
+        {
+            var grid = new GameObject("FarmGrid");
+            grid.transform.SetParent(new GameObject("Farm").transform, false);
+            grid.AddComponent<MatchGrid>().MapType = EMapType.Farm;
         }
 
         static void Run(GamePlayer player, params string[] lines)
@@ -244,8 +254,18 @@ namespace COW.Tests
             Assert.Equal(farm, home.HomeHouseInfo[0].FloorList[0].MapIDList[0]);
             Assert.Equal(farm, m_Game.Of<S2C_RUDP_INI_State_Map>(MatchUDPMessageID.RUDP_INISTATE_MAP).Single().MapID);
             Assert.Equal(self.PlayerID, m_Game.Of<S2C_RUDP_PlayerJoin_Done_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE).Single().PlayerID);
-            RunUntil(() => m_Game.Has(MatchUDPMessageID.UDP_SYNC_SERVER_TIME), "the time sync");
+            RunUntil(() => m_Game.Has(MatchUDPMessageID.UDP_SYNC_SERVER_TIME) && GameFacade.CurrentMatch().IsInGame(), "the time sync and the match");
             Assert.True(((MultiplePlayerGame)GameFacade.CurrentGame).ServerTickCountArrived());
+
+            // The local player stands on the home's farm at the spawner, the HUD open.
+            Player local = GameFacade.CurrentLocalPlayer();
+            Assert.Equal(self.PlayerID, (byte)local.PlayerID);
+            Assert.Equal(user, local.UserID);
+            Assert.True(local.IsLocalHosted);
+            Assert.Equal(InGameFixture.SpawnPoint, local.Position);
+            Assert.Equal(owner, Winter.FarmManager.instance.OwnerUserID);
+            Assert.Equal(farm, MatchGridManager.instance.FindMatchGridOfUsage(EMapType.Farm).MapID);
+            Assert.Contains("UIHudInventory/hpBarSlider [UISlider]", GamePlayer.DescribeUI());
             return self.PlayerID;
         }
 
@@ -276,6 +296,7 @@ namespace COW.Tests
 
                 // The room is the one typed: a player joining room 4321 meets this one.
                 peer.Join(4321, 5, 5);
+                RunUntil(() => peer.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN).Count == 2, "the players", peer);
                 Assert.Equal(777ul, peer.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[1].Player.UserID);
             }
         }

@@ -300,14 +300,16 @@ namespace SolneZa
                 m_Early[seq] = datagram;
                 return;
             }
-            Deliver(datagram, 3);
+            // Each is counted before it is handed over, so a handler that throws does not hold
+            // back the ones after it (they are acked and would not come again).
             m_NextRecvSeq++;
+            Deliver(datagram, 3);
             byte[] next;
             while (m_Udp != null && m_Early.TryGetValue(m_NextRecvSeq, out next))
             {
                 m_Early.Remove(m_NextRecvSeq);
-                Deliver(next, 3);
                 m_NextRecvSeq++;
+                Deliver(next, 3);
             }
         }
 

@@ -301,6 +301,65 @@ namespace COW.Tests
             }
         }
 
+        [Fact]
+        public void Job3_TwoPlayersInOneRoomSeeEachOtherJoinMoveChatDanceAndLeave()
+        {
+            using (var online = new Online())
+            using (var peer = new Peer(online))
+            {
+                GamePlayer player = Boot(online);
+                ulong user = GuestLogin(online, player, "Hanna");
+                byte self = AssertJoined(user, user);
+
+                // The other player joins the same home: each sees the other.
+                peer.Join(user, 42, user);
+                RunUntil(() => m_Game.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN).Count == 2, "the other's join", peer);
+                byte other = peer.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[0].Player.PlayerID;
+                Assert.NotEqual(self, other);
+                Assert.Equal(user, peer.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[1].Player.UserID);
+                Player remote = GameFacade.CurrentMatch().GetPlayer((PlayerID)other);
+                Assert.False(remote.IsLocalHosted);
+                Assert.Equal(42ul, remote.UserID);
+
+                // Moving: the other's state moves its player here; the stick's moves reach the other.
+                var target = new Vector3(2f, 0f, 3f);
+                RunUntil(() =>
+                {
+                    peer.Client.Send((uint)MatchUDPMessageID.UDP_PLAYER_STATE_SYNC, new C2S_UDP_PlayerState_Req
+                    {
+                        TickCount = (uint)Time.frameCount,
+                        PlayerState = new PSyncedPlayerState { PlayerID = other, Position = target.PackVector3(), Rotation = Vector3.forward.PackVector3(), TargetDirection = ProtoUtil.PackVector2(Vector3.zero), Velocity = Vector3.zero.PackVector3() },
+                    });
+                    return (remote.Position - target).magnitude < 0.1f;
+                }, "the other's move", peer);
+                Run(player, "stick 1 0", "wait 1", "stick 0 0");
+                RunUntil(() => peer.Received.Of<S2C_UDP_PlayerState_Res>(MatchUDPMessageID.UDP_PLAYER_STATE_SYNC)
+                    .Any(m => m.PlayerStates[0].PlayerID == self && ProtoUtil.UnPackVector3(m.PlayerStates[0].Position).x > InGameFixture.SpawnPoint.x + 0.5f), "the move", peer);
+
+                // Chat from the HUD's input reaches the other; the other's talk shows over its player.
+                Run(player, "type ChattingIpt hello", "click btnChattingGeneralBtn");
+                RunUntil(() => peer.Received.Has(MatchUDPMessageID.RUDP_GS_TALK), "the chat", peer);
+                S2C_RUDP_GSTalk talk = peer.Received.Of<S2C_RUDP_GSTalk>(MatchUDPMessageID.RUDP_GS_TALK).Single();
+                Assert.Equal(new object[] { self, "0#0#hello" }, new object[] { talk.PlayerID, talk.Content });
+                peer.Client.Send((uint)MatchUDPMessageID.RUDP_GS_TALK, new C2S_RUDP_GSTalk { Content = "0#0#hi" }, 2);
+                RunUntil(() => GamePlayer.DescribeUI().Contains("chattingPopup/LabelChattingTxt [TextFxNGUI] \"hi\""), "the other's chat", peer);
+
+                // The other dances: its player here plays the dance.
+                peer.Client.Send((uint)MatchUDPMessageID.RUDP_PlayerShow_Dance, new C2S_RUDP_PlayerShow_Dance { DanceID = 2 }, 2);
+                RunUntil(() => remote.GetComponentInChildren<PlayerAnimComponent>().isBoredAnimStart, "the dance", peer);
+
+                // The other leaves; then this one quits and the other sees it go.
+                peer.Client.Close();
+                RunUntil(() => GameFacade.CurrentMatch().GetPlayer((PlayerID)other) == null, "the other's leave");
+                using (var third = new Peer(online))
+                {
+                    third.Join(user, 43, user);
+                    Assert.False(player.Execute("quit", new StringWriter()));
+                    RunUntil(() => third.Received.Of<S2C_RUDP_PlayerQuit_Res>(MatchUDPMessageID.RUDP_PLAYER_QUIT).Any(m => m.PlayerID == self), "the quit", third);
+                }
+            }
+        }
+
         static string Loc(string key, params object[] args)
         {
             return TsiU.TSingleton<LocManager>.instance.DoLoc(key, args);
@@ -392,6 +451,14 @@ namespace COW.Tests
             RawSend(Reliable(1, 2));
             foreach (byte seq in new byte[] { 0, 0, 1 }) Assert.Equal(new byte[] { MatchGameClient.ACK, seq, 0 }, Next(client, MatchGameClient.ACK));
             Assert.Equal(new byte[] { 1, 2 }, delivered);
+
+            // A handler that throws (a game handler may) holds back none of the messages after it.
+            client.RegisterHandler<S2C_RUDP_Send_Message>((uint)MatchUDPMessageID.RUDP_SEND_MESSAGE, msg => { if (msg.MsgID == 3) throw new InvalidOperationException(); });
+            RawSend(Reliable(2, 3));
+            Assert.Throws<InvalidOperationException>(() => Until(() => false, "the throw", client.Update));
+            RawSend(Reliable(3, 4));
+            Until(() => delivered.Count == 4, "the next message", client.Update);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, delivered);
             Assert.Empty(session.Lost);
         }
 

@@ -131,18 +131,6 @@ namespace Servers
             m_Udp.Close();
         }
 
-        /// <summary>
-        /// The SL_Player the account pushed last (OFFLINE_EARNINGS_NTF), or null.
-        /// </summary>
-        internal SL_Player PushedPlayer(ulong userID)
-        {
-            lock (m_Lock)
-            {
-                C2S_RUDP_Offline_Earnings_NTF pushed;
-                return m_Pushed.TryGetValue(userID, out pushed) ? pushed.PlayerInfo : null;
-            }
-        }
-
         private void Run()
         {
             while (m_Running)
@@ -315,7 +303,7 @@ namespace Servers
                 case MatchUDPMessageID.RUDP_PLAYER_INVENTORY_CURRENT_SLOT:
                 {
                     session.Player.CurrentInventorySlot = Read<C2S_RUDP_Inventory_Current_Slot>(payload).Slot;
-                    SL_Player held = HeldPlayer(session.Player.UserID);
+                    SL_Player held = PushedPlayer(session.Player.UserID);
                     SL_InventoryItem item = held != null && session.Player.CurrentInventorySlot < held.InventoryItems.Length
                         ? held.InventoryItems[session.Player.CurrentInventorySlot] : null;
                     session.Player.CurrentItemDataID = item != null ? item.ItemDataID : (ushort)0;
@@ -385,7 +373,7 @@ namespace Servers
                 return;
             }
 
-            SL_Player player = HeldPlayer(req.UserID) ?? new SL_Player
+            SL_Player player = PushedPlayer(req.UserID) ?? new SL_Player
             {
                 UserID = req.UserID,
                 HP = NewPlayerHpSp,
@@ -444,7 +432,8 @@ namespace Servers
             SyncTime(session);
         }
 
-        private SL_Player HeldPlayer(ulong userID)
+        /// <summary>The SL_Player the account pushed last (OFFLINE_EARNINGS_NTF), or null.</summary>
+        private SL_Player PushedPlayer(ulong userID)
         {
             C2S_RUDP_Offline_Earnings_NTF pushed;
             return m_Pushed.TryGetValue(userID, out pushed) ? pushed.PlayerInfo : null;

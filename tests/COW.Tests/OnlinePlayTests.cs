@@ -173,12 +173,12 @@ namespace COW.Tests
         }
 
         /// <summary>A guest login of a new device account, up to the end of its join.</summary>
-        ulong GuestLogin(Online online, GamePlayer player, string name)
+        ulong GuestLogin(Online online, GamePlayer player, string name, params Peer[] peers)
         {
             Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
-            RunUntil(() => GamePlayer.FindWidget("BtnAvatarDone") != null, "character creation");
+            RunUntil(() => GamePlayer.FindWidget("BtnAvatarDone") != null, "character creation", peers);
             Run(player, "type nicknameIpt " + name, "click BtnAvatarDone");
-            RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join");
+            RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", peers);
             return online.Login.Find(0, SystemInfo.deviceUniqueIdentifier).Id;
         }
 
@@ -241,9 +241,9 @@ namespace COW.Tests
         {
             var sequence = new[] { MatchUDPMessageID.RUDP_JOIN_MATCH, MatchUDPMessageID.RUDP_PLAYER_JOIN, MatchUDPMessageID.RUDP_SINGLE_PLAYER,
                 MatchUDPMessageID.RUDP_HOMEINFO_NTF, MatchUDPMessageID.RUDP_INISTATE_MAP, MatchUDPMessageID.RUDP_MATCH_START, MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE };
-            Assert.Equal(sequence.Select(id => (uint)id), m_Game.Ids.Where(id => sequence.Contains((MatchUDPMessageID)id)));
+            Assert.Equal(sequence.Select(id => (uint)id), m_Game.Ids.Where(id => sequence.Contains((MatchUDPMessageID)id)).Distinct());
             Assert.Equal(MatchUDPMessageErrorCode.SUCCESS, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
-            PPlayerJoinInfo self = m_Game.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN).Single().Player;
+            PPlayerJoinInfo self = m_Game.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[0].Player;
             Assert.Equal(user, self.UserID);
             Assert.InRange(self.PlayerID, 1, 127);
             Assert.Equal(user, m_Game.Of<SL_Player>(MatchUDPMessageID.RUDP_SINGLE_PLAYER).Single().UserID);
@@ -357,6 +357,37 @@ namespace COW.Tests
                     Assert.False(player.Execute("quit", new StringWriter()));
                     RunUntil(() => third.Received.Of<S2C_RUDP_PlayerQuit_Res>(MatchUDPMessageID.RUDP_PLAYER_QUIT).Any(m => m.PlayerID == self), "the quit", third);
                 }
+            }
+        }
+
+        [Fact]
+        public void Job4_AVisitorGetsTheOwnersHomeAndItsOwnPlayer()
+        {
+            using (var online = new Online())
+            using (var owner = new Peer(online))
+            {
+                owner.Join(777, 777, 777);
+                GamePlayer player = Boot(online);
+                ulong user = GuestLogin(online, player, "Ida", owner);
+                AssertJoined(user, user);
+                Assert.Equal(0, m_Game.Of<SL_Player>(MatchUDPMessageID.RUDP_SINGLE_PLAYER).Single().Version);
+
+                m_Game.All.Clear();
+                RemoteConsoleBase.instance.ExecuteCommand("visitfriend 777");
+                RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the visit", owner);
+                AssertJoined(user, 777);
+                Assert.Equal(777ul, GameConfig.GameServerMatchID);
+                byte host = owner.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[0].Player.PlayerID;
+                Assert.Equal(777ul, GameFacade.CurrentMatch().GetPlayer((PlayerID)host).UserID);
+                Assert.Contains(owner.Received.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN), m => m.Player.UserID == user);
+
+                // Its save, a version newer than the server's player, was pushed and comes back at
+                // the next login's join.
+                m_Game.All.Clear();
+                player = Boot(online);
+                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", owner);
+                Assert.Equal(1, m_Game.Of<SL_Player>(MatchUDPMessageID.RUDP_SINGLE_PLAYER).Single().Version);
             }
         }
 

@@ -98,7 +98,7 @@ namespace COW.Tests
             public void Join(ulong room, ulong user, ulong host)
             {
                 Client.Send((uint)MatchUDPMessageID.RUDP_JOIN_MATCH, new C2S_RUDP_JoinMatch_Req { UserID = user, RoomID = room, HostUserID = host, NickName = "Peer" + user, MapID = 1, HeroID = 102 }, 2);
-                Until(() => Received.Has(MatchUDPMessageID.RUDP_JOIN_MATCH), "the peer's join", Client.Update);
+                Until(() => Received.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the peer's join", Client.Update);
             }
 
             public void Dispose() { Client.Close(); }
@@ -108,7 +108,6 @@ namespace COW.Tests
         readonly List<DevConfig.GameServerInfo> m_Backends = new List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
         readonly List<DevConfig.GameServerInfo> m_GameServers = new List<DevConfig.GameServerInfo>(DevConfig.Instance().GameServers);
         readonly Received m_Game = new Received();
-        InGameFixture m_Farm;
         readonly int m_MaxResends = UDPParameters.MAX_RESEND_COUNT;
         readonly double m_DeactiveTime = UDPParameters.DEFAULT_DEACTIVE_TIME;
         readonly UdpClient m_Raw = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -129,7 +128,7 @@ namespace COW.Tests
         GamePlayer Boot(Online online)
         {
             var player = new GamePlayer(m_Data);
-            m_Farm = new InGameFixture { OnSceneLoaded = FarmGrid };
+            new InGameFixture { OnSceneLoaded = FarmGrid };
             player.Boot();
             GameConfig.GameServerMatchOwnerID = 0;
             DevConfig.Instance().BackendServers.Clear();
@@ -144,16 +143,6 @@ namespace COW.Tests
             var grid = new GameObject("FarmGrid");
             grid.transform.SetParent(new GameObject("Farm").transform, false);
             grid.AddComponent<MatchGrid>().MapType = EMapType.Farm;
-        }
-
-        static void Run(GamePlayer player, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                var output = new StringWriter();
-                Assert.True(player.Execute(line, output), line);
-                Assert.Equal("", output.ToString());
-            }
         }
 
         /// <summary>
@@ -175,9 +164,9 @@ namespace COW.Tests
         /// <summary>A guest login of a new device account, up to the end of its join.</summary>
         ulong GuestLogin(Online online, GamePlayer player, string name, params Peer[] peers)
         {
-            Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+            InGameFixture.Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
             RunUntil(() => GamePlayer.FindWidget("BtnAvatarDone") != null, "character creation", peers);
-            Run(player, "type nicknameIpt " + name, "click BtnAvatarDone");
+            InGameFixture.Run(player, "type nicknameIpt " + name, "click BtnAvatarDone");
             RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", peers);
             return online.Login.Find(0, SystemInfo.deviceUniqueIdentifier).Id;
         }
@@ -289,7 +278,7 @@ namespace COW.Tests
             using (var peer = new Peer(online))
             {
                 GamePlayer player = Boot(online);
-                Run(player, "click btnSkip", "wait 1", "click ScrollView/127.0.0.1:" + online.Game.Port, "click SelectButton",
+                InGameFixture.Run(player, "click btnSkip", "wait 1", "click ScrollView/127.0.0.1:" + online.Game.Port, "click SelectButton",
                     "type RoomIDInput 4321", "type UserIDInput 777", "click BtnEnterGameMG");
                 RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", peer);
                 AssertJoined(777, 777);
@@ -332,12 +321,12 @@ namespace COW.Tests
                     });
                     return (remote.Position - target).magnitude < 0.1f;
                 }, "the other's move", peer);
-                Run(player, "stick 1 0", "wait 1", "stick 0 0");
+                InGameFixture.Run(player, "stick 1 0", "wait 1", "stick 0 0");
                 RunUntil(() => peer.Received.Of<S2C_UDP_PlayerState_Res>(MatchUDPMessageID.UDP_PLAYER_STATE_SYNC)
                     .Any(m => m.PlayerStates[0].PlayerID == self && ProtoUtil.UnPackVector3(m.PlayerStates[0].Position).x > InGameFixture.SpawnPoint.x + 0.5f), "the move", peer);
 
                 // Chat from the HUD's input reaches the other; the other's talk shows over its player.
-                Run(player, "type ChattingIpt hello", "click btnChattingGeneralBtn");
+                InGameFixture.Run(player, "type ChattingIpt hello", "click btnChattingGeneralBtn");
                 RunUntil(() => peer.Received.Has(MatchUDPMessageID.RUDP_GS_TALK), "the chat", peer);
                 S2C_RUDP_GSTalk talk = peer.Received.Of<S2C_RUDP_GSTalk>(MatchUDPMessageID.RUDP_GS_TALK).Single();
                 Assert.Equal(new object[] { self, "0#0#hello" }, new object[] { talk.PlayerID, talk.Content });
@@ -385,7 +374,7 @@ namespace COW.Tests
                 // the next login's join.
                 m_Game.All.Clear();
                 player = Boot(online);
-                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                InGameFixture.Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
                 RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE), "the join", owner);
                 Assert.Equal(1, m_Game.Of<SL_Player>(MatchUDPMessageID.RUDP_SINGLE_PLAYER).Single().Version);
             }
@@ -416,13 +405,13 @@ namespace COW.Tests
                 GamePlayer player = Boot(online);
                 ulong user = RegisterDevice(online, "Fiona");
                 peer.Join(user, 9, user);
-                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                InGameFixture.Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
                 RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_JOIN_MATCH), "the join", peer);
                 Assert.Equal(MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
                 Assert.False(m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN));
                 RunUntil(() => GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc") != null, "the dialog", peer);
                 Assert.Equal(Loc("UITXT_GENERAL_ROOM_FULL", 2), Text("UIDialogInfo/DialogPanel/LabelDesc"));
-                Run(player, "click UIDialogInfo/DialogPanel/btnOK");
+                InGameFixture.Run(player, "click UIDialogInfo/DialogPanel/btnOK");
                 RunUntil(() => GameFacade.CurrentGame is FrontEndGame && LobbyManager.instance.LobbyStageId == ELobbyStage.ELobbyStage_Main, "the lobby", peer);
             }
         }
@@ -434,7 +423,7 @@ namespace COW.Tests
             {
                 GamePlayer player = Boot(online);
                 RegisterDevice(online, "Gina");
-                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                InGameFixture.Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
                 RunUntil(() => m_Game.Has(MatchUDPMessageID.UDP_SYNC_SERVER_TIME), "the join");
                 online.Game.Answering = false;
                 Stopwatch silent = Stopwatch.StartNew();

@@ -326,7 +326,7 @@ namespace COW.Tests
                     .Any(m => m.PlayerStates[0].PlayerID == self && ProtoUtil.UnPackVector3(m.PlayerStates[0].Position).x > InGameFixture.SpawnPoint.x + 0.5f), "the move", peer);
 
                 // Chat from the HUD's input reaches the other; the other's talk shows over its player.
-                InGameFixture.Run(player, "type ChattingIpt hello", "click btnChattingGeneralBtn");
+                InGameFixture.Run(player, "click btnChattingEmotion", "click tabBtnKeyboard", "type ChattingIpt hello", "click btnChattingGeneralBtn");
                 RunUntil(() => peer.Received.Has(MatchUDPMessageID.RUDP_GS_TALK), "the chat", peer);
                 S2C_RUDP_GSTalk talk = peer.Received.Of<S2C_RUDP_GSTalk>(MatchUDPMessageID.RUDP_GS_TALK).Single();
                 Assert.Equal(new object[] { self, "0#0#hello" }, new object[] { talk.PlayerID, talk.Content });

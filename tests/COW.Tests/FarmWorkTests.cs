@@ -32,7 +32,6 @@ namespace COW.Tests
         /// <summary>The farm scene's grid and ground, with a tree and a rock placed in it.</summary>
         void FarmScene(InGameFixture fixture)
         {
-            fixture.Ground.layer = Layers.Scene;
             var farm = new GameObject("Farm");
             m_Grid = farm.AddComponent<MatchGrid>();
             m_Grid.MapType = EMapType.Farm;

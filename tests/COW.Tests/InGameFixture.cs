@@ -60,6 +60,7 @@ namespace COW.Tests
             new GameObject("UIHudPanelDynamic").transform.SetParent(UIRoot.transform, false);
 
             Ground = new GameObject("Ground");
+            Ground.layer = Layers.Scene;
             BoxCollider ground = Ground.AddComponent<BoxCollider>();
             ground.size = new Vector3(200f, 1f, 200f);
             ground.center = new Vector3(0f, -0.5f, 0f);

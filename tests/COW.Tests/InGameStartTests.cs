@@ -4,6 +4,7 @@ using System.Linq;
 using Player;
 using SolneZa;
 using UnityEngine;
+using Winter;
 using Xunit;
 
 namespace COW.Tests
@@ -96,6 +97,33 @@ namespace COW.Tests
 
             InGameFixture.Run(player, "toggle btnMusicToggle");
             Assert.True(AudioManager.instance.MusicOn);
+        }
+    
+        [Fact]
+        public void AHotbarSlotClickSelectsItsToolInHandAndTheNextGroupButtonPages()
+        {
+            InGameFixture fixture;
+            GamePlayer player = Start(out fixture);
+            Player local = GameFacade.CurrentLocalPlayer();
+            // Items come as the remote console's addtool gives them (a new player has none).
+            foreach (uint tool in new uint[] { 1001, 1003 })
+                local.GetInventory().AddItem(ItemManager.instance.CreateTool(tool, local, 0, 0));
+            InGameFixture.Run(player, "wait 0.1");
+            Assert.Equal(1001, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
+
+            InGameFixture.Run(player, "click slotInst_1", "wait 0.1");
+            Assert.Equal(1003, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
+            Assert.Equal("Tool_Axe(Clone)", local.ToolSlot.Cast<Transform>().Single(t => t.gameObject.activeSelf).name);
+
+            InGameFixture.Run(player, "click slotInst_0", "wait 0.1");
+            Assert.Equal(1001, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
+            InGameFixture.Run(player, "click btnNextGroup", "wait 0.1");
+            Assert.Equal("2/3", GamePlayer.FindWidget("groupIdxLabel").GetComponent<UILabel>().text);
+            Assert.Null(local.GetInventory().GetCurrentSelectItemBase());
+            Assert.Equal(0, local.ToolSlot.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+            InGameFixture.Run(player, "click btnNextGroup", "click btnNextGroup", "wait 0.1");
+            Assert.Equal("1/3", GamePlayer.FindWidget("groupIdxLabel").GetComponent<UILabel>().text);
+            Assert.Equal(1001, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
         }
     }
 }

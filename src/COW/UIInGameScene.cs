@@ -123,6 +123,9 @@ namespace COW
                (uint)EventID.ToggleCaveElevator,
                     new EventDispatcher.EventHandler(OnToggleCaveElevator));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(
+               (uint)EventID.ToggleTransferStation,
+                    new EventDispatcher.EventHandler(OnToggleTransferStation));
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(
               (uint)EventID.ToggleFriend,
                   new EventDispatcher.EventHandler(OnToggleFriendHud));
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(

@@ -196,8 +196,8 @@ namespace Winter
         }
 
         /// <summary>
-        /// Walks the same material slots as the consume step, but adds nothing to the list, so the
-        /// result is always empty.
+        /// The inventory stacks the consume step takes the materials from (tools aside), first
+        /// slots first, until each material's count is covered.
         /// </summary>
         public List<ItemBase> GetReactionItems(Player p, ChemReactionData reactionData)
         {
@@ -217,6 +217,14 @@ namespace Winter
                 if (ItemBase.IsToolID(mat))
                 {
                     continue;
+                }
+                foreach (ItemBase item in inventory.GetAllItemSlots())
+                {
+                    if (mat_count > 0 && item != null && item.GetDataID() == mat)
+                    {
+                        itemsToReact.Add(item);
+                        mat_count -= (short)item.GetCount();
+                    }
                 }
             }
             return itemsToReact;

@@ -1,7 +1,8 @@
 // Stand-in for NGUI's UICamera (the UI camera that turns touches into messages), NGUITools and
 // NGUIMath. A touch reaches a widget as NGUI delivers it: the messages OnPress(true), OnPress(false)
-// and OnClick sent to the touched GameObject. There is no screen to touch, so the start (Player) and
-// the tests deliver touches through UICamera.SimulateClick/Notify.
+// and OnClick sent to the touched GameObject (a drag: OnDragStart, OnDrag, OnDrop, OnDragEnd). There
+// is no screen to touch, so the start (Player) and the tests deliver touches through
+// UICamera.SimulateClick/SimulateDrag/Notify.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -79,6 +80,23 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);
+    }
+
+    /// <summary>
+    /// A touch that drags go onto target: OnPress(true), OnDragStart, OnDrag over the target,
+    /// OnDrop on the target, OnDragEnd, OnPress(false), the target hovered from the move on.
+    /// </summary>
+    public static void SimulateDrag(GameObject go, GameObject target)
+    {
+        Touch(go);
+        Notify(go, "OnPress", true);
+        Notify(go, "OnDragStart", null);
+        Vector2 from = lastEventPosition;
+        Touch(target);
+        Notify(go, "OnDrag", lastEventPosition - from);
+        Notify(target, "OnDrop", go);
+        Notify(go, "OnDragEnd", null);
+        Notify(go, "OnPress", false);
     }
 
     static void Touch(GameObject go)

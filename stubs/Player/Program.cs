@@ -137,6 +137,11 @@ namespace Player
                 case "submit": go.GetComponent<UIInput>().Submit(); break;
                 case "slide": go.GetComponent<UIProgressBar>().value = float.Parse(text, CultureInfo.InvariantCulture); break;
                 case "select": go.GetComponent<UIPopupList>().value = text; break;
+                case "drag":
+                    GameObject onto = FindWidget(text);
+                    if (onto == null) throw new ArgumentException("no widget: " + text);
+                    UICamera.SimulateDrag(go, onto);
+                    break;
                 default: throw new ArgumentException("unknown command " + command);
             }
         }

@@ -19,6 +19,10 @@ namespace Servers
         public byte ClothesId;
         public ulong CreatedAt;
         public string PushToken;
+        /// <summary>The level the rankings order by; a new account is level 1.</summary>
+        public uint Level = 1;
+        /// <summary>The accounts that asked this one to be their friend.</summary>
+        public readonly HashSet<ulong> FriendRequests = new HashSet<ulong>();
     }
 
     public class AccountStore
@@ -35,6 +39,9 @@ namespace Servers
         private readonly HashSet<string> m_BannedNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public readonly object Lock = new object();
+
+        /// <summary>The announcements GetAnnouncements answers, their seq_id counting from 1.</summary>
+        public readonly List<Announcement> Announcements = new List<Announcement>();
 
         private static string Identity(uint externalType, string externalId)
         {
@@ -91,6 +98,22 @@ namespace Servers
             m_ByIdentity.Add(Identity(externalType, externalId), account);
             m_ByNickname.Add(name, account);
             return null;
+        }
+
+        public IEnumerable<Account> Accounts
+        {
+            get { return m_ByNickname.Values; }
+        }
+
+        public Account FindById(ulong id)
+        {
+            return m_ByNickname.Values.FirstOrDefault(a => a.Id == id);
+        }
+
+        public void AddAnnouncement(Announcement announcement)
+        {
+            announcement.seq_id = (uint)Announcements.Count + 1;
+            Announcements.Add(announcement);
         }
 
         public string IssueToken(Account account)

@@ -11,7 +11,7 @@ using message;
 
 namespace Servers
 {
-    public class LoginService
+    public partial class LoginService
     {
         /// <summary>
         /// Facebook's external_type in a registration; a guest (device) account is 0.
@@ -27,6 +27,9 @@ namespace Servers
         private Thread m_Thread;
 
         public int Port { get; private set; }
+
+        /// <summary>The notification channel that friend notices are pushed through.</summary>
+        public NotificationService Channel { get; set; }
 
         public LoginService(AccountStore store, int port, int notificationPort, Version minClientVersion)
         {
@@ -145,6 +148,11 @@ namespace Servers
                     answer = new GeneralRes { result = 0 };
                     return 200;
                 }
+                case ServiceMessageTypeHTTP.GetRankings:
+                case ServiceMessageTypeHTTP.GetRecommends:
+                case ServiceMessageTypeHTTP.GetAnnouncements:
+                case ServiceMessageTypeHTTP.AddFriend:
+                    return ProcessSocial(type, body, token, out answer);
                 default:
                     answer = "not served here: " + type;
                     return 404;

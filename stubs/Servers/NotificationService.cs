@@ -2,7 +2,7 @@
 // length (Int32, little-endian) and the payload. A client's first frame is MTC_LoginChecking with
 // its session token: an unknown token is sent away (MTC_Disconnect, ServerByeBye); a known one
 // binds the connection to its account, and an older connection of the same account is sent away
-// as MultiLogin.
+// as MultiLogin. The login service pushes messages (JSON) to an online account through Push.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +53,22 @@ namespace Servers
             {
                 return m_Sessions.ContainsKey(accountId);
             }
+        }
+
+        /// <summary>
+        /// Sends a message (JSON) to the account's connection; false when it is not online.
+        /// </summary>
+        internal bool Push(ulong accountId, ServiceMessageTypeTCP cmd, object msg)
+        {
+            TcpClient client;
+            lock (m_Sessions)
+            {
+                if (!m_Sessions.TryGetValue(accountId, out client))
+                {
+                    return false;
+                }
+            }
+            return Send(client, (byte)cmd, Encoding.UTF8.GetBytes(LitJson.JsonMapper.ToJson(msg)));
         }
 
         private void Accept()
@@ -145,16 +161,23 @@ namespace Servers
 
         private static void SendAway(TcpClient client, DisconnectedReason reason)
         {
+            Send(client, (byte)ServiceMessageTypeTCP.MTC_Disconnect, new[] { (byte)reason });
+        }
+
+        private static bool Send(TcpClient client, byte cmd, byte[] payload)
+        {
+            byte[] frame = new byte[HeaderSize + payload.Length];
+            frame[0] = cmd;
+            BitConverter.GetBytes(payload.Length).CopyTo(frame, 1);
+            payload.CopyTo(frame, HeaderSize);
             try
             {
-                byte[] frame = new byte[HeaderSize + 1];
-                frame[0] = (byte)ServiceMessageTypeTCP.MTC_Disconnect;
-                BitConverter.GetBytes(1).CopyTo(frame, 1);
-                frame[HeaderSize] = (byte)reason;
                 client.GetStream().Write(frame, 0, frame.Length);
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
 

@@ -1,7 +1,9 @@
 // Starts the stand-in servers on 127.0.0.1:
-//   Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]
+//   Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V] [--announcements FILE]
 // --ban makes logins of that account answer Forbidden; --min-client-version makes logins of older
-// clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION. Runs until the process is stopped.
+// clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION; --announcements reads a JSON array of
+// the game's Announcement messages (title, content, language) for GetAnnouncements. Runs until
+// the process is stopped.
 using System;
 using System.Threading;
 
@@ -36,8 +38,15 @@ namespace Servers
                         minClientVersion = Version.Parse(value);
                         i++;
                         break;
+                    case "--announcements":
+                        foreach (message.Announcement announcement in LitJson.JsonMapper.ToObject<message.Announcement[]>(System.IO.File.ReadAllText(value)))
+                        {
+                            store.AddAnnouncement(announcement);
+                        }
+                        i++;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V]");
+                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--ban NICKNAME]... [--min-client-version V] [--announcements FILE]");
                         return 2;
                 }
             }
@@ -45,6 +54,7 @@ namespace Servers
             NotificationService notification = new NotificationService(store, tcpPort);
             notification.Start();
             LoginService login = new LoginService(store, httpPort, notification.Port, minClientVersion);
+            login.Channel = notification;
             login.Start();
             Console.WriteLine("Servers listening: login http://127.0.0.1:" + login.Port + ", notification tcp 127.0.0.1:" + notification.Port);
 

@@ -1,0 +1,184 @@
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using SolneZa;
+using UnityEngine;
+using Winter;
+using Xunit;
+
+namespace COW.Tests
+{
+    /// <summary>The in-game panels issue's jobs, each on the offline game over the in-game fixture.</summary>
+    [Collection("Player")]
+    public class InGamePanelTests : IDisposable
+    {
+        const string Bag = "UIHudFullInventory/groupPanel/";
+
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-panels-" + Path.GetRandomFileName());
+
+        public void Dispose()
+        {
+            try { Directory.Delete(m_Data, true); } catch (IOException) { }
+        }
+
+        static void Run(GamePlayer player, params string[] lines)
+        {
+            InGameFixture.Run(player, lines);
+        }
+
+        /// <summary>Console commands, as typed into the game's remote console.</summary>
+        static void Console(params string[] lines)
+        {
+            foreach (string line in lines) Assert.True(RemoteConsoleBase.instance.ExecuteCommand(line), line);
+        }
+
+        static string Text(string path)
+        {
+            GameObject go = GamePlayer.FindWidget(path);
+            Assert.True(go != null, "no widget " + path);
+            return go.GetComponent<UILabel>().text;
+        }
+
+        static T Widget<T>(string path) where T : Component
+        {
+            GameObject go = GamePlayer.FindWidget(path);
+            Assert.True(go != null, "no widget " + path);
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>A touch on the list row (of a grid of like rows) that shows the text.</summary>
+        static void Row(string text)
+        {
+            UILabel label = UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.text == text && l.gameObject.activeInHierarchy && l.GetComponentInParent<UIGrid>() != null);
+            UICamera.SimulateClick(label.transform.parent.gameObject);
+            EngineLoop.RunFrame();
+        }
+
+        static string Slot(int i)
+        {
+            return Text(Bag + "slotGroup/slotInst_" + i + "/amount");
+        }
+
+        static string Loc(string key)
+        {
+            return LocManager.instance.DoLoc(key);
+        }
+
+        static Player Local
+        {
+            get { return GameFacade.CurrentLocalPlayer(); }
+        }
+
+        /// <summary>A menu trigger of the farm scene: walking into its box opens its menu.</summary>
+        static MenuTrigger Trigger(EMenuID menu, Vector3 position)
+        {
+            var go = new GameObject("MenuTrigger_" + menu);
+            go.transform.position = position;
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(1f, 2f, 1f);
+            MenuTrigger trigger = go.AddComponent<MenuTrigger>();
+            trigger.mDestMenu = menu;
+            trigger.TriggerByFocusingBox = false;
+            return trigger;
+        }
+
+        [Fact]
+        public void Job1_BagOpensWithItemInfo_SortSplitOneSelectAndClose()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            Console("additem 5201 1", "additem 5101 5");
+
+            Run(player, "click InventoryBtn", "wait 1");
+            Assert.Equal("x1", Slot(0));
+            Assert.Equal("x5", Slot(1));
+            Assert.NotNull(GamePlayer.FindWidget("UIHudFullItemInfo/groupPanel/container/itemDetailInfoGroup/itemTitleLabel"));
+
+            Run(player, "click slotInst_1", "wait 1");
+            Assert.Equal(1, Local.GetInventory().CurrentSelect);
+            Assert.Equal(Local.GetInventory().GetBySlot(1).GetLocalizedName(), Text("itemTitleLabel"));
+            Assert.Equal("x5", Text("itemAmountLabel"));
+
+            Run(player, "click " + Bag + "inventoryModeGroup/BtnSplitOne", "wait 1");
+            Assert.Equal("x4", Slot(1));
+            Assert.Equal("x1", Slot(2));
+
+            Run(player, "click BtnSort", "wait 1");
+            Assert.Equal("x5", Slot(0));
+            Assert.Equal(5101, Local.GetInventory().GetBySlot(0).GetDataID());
+            Assert.Equal("x1", Slot(1));
+            Assert.Null(Local.GetInventory().GetBySlot(2));
+
+            Assert.NotNull(GamePlayer.FindWidget("UIHudFullInventory"));
+            Run(player, "click BtnClose", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("UIHudFullInventory"));
+            Assert.Null(GamePlayer.FindWidget("UIHudFullItemInfo"));
+        }
+    
+        [Fact]
+        public void Job3_ShopBuysOneAndFiveSellsOneAndAllFromTheBagAndDisablesWhatTheGoldCannotPay()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.Shop, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            Console("addgold 100");
+            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            Assert.Equal(ItemManager.instance.GetItemData(5101).GetLocalizedName(), Text("UIHudShop/container/infoGroupPanel/itemDetailInfoGroup/itemTitleLabel"));
+            Assert.Equal("100", Text("UIHudShop/container/LabelMyMoney"));
+
+            Run(player, "click BtnPurchase", "wait 1");
+            Assert.Equal(90, Local.Gold);
+            Assert.Equal("90", Text("UIHudShop/container/LabelMyMoney"));
+            Assert.Equal(1u, Local.GetInventory().GetBySlot(0).GetCount());
+            Run(player, "click BtnPurchase5", "wait 1");
+            Assert.Equal(40, Local.Gold);
+            Assert.Equal(6u, Local.GetInventory().GetBySlot(0).GetCount());
+
+            Run(player, "click BtnToggleInventory", "wait 1", "click slotInst_0", "click BtnSellOne", "wait 1");
+            Assert.Equal(45, Local.Gold);
+            Assert.Equal("x5", Slot(0));
+            Run(player, "click BtnSellAll", "wait 1");
+            Assert.Equal(70, Local.Gold);
+            Assert.Null(Local.GetInventory().GetBySlot(0));
+
+            // five of the second row (20 gold each) cost more than the 70 held
+            Run(player, "click BtnToggleItemInfo", "wait 1");
+            Row(ItemManager.instance.GetItemData(5401).GetLocalizedName());
+            Assert.True(Widget<UIButton>("BtnPurchase").isEnabled);
+            Assert.False(Widget<UIButton>("BtnPurchase5").isEnabled);
+            Run(player, "click BtnPurchase5", "wait 1");
+            Assert.Equal(70, Local.Gold);
+            Assert.Null(Local.GetInventory().GetBySlot(0));
+        }
+
+        [Fact]
+        public void Job6_TaskBoardListsTheMainAndDailyTasks_ClaimAndRefreshSendNothingOffline()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.TaskBoard, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            // what the game server pushes: main task 1 of GameTask, a daily task for two turnips
+            Local.SetMainTask(1);
+            Local.AddDailyTask(0, 5201, 2, 1, 0, 0, 0, 30, 5);
+            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            Assert.Equal(Loc("WTASK_NAME_1"), Text("mainTaskNameLabel"));
+            Assert.Equal("50", Text("mainTaskGoldBonusLabel"));
+            Assert.Equal("30", Text("UIHudTaskBoardListItem(Clone)/btn/bonusGoldLabel"));
+
+            Run(player, "click mainTaskGroup", "wait 1");
+            Assert.False(Widget<UIButton>("BtnGetReward").isEnabled);
+            Console("additem 5201 3");
+            Run(player, "click UIHudTaskBoardListItem(Clone)/btn", "wait 1");
+            Assert.Equal("30", Text("LabelRewardMoney"));
+            Assert.True(Widget<UIButton>("BtnGetReward").isEnabled);
+
+            Run(player, "click BtnGetReward", "wait 1", "click BtnRefreshDailyBtn", "wait 1");
+            Assert.Equal(0, Local.Gold);
+            Assert.Single(Local.TaskInfo.DailyTasks);
+            Assert.Equal(3u, Local.GetInventory().GetBySlot(0).GetCount());
+
+            Run(player, "click UIHudTaskBoard/groupPanel/BtnClose", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("UIHudTaskBoard"));
+        }
+    }
+}

@@ -180,5 +180,23 @@ namespace COW.Tests
             Run(player, "click UIHudTaskBoard/groupPanel/BtnClose", "wait 1");
             Assert.Null(GamePlayer.FindWidget("UIHudTaskBoard"));
         }
+    
+        [Fact]
+        public void Job2_CharacterTabOfTheItemInfoShowsTheHeroStatsAndLevels()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            Run(player, "click InventoryBtn", "wait 1", "click TabCharacter", "wait 1");
+            Assert.Equal(Local.CurHP + "/" + Local.MaxHP, Text("currentHPLabel"));
+            Assert.Equal(Local.CurSP + "/" + Local.MaxSP, Text("currentSPLabel"));
+            Assert.Equal(Local.SkillSet.GetSkillLevel(EPlayerSkillType.Character).ToString(), Text("lvLabel"));
+            Assert.Equal(Local.NickName, Text("nicknameLabel"));
+            Assert.Equal("Lv." + Local.SkillSet.GetSkillLevel(EPlayerSkillType.Veggies), Text("skillLvLabelVeggies"));
+            Assert.Null(GamePlayer.FindWidget("itemTitleLabel"));
+
+            Run(player, "click TabItemInfo", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("currentHPLabel"));
+            Assert.NotNull(GamePlayer.FindWidget("itemTitleLabel"));
+        }
     }
 }

@@ -1304,8 +1304,38 @@ namespace Winter
             sl_player.ActiveChemReactionList = reactions;
         }
 
+        /// <summary>
+        /// Writes homeInfo.json, what LoadCurrentMaps reads back: the next room map id and each
+        /// house with its enabled floors and rooms.
+        /// </summary>
         protected void SaveHomeInfo()
         {
+            MatchGridManager grids = TSingleton<MatchGridManager>.instance;
+            // The getter hands out an id and moves on, so the id read is put back.
+            byte nextRoomMapID = grids.NextRoomMapID;
+            grids.NextRoomMapID = nextRoomMapID;
+            var houses = new List<Dictionary<string, object>>();
+            foreach (House h in FarmManager.instance.HouseList)
+            {
+                var floors = new List<Dictionary<string, object>>();
+                foreach (Floor fr in h.FloorList)
+                {
+                    if (fr.Enable)
+                    {
+                        floors.Add(new Dictionary<string, object> {
+                            { "FloorIndex", fr.FloorIndex },
+                            { "RoomList", fr.GetEnabledRoomList().ConvertAll(x => (int)x) },
+                            { "RoomMapIDList", fr.GetRoomMapIDList().ConvertAll(x => (int)x) } });
+                    }
+                }
+                houses.Add(new Dictionary<string, object> {
+                    { "BuildingID", (int)h.BuildingID },
+                    { "BuildingDataID", (int)h.GetData().ID },
+                    { "HouseLevel", (int)h.Level },
+                    { "FloorList", floors } });
+            }
+            var homeInfo = new Dictionary<string, object> { { "NextRoomMapID", (int)nextRoomMapID }, { "houses", houses } };
+            File.WriteAllText(Path.Combine(GetSaveDataFolder(), "homeInfo.json"), JsonMapper.ToJson(homeInfo));
         }
         public void SavePlayerInfoToDisk(Player p,bool saveNewFarmDexItems = false)
         {

@@ -84,6 +84,25 @@ namespace COW.Tests
             return trigger;
         }
 
+        /// <summary>
+        /// The farm's grid and a piece of furniture placed in the scene (the game spawns its holder
+        /// when the map loads), with its menu trigger.
+        /// </summary>
+        static void Furniture(ushort interactID, EMenuID menu, Vector3 position)
+        {
+            var grid = new GameObject("MatchGrid");
+            grid.transform.SetParent(new GameObject("Farm").transform, false);
+            MatchGrid matchGrid = grid.AddComponent<MatchGrid>();
+            matchGrid.XHalf = 10;
+            matchGrid.ZHalf = 10;
+            var box = new GameObject("SceneFurniture");
+            box.transform.position = position;
+            BoxElement element = box.AddComponent<BoxElement>();
+            element.InteractID = interactID;
+            element.AutoSceneSpawn = true;
+            Trigger(menu, position);
+        }
+
         [Fact]
         public void Job1_BagOpensWithItemInfo_SortSplitOneSelectAndClose()
         {
@@ -197,6 +216,40 @@ namespace COW.Tests
             Run(player, "click TabItemInfo", "wait 1");
             Assert.Null(GamePlayer.FindWidget("currentHPLabel"));
             Assert.NotNull(GamePlayer.FindWidget("itemTitleLabel"));
+        }
+
+        [Fact]
+        public void Job4_StorageBoxTakesAnItemFromTheBagAndGivesItBack_KeepsItAcrossASaveAndLoad()
+        {
+            const string Box = "UIHudStorageBox/groupPanel/slotGroup/";
+            Vector3 at = InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f);
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(301, EMenuID.Storage, at));
+            Console("additem 5201 3", "additem 5101 4");
+            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            FurnitureHolder holder = UnityEngine.Object.FindObjectsOfType<FurnitureHolder>().Single();
+            Assert.Equal(15, holder.Capacity);
+
+            Run(player, "drag " + Bag + "slotGroup/slotInst_0 " + Box + "slotInst_2", "wait 1");
+            Assert.Equal("x3", Text(Box + "slotInst_2/amount"));
+            Assert.Equal(5201, holder.GetBySlot(2).GetDataID());
+            Assert.Null(Local.GetInventory().GetBySlot(0));
+            Run(player, "drag " + Bag + "slotGroup/slotInst_1 " + Box + "slotInst_0", "wait 1",
+                "drag " + Box + "slotInst_0 " + Bag + "slotGroup/slotInst_3", "wait 1");
+            Assert.Null(holder.GetBySlot(0));
+            Assert.Equal(4u, Local.GetInventory().GetBySlot(3).GetCount());
+
+            Console("sl_save");
+            player = new GamePlayer(m_Data);
+            fixture = new InGameFixture { OnSceneLoaded = f => Furniture(301, EMenuID.Storage, at) };
+            player.Boot();
+            // the farm's setting that makes the offline game build its maps from the save
+            foreach (GameMap map in GameMapsManager.instance.GetGameMaps()) map.Config.LoadMapFromSave = true;
+            Run(player, "click btnSkip", "wait 1", "click BtnEnterGameSG", "wait 5", "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            holder = UnityEngine.Object.FindObjectsOfType<FurnitureHolder>().Single();
+            Assert.Equal(3u, holder.GetBySlot(2).GetCount());
+            Assert.Equal("x3", Text(Box + "slotInst_2/amount"));
+            Assert.Equal(4u, Local.GetInventory().GetBySlot(3).GetCount());
         }
     }
 }

@@ -251,5 +251,33 @@ namespace COW.Tests
             Assert.Equal("x3", Text(Box + "slotInst_2/amount"));
             Assert.Equal(4u, Local.GetInventory().GetBySlot(3).GetCount());
         }
+    
+        [Fact]
+        public void Job5_CookerMakesTheChosenRecipeInTheChosenAmountTakingMaterialsAndGold()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(302, EMenuID.Cooker, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            Console("additem 5201 5", "addgold 100");
+            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            string soup = ItemManager.instance.GetItemData(5601).GetLocalizedName();
+            Row(soup);
+            Assert.Equal(soup, Text("TargetNameTitle"));
+            Assert.Equal("5/2", Text("slotInst0/amount"));
+            Assert.Equal("5", Text("LabelNeedMoney"));
+
+            Run(player, "click BtnAdd", "wait 1", "click BtnAdd", "wait 1");
+            Assert.Equal("3", Text("MakeCountLabel"));
+            Assert.Equal("5/6", Text("slotInst0/amount"));
+            Assert.False(Widget<UIButton>("BtnStart").isEnabled);
+            Run(player, "click BtnReduce", "wait 1");
+            Assert.Equal("10", Text("LabelNeedMoney"));
+            Assert.True(Widget<UIButton>("BtnStart").isEnabled);
+
+            Run(player, "click BtnStart", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("UIHudChemReaction"));
+            Assert.Equal(90, Local.Gold);
+            Assert.Equal(1u, Local.GetInventory().GetItemCount(5201, false));
+            Assert.Equal(2u, Local.GetInventory().GetItemCount(5601, false));
+        }
     }
 }

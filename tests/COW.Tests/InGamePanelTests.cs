@@ -279,5 +279,37 @@ namespace COW.Tests
             Assert.Equal(1u, Local.GetInventory().GetItemCount(5201, false));
             Assert.Equal(2u, Local.GetInventory().GetItemCount(5601, false));
         }
+    
+        [Fact]
+        public void Rules_ShopRefusesWhatTheGoldCannotPay_ProductTakesTheMaterialsLevel_SplitLeavesAStackOfOne_RecipeWantsEachMaterial()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            var floated = new System.Collections.Generic.List<string>();
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.FLOATING_TEXT, data => floated.Add((string)data[0]));
+
+            Console("addgold 15");
+            Assert.False(ShopManager.Instance.BuyItem(5101, 2));
+            Assert.Equal(Loc("WTXT_GOLD_NOT_ENOUGH"), floated.Last());
+            Assert.Equal(15, Local.Gold);
+            Assert.Null(Local.GetInventory().GetBySlot(0));
+
+            // the product's level is the materials' (two turnips of level 3)
+            Console("additem 5201 2 3");
+            Assert.True(ChemReactionManager.Instance.DoReaction(0, ChemReactionManager.Instance.GetReactionData(5601)));
+            Assert.Equal(3, ((ItemEntity)Local.GetInventory().GetBySlot(0)).LevelList[0]);
+
+            Console("additem 5201 1");
+            Run(player, "click InventoryBtn", "wait 1", "click slotInst_1", "click " + Bag + "inventoryModeGroup/BtnSplitOne", "wait 1");
+            Assert.Equal(1u, Local.GetInventory().GetBySlot(1).GetCount());
+            Assert.Null(Local.GetInventory().GetBySlot(2));
+
+            ChemReactionData pickaxe = ChemReactionManager.Instance.GetReactionData(1004);
+            Console("addgold 100", "additem 5502 3");
+            Assert.False(ChemReactionManager.Instance.IsReactionReady(pickaxe));
+            Console("additem 5501 1");
+            Assert.True(ChemReactionManager.Instance.IsReactionReady(pickaxe));
+
+        }
     }
 }

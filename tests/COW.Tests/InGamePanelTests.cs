@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Player;
+using Servers;
 using SolneZa;
 using UnityEngine;
 using Winter;
@@ -53,6 +54,17 @@ namespace COW.Tests
             UILabel label = UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.text == text && l.gameObject.activeInHierarchy && l.GetComponentInParent<UIGrid>() != null);
             UICamera.SimulateClick(label.transform.parent.gameObject);
             EngineLoop.RunFrame();
+        }
+
+        /// <summary>Frames until the condition holds; the services answer on the real clock.</summary>
+        static void Until(Func<bool> done, string what)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out waiting for " + what);
+                EngineLoop.RunFrame();
+            }
         }
 
         static string Slot(int i)
@@ -310,6 +322,76 @@ namespace COW.Tests
             Console("additem 5501 1");
             Assert.True(ChemReactionManager.Instance.IsReactionReady(pickaxe));
 
+        }
+    
+        [Fact]
+        public void Job7_AfterALoginRankingsAndAnnouncementsAreTheServicesAndAFriendRequestReachesTheAccountAsked()
+        {
+            var store = new AccountStore();
+            var channel = new NotificationService(store, 0);
+            channel.Start();
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var login = new LoginService(store, port, channel.Port, null) { Channel = channel };
+            login.Start();
+            var backends = new System.Collections.Generic.List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
+            try
+            {
+                var player = new GamePlayer(m_Data);
+                player.Boot();
+                Account me, ann, cid;
+                lock (store.Lock)
+                {
+                    store.Register(new message.HTTP_RegisterReq { nickname = "Bea" }, 0, SystemInfo.deviceUniqueIdentifier, out me);
+                    store.Register(new message.HTTP_RegisterReq { nickname = "Ann" }, 0, "other-device", out ann);
+                    store.Register(new message.HTTP_RegisterReq { nickname = "Cid" }, 0, "third-device", out cid);
+                    ann.Level = 5;
+                    me.Level = 3;
+                    store.AddAnnouncement(new message.Announcement { title = "Spring", content = "Seeds half price" });
+                    store.AddAnnouncement(new message.Announcement { title = "Fair", content = "Bring a turnip", language = "xx" });
+                }
+                DevConfig.Instance().BackendServers.Clear();
+                DevConfig.Instance().BackendServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)port, desc = "test" });
+                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                UIModelRanking rankings = SingletonModule<UIModelManager>.instance.GetModel<UIModelRanking>();
+                Until(() => channel.IsOnline(me.Id) && rankings.Recommends != null && FarmManager.instance.mAnnoucementQueue.Count > 0, "the login's answers");
+
+                Assert.Equal(new[] { "Ann", "Bea", "Cid" }, rankings.RankingResPopularity.data.Select(r => r.profile.nickname));
+                Assert.Equal(5, rankings.RankingResPopularity.data[0].score);
+                Assert.Equal(2u, rankings.RankingResPopularity.self_data.position);
+                Assert.Equal(new[] { "Ann", "Cid" }, rankings.Recommends.accounts.Select(a => a.nickname).OrderBy(n => n));
+                // the announcement in another language is not asked for
+                Assert.Equal("Spring", FarmManager.instance.mAnnoucementQueue.Single().title);
+                Assert.Equal(1u, SingletonModule<UIModelManager>.instance.GetModel<UIModelMessaging>().currentAnnouncementOffset);
+
+                // Ann, from her ranking row, asks Bea: Bea's game shows the notice
+                var floated = new System.Collections.Generic.List<string>();
+                GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.FLOATING_TEXT, data => floated.Add((string)data[0]));
+                string token;
+                lock (store.Lock) token = store.IssueToken(ann);
+                using (var http = new System.Net.Http.HttpClient())
+                {
+                    var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + port + "/AddFriend")
+                    {
+                        Content = new System.Net.Http.StringContent(LitJson.JsonMapper.ToJson(new message.TwoAccountIDsReq { subject_id = ann.Id, object_id = me.Id }))
+                    };
+                    request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+                    Assert.Equal(System.Net.HttpStatusCode.OK, http.SendAsync(request).Result.StatusCode);
+                }
+                Until(() => floated.Count > 0, "the friend notice");
+                Assert.Equal("Ann" + Loc("UITXT_FRIEND_REQUEST_NOTIFY"), floated.Single());
+                Assert.True(SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().HasNotification);
+                lock (store.Lock) Assert.Contains(ann.Id, me.FriendRequests);
+            }
+            finally
+            {
+                DevConfig.Instance().BackendServers.Clear();
+                DevConfig.Instance().BackendServers.AddRange(backends);
+                login.Stop();
+                channel.Stop();
+            }
         }
     }
 }

@@ -23,6 +23,15 @@ namespace COW.Tests
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
+        /// <summary>Two steps ahead of the spawn point: where the fixture puts a menu trigger.</summary>
+        static readonly Vector3 Ahead = InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f);
+
+        /// <summary>The stick forward until the player stands in the trigger ahead.</summary>
+        static void WalkIn(GamePlayer player)
+        {
+            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+        }
+
         static void Run(GamePlayer player, params string[] lines)
         {
             InGameFixture.Run(player, lines);
@@ -147,14 +156,14 @@ namespace COW.Tests
             Assert.Null(GamePlayer.FindWidget("UIHudFullInventory"));
             Assert.Null(GamePlayer.FindWidget("UIHudFullItemInfo"));
         }
-    
+
         [Fact]
         public void Job3_ShopBuysOneAndFiveSellsOneAndAllFromTheBagAndDisablesWhatTheGoldCannotPay()
         {
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.Shop, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.Shop, Ahead));
             Console("addgold 100");
-            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            WalkIn(player);
             Assert.Equal(ItemManager.instance.GetItemData(5101).GetLocalizedName(), Text("UIHudShop/container/infoGroupPanel/itemDetailInfoGroup/itemTitleLabel"));
             Assert.Equal("100", Text("UIHudShop/container/LabelMyMoney"));
 
@@ -187,11 +196,11 @@ namespace COW.Tests
         public void Job6_TaskBoardListsTheMainAndDailyTasks_ClaimAndRefreshSendNothingOffline()
         {
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.TaskBoard, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.TaskBoard, Ahead));
             // what the game server pushes: main task 1 of GameTask, a daily task for two turnips
             Local.SetMainTask(1);
             Local.AddDailyTask(0, 5201, 2, 1, 0, 0, 0, 30, 5);
-            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            WalkIn(player);
             Assert.Equal(Loc("WTASK_NAME_1"), Text("mainTaskNameLabel"));
             Assert.Equal("50", Text("mainTaskGoldBonusLabel"));
             Assert.Equal("30", Text("UIHudTaskBoardListItem(Clone)/btn/bonusGoldLabel"));
@@ -211,7 +220,7 @@ namespace COW.Tests
             Run(player, "click UIHudTaskBoard/groupPanel/BtnClose", "wait 1");
             Assert.Null(GamePlayer.FindWidget("UIHudTaskBoard"));
         }
-    
+
         [Fact]
         public void Job2_CharacterTabOfTheItemInfoShowsTheHeroStatsAndLevels()
         {
@@ -234,11 +243,10 @@ namespace COW.Tests
         public void Job4_StorageBoxTakesAnItemFromTheBagAndGivesItBack_KeepsItAcrossASaveAndLoad()
         {
             const string Box = "UIHudStorageBox/groupPanel/slotGroup/";
-            Vector3 at = InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f);
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(301, EMenuID.Storage, at));
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(301, EMenuID.Storage, Ahead));
             Console("additem 5201 3", "additem 5101 4");
-            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            WalkIn(player);
             FurnitureHolder holder = UnityEngine.Object.FindObjectsOfType<FurnitureHolder>().Single();
             Assert.Equal(15, holder.Capacity);
 
@@ -253,24 +261,25 @@ namespace COW.Tests
 
             Console("sl_save");
             player = new GamePlayer(m_Data);
-            fixture = new InGameFixture { OnSceneLoaded = f => Furniture(301, EMenuID.Storage, at) };
+            fixture = new InGameFixture { OnSceneLoaded = f => Furniture(301, EMenuID.Storage, Ahead) };
             player.Boot();
             // the farm's setting that makes the offline game build its maps from the save
             foreach (GameMap map in GameMapsManager.instance.GetGameMaps()) map.Config.LoadMapFromSave = true;
-            Run(player, "click btnSkip", "wait 1", "click BtnEnterGameSG", "wait 5", "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            Run(player, "click btnSkip", "wait 1", "click BtnEnterGameSG", "wait 5");
+            WalkIn(player);
             holder = UnityEngine.Object.FindObjectsOfType<FurnitureHolder>().Single();
             Assert.Equal(3u, holder.GetBySlot(2).GetCount());
             Assert.Equal("x3", Text(Box + "slotInst_2/amount"));
             Assert.Equal(4u, Local.GetInventory().GetBySlot(3).GetCount());
         }
-    
+
         [Fact]
         public void Job5_CookerMakesTheChosenRecipeInTheChosenAmountTakingMaterialsAndGold()
         {
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(302, EMenuID.Cooker, InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f)));
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(302, EMenuID.Cooker, Ahead));
             Console("additem 5201 5", "addgold 100");
-            Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
+            WalkIn(player);
             string soup = ItemManager.instance.GetItemData(5601).GetLocalizedName();
             Row(soup);
             Assert.Equal(soup, Text("TargetNameTitle"));
@@ -291,7 +300,7 @@ namespace COW.Tests
             Assert.Equal(1u, Local.GetInventory().GetItemCount(5201, false));
             Assert.Equal(2u, Local.GetInventory().GetItemCount(5601, false));
         }
-    
+
         [Fact]
         public void Rules_ShopRefusesWhatTheGoldCannotPay_ProductTakesTheMaterialsLevel_SplitLeavesAStackOfOne_RecipeWantsEachMaterial()
         {
@@ -323,7 +332,7 @@ namespace COW.Tests
             Assert.True(ChemReactionManager.Instance.IsReactionReady(pickaxe));
 
         }
-    
+
         [Fact]
         public void Job7_AfterALoginRankingsAndAnnouncementsAreTheServicesAndAFriendRequestReachesTheAccountAsked()
         {

@@ -402,5 +402,17 @@ namespace COW.Tests
                 channel.Stop();
             }
         }
+    
+        [Fact]
+        public void TransferStationTriggerOpensItsPanelAndItsCloseShutsIt()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.TransferStation, Ahead));
+            WalkIn(player);
+            Assert.NotNull(GamePlayer.FindWidget("UIHudTransferStation/groupPanel/BtnGo"));
+            Run(player, "click UIHudTransferStation/groupPanel/BtnClose", "wait 1");
+            Assert.Null(GamePlayer.FindWidget("UIHudTransferStation/groupPanel/BtnGo"));
+            Assert.Null(GamePlayer.FindWidget("UIHudFullScreenBG/bg"));
+        }
     }
 }

@@ -368,7 +368,6 @@ namespace Winter
             // With no counted materials, the level defaults to 1 instead of dividing by zero.
             if (total_count == 0)
             {
-                BSLog.GeneralWarning("GetProductLevel not implemented properly yet.");
                 return 1;
             }
 

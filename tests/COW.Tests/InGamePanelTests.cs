@@ -393,6 +393,10 @@ namespace COW.Tests
                 Assert.Equal("Ann" + Loc("UITXT_FRIEND_REQUEST_NOTIFY"), floated.Single());
                 Assert.True(SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().HasNotification);
                 lock (store.Lock) Assert.Contains(ann.Id, me.FriendRequests);
+
+                // what a ranking row's add-friend sends: Bea asks Cid
+                SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().RequestAddFriend(me.Id, cid.Id);
+                Until(() => { lock (store.Lock) return cid.FriendRequests.Contains(me.Id); }, "Bea's request");
             }
             finally
             {

@@ -334,79 +334,85 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job7_AfterALoginRankingsAndAnnouncementsAreTheServicesAndAFriendRequestReachesTheAccountAsked()
+        public void Job7_OnlineRankingsAndAnnouncementsFromTheSideButtons_AddAFriendFromARow_TheAccountAskedSeesTheNotice()
         {
-            var store = new AccountStore();
-            var channel = new NotificationService(store, 0);
-            channel.Start();
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var login = new LoginService(store, port, channel.Port, null) { Channel = channel };
-            login.Start();
             var backends = new System.Collections.Generic.List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
-            try
+            using (var server = new LoginJobTests.LoginServer())
             {
-                var player = new GamePlayer(m_Data);
-                player.Boot();
-                Account me, ann, cid;
-                lock (store.Lock)
+                var game = new GameServer(0, 8);
+                game.Start();
+                server.Login.Channel = server.Channel;
+                server.Login.GameServerAddress = "127.0.0.1:" + game.Port;
+                AccountStore store = server.Store;
+                try
                 {
-                    store.Register(new message.HTTP_RegisterReq { nickname = "Bea" }, 0, SystemInfo.deviceUniqueIdentifier, out me);
-                    store.Register(new message.HTTP_RegisterReq { nickname = "Ann" }, 0, "other-device", out ann);
-                    store.Register(new message.HTTP_RegisterReq { nickname = "Cid" }, 0, "third-device", out cid);
-                    ann.Level = 5;
-                    me.Level = 3;
-                    store.AddAnnouncement(new message.Announcement { title = "Spring", content = "Seeds half price" });
-                    store.AddAnnouncement(new message.Announcement { title = "Fair", content = "Bring a turnip", language = "xx" });
-                }
-                DevConfig.Instance().BackendServers.Clear();
-                DevConfig.Instance().BackendServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)port, desc = "test" });
-                Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
-                UIModelRanking rankings = SingletonModule<UIModelManager>.instance.GetModel<UIModelRanking>();
-                Until(() => channel.IsOnline(me.Id) && rankings.Recommends != null && FarmManager.instance.mAnnoucementQueue.Count > 0, "the login's answers");
-
-                Assert.Equal(new[] { "Ann", "Bea", "Cid" }, rankings.RankingResPopularity.data.Select(r => r.profile.nickname));
-                Assert.Equal(5, rankings.RankingResPopularity.data[0].score);
-                Assert.Equal(2u, rankings.RankingResPopularity.self_data.position);
-                Assert.Equal(new[] { "Ann", "Cid" }, rankings.Recommends.accounts.Select(a => a.nickname).OrderBy(n => n));
-                // the announcement in another language is not asked for
-                Assert.Equal("Spring", FarmManager.instance.mAnnoucementQueue.Single().title);
-                Assert.Equal(1u, SingletonModule<UIModelManager>.instance.GetModel<UIModelMessaging>().currentAnnouncementOffset);
-
-                // Ann, from her ranking row, asks Bea: Bea's game shows the notice
-                var floated = new System.Collections.Generic.List<string>();
-                GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.FLOATING_TEXT, data => floated.Add((string)data[0]));
-                string token;
-                lock (store.Lock) token = store.IssueToken(ann);
-                using (var http = new System.Net.Http.HttpClient())
-                {
-                    var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + port + "/AddFriend")
+                    var player = new GamePlayer(m_Data);
+                    new InGameFixture();
+                    player.Boot();
+                    DevConfig.Instance().BackendServers.Clear();
+                    DevConfig.Instance().BackendServers.Add(new DevConfig.GameServerInfo { ip = "127.0.0.1", port = (ushort)server.Login.Port, desc = "test" });
+                    Account me, ann, cid;
+                    lock (store.Lock)
                     {
-                        Content = new System.Net.Http.StringContent(LitJson.JsonMapper.ToJson(new message.TwoAccountIDsReq { subject_id = ann.Id, object_id = me.Id }))
-                    };
-                    request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
-                    Assert.Equal(System.Net.HttpStatusCode.OK, http.SendAsync(request).Result.StatusCode);
-                }
-                Until(() => floated.Count > 0, "the friend notice");
-                Assert.Equal("Ann" + Loc("UITXT_FRIEND_REQUEST_NOTIFY"), floated.Single());
-                Assert.True(SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().HasNotification);
-                lock (store.Lock) Assert.Contains(ann.Id, me.FriendRequests);
+                        store.Register(new message.HTTP_RegisterReq { nickname = "Bea" }, 0, SystemInfo.deviceUniqueIdentifier, out me);
+                        store.Register(new message.HTTP_RegisterReq { nickname = "Ann" }, 0, "other-device", out ann);
+                        store.Register(new message.HTTP_RegisterReq { nickname = "Cid" }, 0, "third-device", out cid);
+                        ann.Level = 5;
+                        me.Level = 3;
+                        store.AddAnnouncement(new message.Announcement { title = "Spring", content = "Seeds half price" });
+                        store.AddAnnouncement(new message.Announcement { title = "Winter", content = "Snow", language = "xx" });
+                        store.AddAnnouncement(new message.Announcement { title = "Fair", content = "Bring a turnip" });
+                    }
+                    Run(player, "click btnSkip", "wait 1", "click BtnGuestLogin");
+                    Until(() => GamePlayer.FindWidget("btnRankinglist") != null && SingletonModule<UIModelManager>.instance.GetModel<UIModelRanking>().Recommends != null, "the online HUD");
 
-                // what a ranking row's add-friend sends: Bea asks Cid
-                SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().RequestAddFriend(me.Id, cid.Id);
-                Until(() => { lock (store.Lock) return cid.FriendRequests.Contains(me.Id); }, "Bea's request");
-            }
-            finally
-            {
-                DevConfig.Instance().BackendServers.Clear();
-                DevConfig.Instance().BackendServers.AddRange(backends);
-                login.Stop();
-                channel.Stop();
+                    Run(player, "click btnRankinglist", "wait 1");
+                    var ranks = UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.name == "LabelName" && l.gameObject.activeInHierarchy)
+                        .ToDictionary(l => l.text, l => l.transform.parent.Find("rankLabel").GetComponent<UILabel>().text + "/" + l.transform.parent.Find("farmLevelLabel").GetComponent<UILabel>().text);
+                    Assert.Equal(3, ranks.Count);
+                    Assert.Equal(new[] { "1/5", "2/3", "3/1" }, new[] { ranks["Ann"], ranks["Bea"], ranks["Cid"] });
+                    Assert.Equal("2", Text("MyRankLabel"));
+                    UILabel cidRow = UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.name == "LabelName" && l.text == "Cid");
+                    UICamera.SimulateClick(cidRow.transform.parent.Find("AddFriendButton").gameObject);
+                    Until(() => { lock (store.Lock) return cid.FriendRequests.Contains(me.Id); }, "Bea's request");
+                    Run(player, "click closeButton", "wait 1");
+
+                    // the announcement in another language is not asked for
+                    Run(player, "click btnAnnouncement", "wait 2");
+                    Assert.Equal("(1/2)Spring", Text("UIHudAnnouncement/tutrialInfoGroup/titleLabel"));
+                    Run(player, "click BtnNext", "wait 1");
+                    Assert.Equal("(2/2)Fair", Text("UIHudAnnouncement/tutrialInfoGroup/titleLabel"));
+                    Assert.Equal("Bring a turnip", Text("UIHudAnnouncement/tutrialInfoGroup/infoLabel"));
+                    Run(player, "click BtnPrev", "wait 1", "click UIHudAnnouncement/tutrialInfoGroup/BtnClose", "wait 2");
+                    Assert.Null(GamePlayer.FindWidget("UIHudAnnouncement/tutrialInfoGroup/titleLabel"));
+
+                    // Ann, from her ranking row, asks Bea: Bea's game shows the notice
+                    var floated = new System.Collections.Generic.List<string>();
+                    GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.FLOATING_TEXT, data => floated.Add((string)data[0]));
+                    string token;
+                    lock (store.Lock) token = store.IssueToken(ann);
+                    using (var http = new System.Net.Http.HttpClient())
+                    {
+                        var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1:" + server.Login.Port + "/AddFriend")
+                        {
+                            Content = new System.Net.Http.StringContent(LitJson.JsonMapper.ToJson(new message.TwoAccountIDsReq { subject_id = ann.Id, object_id = me.Id }))
+                        };
+                        request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+                        Assert.Equal(System.Net.HttpStatusCode.OK, http.SendAsync(request).Result.StatusCode);
+                    }
+                    Until(() => floated.Count > 0, "the friend notice");
+                    Assert.Equal("Ann" + Loc("UITXT_FRIEND_REQUEST_NOTIFY"), floated.Single());
+                    Assert.True(SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().HasNotification);
+                }
+                finally
+                {
+                    DevConfig.Instance().BackendServers.Clear();
+                    DevConfig.Instance().BackendServers.AddRange(backends);
+                    game.Stop();
+                }
             }
         }
-    
+
         [Fact]
         public void TransferStationTriggerOpensItsPanelAndItsCloseShutsIt()
         {

@@ -1,8 +1,11 @@
 // Starts the stand-in servers on 127.0.0.1:
 //   Servers --http-port N --tcp-port M [--game-port G] [--room-size R] [--ban NICKNAME]... [--min-client-version V]
+//           [--announcements FILE]
 // --game-port is the game server's UDP port (18082, Dev.json's game server), --room-size the
 // players a room takes (8). --ban makes logins of that account answer Forbidden; --min-client-version makes logins of older
-// clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION. Runs until the process is stopped.
+// clients answer BadRequest BR_ACCOUNT_INCOMPATIBLE_VERSION; --announcements reads a JSON array of
+// the game's Announcement messages (title, content, language) for GetAnnouncements. Runs until
+// the process is stopped.
 using System;
 using System.Threading;
 
@@ -47,8 +50,15 @@ namespace Servers
                         minClientVersion = Version.Parse(value);
                         i++;
                         break;
+                    case "--announcements":
+                        foreach (message.Announcement announcement in LitJson.JsonMapper.ToObject<message.Announcement[]>(System.IO.File.ReadAllText(value)))
+                        {
+                            store.AddAnnouncement(announcement);
+                        }
+                        i++;
+                        break;
                     default:
-                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--game-port G] [--room-size R] [--ban NICKNAME]... [--min-client-version V]");
+                        Console.Error.WriteLine("usage: Servers --http-port N --tcp-port M [--game-port G] [--room-size R] [--ban NICKNAME]... [--min-client-version V] [--announcements FILE]");
                         return 2;
                 }
             }
@@ -56,6 +66,7 @@ namespace Servers
             NotificationService notification = new NotificationService(store, tcpPort);
             notification.Start();
             LoginService login = new LoginService(store, httpPort, notification.Port, minClientVersion);
+            login.Channel = notification;
             GameServer game = new GameServer(gamePort, roomSize);
             game.Start();
             login.GameServerAddress = "127.0.0.1:" + game.Port;

@@ -248,8 +248,7 @@ namespace COW
         {
             for (int i = 0; i < maps.Count; ++i)
             {
-                // The name is a scene's, which the loader asks for by its lowercased path.
-                if (string.Equals(maps[i].Name, name, System.StringComparison.OrdinalIgnoreCase))
+                if (maps[i].Name == name)
                 {
                     return maps[i].ID;
                 }

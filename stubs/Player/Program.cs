@@ -48,6 +48,9 @@ namespace Player
             EndProcess();
             EngineLoop.Reset();
             EngineLoop.DataFolder = dataFolder;
+            // The build's scenes: those Config/Resconf names (the game loads them by lowercased path).
+            UnityEngine.SceneManagement.SceneManager.buildSceneNames.Clear();
+            UnityEngine.SceneManagement.SceneManager.buildSceneNames.AddRange(new[] { "FrontEnd", "Brawler", "Loading", "Waiting", "House", "Barn", "Cave" });
         }
 
         /// <summary>
@@ -137,6 +140,11 @@ namespace Player
                 case "submit": go.GetComponent<UIInput>().Submit(); break;
                 case "slide": go.GetComponent<UIProgressBar>().value = float.Parse(text, CultureInfo.InvariantCulture); break;
                 case "select": go.GetComponent<UIPopupList>().value = text; break;
+                case "drag":
+                    GameObject onto = FindWidget(text);
+                    if (onto == null) throw new ArgumentException("no widget: " + text);
+                    UICamera.SimulateDrag(go, onto);
+                    break;
                 default: throw new ArgumentException("unknown command " + command);
             }
         }

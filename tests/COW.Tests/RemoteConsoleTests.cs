@@ -9,6 +9,7 @@ using Player;
 using SolneZa;
 using TsiU;
 using UnityEngine;
+using Winter;
 using Xunit;
 
 namespace COW.Tests
@@ -87,6 +88,21 @@ namespace COW.Tests
             return GamePlayer.FindWidget(path).GetComponent<UILabel>().text;
         }
 
+        static string Sprite(string path)
+        {
+            return GamePlayer.FindWidget(path).GetComponent<UISprite>().spriteName;
+        }
+
+        /// <summary>The farm scene's grid, where things are dropped and picked up.</summary>
+        static void FarmGrid(InGameFixture fixture)
+        {
+            var farm = new GameObject("Farm");
+            MatchGrid grid = farm.AddComponent<MatchGrid>();
+            grid.MapType = EMapType.Farm;
+            grid.XHalf = 10;
+            grid.ZHalf = 10;
+        }
+
         static bool Shown(string path)
         {
             return GamePlayer.FindWidget(path) != null;
@@ -137,7 +153,7 @@ namespace COW.Tests
         public void Job2_OfflineGameCommandsShowOnTheHudAndInTheSave()
         {
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, FarmGrid);
             Listen();
             Connect();
 
@@ -147,6 +163,18 @@ namespace COW.Tests
             Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
             Assert.Equal("+3", Text("sideInfoBanner/countLabel"));
             Assert.Equal(0.5f, Slider("UIHudInventory/expBarSlider"));
+
+            Send(player, "addtool 1001\n");
+            Assert.Equal("Icon_Hoe", Sprite("slotInst_1/itemIconSpr"));
+            InGameFixture.Run(player, "click slotInst_0");
+            Send(player, "droppickup 1\n");
+            InGameFixture.Run(player, "wait 1");
+            Assert.Equal("x0", Text("itemSlotGroup/slotInst_0/amountLabel"));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PickupEntity>());
+            Send(player, "pickup\n");
+            InGameFixture.Run(player, "wait 1");
+            Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<PickupEntity>());
 
             float hp = Slider("hpBarSlider"), sp = Slider("spBarSlider");
             Send(player, "takedamage 10\naddsp -3\n");

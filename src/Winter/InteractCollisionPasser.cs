@@ -4,7 +4,8 @@ namespace Winter
 {
     /// <summary>
     /// Put on a stage's model: hands the model's collisions and triggers to the InteractStage it
-    /// hangs under.
+    /// hangs under, and the attack events of the model's Animator to the IAnimEventReceiver
+    /// (the Animal) that holds it.
     /// </summary>
     public class InteractCollisionPasser : MonoBehaviour
     {
@@ -51,6 +52,24 @@ namespace Winter
             if (Owner != null)
             {
                 Owner.TriggerExit(other);
+            }
+        }
+
+        void AnimEvt_AttackAffect()
+        {
+            IAnimEventReceiver receiver = GetComponentInParent<IAnimEventReceiver>();
+            if (receiver != null)
+            {
+                receiver.AnimEvt_AttackAffect();
+            }
+        }
+
+        void AnimEvt_AttackDone()
+        {
+            IAnimEventReceiver receiver = GetComponentInParent<IAnimEventReceiver>();
+            if (receiver != null)
+            {
+                receiver.AnimEvt_AttackDone();
             }
         }
     }

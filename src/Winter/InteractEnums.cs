@@ -57,6 +57,8 @@ namespace Winter
         ETree,
         EMineral,
         EFurniture,
+        EAnimal,
+        EMonster,
     }
 
     /// <summary>Where a buff comes from.</summary>

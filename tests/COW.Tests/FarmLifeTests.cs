@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Player;
+using SolneZa;
+using TsiU;
+using UnityEngine;
+using Winter;
+using Xunit;
+
+namespace COW.Tests
+{
+    /// <summary>
+    /// The rules beneath the farm-life jobs (animals, fishing, the cave, monsters): each on a boot
+    /// of its own, run through the game's own classes.
+    /// </summary>
+    [Collection("Player")]
+    public class FarmLifeTests : IDisposable
+    {
+        readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-farmlife-" + Path.GetRandomFileName());
+
+        public FarmLifeTests()
+        {
+            new GamePlayer(m_Data).Boot();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(m_Data, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void ACaveLevelSpawnsWithinItsCaveSpawnBounds()
+        {
+            ExploreManager explore = ExploreManager.instance;
+            explore.Init();
+            explore.SetNextLevel(1);
+            explore.ExploreForward();
+            // as the match does when the cave scene has loaded
+            FarmManager.instance.InitOnMapLoaded();
+            EngineLoop.RunSeconds(1f);
+
+            CaveSpawnData config = explore.GetCurLevelConfig();
+            MatchGrid grid = explore.CurLevelMatchGrid;
+            Assert.Equal((int)(config.CellSize * config.Width + config.LinkSize * (config.Width - 1)), grid.GetXCellCount());
+
+            ExploreLevelCell[] rooms = UnityEngine.Object.FindObjectsOfType<ExploreLevelCell>();
+            Assert.Equal(1, rooms.Count(r => r.EntranceTF.gameObject.activeSelf));
+            Assert.Equal(1, rooms.Count(r => r.ExitTF.gameObject.activeSelf));
+            Assert.NotNull(TSingleton<SpawnerManager>.instance.GetSpawner(explore.GetNextExploreSpawnerID()));
+
+            int otherRooms = rooms.Length - 2;
+            List<BoxElement> boxes = UnityEngine.Object.FindObjectsOfType<BoxElement>().ToList();
+            int minerals = boxes.Count(b => b.InteractID == config.MineralIDs[0]);
+            Assert.InRange(minerals, 1, otherRooms * (int)config.MaxMineralCount);
+            Assert.Contains(boxes, b => b.InteractID == config.TreasureIDs[0]);
+
+            MonsterSpawner[] spawners = UnityEngine.Object.FindObjectsOfType<MonsterSpawner>();
+            Assert.InRange(spawners.Length, 0, otherRooms);
+            Animal[] monsters = UnityEngine.Object.FindObjectsOfType<Animal>();
+            Assert.All(monsters, m => Assert.True(m.IsMonster));
+            Assert.InRange(monsters.Length, spawners.Length * (int)config.MinMonsterCount, spawners.Length * (int)config.MaxMonsterCount);
+        }
+    }
+}

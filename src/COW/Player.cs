@@ -5098,6 +5098,13 @@ namespace COW
             FishBait.SetActive(true);
 
             PlayAnimation("Idle", 1f);
+
+            // Online the game server sends which fish comes to the bait; offline the fishing
+            // manager picks it.
+            if (!GameFacade.IsOnlineGame() && IsLocalHosted)
+            {
+                FishingManager.instance.OnPoleCastOffline(this);
+            }
         }
 
         EServerGroundType GetFishingWaterType()

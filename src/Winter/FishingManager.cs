@@ -163,6 +163,31 @@ namespace Winter
             fish.SetFishermanInfo(fishermanID, fakeBiteTimes);    
         }
 
+        /// <summary>
+        /// Offline, what the game server does on a cast: the nearest wild fish whose detect radius
+        /// (FarmFishDetectRadius of its type) reaches the bait comes to it, after 0 to 2 fake bites.
+        /// </summary>
+        public void OnPoleCastOffline(Player fisherman)
+        {
+            WildFish nearest = null;
+            float nearestSq = float.MaxValue;
+            foreach (WildFish fish in mWildFishes)
+            {
+                float radius = GameFacade.GetGameConfig().FarmFishDetectRadius[(int)fish.mFishType];
+                Vector3 offset = fish.Position - fisherman.BaitPosition;
+                offset.y = 0f;
+                if (offset.sqrMagnitude <= radius * radius && offset.sqrMagnitude < nearestSq)
+                {
+                    nearest = fish;
+                    nearestSq = offset.sqrMagnitude;
+                }
+            }
+            if (nearest != null)
+            {
+                SetFishermanInfo(nearest.GlobalUniqueID, fisherman.PlayerID, Random.Range(0, 3));
+            }
+        }
+
         public void SimSetFishState(ushort fishID, EWildFishState state)
         {
             WildFish fish = GetFishByGlobalUniqueID(fishID);

@@ -297,11 +297,12 @@ namespace Winter
                 {
                     mMeshTF = go.transform;
                     mMeshTF.localPosition = Vector3.zero;
-                    mRenderer = go.GetComponentInChildren<Renderer>();
+                    // The stage is still inactive while it loads, so inactive objects are searched too.
+                    mRenderer = go.GetComponentInChildren<Renderer>(true);
                     go.AddComponent<InteractCollisionPasser>();
 
                     // Searched under the stage itself, not only under the new model.
-                    mAnimator = GetComponentInChildren<Animator>();
+                    mAnimator = GetComponentInChildren<Animator>(true);
                     //search pickup holders
                     for (int i = 0; i < stageData.PickUpHolderCapacity; i++)
                     {

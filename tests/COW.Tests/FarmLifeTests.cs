@@ -30,8 +30,7 @@ namespace COW.Tests
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
-        [Fact]
-        public void ACaveLevelSpawnsWithinItsCaveSpawnBounds()
+        static ExploreManager GenerateCaveLevel()
         {
             ExploreManager explore = ExploreManager.instance;
             explore.Init();
@@ -40,7 +39,13 @@ namespace COW.Tests
             // as the match does when the cave scene has loaded
             FarmManager.instance.InitOnMapLoaded();
             EngineLoop.RunSeconds(1f);
+            return explore;
+        }
 
+        [Fact]
+        public void ACaveLevelSpawnsWithinItsCaveSpawnBounds()
+        {
+            ExploreManager explore = GenerateCaveLevel();
             CaveSpawnData config = explore.GetCurLevelConfig();
             MatchGrid grid = explore.CurLevelMatchGrid;
             Assert.Equal((int)(config.CellSize * config.Width + config.LinkSize * (config.Width - 1)), grid.GetXCellCount());
@@ -61,6 +66,45 @@ namespace COW.Tests
             Animal[] monsters = UnityEngine.Object.FindObjectsOfType<Animal>();
             Assert.All(monsters, m => Assert.True(m.IsMonster));
             Assert.InRange(monsters.Length, spawners.Length * (int)config.MinMonsterCount, spawners.Length * (int)config.MaxMonsterCount);
+        }
+    
+        [Fact]
+        public void AMonstersAttackLandsAndEndsOnItsModelsAnimationEvents()
+        {
+            GenerateCaveLevel();
+            Animal monster = UnityEngine.Object.FindObjectsOfType<Animal>().First();
+            Animator model = monster.GetInteractEntity().GetAnimator();
+            Assert.NotSame(monster.gameObject, model.gameObject);
+
+            monster.DoAttackTarget();
+            Assert.True(monster.IsAttacking);
+            Assert.True(model.GetCurrentAnimatorStateInfo(0).IsName("Attack"));
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(monster.IsAttacking);
+            EngineLoop.RunSeconds(0.6f);
+            Assert.False(monster.IsAttacking);
+        }
+
+        [Fact]
+        public void AFullBarnRefusesAnAnimalAndAFreeSlotIsUsedUp()
+        {
+            BarnManager barn = BarnManager.instance;
+            var named = new List<ushort>();
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.TOGGLE_NAMEDPET, data => named.Add((ushort)data[0]));
+
+            // a farm without a barn: no slot
+            FarmManager.instance.InitOnMapLoaded();
+            barn.AddAnimalToInventory(40, 90f, 1f);
+            Assert.Empty(barn.AnimalInventoryIDs);
+            Assert.Empty(named);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Contains(LocManager.instance.DoLoc("WBARN_EXCEED_MAX_ANIMAL"), GamePlayer.DescribeUI());
+
+            barn.NumAvailableBarnSlot = 1;
+            barn.AddAnimalToInventory(40, 90f, 1f);
+            barn.AddAnimalToInventory(41, 90f, 1f);
+            Assert.Equal(new ushort[] { 40 }, barn.AnimalInventoryIDs);
+            Assert.Equal(new ushort[] { 40 }, named);
         }
     }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
         {
             var sb = new StringBuilder();
             foreach (KeyValuePair<string, string> kv in Values) sb.Append(Escape(kv.Key)).Append('\t').Append(Escape(kv.Value)).Append('\n');
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
         }
 

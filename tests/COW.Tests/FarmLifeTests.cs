@@ -12,26 +12,52 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The rules beneath the farm-life jobs (animals, fishing, the cave, monsters): each on a boot
-    /// of its own, run through the game's own classes.
+    /// The farm-life jobs (animals, fishing, the cave, monsters, the day) from the offline game on
+    /// the in-game fixture, and the rules beneath them, each on a boot of its own.
     /// </summary>
     [Collection("Player")]
     public class FarmLifeTests : IDisposable
     {
         readonly string m_Data = Path.Combine(Path.GetTempPath(), "cow-farmlife-" + Path.GetRandomFileName());
 
-        public FarmLifeTests()
-        {
-            new GamePlayer(m_Data).Boot();
-        }
-
         public void Dispose()
         {
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
-        static ExploreManager GenerateCaveLevel()
+        static void Near(Vector3 expected, Vector3 actual)
         {
+            Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual);
+        }
+
+        GamePlayer Start(Action<InGameFixture> sceneObjects)
+        {
+            InGameFixture fixture;
+            return InGameFixture.StartOfflineGame(m_Data, out fixture, sceneObjects);
+        }
+
+        [Fact]
+        public void TheDaysClockTurnsTheMainLight()
+        {
+            Light sun = null;
+            GamePlayer player = Start(f =>
+            {
+                var light = new GameObject("Directional Light");
+                light.tag = "MainLight";
+                sun = light.AddComponent<Light>();
+            });
+            // the farm starts at the day's start (its clock is set from the time of day): morning
+            Near(new Vector3(0.3f, -1f, 0.3f).normalized, sun.transform.forward);
+            Assert.Equal(Color.white, sun.color);
+
+            // morning is 0.6 of a 120 s day, then the light turns to dusk over 2 s
+            InGameFixture.Run(player, "wait 72");
+            Near(new Vector3(0.6f, -0.5f, 0.3f).normalized, sun.transform.forward);
+        }
+
+        ExploreManager GenerateCaveLevel()
+        {
+            new GamePlayer(m_Data).Boot();
             ExploreManager explore = ExploreManager.instance;
             explore.Init();
             explore.SetNextLevel(1);
@@ -88,6 +114,7 @@ namespace COW.Tests
         [Fact]
         public void AFullBarnRefusesAnAnimalAndAFreeSlotIsUsedUp()
         {
+            new GamePlayer(m_Data).Boot();
             BarnManager barn = BarnManager.instance;
             var named = new List<ushort>();
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.TOGGLE_NAMEDPET, data => named.Add((ushort)data[0]));

@@ -54,6 +54,7 @@ namespace UnityEngine
             JsonElement v;
             if (e.TryGetProperty("active", out v)) go.SetActiveRaw(v.GetBoolean());
             if (e.TryGetProperty("position", out v)) go.transform.localPosition = (Vector3)Convert(v, typeof(Vector3), go);
+            if (e.TryGetProperty("layer", out v)) go.layer = LayerMask.NameToLayer(v.GetString());
             if (e.TryGetProperty("components", out v))
             {
                 foreach (JsonElement c in v.EnumerateArray())

@@ -55,6 +55,58 @@ namespace COW.Tests
             Near(new Vector3(0.6f, -0.5f, 0.3f).normalized, sun.transform.forward);
         }
 
+        /// <summary>The farm's cave elevator, a step to the right of the spawn point.</summary>
+        static void CaveElevator(InGameFixture f)
+        {
+            if (f.InCave) return;
+            var elevator = new GameObject("CaveElevator");
+            elevator.transform.position = InGameFixture.SpawnPoint + new Vector3(2f, 0f, 0f);
+            MenuTrigger trigger = elevator.AddComponent<MenuTrigger>();
+            trigger.mDestMenu = EMenuID.CaveElevator;
+            trigger.TriggerByFocusingBox = false;
+            BoxCollider area = elevator.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = new Vector3(1f, 2f, 1f);
+        }
+
+        [Fact]
+        public void TheElevatorTakesThePlayerToAGeneratedCaveLevelAndTheReturnTriggerBack()
+        {
+            InGameFixture fixture;
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, CaveElevator);
+            InGameFixture.Run(player, "stick 1 0", "wait 2", "stick 0 0", "wait 1");
+            Assert.Contains("LabelName [UILabel] \"1\"", GamePlayer.DescribeUI());
+
+            InGameFixture.Run(player, "click BtnGo", "wait 5");
+            Assert.Equal(2, fixture.ScenesLoaded);
+            Assert.True(fixture.InCave);
+            ExploreManager explore = ExploreManager.instance;
+            Assert.True(explore.IsExploring());
+            Assert.Equal(1u, explore.CurrentLevel);
+            Player local = GameFacade.CurrentLocalPlayer();
+            Spawner entrance = TSingleton<SpawnerManager>.instance.GetSpawner(explore.GetNextExploreSpawnerID());
+            Assert.Equal(entrance.Position.x, local.Position.x, 2);
+            Assert.Equal(entrance.Position.z, local.Position.z, 2);
+            CaveSpawnData config = explore.GetCurLevelConfig();
+            List<BoxElement> boxes = UnityEngine.Object.FindObjectsOfType<BoxElement>().ToList();
+            Assert.Contains(boxes, b => b.InteractID == config.MineralIDs[0]);
+            BoxElement chest = boxes.First(b => b.InteractID == config.TreasureIDs[0]);
+
+            // the chest opened by the free hand throws its treasure to the player
+            chest.OnInteract(EInteractType.OnFreeHand, local);
+            TreasureDropData treasure = FarmManager.instance.GetTreasureDropData(1);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickupEntity>(),
+                p => treasure.ItemIDs.Contains(p.ItemID) && p.AutoGatherer == local);
+            InGameFixture.Run(player, "wait 1");
+            Assert.True(chest == null);
+
+            // down from the entrance to the return trigger
+            InGameFixture.Run(player, "stick 0 -1", "wait 3", "stick 0 0", "wait 5");
+            Assert.Equal(3, fixture.ScenesLoaded);
+            Assert.False(fixture.InCave);
+            Assert.False(explore.IsExploring());
+        }
+
         ExploreManager GenerateCaveLevel()
         {
             new GamePlayer(m_Data).Boot();

@@ -11,7 +11,8 @@ namespace COW.Tests
     /// The scene objects that the unwritten farm scene ("Brawler") would hold, made as the scene
     /// loads (before the game's own OnSceneLoaded runs): the follow-camera rig with the main camera,
     /// the match's UI root with its HUD panels and UI camera, the ground and a spawner. A job adds
-    /// what else it needs through OnSceneLoaded.
+    /// what else it needs through OnSceneLoaded. The cave scene holds the same rig and UI root; its
+    /// ground and spawners come with the level that ExploreManager generates.
     /// </summary>
     public class InGameFixture
     {
@@ -22,6 +23,7 @@ namespace COW.Tests
         public GameObject Ground;
         public GameObject SpawnerObject;
         public int ScenesLoaded;
+        public bool InCave;
 
         /// <summary>More scene objects of a job, made right after the fixture's own.</summary>
         public Action<InGameFixture> OnSceneLoaded;
@@ -30,7 +32,8 @@ namespace COW.Tests
         {
             SceneManager.sceneLoaded += (scene, mode) =>
             {
-                if (scene.name.IndexOf("brawler", StringComparison.OrdinalIgnoreCase) < 0) return;
+                InCave = scene.name.IndexOf("cave", StringComparison.OrdinalIgnoreCase) >= 0;
+                if (!InCave && scene.name.IndexOf("brawler", StringComparison.OrdinalIgnoreCase) < 0) return;
                 ScenesLoaded++;
                 Build();
                 if (OnSceneLoaded != null) OnSceneLoaded(this);
@@ -59,6 +62,7 @@ namespace COW.Tests
             new GameObject("UIHudPanel").transform.SetParent(UIRoot.transform, false);
             new GameObject("UIHudPanelDynamic").transform.SetParent(UIRoot.transform, false);
 
+            if (InCave) return;
             Ground = new GameObject("Ground");
             BoxCollider ground = Ground.AddComponent<BoxCollider>();
             ground.size = new Vector3(200f, 1f, 200f);

@@ -29,24 +29,6 @@ namespace DG.Tweening
         internal float elapsed;
         int m_CompletedLoops;
 
-        /// <summary>Stops the tween for good; with complete it first jumps to its end.</summary>
-        public void Kill(bool complete = false)
-        {
-            if (!active)
-            {
-                return;
-            }
-            if (complete)
-            {
-                Complete(true);
-            }
-            if (sequenceParent != null)
-            {
-                return;
-            }
-            Deactivate();
-            TweenManager.Remove(this);
-        }
 
         internal virtual void Deactivate()
         {
@@ -146,7 +128,7 @@ namespace DG.Tweening
                 }
                 if (sequenceParent == null)
                 {
-                    Kill();
+                    this.Kill();
                 }
             }
         }
@@ -176,5 +158,30 @@ namespace DG.Tweening
     /// <summary>A tween of one value.</summary>
     public abstract class Tweener : Tween
     {
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>
+        /// Stops the tween for good; with complete it first jumps to its end. As in DOTween, an
+        /// extension: a null tween is let be.
+        /// </summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || !t.active)
+            {
+                return;
+            }
+            if (complete)
+            {
+                t.Complete(true);
+            }
+            if (t.sequenceParent != null)
+            {
+                return;
+            }
+            t.Deactivate();
+            TweenManager.Remove(t);
+        }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using Player;
 using SolneZa;
 using TsiU;
@@ -69,15 +71,33 @@ namespace COW.Tests
             area.size = new Vector3(1f, 2f, 1f);
         }
 
+        /// <summary>From the farm's start through the elevator's screen to the cave's first level.</summary>
+        GamePlayer EnterCave(out InGameFixture fixture)
+        {
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, CaveElevator);
+            InGameFixture.Run(player, "stick 1 0", "wait 2", "stick 0 0", "wait 1");
+            Assert.Contains("LabelName [UILabel] \"1\"", GamePlayer.DescribeUI());
+            InGameFixture.Run(player, "click BtnGo", "wait 5");
+            return player;
+        }
+
+        /// <summary>A line typed into the remote console, from a client at the address it listens on.</summary>
+        static void RemoteCommand(GamePlayer player, string line)
+        {
+            string[] address = RemoteConsoleBase.instance.LocalAddr.Split(':');
+            using (var client = new TcpClient(address[0], int.Parse(address[1])))
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(line + "\n");
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                InGameFixture.Run(player, "wait 0.5");
+            }
+        }
+
         [Fact]
         public void TheElevatorTakesThePlayerToAGeneratedCaveLevelAndTheReturnTriggerBack()
         {
             InGameFixture fixture;
-            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, CaveElevator);
-            InGameFixture.Run(player, "stick 1 0", "wait 2", "stick 0 0", "wait 1");
-            Assert.Contains("LabelName [UILabel] \"1\"", GamePlayer.DescribeUI());
-
-            InGameFixture.Run(player, "click BtnGo", "wait 5");
+            GamePlayer player = EnterCave(out fixture);
             Assert.Equal(2, fixture.ScenesLoaded);
             Assert.True(fixture.InCave);
             ExploreManager explore = ExploreManager.instance;
@@ -105,6 +125,46 @@ namespace COW.Tests
             Assert.Equal(3, fixture.ScenesLoaded);
             Assert.False(fixture.InCave);
             Assert.False(explore.IsExploring());
+        }
+
+        [Fact]
+        public void AMonsterIsHitToDeathAndAnotherKillsThePlayerWhoGoesBackToTheFarm()
+        {
+            InGameFixture fixture;
+            GamePlayer player = EnterCave(out fixture);
+            Player local = GameFacade.CurrentLocalPlayer();
+            Application.logMessageReceived += (t, st, ty) => { if (ty == LogType.Exception) Console.Error.WriteLine("DBG " + t + "\n" + st); };
+            RemoteCommand(player, "addtool 1004");
+            InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
+            Assert.Equal(1004, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
+
+            RemoteCommand(player, "spawnmonster 60");
+            Animal monster = UnityEngine.Object.FindObjectsOfType<Animal>().Single(a => a.IsMonster && (a.Position - local.Position).magnitude < 3f);
+            // a step up to it, within the pickaxe's reach
+            InGameFixture.Run(player, "stick 0 1", "wait 0.4", "stick 0 0");
+            for (int i = 0; i < 10 && monster != null; i++)
+            {
+                InGameFixture.Run(player, "press btnActionB", "release btnActionB", "wait 0.8");
+                if (monster != null) Console.Error.WriteLine("DBG m " + monster.Position + " hp " + monster.TipGetHealth() + " p " + local.Position + " fwd " + local.Forward + " php " + local.CurHP + " sp " + local.CurSP);
+            }
+            Assert.True(monster == null);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickupEntity>(), p => p.ItemID == 7010);
+            int hp = local.CurHP;
+            UISlider hpBar = GamePlayer.FindWidget("hpBarSlider").GetComponent<UISlider>();
+            Assert.Equal((float)hp / local.MaxHP, hpBar.value, 2);
+
+            RemoteCommand(player, "spawnmonster 60");
+            InGameFixture.Run(player, "wait 3");
+            Assert.True(local.CurHP < hp);
+            Assert.Equal((float)local.CurHP / local.MaxHP, hpBar.value, 2);
+            for (int i = 0; i < 30 && !local.IsDead; i++)
+            {
+                InGameFixture.Run(player, "wait 1");
+            }
+            Assert.True(local.IsDead);
+            InGameFixture.Run(player, "wait 8");
+            Assert.Equal(3, fixture.ScenesLoaded);
+            Assert.False(fixture.InCave);
         }
 
         ExploreManager GenerateCaveLevel()

@@ -48,6 +48,9 @@ namespace Player
             EndProcess();
             EngineLoop.Reset();
             EngineLoop.DataFolder = dataFolder;
+            // The build's scenes: those Config/Resconf names (the game loads them by lowercased path).
+            UnityEngine.SceneManagement.SceneManager.buildSceneNames.Clear();
+            UnityEngine.SceneManagement.SceneManager.buildSceneNames.AddRange(new[] { "FrontEnd", "Brawler", "Loading", "Waiting", "House", "Barn", "Cave" });
         }
 
         /// <summary>

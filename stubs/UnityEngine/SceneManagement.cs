@@ -25,6 +25,12 @@ namespace UnityEngine.SceneManagement
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
 
+        /// <summary>
+        /// The names of the scenes in the build, as the player lists them. Unity finds a scene by
+        /// its name in any case and the loaded scene bears the name of the scene itself.
+        /// </summary>
+        public static readonly System.Collections.Generic.List<string> buildSceneNames = new System.Collections.Generic.List<string>();
+
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
@@ -36,7 +42,7 @@ namespace UnityEngine.SceneManagement
         static void Switch(string sceneName, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single) EngineLoop.ClearScene();
-            active = new Scene { sceneName = sceneName };
+            active = new Scene { sceneName = buildSceneNames.FirstOrDefault(n => string.Equals(n, sceneName, StringComparison.OrdinalIgnoreCase)) ?? sceneName };
             if (sceneLoaded != null) sceneLoaded(active, mode);
         }
 

@@ -133,7 +133,6 @@ namespace COW.Tests
             InGameFixture fixture;
             GamePlayer player = EnterCave(out fixture);
             Player local = GameFacade.CurrentLocalPlayer();
-            Application.logMessageReceived += (t, st, ty) => { if (ty == LogType.Exception) Console.Error.WriteLine("DBG " + t + "\n" + st); };
             RemoteCommand(player, "addtool 1004");
             InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
             Assert.Equal(1004, local.GetInventory().GetCurrentSelectItemBase().GetDataID());
@@ -145,7 +144,6 @@ namespace COW.Tests
             for (int i = 0; i < 10 && monster != null; i++)
             {
                 InGameFixture.Run(player, "press btnActionB", "release btnActionB", "wait 0.8");
-                if (monster != null) Console.Error.WriteLine("DBG m " + monster.Position + " hp " + monster.TipGetHealth() + " p " + local.Position + " fwd " + local.Forward + " php " + local.CurHP + " sp " + local.CurSP);
             }
             Assert.True(monster == null);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<PickupEntity>(), p => p.ItemID == 7010);
@@ -165,6 +163,100 @@ namespace COW.Tests
             InGameFixture.Run(player, "wait 8");
             Assert.Equal(3, fixture.ScenesLoaded);
             Assert.False(fixture.InCave);
+        }
+
+        /// <summary>
+        /// The farm a saved game left: the scene's grid (its ground bytes have water north of z 6)
+        /// and the map save that SaveLoadManager loads when LoadMapFromSave is on, holding the
+        /// given fish and animals.
+        /// </summary>
+        GamePlayer StartSavedFarm(message.SL_WildFish[] fishes, message.SL_Animal[] animals)
+        {
+            string folder = Path.Combine(m_Data, "Data", "farm");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "homeInfo.json"), "{\"NextRoomMapID\": 101, \"houses\": []}");
+            var map = new message.SL_Map
+            {
+                Animals = animals, Fields = new message.SL_Field[0], Furnitures = new message.SL_Furniture[0],
+                Minerals = new message.SL_Mineral[0], Pickups = new message.SL_Pickup[0], Buildings = new message.SL_Building[0],
+                StorageBoxes = new message.SL_StorageBox[0], Shops = new message.SL_Shop[0], WildFishes = fishes,
+                InteractTriggers = new message.SL_InteractTrigger[0], InteractorInfos = new message.SL_InteractorListInfo[0],
+            };
+            using (var w = new BinaryWriter(File.Open(Path.Combine(folder, "Farm.s"), FileMode.Create)))
+            {
+                map.Serialize(w);
+            }
+
+            var player = new GamePlayer(m_Data);
+            var fixture = new InGameFixture
+            {
+                OnSceneLoaded = f =>
+                {
+                    var farm = new GameObject("Farm");
+                    var grid = new GameObject("Grid");
+                    grid.transform.SetParent(farm.transform, false);
+                    grid.AddComponent<GrassManager>().GroundConfig = Resources.Load<TextAsset>("Test/FarmGround");
+                    MatchGrid cells = grid.AddComponent<MatchGrid>();
+                    cells.XHalf = cells.ZHalf = 10;
+                },
+            };
+            player.Boot();
+            GameMapsManager.instance.GetConfig("Brawler").LoadMapFromSave = true;
+            InGameFixture.Run(player, "click btnSkip", "wait 1", "click BtnEnterGameSG", "wait 5");
+            Assert.Equal(1, fixture.ScenesLoaded);
+            return player;
+        }
+
+        static message.SL_WildFish Fish(Vector3 position)
+        {
+            return new message.SL_WildFish { UniqueID = 1, FishType = (byte)message.EFishType.Small, CenterPosition = message.ProtoUtil.PackVector3(position) };
+        }
+
+        /// <summary>A fish from the save comes to the cast bait, bites, and is pulled into its struggle.</summary>
+        GamePlayer HookAFish(out Player local)
+        {
+            GamePlayer player = StartSavedFarm(new[] { Fish(new Vector3(5f, 0f, 8f)) }, new message.SL_Animal[0]);
+            local = GameFacade.CurrentLocalPlayer();
+            Assert.Single(FishingManager.instance.mWildFishes);
+            RemoteCommand(player, "addtool 1006");
+            InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
+            // the first cast of a new player shows the fishing tutorial
+            InGameFixture.Run(player, "press btnActionB", "release btnActionB", "wait 3");
+            Assert.Null(FarmManager.instance.GetCurrentTutorial());
+
+            InGameFixture.Run(player, "press btnActionB", "wait 0.3", "release btnActionB", "wait 1");
+            Assert.Equal(Player.EFishingState.Fishing, local.FishingState);
+            for (int i = 0; i < 40 && !local.HasHookedFish(); i++)
+            {
+                InGameFixture.Run(player, "wait 0.25");
+            }
+            Assert.True(local.HasHookedFish());
+            InGameFixture.Run(player, "wait 0.5", "press btnActionB", "release btnActionB", "wait 0.1");
+            Assert.Equal(Player.EFishingState.Struggling, local.FishingState);
+            return player;
+        }
+
+        [Fact]
+        public void AFishFromTheSaveBitesTheCastBaitAndIsReeledInThroughItsStruggle()
+        {
+            Player local;
+            GamePlayer player = HookAFish(out local);
+            for (int i = 0; i < 30 && local.FishingState == Player.EFishingState.Struggling; i++)
+            {
+                InGameFixture.Run(player, "press btnActionB", "release btnActionB", "wait 0.12");
+            }
+            Assert.True(local.GetInventory().GetItemCount(5301, false) > 0);
+            Assert.Empty(FishingManager.instance.mWildFishes);
+        }
+
+        [Fact]
+        public void AFishNotHeldThroughItsStruggleGetsAway()
+        {
+            Player local;
+            GamePlayer player = HookAFish(out local);
+            InGameFixture.Run(player, "wait 3");
+            Assert.Equal(Player.EFishingState.None, local.FishingState);
+            Assert.Equal(0u, local.GetInventory().GetItemCount(5301, false));
         }
 
         ExploreManager GenerateCaveLevel()

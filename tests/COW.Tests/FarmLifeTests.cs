@@ -259,6 +259,56 @@ namespace COW.Tests
             Assert.Equal(0u, local.GetInventory().GetItemCount(5301, false));
         }
 
+        static message.SL_Animal Animal(ushort id, Vector3 position)
+        {
+            return new message.SL_Animal
+            {
+                UniqueID = 4000, Position = message.ProtoUtil.PackVector3(position),
+                PropMaxImpression = message.ProtoUtil.PackFloat(90f), PropSize = message.ProtoUtil.PackFloat(1f), NickName = "Daisy",
+                // grown (stage 1), ready to be fed
+                InteractEntityInfo = new message.SL_InteractEntity { ID = id, StageIndex = 1 },
+            };
+        }
+
+        /// <summary>Walks with the stick toward a point until within the distance, and keeps walking.</summary>
+        static void Toward(GamePlayer player, Entity target, float distance)
+        {
+            Player local = GameFacade.CurrentLocalPlayer();
+            for (int i = 0; i < 40; i++)
+            {
+                Vector3 offset = target.Position - local.Position;
+                offset.y = 0f;
+                Vector3 dir = offset.normalized;
+                InGameFixture.Run(player, string.Format(System.Globalization.CultureInfo.InvariantCulture, "stick {0:0.###} {1:0.###}", dir.x, dir.z), "wait 0.2");
+                if (offset.magnitude <= distance) return;
+            }
+        }
+
+        [Fact]
+        public void AnAnimalFedByAThrownTurnipGivesItsMilkToThePail()
+        {
+            GamePlayer player = StartSavedFarm(new message.SL_WildFish[0], new[] { Animal(41, new Vector3(5f, 0f, 1f)) });
+            Player local = GameFacade.CurrentLocalPlayer();
+            Animal cow = UnityEngine.Object.FindObjectsOfType<Animal>().Single();
+            Assert.Equal("grown", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+            RemoteCommand(player, "additem 5201 3");
+            RemoteCommand(player, "addtool 6");
+            InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
+
+            // a turnip thrown while walking up to it
+            Toward(player, cow, 2.5f);
+            InGameFixture.Run(player, "press btnActionA", "release btnActionA", "wait 0.2", "stick 0 0", "wait 1");
+            Assert.Equal(GameFacade.GetGameConfig().MaxImpression, cow.Impression);
+            Assert.Equal("milk", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+
+            // the milk pail used on it
+            InGameFixture.Run(player, "click slotInst_1");
+            Toward(player, cow, 1.6f);
+            InGameFixture.Run(player, "stick 0 0", "press btnActionB", "release btnActionB", "wait 1");
+            Assert.Equal(1u, local.GetInventory().GetItemCount(7001, false));
+            Assert.Equal("grown", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+        }
+
         ExploreManager GenerateCaveLevel()
         {
             new GamePlayer(m_Data).Boot();

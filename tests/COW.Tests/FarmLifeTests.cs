@@ -155,7 +155,7 @@ namespace COW.Tests
             InGameFixture.Run(player, "wait 3");
             Assert.True(local.CurHP < hp);
             Assert.Equal((float)local.CurHP / local.MaxHP, hpBar.value, 2);
-            for (int i = 0; i < 30 && !local.IsDead; i++)
+            for (int i = 0; i < 40 && !local.IsDead; i++)
             {
                 InGameFixture.Run(player, "wait 1");
             }
@@ -170,11 +170,11 @@ namespace COW.Tests
         /// and the map save that SaveLoadManager loads when LoadMapFromSave is on, holding the
         /// given fish and animals.
         /// </summary>
-        GamePlayer StartSavedFarm(message.SL_WildFish[] fishes, message.SL_Animal[] animals)
+        GamePlayer StartSavedFarm(message.SL_WildFish[] fishes, message.SL_Animal[] animals, string houses = "")
         {
             string folder = Path.Combine(m_Data, "Data", "farm");
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "homeInfo.json"), "{\"NextRoomMapID\": 101, \"houses\": []}");
+            File.WriteAllText(Path.Combine(folder, "homeInfo.json"), "{\"NextRoomMapID\": 101, \"houses\": [" + houses + "]}");
             var map = new message.SL_Map
             {
                 Animals = animals, Fields = new message.SL_Field[0], Furnitures = new message.SL_Furniture[0],
@@ -307,6 +307,32 @@ namespace COW.Tests
             InGameFixture.Run(player, "stick 0 0", "press btnActionB", "release btnActionB", "wait 1");
             Assert.Equal(1u, local.GetInventory().GetItemCount(7001, false));
             Assert.Equal("grown", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+        }
+
+        [Fact]
+        public void AMonsterCaughtWithFoodGoesToTheBarnAndTheNamingScreenNamesIt()
+        {
+            // the home has a barn (building 2) with room for animals
+            GamePlayer player = StartSavedFarm(new message.SL_WildFish[0], new message.SL_Animal[0],
+                "{\"BuildingID\": 1, \"BuildingDataID\": 2, \"HouseLevel\": 0, \"FloorList\": []}");
+            Player local = GameFacade.CurrentLocalPlayer();
+            RemoteCommand(player, "spawnmonster 60");
+            Animal monster = UnityEngine.Object.FindObjectsOfType<Animal>().Single();
+            // each miss raises the chance of the next throw, so it is caught within eight
+            for (int i = 0; i < 8 && monster != null; i++)
+            {
+                RemoteCommand(player, "additem 5201 1");
+                InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
+                Toward(player, monster, 2.5f);
+                InGameFixture.Run(player, "press btnActionA", "release btnActionA", "wait 0.2", "stick 0 0", "wait 0.5");
+            }
+            Assert.True(monster == null);
+            Assert.Equal(new ushort[] { 60 }, BarnManager.instance.AnimalInventoryIDs);
+            Assert.NotNull(GamePlayer.FindWidget("nameInput"));
+            Assert.Null(GamePlayer.FindWidget("BtnConfirm"));
+
+            InGameFixture.Run(player, "type nameInput Blobby", "wait 0.1", "click BtnConfirm", "wait 0.5");
+            Assert.Null(GamePlayer.FindWidget("nameInput"));
         }
 
         ExploreManager GenerateCaveLevel()

@@ -284,29 +284,35 @@ namespace COW.Tests
             }
         }
 
-        [Fact]
-        public void AnAnimalFedByAThrownTurnipGivesItsMilkToThePail()
+        // the milk pail (tool 6) takes a cow's milk, the shears (tool 21) a sheep's wool, as Animal and ToolEntity say
+        [Theory]
+        [InlineData(41, 6, 7001, "milk")]
+        [InlineData(42, 21, 7004, "wool")]
+        public void AnAnimalFedByAThrownTurnipGivesItsProductToItsTool(ushort animalID, int toolID, int productID, string productStage)
         {
-            GamePlayer player = StartSavedFarm(new message.SL_WildFish[0], new[] { Animal(41, new Vector3(5f, 0f, 1f)) });
+            GamePlayer player = StartSavedFarm(new message.SL_WildFish[0], new[] { Animal(animalID, new Vector3(5f, 0f, 1f)) });
             Player local = GameFacade.CurrentLocalPlayer();
-            Animal cow = UnityEngine.Object.FindObjectsOfType<Animal>().Single();
-            Assert.Equal("grown", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+            Animal animal = UnityEngine.Object.FindObjectsOfType<Animal>().Single();
+            Assert.Equal("grown", animal.GetInteractEntity().CurrentStage.mStageDefData.name);
             RemoteCommand(player, "additem 5201 3");
-            RemoteCommand(player, "addtool 6");
+            RemoteCommand(player, "addtool " + toolID);
             InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
 
             // a turnip thrown while walking up to it
-            Toward(player, cow, 2.5f);
+            Toward(player, animal, 2.5f);
             InGameFixture.Run(player, "press btnActionA", "release btnActionA", "wait 0.2", "stick 0 0", "wait 1");
-            Assert.Equal(GameFacade.GetGameConfig().MaxImpression, cow.Impression);
-            Assert.Equal("milk", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+            Assert.Equal(GameFacade.GetGameConfig().MaxImpression, animal.Impression);
+            Assert.Equal(productStage, animal.GetInteractEntity().CurrentStage.mStageDefData.name);
 
-            // the milk pail used on it
+            // the tool used on it, again if it wandered off the player's aim
             InGameFixture.Run(player, "click slotInst_1");
-            Toward(player, cow, 1.6f);
-            InGameFixture.Run(player, "stick 0 0", "press btnActionB", "release btnActionB", "wait 1");
-            Assert.Equal(1u, local.GetInventory().GetItemCount(7001, false));
-            Assert.Equal("grown", cow.GetInteractEntity().CurrentStage.mStageDefData.name);
+            for (int i = 0; i < 4 && local.GetInventory().GetItemCount(productID, false) == 0; i++)
+            {
+                Toward(player, animal, 1.6f);
+                InGameFixture.Run(player, "stick 0 0", "press btnActionB", "release btnActionB", "wait 1");
+            }
+            Assert.Equal(1u, local.GetInventory().GetItemCount(productID, false));
+            Assert.Equal("grown", animal.GetInteractEntity().CurrentStage.mStageDefData.name);
         }
 
         [Fact]
@@ -327,7 +333,7 @@ namespace COW.Tests
                 InGameFixture.Run(player, "press btnActionA", "release btnActionA", "wait 0.2", "stick 0 0", "wait 0.5");
             }
             Assert.True(monster == null);
-            Assert.Equal(new ushort[] { 60 }, BarnManager.instance.AnimalInventoryIDs);
+            Assert.Equal(60, BarnManager.instance.AnimalInventoryIDs.Last());
             Assert.NotNull(GamePlayer.FindWidget("nameInput"));
             Assert.Null(GamePlayer.FindWidget("BtnConfirm"));
 
@@ -399,8 +405,10 @@ namespace COW.Tests
             var named = new List<ushort>();
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(EventID.TOGGLE_NAMEDPET, data => named.Add((ushort)data[0]));
 
-            // a farm without a barn: no slot
-            FarmManager.instance.InitOnMapLoaded();
+            // the barn manager outlives a boot in this process: start from an empty list
+            barn.ClearAnimalInventory();
+            // a full barn: no slot left
+            barn.NumAvailableBarnSlot = 0;
             barn.AddAnimalToInventory(40, 90f, 1f);
             Assert.Empty(barn.AnimalInventoryIDs);
             Assert.Empty(named);

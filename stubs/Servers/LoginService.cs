@@ -11,7 +11,7 @@ using message;
 
 namespace Servers
 {
-    public class LoginService
+    public partial class LoginService
     {
         /// <summary>
         /// Facebook's external_type in a registration; a guest (device) account is 0.
@@ -27,6 +27,14 @@ namespace Servers
         private Thread m_Thread;
 
         public int Port { get; private set; }
+
+        /// <summary>The notification channel that friend notices are pushed through.</summary>
+        public NotificationService Channel { get; set; }
+
+        /// <summary>
+        /// The game server FindGameServer names ("host:port"); Dev.json's game server by default.
+        /// </summary>
+        public string GameServerAddress = "127.0.0.1:18082";
 
         public LoginService(AccountStore store, int port, int notificationPort, Version minClientVersion)
         {
@@ -143,6 +151,27 @@ namespace Servers
                     }
                     caller.PushToken = req.token;
                     answer = new GeneralRes { result = 0 };
+                    return 200;
+                }
+                case ServiceMessageTypeHTTP.GetRankings:
+                case ServiceMessageTypeHTTP.GetRecommends:
+                case ServiceMessageTypeHTTP.GetAnnouncements:
+                case ServiceMessageTypeHTTP.AddFriend:
+                    return ProcessSocial(type, body, token, out answer);
+                case ServiceMessageTypeHTTP.FindGameServer:
+                {
+                    Account caller = m_Store.AccountOfToken(token);
+                    if (caller == null)
+                    {
+                        return 401;
+                    }
+                    // The match is the home of the account asked for (a friend's for a visit).
+                    ulong owner = JsonMapper.ToObject<AccountIDReq>(body).account_id;
+                    if (owner == 0)
+                    {
+                        owner = caller.Id;
+                    }
+                    answer = new HTTP_FindGameServerRes { server_addr = GameServerAddress, match_id = owner, match_user_id = owner };
                     return 200;
                 }
                 default:

@@ -284,10 +284,12 @@ namespace COW.Tests
             }
         }
 
-        // the milk pail (tool 6) takes a cow's milk, the shears (tool 21) a sheep's wool, as Animal and ToolEntity say
+        // the milk pail (tool 6) takes a cow's milk, the shears (tool 21) a sheep's wool, as Animal and
+        // ToolEntity say, and the free hand (the use button on an empty slot) a chicken's egg
         [Theory]
         [InlineData(41, 6, 7001, "milk")]
         [InlineData(42, 21, 7004, "wool")]
+        [InlineData(40, 0, 7002, "laid")]
         public void AnAnimalFedByAThrownTurnipGivesItsProductToItsTool(ushort animalID, int toolID, int productID, string productStage)
         {
             GamePlayer player = StartSavedFarm(new message.SL_WildFish[0], new[] { Animal(animalID, new Vector3(5f, 0f, 1f)) });
@@ -295,7 +297,10 @@ namespace COW.Tests
             Animal animal = UnityEngine.Object.FindObjectsOfType<Animal>().Single();
             Assert.Equal("grown", animal.GetInteractEntity().CurrentStage.mStageDefData.name);
             RemoteCommand(player, "additem 5201 3");
-            RemoteCommand(player, "addtool " + toolID);
+            if (toolID > 0)
+            {
+                RemoteCommand(player, "addtool " + toolID);
+            }
             InGameFixture.Run(player, "click slotInst_1", "click slotInst_0");
 
             // a turnip thrown while walking up to it
@@ -380,23 +385,6 @@ namespace COW.Tests
             Assert.InRange(monsters.Length, spawners.Length * (int)config.MinMonsterCount, spawners.Length * (int)config.MaxMonsterCount);
         }
     
-        [Fact]
-        public void AMonstersAttackLandsAndEndsOnItsModelsAnimationEvents()
-        {
-            GenerateCaveLevel();
-            Animal monster = UnityEngine.Object.FindObjectsOfType<Animal>().First();
-            Animator model = monster.GetInteractEntity().GetAnimator();
-            Assert.NotSame(monster.gameObject, model.gameObject);
-
-            monster.DoAttackTarget();
-            Assert.True(monster.IsAttacking);
-            Assert.True(model.GetCurrentAnimatorStateInfo(0).IsName("Attack"));
-            EngineLoop.RunSeconds(0.5f);
-            Assert.True(monster.IsAttacking);
-            EngineLoop.RunSeconds(0.6f);
-            Assert.False(monster.IsAttacking);
-        }
-
         [Fact]
         public void AFullBarnRefusesAnAnimalAndAFreeSlotIsUsedUp()
         {

@@ -48,7 +48,7 @@ namespace COW.Tests
                 light.tag = "MainLight";
                 sun = light.AddComponent<Light>();
             });
-            // the farm starts at the day's start (its clock is set from the time of day): morning
+            // FarmManager starts the clock on the milliseconds of the current second: the day's start, morning
             Near(new Vector3(0.3f, -1f, 0.3f).normalized, sun.transform.forward);
             Assert.Equal(Color.white, sun.color);
 

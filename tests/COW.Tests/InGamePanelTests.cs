@@ -111,17 +111,30 @@ namespace COW.Tests
         /// </summary>
         static void Furniture(ushort interactID, EMenuID menu, Vector3 position)
         {
+            FarmGrid();
+            Placed<BoxElement>(interactID, position);
+            Trigger(menu, position);
+        }
+
+        /// <summary>The farm's grid.</summary>
+        static void FarmGrid()
+        {
             var grid = new GameObject("MatchGrid");
             grid.transform.SetParent(new GameObject("Farm").transform, false);
             MatchGrid matchGrid = grid.AddComponent<MatchGrid>();
             matchGrid.XHalf = 10;
             matchGrid.ZHalf = 10;
-            var box = new GameObject("SceneFurniture");
+        }
+
+        /// <summary>A box element placed in the scene, which the game spawns for real when the map loads.</summary>
+        static T Placed<T>(ushort interactID, Vector3 position) where T : BoxElement
+        {
+            var box = new GameObject("Scene" + typeof(T).Name);
             box.transform.position = position;
-            BoxElement element = box.AddComponent<BoxElement>();
+            T element = box.AddComponent<T>();
             element.InteractID = interactID;
             element.AutoSceneSpawn = true;
-            Trigger(menu, position);
+            return element;
         }
 
         [Fact]
@@ -190,6 +203,42 @@ namespace COW.Tests
             Run(player, "click BtnPurchase5", "wait 1");
             Assert.Equal(70, Local.Gold);
             Assert.Null(Local.GetInventory().GetBySlot(0));
+        }
+
+        [Fact]
+        public void Job3_ShopUnlocksAHouseRoomForItsPrice_ARoomTheGoldCannotPayStaysLocked()
+        {
+            InGameFixture fixture;
+            // the farm scene's house building (building 1 of Building.csv), which a new offline farm spawns with its first room
+            GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f =>
+            {
+                FarmGrid();
+                Placed<Building>(401, new Vector3(-5f, 0f, -5f)).BuildingDataID = 1;
+                Trigger(EMenuID.Shop, Ahead);
+            });
+            House house = FarmManager.instance.HouseList.Single();
+            Assert.True(house.IsRoomEnabled(0, 0));
+            Console("addgold 700");
+            WalkIn(player);
+
+            Run(player, "click categoryBtn_houseUpgrade", "wait 1", "click btnMyHouse", "wait 1");
+            Assert.Equal("-", Text("unlockPriceLabel"));
+            Run(player, "click btnUnLock1", "wait 1");
+            Assert.Equal("500", Text("unlockPriceLabel"));
+            Run(player, "click BtnUnlockMyHouseRoom", "wait 1");
+            Assert.Equal(200, Local.Gold);
+            Assert.True(house.IsRoomEnabled(0, 1));
+            Assert.Equal(new uint[] { 101, 102 }, house.GetFloor(0).GetRoomMapIDList());
+            Assert.Equal("-", Text("unlockPriceLabel"));
+            Assert.False(Widget<UIButton>("BtnUnlockMyHouseRoom").isEnabled);
+
+            Run(player, "click btnUnLock2", "wait 1");
+            Assert.Equal("800", Text("unlockPriceLabel"));
+            Assert.False(Widget<UIButton>("BtnUnlockMyHouseRoom").isEnabled);
+            // past the button (the console's room command), the offline unlock itself refuses
+            Console("openhouseroom 0 0 2");
+            Assert.Equal(200, Local.Gold);
+            Assert.False(house.IsRoomEnabled(0, 2));
         }
 
         [Fact]

@@ -93,7 +93,7 @@ namespace COW.Tests
             return GamePlayer.FindWidget(path).GetComponent<UISprite>().spriteName;
         }
 
-        /// <summary>The farm scene's grid, where things are dropped and picked up.</summary>
+        /// <summary>The farm scene's grid, where things are dropped and picked up and monsters spawn.</summary>
         static void FarmGrid(InGameFixture fixture)
         {
             var farm = new GameObject("Farm");
@@ -175,6 +175,8 @@ namespace COW.Tests
             InGameFixture.Run(player, "wait 1");
             Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<PickupEntity>());
+            Send(player, "spawnmonster 60\n");
+            Assert.True(UnityEngine.Object.FindObjectOfType<Animal>().IsMonster);
 
             float hp = Slider("hpBarSlider"), sp = Slider("spBarSlider");
             Send(player, "takedamage 10\naddsp -3\n");

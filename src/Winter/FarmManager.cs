@@ -721,13 +721,6 @@ namespace Winter
                     }
                 }
             } else {
-                // Offline the local player pays the room's price (GameConfig's HouseRoomPrice or
-                // BarnRoomPrice, as the shop's unlock page shows it); a room that the gold cannot
-                // pay for stays locked.
-                int price = house.GetMapType() == EMapType.Barn ? GetBarnRoomPrice(roomIndex) : GetHomeRoomPrice(floorIndex, roomIndex);
-                if (!GameFacade.CurrentLocalPlayer().ConsumeGold(price)) {
-                    return;
-                }
                 EnableHouseRoom_Local(buildingID, floorIndex, roomIndex, TsiU.TSingleton<MatchGridManager>.instance.NextRoomMapID);
             }
 

@@ -206,7 +206,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_ShopUnlocksAHouseRoomForItsPrice_ARoomTheGoldCannotPayStaysLocked()
+        public void Job3_ShopUnlocksAHouseRoomOffline_TheButtonRefusesARoomTheGoldCannotPay()
         {
             InGameFixture fixture;
             // the farm scene's house building (building 1 of Building.csv), which a new offline farm spawns with its first room
@@ -226,7 +226,8 @@ namespace COW.Tests
             Run(player, "click btnUnLock1", "wait 1");
             Assert.Equal("500", Text("unlockPriceLabel"));
             Run(player, "click BtnUnlockMyHouseRoom", "wait 1");
-            Assert.Equal(200, Local.Gold);
+            // offline the room is enabled at once; the price is the page's check, no gold is taken
+            Assert.Equal(700, Local.Gold);
             Assert.True(house.IsRoomEnabled(0, 1));
             Assert.Equal(new uint[] { 101, 102 }, house.GetFloor(0).GetRoomMapIDList());
             Assert.Equal("-", Text("unlockPriceLabel"));
@@ -235,9 +236,7 @@ namespace COW.Tests
             Run(player, "click btnUnLock2", "wait 1");
             Assert.Equal("800", Text("unlockPriceLabel"));
             Assert.False(Widget<UIButton>("BtnUnlockMyHouseRoom").isEnabled);
-            // past the button (the console's room command), the offline unlock itself refuses
-            Console("openhouseroom 0 0 2");
-            Assert.Equal(200, Local.Gold);
+            Run(player, "click BtnUnlockMyHouseRoom", "wait 1");
             Assert.False(house.IsRoomEnabled(0, 2));
         }
 

@@ -19,9 +19,6 @@ namespace COW.Tests
         public static readonly Vector3 SpawnPoint = new Vector3(5f, 0f, 5f);
 
         public GameObject CameraRig;
-        public GameObject UIRoot;
-        public GameObject Ground;
-        public GameObject SpawnerObject;
         public int ScenesLoaded;
         public bool InCave;
 
@@ -52,26 +49,26 @@ namespace COW.Tests
             camera.AddComponent<ScreenEffectPlayer>();
             CameraRig.AddComponent<FollowCamera>();
 
-            UIRoot = new GameObject("UIRootMatch");
-            UIRoot.AddComponent<UIRoot>();
-            UIRoot.AddComponent<UIPanel>();
+            var uiRoot = new GameObject("UIRootMatch");
+            uiRoot.AddComponent<UIRoot>();
+            uiRoot.AddComponent<UIPanel>();
             var uiCamera = new GameObject("UICamera");
-            uiCamera.transform.SetParent(UIRoot.transform, false);
+            uiCamera.transform.SetParent(uiRoot.transform, false);
             uiCamera.AddComponent<Camera>().cullingMask = ~0;
             uiCamera.AddComponent<UICamera>();
-            new GameObject("UIHudPanel").transform.SetParent(UIRoot.transform, false);
-            new GameObject("UIHudPanelDynamic").transform.SetParent(UIRoot.transform, false);
+            new GameObject("UIHudPanel").transform.SetParent(uiRoot.transform, false);
+            new GameObject("UIHudPanelDynamic").transform.SetParent(uiRoot.transform, false);
 
             if (InCave) return;
-            Ground = new GameObject("Ground");
-            Ground.layer = Layers.Scene;
-            BoxCollider ground = Ground.AddComponent<BoxCollider>();
+            var groundObject = new GameObject("Ground");
+            groundObject.layer = Layers.Scene;
+            BoxCollider ground = groundObject.AddComponent<BoxCollider>();
             ground.size = new Vector3(200f, 1f, 200f);
             ground.center = new Vector3(0f, -0.5f, 0f);
 
-            SpawnerObject = new GameObject("Spawner");
-            SpawnerObject.transform.position = SpawnPoint;
-            SpawnerObject.AddComponent<Spawner>();
+            var spawner = new GameObject("Spawner");
+            spawner.transform.position = SpawnPoint;
+            spawner.AddComponent<Spawner>();
         }
 
         /// <summary>

@@ -23,6 +23,8 @@ namespace Servers
         public uint Level = 1;
         /// <summary>The accounts that asked this one to be their friend.</summary>
         public readonly HashSet<ulong> FriendRequests = new HashSet<ulong>();
+        /// <summary>The notices left for this account (its boards), their seq_id counting from 1.</summary>
+        public readonly List<Notice> Notices = new List<Notice>();
     }
 
     public class AccountStore

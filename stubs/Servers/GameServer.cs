@@ -345,11 +345,15 @@ namespace Servers
                     SendReliable(other, msgId, payload);
                 }
             }
+            else
+            {
+                Console.WriteLine("game server: " + (MatchUDPMessageID)msgId + " (" + msgId + ") from player " + session.Player.PlayerID + ", not answered");
+            }
         }
 
         /// <summary>
-        /// The join sequence: the result, the players (the joiner's own first, then those already
-        /// in the room, who get the joiner's), the joiner's SL_Player, the home, its maps, the
+        /// The join sequence: the result, the home, its maps, the players (the joiner's own first,
+        /// then those already in the room, who get the joiner's), the joiner's SL_Player, the
         /// match start and the join's end.
         /// </summary>
         private void Join(Session session, C2S_RUDP_JoinMatch_Req req)
@@ -412,6 +416,14 @@ namespace Servers
                 TeamID = session.Player.TeamID,
                 MatchTime = (int)((Now - room.StartedAt) * 1000),
             }));
+            // The home and its maps come before the players: a joining player stands on a grid
+            // that the maps have loaded, and knows whether the home is its own.
+            Home home = HomeOf(room.OwnerID, req.MapID);
+            SendReliable(session, (uint)MatchUDPMessageID.RUDP_HOMEINFO_NTF, Bytes(new S2C_RUDP_HomeInfo_NTF { UserID = room.OwnerID, HomeHouseInfo = home.Houses }));
+            foreach (KeyValuePair<byte, SL_Map> map in home.Maps)
+            {
+                SendReliable(session, (uint)MatchUDPMessageID.RUDP_INISTATE_MAP, Bytes(new S2C_RUDP_INI_State_Map { MapID = map.Key, SL_MapData = map.Value }));
+            }
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_PLAYER_JOIN, Bytes(new S2C_RUDP_PlayerJoin_Res { Player = session.Player, TickCount = tick }));
             foreach (Session other in room.Players)
             {
@@ -421,12 +433,6 @@ namespace Servers
             room.Players.Add(session);
 
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_SINGLE_PLAYER, Bytes(player));
-            Home home = HomeOf(room.OwnerID, req.MapID);
-            SendReliable(session, (uint)MatchUDPMessageID.RUDP_HOMEINFO_NTF, Bytes(new S2C_RUDP_HomeInfo_NTF { UserID = room.OwnerID, HomeHouseInfo = home.Houses }));
-            foreach (KeyValuePair<byte, SL_Map> map in home.Maps)
-            {
-                SendReliable(session, (uint)MatchUDPMessageID.RUDP_INISTATE_MAP, Bytes(new S2C_RUDP_INI_State_Map { MapID = map.Key, SL_MapData = map.Value }));
-            }
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_MATCH_START, Bytes(new S2C_RUDP_MatchStart_Res { PendingTime = 0, ServerTickCount = (int)tick }));
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE, Bytes(new S2C_RUDP_PlayerJoin_Done_Res { PlayerID = playerID }));
             SyncTime(session);
@@ -440,7 +446,24 @@ namespace Servers
         }
 
         /// <summary>
-        /// The owner's home; a new home is the farm alone (BuildingID 0, its map farmMapID, empty).
+        /// The farm's market stall (InteractData furniture 55, closed), where the farm scene's booth
+        /// stands: (3, 0, 5) from the farm grid's centre.
+        /// </summary>
+        private static SL_Furniture MarketStall
+        {
+            get
+            {
+                return new SL_Furniture
+                {
+                    BoxElementInfo = new SL_BoxElement { UniqueID = 1, CenterPosition = new PVector3Int { X = 300, Z = 500 }, BuffList = new SL_BuffInfo[0], TriggerBoxElementIDs = new ushort[0] },
+                    InteractEntityInfo = new SL_InteractEntity { ID = 55 },
+                };
+            }
+        }
+
+        /// <summary>
+        /// The owner's home; a new home is the farm alone (BuildingID 0, its map farmMapID) with
+        /// its market stall.
         /// </summary>
         private Home HomeOf(ulong ownerID, byte farmMapID)
         {
@@ -463,7 +486,7 @@ namespace Servers
                 {
                     Animals = new SL_Animal[0],
                     Fields = new SL_Field[0],
-                    Furnitures = new SL_Furniture[0],
+                    Furnitures = new[] { MarketStall },
                     Minerals = new SL_Mineral[0],
                     Pickups = new SL_Pickup[0],
                     Buildings = new SL_Building[0],

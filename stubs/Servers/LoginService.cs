@@ -157,6 +157,8 @@ namespace Servers
                 case ServiceMessageTypeHTTP.GetRecommends:
                 case ServiceMessageTypeHTTP.GetAnnouncements:
                 case ServiceMessageTypeHTTP.AddFriend:
+                case ServiceMessageTypeHTTP.SendNotice:
+                case ServiceMessageTypeHTTP.GetNotices:
                     return ProcessSocial(type, body, token, out answer);
                 case ServiceMessageTypeHTTP.FindGameServer:
                 {

@@ -1,6 +1,8 @@
 // Stands in for the login service's social commands: the rankings (accounts by level), the
-// recommended players, the announcements it holds and friend requests, whose notice the
-// notification channel pushes to the account asked (TCP FriendNotification).
+// recommended players, the announcements it holds, friend requests, whose notice the
+// notification channel pushes to the account asked (TCP FriendNotification), and the notices
+// (the stall's board) left for an account.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -52,6 +54,35 @@ namespace Servers
                         && (string.IsNullOrEmpty(req.language) || string.IsNullOrEmpty(a.language) || a.language == req.language));
                     Announcement[] data = (req.limit > 0 ? news.Take(req.limit) : news).ToArray();
                     answer = new AnnouncementRes { data = data, max_seq_id = data.Length > 0 ? data[data.Length - 1].seq_id : req.offset };
+                    return 200;
+                }
+                case ServiceMessageTypeHTTP.SendNotice:
+                {
+                    Notice notice = JsonMapper.ToObject<Notice>(body);
+                    Account target = m_Store.FindById(notice.target_id);
+                    if (target == null)
+                    {
+                        return 404;
+                    }
+                    notice.seq_id = (uint)target.Notices.Count + 1;
+                    notice.create_at = (uint)(DateTime.UtcNow - DateTime.UnixEpoch).TotalMinutes;
+                    notice.source_id = caller.Id;
+                    notice.source_account = Basic(caller);
+                    target.Notices.Add(notice);
+                    answer = new GeneralRes { result = 0 };
+                    return 200;
+                }
+                case ServiceMessageTypeHTTP.GetNotices:
+                {
+                    ReadNoticeReq req = JsonMapper.ToObject<ReadNoticeReq>(body);
+                    Account target = m_Store.FindById(req.target_id);
+                    if (target == null)
+                    {
+                        return 404;
+                    }
+                    IEnumerable<Notice> after = target.Notices.Where(n => n.seq_id > req.offset);
+                    Notice[] data = (req.limit > 0 ? after.Take(req.limit) : after).ToArray();
+                    answer = new NoticeRes { length = data.Length, data = data };
                     return 200;
                 }
                 default:

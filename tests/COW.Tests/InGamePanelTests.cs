@@ -24,10 +24,10 @@ namespace COW.Tests
         }
 
         /// <summary>Two steps ahead of the spawn point: where the fixture puts a menu trigger.</summary>
-        static readonly Vector3 Ahead = InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f);
+        internal static readonly Vector3 Ahead = InGameFixture.SpawnPoint + new Vector3(0f, 0f, 2f);
 
         /// <summary>The stick forward until the player stands in the trigger ahead.</summary>
-        static void WalkIn(GamePlayer player)
+        internal static void WalkIn(GamePlayer player)
         {
             Run(player, "stick 0 1", "wait 3", "stick 0 0", "wait 1");
         }
@@ -92,7 +92,7 @@ namespace COW.Tests
         }
 
         /// <summary>A menu trigger of the farm scene: walking into its box opens its menu.</summary>
-        static MenuTrigger Trigger(EMenuID menu, Vector3 position)
+        internal static MenuTrigger Trigger(EMenuID menu, Vector3 position)
         {
             var go = new GameObject("MenuTrigger_" + menu);
             go.transform.position = position;
@@ -109,7 +109,7 @@ namespace COW.Tests
         /// The farm's grid and a piece of furniture placed in the scene (the game spawns its holder
         /// when the map loads), with its menu trigger.
         /// </summary>
-        static void Furniture(ushort interactID, EMenuID menu, Vector3 position)
+        internal static void Furniture(ushort interactID, EMenuID menu, Vector3 position)
         {
             FarmGrid();
             Placed<BoxElement>(interactID, position);
@@ -127,7 +127,7 @@ namespace COW.Tests
         }
 
         /// <summary>A box element placed in the scene, which the game spawns for real when the map loads.</summary>
-        static T Placed<T>(ushort interactID, Vector3 position) where T : BoxElement
+        internal static T Placed<T>(ushort interactID, Vector3 position) where T : BoxElement
         {
             var box = new GameObject("Scene" + typeof(T).Name);
             box.transform.position = position;

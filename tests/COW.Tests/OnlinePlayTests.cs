@@ -20,7 +20,7 @@ namespace COW.Tests
     /// against the stand-in login service and game server (in-process, free ports).
     /// </summary>
     [Collection("Player")]
-    public class OnlinePlayTests : IDisposable
+    public partial class OnlinePlayTests : IDisposable
     {
         sealed class Session : ISessionHanlder
         {
@@ -125,10 +125,10 @@ namespace COW.Tests
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
-        GamePlayer Boot(Online online)
+        GamePlayer Boot(Online online, Action<InGameFixture> scene = null)
         {
             var player = new GamePlayer(m_Data);
-            new InGameFixture { OnSceneLoaded = FarmGrid };
+            new InGameFixture { OnSceneLoaded = scene ?? FarmGrid };
             player.Boot();
             GameConfig.GameServerMatchOwnerID = 0;
             DevConfig.Instance().BackendServers.Clear();
@@ -223,13 +223,13 @@ namespace COW.Tests
         }
 
         /// <summary>
-        /// The join sequence as the client got it: the result, its own player, its SL_Player, the
-        /// home and its farm map, the match start and the join's end, then the time sync.
+        /// The join sequence as the client got it: the result, the home and its farm map, its own
+        /// player, its SL_Player, the match start and the join's end, then the time sync.
         /// </summary>
         byte AssertJoined(ulong user, ulong owner)
         {
-            var sequence = new[] { MatchUDPMessageID.RUDP_JOIN_MATCH, MatchUDPMessageID.RUDP_PLAYER_JOIN, MatchUDPMessageID.RUDP_SINGLE_PLAYER,
-                MatchUDPMessageID.RUDP_HOMEINFO_NTF, MatchUDPMessageID.RUDP_INISTATE_MAP, MatchUDPMessageID.RUDP_MATCH_START, MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE };
+            var sequence = new[] { MatchUDPMessageID.RUDP_JOIN_MATCH, MatchUDPMessageID.RUDP_HOMEINFO_NTF, MatchUDPMessageID.RUDP_INISTATE_MAP,
+                MatchUDPMessageID.RUDP_PLAYER_JOIN, MatchUDPMessageID.RUDP_SINGLE_PLAYER, MatchUDPMessageID.RUDP_MATCH_START, MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE };
             Assert.Equal(sequence.Select(id => (uint)id), m_Game.Ids.Where(id => sequence.Contains((MatchUDPMessageID)id)).Distinct());
             Assert.Equal(MatchUDPMessageErrorCode.SUCCESS, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
             PPlayerJoinInfo self = m_Game.Of<S2C_RUDP_PlayerJoin_Res>(MatchUDPMessageID.RUDP_PLAYER_JOIN)[0].Player;

@@ -1385,6 +1385,8 @@ namespace COW
 						{
 							_tipTween.Kill();
 						}
+
+						_tipTween.Kill();
 						_tipTween = m_View.screenTipContainer.DoTweenAlpha(0, 1, 0.3f, Ease.OutCubic);
 					}
 				}

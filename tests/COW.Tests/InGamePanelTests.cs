@@ -153,6 +153,10 @@ namespace COW.Tests
             Assert.Equal(1, Local.GetInventory().CurrentSelect);
             Assert.Equal(Local.GetInventory().GetBySlot(1).GetLocalizedName(), Text("itemTitleLabel"));
             Assert.Equal("x5", Text("itemAmountLabel"));
+            // the item's text, not its localization keys
+            Assert.DoesNotContain("WTOOLITEM_NAME_", Text("itemTitleLabel"));
+            Assert.DoesNotContain("WTOOLITEM_DESC_", Text("itemDetailLabel"));
+            Assert.DoesNotContain("UITXT_ITEM_QUALITY", Text("itemLevelTitleLabel"));
 
             Run(player, "click " + Bag + "inventoryModeGroup/BtnSplitOne", "wait 1");
             Assert.Equal("x4", Slot(1));
@@ -179,6 +183,8 @@ namespace COW.Tests
             WalkIn(player);
             Assert.Equal(ItemManager.instance.GetItemData(5101).GetLocalizedName(), Text("UIHudShop/container/infoGroupPanel/itemDetailInfoGroup/itemTitleLabel"));
             Assert.Equal("100", Text("UIHudShop/container/LabelMyMoney"));
+            Assert.DoesNotContain("WTOOLITEM_NAME_", Text("UIHudShop/container/infoGroupPanel/itemDetailInfoGroup/itemTitleLabel"));
+            Assert.DoesNotContain("WTOOLITEM_DESC_", Text("UIHudShop/container/infoGroupPanel/itemDetailInfoGroup/itemDetailLabel"));
 
             Run(player, "click BtnPurchase", "wait 1");
             Assert.Equal(90, Local.Gold);
@@ -331,6 +337,9 @@ namespace COW.Tests
             string soup = ItemManager.instance.GetItemData(5601).GetLocalizedName();
             Row(soup);
             Assert.Equal(soup, Text("TargetNameTitle"));
+            Assert.DoesNotContain("WTOOLITEM_NAME_", soup);
+            Assert.DoesNotContain("WTOOLITEM_DESC_", Text("LabelDetail"));
+            Assert.DoesNotContain("UITXT_ITEM_EFFECT", Text("UIHudChemReaction/groupPanel/itemPlusInfoTitleLabel"));
             Assert.Equal("5/2", Text("slotInst0/amount"));
             Assert.Equal("5", Text("LabelNeedMoney"));
 

@@ -91,6 +91,7 @@ namespace COW.Tests
             GameObject first = GamePlayer.FindWidget("emotionListGrid").transform.GetChild(0).gameObject;
             string phrase = first.GetComponentInChildren<UILabel>().text;
             Assert.Equal(LocManager.instance.DoLoc("UITXT_CHAT_HI"), phrase);
+            Assert.DoesNotContain("UITXT_CHAT_", phrase);
             UICamera.SimulateClick(first.GetComponentInChildren<UIButton>().gameObject);
             InGameFixture.Run(player, "wait 0.1");
             Assert.Contains("UIHudTipManager/tipGroup/UITipChattingPopupGroup(Clone)/chattingPopup/LabelChattingTxt [TextFxNGUI] \"" + phrase + "\"", GamePlayer.DescribeUI());

@@ -410,7 +410,8 @@ namespace COW.Tests
                 Assert.Equal(MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL, m_Game.Of<S2C_RUDP_JoinMatch_Res>(MatchUDPMessageID.RUDP_JOIN_MATCH).Single().Reason);
                 Assert.False(m_Game.Has(MatchUDPMessageID.RUDP_PLAYER_JOIN));
                 RunUntil(() => GamePlayer.FindWidget("UIDialogInfo/DialogPanel/LabelDesc") != null, "the dialog", peer);
-                Assert.Equal(Loc("UITXT_GENERAL_ROOM_FULL", 2), Text("UIDialogInfo/DialogPanel/LabelDesc"));
+                Assert.Equal(Loc("UITXT_GENERAL_ROOM_FULL", MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL), Text("UIDialogInfo/DialogPanel/LabelDesc"));
+                Assert.DoesNotContain("UITXT_GENERAL_ROOM_FULL", Text("UIDialogInfo/DialogPanel/LabelDesc"));
                 InGameFixture.Run(player, "click UIDialogInfo/DialogPanel/btnOK");
                 RunUntil(() => GameFacade.CurrentGame is FrontEndGame && LobbyManager.instance.LobbyStageId == ELobbyStage.ELobbyStage_Main, "the lobby", peer);
             }

@@ -1,6 +1,6 @@
 // Stand-in for NGUI's value controls: UIProgressBar, UISlider and UIScrollBar (a value from 0 to 1
 // with onChange), UIInput (typed text with onChange and onSubmit), UIPopupList (a list of items and
-// the chosen one, with onChange) and UITextList (the lines of text it holds).
+// the chosen one, with onChange) and UITextList (the lines of text it holds, shown in its label).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -196,6 +196,9 @@ public class UITextList : MonoBehaviour
     /// <summary>How many lines are kept.</summary>
     public int paragraphHistory = 100;
 
+    /// <summary>The label that shows the lines, one a line.</summary>
+    public UILabel textLabel;
+
     [NonSerialized] readonly List<string> mParagraphs = new List<string>();
 
     public void Add(string text)
@@ -205,10 +208,17 @@ public class UITextList : MonoBehaviour
         {
             mParagraphs.RemoveRange(0, mParagraphs.Count - paragraphHistory);
         }
+        UpdateLabel();
     }
 
     public void Clear()
     {
         mParagraphs.Clear();
+        UpdateLabel();
+    }
+
+    void UpdateLabel()
+    {
+        if (textLabel != null) textLabel.text = string.Join("\n", mParagraphs);
     }
 }

@@ -25,6 +25,8 @@ namespace Servers
         public readonly HashSet<ulong> FriendRequests = new HashSet<ulong>();
         /// <summary>The notices left for this account (its boards), their seq_id counting from 1.</summary>
         public readonly List<Notice> Notices = new List<Notice>();
+        /// <summary>The last seq_id given to a notice; deleted notices keep theirs.</summary>
+        public uint LastNoticeSeq;
     }
 
     public class AccountStore

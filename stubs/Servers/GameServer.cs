@@ -1,8 +1,8 @@
 // Stands in for the game server (UDP) on 127.0.0.1:PORT. It speaks MatchGameClient's framing
 // (CONNECT / CONNECT_ACK, DATA, RELIABLE with a sequence number and ACK, DISCONNECT), answers the
 // join sequence from what it holds for the account and the home (what the client pushed last,
-// else a new player's defaults), relays what one player sends to the others in the room, answers
-// pings and time sync and sees players leave. It does not compute farm results: requests whose
+// else a new player's defaults), relays what one player sends to the others in the room, keeps
+// the market stalls' shops, answers pings and time sync and sees players leave. It does not compute farm results: requests whose
 // result the real server computes get no answer (the README lists them).
 using System;
 using System.Collections.Generic;
@@ -28,6 +28,8 @@ namespace Servers
         /// <summary>Hero.csv's max_hp and max_sp, the same for every hero: a new player's HP and SP.</summary>
         private const int NewPlayerHpSp = 100;
         private const byte LeaveMapID = byte.MaxValue;
+        /// <summary>The market stall's slots (its item's capacity, Item.csv 5704): a shop's prices.</summary>
+        private const int StallSlots = 12;
 
         /// <summary>
         /// Messages a client sends that the others get under the same id and the sender's PlayerID:
@@ -328,8 +330,18 @@ namespace Servers
                     SL_StorageBox box = Read<SL_StorageBox>(payload);
                     SL_Map map = HomeOf(room.OwnerID, 0).Maps.Values.First();
                     map.StorageBoxes = map.StorageBoxes.Where(b => b.UniqueID != box.UniqueID).Concat(new[] { box }).ToArray();
+                    foreach (Session other in Others(session))
+                    {
+                        SendReliable(other, msgId, payload);
+                    }
                     return;
                 }
+                case MatchUDPMessageID.RUDP_SHOP_START:
+                case MatchUDPMessageID.RUDP_SHOP_SET_PRICE:
+                case MatchUDPMessageID.RUDP_SHOP_OPEN_NTF:
+                case MatchUDPMessageID.RUDP_SHOP_END:
+                    Shop(session, (MatchUDPMessageID)msgId, payload);
+                    return;
             }
             if (RelayedWithPlayerID.Contains(msgId))
             {
@@ -436,6 +448,77 @@ namespace Servers
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_MATCH_START, Bytes(new S2C_RUDP_MatchStart_Res { PendingTime = 0, ServerTickCount = (int)tick }));
             SendReliable(session, (uint)MatchUDPMessageID.RUDP_PLAYER_JOIN_DONE, Bytes(new S2C_RUDP_PlayerJoin_Done_Res { PlayerID = playerID }));
             SyncTime(session);
+        }
+
+        /// <summary>
+        /// The stalls' shops, kept in the home's farm map: started (not open) or renamed on the box
+        /// asked, a slot's price, opened or paused (the sender's shop), ended. The room gets the
+        /// shop after each change (an ended one with StartTime 0), the others the open flag.
+        /// </summary>
+        private void Shop(Session session, MatchUDPMessageID msgId, byte[] payload)
+        {
+            SL_Map map = HomeOf(session.Room.OwnerID, 0).Maps.Values.First();
+            SL_Shop shop = map.Shops.FirstOrDefault(s => s.ShopOwnerID == session.Player.UserID);
+            switch (msgId)
+            {
+                case MatchUDPMessageID.RUDP_SHOP_START:
+                {
+                    C2S_RUDP_Shop_Start req = Read<C2S_RUDP_Shop_Start>(payload);
+                    if (shop == null)
+                    {
+                        shop = new SL_Shop
+                        {
+                            UniqueID = req.BoxUniqueID,
+                            ShopOwnerID = session.Player.UserID,
+                            Prices = new ushort[StallSlots],
+                            InventoryBackup = new SL_InventoryItem[0],
+                            StartTime = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                            TradeRecords = new SL_TradeRecord[0],
+                        };
+                        map.Shops = map.Shops.Concat(new[] { shop }).ToArray();
+                    }
+                    shop.ShopName = req.ShopName;
+                    break;
+                }
+                case MatchUDPMessageID.RUDP_SHOP_SET_PRICE:
+                {
+                    C2S_RUDP_Shop_SetPrice req = Read<C2S_RUDP_Shop_SetPrice>(payload);
+                    shop = map.Shops.FirstOrDefault(s => s.UniqueID == req.BoxUniqueID);
+                    if (shop == null || req.SlotIndex >= shop.Prices.Length)
+                    {
+                        return;
+                    }
+                    shop.Prices[req.SlotIndex] = req.Price;
+                    break;
+                }
+                case MatchUDPMessageID.RUDP_SHOP_OPEN_NTF:
+                    if (shop == null)
+                    {
+                        return;
+                    }
+                    shop.IsOpen = Read<C2S_RUDP_Shop_Open_NTF>(payload).IsOpen;
+                    foreach (Session other in Others(session))
+                    {
+                        SendReliable(other, (uint)msgId, Bytes(new S2C_RUDP_Shop_Open_NTF { BoxUniqueID = shop.UniqueID, IsOpen = shop.IsOpen }));
+                    }
+                    return;
+                case MatchUDPMessageID.RUDP_SHOP_END:
+                {
+                    ushort box = Read<C2S_RUDP_Shop_End>(payload).BoxUniqueID;
+                    shop = map.Shops.FirstOrDefault(s => s.UniqueID == box);
+                    if (shop == null)
+                    {
+                        return;
+                    }
+                    map.Shops = map.Shops.Where(s => s != shop).ToArray();
+                    shop.StartTime = 0;
+                    break;
+                }
+            }
+            foreach (Session each in session.Room.Players)
+            {
+                SendReliable(each, (uint)MatchUDPMessageID.RUDP_SHOP_SINGLE, Bytes(shop));
+            }
         }
 
         /// <summary>The SL_Player the account pushed last (OFFLINE_EARNINGS_NTF), or null.</summary>

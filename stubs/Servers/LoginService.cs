@@ -159,6 +159,7 @@ namespace Servers
                 case ServiceMessageTypeHTTP.AddFriend:
                 case ServiceMessageTypeHTTP.SendNotice:
                 case ServiceMessageTypeHTTP.GetNotices:
+                case ServiceMessageTypeHTTP.DeleteNotices:
                     return ProcessSocial(type, body, token, out answer);
                 case ServiceMessageTypeHTTP.FindGameServer:
                 {

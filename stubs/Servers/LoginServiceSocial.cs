@@ -1,7 +1,7 @@
 // Stands in for the login service's social commands: the rankings (accounts by level), the
 // recommended players, the announcements it holds, friend requests, whose notice the
 // notification channel pushes to the account asked (TCP FriendNotification), and the notices
-// (the stall's board) left for an account.
+// (the stall's board) left for an account, read and deleted.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,7 +64,7 @@ namespace Servers
                     {
                         return 404;
                     }
-                    notice.seq_id = (uint)target.Notices.Count + 1;
+                    notice.seq_id = ++target.LastNoticeSeq;
                     notice.create_at = (uint)(DateTime.UtcNow - DateTime.UnixEpoch).TotalMinutes;
                     notice.source_id = caller.Id;
                     notice.source_account = Basic(caller);
@@ -83,6 +83,19 @@ namespace Servers
                     IEnumerable<Notice> after = target.Notices.Where(n => n.seq_id > req.offset);
                     Notice[] data = (req.limit > 0 ? after.Take(req.limit) : after).ToArray();
                     answer = new NoticeRes { length = data.Length, data = data };
+                    return 200;
+                }
+                case ServiceMessageTypeHTTP.DeleteNotices:
+                {
+                    RemoveNoticeReq req = JsonMapper.ToObject<RemoveNoticeReq>(body);
+                    Account target = m_Store.FindById(req.target_id);
+                    if (target == null)
+                    {
+                        return 404;
+                    }
+                    uint[] listed = req.seq_id_list ?? new uint[0];
+                    target.Notices.RemoveAll(n => n.type == req.type && (listed.Length == 0 || listed.Contains(n.seq_id)));
+                    answer = req;
                     return 200;
                 }
                 default:

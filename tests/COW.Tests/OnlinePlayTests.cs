@@ -125,9 +125,9 @@ namespace COW.Tests
             try { Directory.Delete(m_Data, true); } catch (IOException) { }
         }
 
-        GamePlayer Boot(Online online, Action<InGameFixture> scene = null)
+        GamePlayer Boot(Online online, Action<InGameFixture> scene = null, string data = null)
         {
-            var player = new GamePlayer(m_Data);
+            var player = new GamePlayer(data ?? m_Data);
             new InGameFixture { OnSceneLoaded = scene ?? FarmGrid };
             player.Boot();
             GameConfig.GameServerMatchOwnerID = 0;

@@ -2,8 +2,9 @@
 // (CONNECT / CONNECT_ACK, DATA, RELIABLE with a sequence number and ACK, DISCONNECT), answers the
 // join sequence from what it holds for the account and the home (what the client pushed last,
 // else a new player's defaults), relays what one player sends to the others in the room, keeps
-// the market stalls' shops, answers pings and time sync and sees players leave. It does not compute farm results: requests whose
-// result the real server computes get no answer (the README lists them).
+// the market stalls' shops, answers pings and time sync and sees players leave. It does not
+// compute farm results: requests whose result the real server computes get no answer (the README
+// lists them).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,9 +48,10 @@ namespace Servers
             (uint)MatchUDPMessageID.RUDP_GS_TALK,
         };
 
-        /// <summary>Notices about animals and pickups that the others get as they are.</summary>
+        /// <summary>Notices about animals and pickups, and kept storage boxes, that the others get as they are.</summary>
         private static readonly HashSet<uint> RelayedAsSent = new HashSet<uint>
         {
+            (uint)MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE,
             (uint)MatchUDPMessageID.RUDP_ANIMAL_OUTPUT_START,
             (uint)MatchUDPMessageID.RUDP_ANIMAL_IMPRESSION,
             (uint)MatchUDPMessageID.RUDP_AI_MOVE_TO_NTF,
@@ -330,11 +332,7 @@ namespace Servers
                     SL_StorageBox box = Read<SL_StorageBox>(payload);
                     SL_Map map = HomeOf(room.OwnerID, 0).Maps.Values.First();
                     map.StorageBoxes = map.StorageBoxes.Where(b => b.UniqueID != box.UniqueID).Concat(new[] { box }).ToArray();
-                    foreach (Session other in Others(session))
-                    {
-                        SendReliable(other, msgId, payload);
-                    }
-                    return;
+                    break;
                 }
                 case MatchUDPMessageID.RUDP_SHOP_START:
                 case MatchUDPMessageID.RUDP_SHOP_SET_PRICE:

@@ -450,8 +450,8 @@ namespace Servers
 
         /// <summary>
         /// The stalls' shops, kept in the home's farm map: started (not open) or renamed on the box
-        /// asked, a slot's price, opened or paused (the sender's shop), ended. The room gets the
-        /// shop after each change (an ended one with StartTime 0), the others the open flag.
+        /// asked; a slot's price, opened or paused, ended, each for the sender's own shop only. The
+        /// room gets the shop after each change (an ended one with StartTime 0), the others the open flag.
         /// </summary>
         private void Shop(Session session, MatchUDPMessageID msgId, byte[] payload)
         {
@@ -481,8 +481,7 @@ namespace Servers
                 case MatchUDPMessageID.RUDP_SHOP_SET_PRICE:
                 {
                     C2S_RUDP_Shop_SetPrice req = Read<C2S_RUDP_Shop_SetPrice>(payload);
-                    shop = map.Shops.FirstOrDefault(s => s.UniqueID == req.BoxUniqueID);
-                    if (shop == null || req.SlotIndex >= shop.Prices.Length)
+                    if (shop == null || shop.UniqueID != req.BoxUniqueID || req.SlotIndex >= shop.Prices.Length)
                     {
                         return;
                     }
@@ -502,9 +501,7 @@ namespace Servers
                     return;
                 case MatchUDPMessageID.RUDP_SHOP_END:
                 {
-                    ushort box = Read<C2S_RUDP_Shop_End>(payload).BoxUniqueID;
-                    shop = map.Shops.FirstOrDefault(s => s.UniqueID == box);
-                    if (shop == null)
+                    if (shop == null || shop.UniqueID != Read<C2S_RUDP_Shop_End>(payload).BoxUniqueID)
                     {
                         return;
                     }

@@ -182,12 +182,18 @@ namespace COW.Tests
         /// <summary>The owner's game (a bare client) starts its stall on the booth, stocks slot 0 with three turnips at the price and opens it.</summary>
         static void OpenTheStall(Peer owner, ushort price)
         {
-            var empty = new SL_InventoryItem { ItemDataID = ushort.MaxValue, LevelList = new byte[0], CountList = new byte[0] };
-            var turnips = new SL_InventoryItem { ItemDataID = 5201, Param1 = 3, LevelList = new byte[0], CountList = new byte[0] };
             owner.Client.Send((uint)MatchUDPMessageID.RUDP_SHOP_START, new C2S_RUDP_Shop_Start { BoxUniqueID = 1, ShopName = "" }, 2);
-            owner.Client.Send((uint)MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE, new SL_StorageBox { UniqueID = 1, InventoryItems = new[] { turnips }.Concat(Enumerable.Repeat(empty, 11)).ToArray() }, 2);
+            PushTheBox(owner);
             owner.Client.Send((uint)MatchUDPMessageID.RUDP_SHOP_SET_PRICE, new C2S_RUDP_Shop_SetPrice { BoxUniqueID = 1, SlotIndex = 0, Price = price }, 2);
             PauseOrOpen(owner, true);
+        }
+
+        /// <summary>The owner's stall box (three turnips in slot 0) to the game server, as closing its seller screen pushes it.</summary>
+        static void PushTheBox(Peer owner)
+        {
+            var empty = new SL_InventoryItem { ItemDataID = ushort.MaxValue, LevelList = new byte[0], CountList = new byte[0] };
+            var turnips = new SL_InventoryItem { ItemDataID = 5201, Param1 = 3, LevelList = new byte[0], CountList = new byte[0] };
+            owner.Client.Send((uint)MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE, new SL_StorageBox { UniqueID = 1, InventoryItems = new[] { turnips }.Concat(Enumerable.Repeat(empty, 11)).ToArray() }, 2);
         }
 
         static void PauseOrOpen(Peer owner, bool open)
@@ -240,6 +246,14 @@ namespace COW.Tests
                     OpenTheStall(owner, price);
                     RunUntil(() => stall.Content.CurrentStage.Index == 1 && stall.GetBySlot(0) != null, "the open stall", owner);
                     InGameFixture.Run(player, "stick 1 0", "wait 3", "stick 0 0");
+                    AssertTheBuyerScreen(player, price);
+
+                    // The owner's box again while the screen is open: the game server keeps the owner's price, the screen drawn again shows it.
+                    m_Game.All.Clear();
+                    PushTheBox(owner);
+                    RunUntil(() => m_Game.Has(MatchUDPMessageID.RUDP_STORAGE_BOX_SINGLE), "the owner's box", owner);
+                    InGameFixture.Run(player, "wait 2", "click UIHudStall/btnClose", "wait 1", "stick 1 0", "wait 3", "stick 0 0");
+                    Assert.Equal(price, owner.Received.Of<SL_Shop>(MatchUDPMessageID.RUDP_SHOP_SINGLE).Last().Prices[0]);
                     AssertTheBuyerScreen(player, price);
                     UICamera.SimulateClick(Slot(0));
                     InGameFixture.Run(player, "click BtnPurchase", "wait 1");

@@ -186,8 +186,8 @@ namespace COW
 				}
 			}
 			
-			// Only the top edge is checked, so a slot may still extend past the bottom.
-			if(outV > Height)
+			// The whole slot must fit above the bottom edge of the atlas.
+			if(outV + atlasHeigth > Height)
 				return false;
 				
 			SpriteInfo spInfo = new SpriteInfo(outU, outV, atlasWidth, atlasHeigth);

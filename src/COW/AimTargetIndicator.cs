@@ -13,6 +13,7 @@ namespace COW
         public string m_FadeOutAnim = "aim_target_indicator_out";
 
         private Transform m_Transform;
+        private Coroutine m_HideRoutine;
 
         private void Awake()
         {
@@ -24,6 +25,11 @@ namespace COW
         /// </summary>
         public void Show()
         {
+            if (m_HideRoutine != null)
+            {
+                StopCoroutine(m_HideRoutine);
+                m_HideRoutine = null;
+            }
             gameObject.SetActive(true);
             if (!m_Renderer.enabled)
             {
@@ -42,7 +48,7 @@ namespace COW
             float clipLen = m_Animation[m_FadeOutAnim].length;
             if (gameObject.activeInHierarchy)
             {
-                StartCoroutine(WaitAndDeactive(clipLen));
+                m_HideRoutine = StartCoroutine(WaitAndDeactive(clipLen));
             }
             else
             {

@@ -23,6 +23,7 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutine(this, routine); }
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, methodName); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
 

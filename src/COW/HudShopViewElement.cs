@@ -150,6 +150,7 @@ namespace COW {
                         } else {
                             itemPlusInfoTitleLabel.text = LocManager.instance.DoLoc("UITXT_ITEM_EFFECT");
                             // + hp, + sp
+                            itemPlusInfoLabel.text = string.Empty;
                             if (item.AddHP > 0) {
                                 itemPlusInfoLabel.text = "+" + item.AddHP.ToString() + "HP";
                             }

@@ -20,6 +20,7 @@ namespace COW
         public HTTP_AccountInfo PlayerAccountInfo = null;
 
         private bool m_bIsHighlighted = false;
+        private bool m_bStoppingHighlight = false;
         private UILobbyTeamPlayerPortraitView m_View = new UILobbyTeamPlayerPortraitView();
 
         /// <summary>
@@ -121,6 +122,7 @@ namespace COW
                 return false;
             }
 
+            if (m_bIsHighlighted) { StopHighlight(); }
             m_bIsHighlighted = InIsHighlighted;
             if (m_bIsHighlighted) { FlushHighlightRepeatedly(); }
 
@@ -171,7 +173,7 @@ namespace COW
             { 
                 // Passing true completes the flash tween, so the widget's colour ends in its final
                 // state and does not stay halfway.
-                DOTween.Kill(StrSlotHighlightTweenId, true);
+                StopHighlight();
                 m_bIsHighlighted = false; 
             }
 
@@ -287,12 +289,19 @@ namespace COW
         #endregion
 
         /// <summary>
-        /// The flash calls itself again each time it completes. It only stops when DOTween.Kill is
-        /// called with the highlight id.
+        /// The flash calls itself again each time it completes. It only stops when StopHighlight is
+        /// called, or when DOTween.Kill is called with the highlight id without completing.
         /// </summary>
         public void FlushHighlightRepeatedly()
         {
-            m_View.itemWidget.DoTweenFlashColor(Color.white * 0.65f, 1, 0.7f).OnComplete(FlushHighlightRepeatedly).SetId(StrSlotHighlightTweenId);
+            m_View.itemWidget.DoTweenFlashColor(Color.white * 0.65f, 1, 0.7f).OnComplete(() => { if (!m_bStoppingHighlight) FlushHighlightRepeatedly(); }).SetId(StrSlotHighlightTweenId);
+        }
+
+        private void StopHighlight()
+        {
+            m_bStoppingHighlight = true;
+            DOTween.Kill(StrSlotHighlightTweenId, true);
+            m_bStoppingHighlight = false;
         }
 
         public void OnDeleteClick()

@@ -122,9 +122,9 @@ namespace COW {
                 }
 
                 if (layer == EBoxElementLayer.None) {
-                    // Reads the cached field, not the boxElement property. If the cache has not
-                    // been filled since the last reset, this check is skipped.
-                    if (topBoxElement != null && topBoxElement.Layer > EBoxElementLayer.None) {
+                    // Reads the boxElement property, which refills the cache after a reset.
+                    BoxElement top = boxElement;
+                    if (top != null && top.Layer > EBoxElementLayer.None) {
                         return false;
                     }
 
@@ -138,7 +138,7 @@ namespace COW {
                 }
 
                 if (layer == EBoxElementLayer.Carpet &&
-                    topBoxElement != null && topBoxElement.Layer > EBoxElementLayer.Carpet) {
+                    boxElement != null && boxElement.Layer > EBoxElementLayer.Carpet) {
                     return false;
                 }
 
@@ -505,13 +505,12 @@ namespace COW {
             int x = (int)(gridPos.x / CellSize);
             int z = (int)(gridPos.z / CellSize);
             // Floors a negative offset: with CellSize 1 and x offset -0.3, the cast gives 0 and
-            // this makes it -1. The comparison is against the raw offset, so it only holds when
-            // CellSize is 1.
-            if (gridPos.x < x) {
+            // this makes it -1. The comparison is against the offset in cells.
+            if (gridPos.x / CellSize < x) {
                 x -= 1;
             }
 
-            if (gridPos.z < z) {
+            if (gridPos.z / CellSize < z) {
                 z -= 1;
             }
 
@@ -952,10 +951,11 @@ namespace COW {
             int row = x;
             int col = y;
             // BlockerInfo is indexed row-major over the array, with the x index as the row: index
-            // = x*zCount + z. An out-of-range index is logged but still read.
+            // = x*zCount + z. An out-of-range index is logged and counts as blocked.
             int index = row * m_Cells.GetLength(1) + col;
             if (index >= BlockerInfo.Length) {
                 SolneZa.BSLog.GeneralWarning("why! " + x + " " + y + ", " + MapType.ToString());
+                return true;
             }
             return BlockerInfo[index];
         }

@@ -167,11 +167,11 @@ namespace COW
                 mCurGridTrigger = gridTrigger;
             }
            
-            if (GameFacade.IsOnlineGame())
+            if (GameFacade.IsOnlineGame() && mCurrentGrid != null)
             {
                 message.C2S_RUDP_MapChange_Req req = new message.C2S_RUDP_MapChange_Req();
-                // The map ID is sent as a byte, so IDs above 255 are cut down. A null grid would
-                // throw here.
+                // The map ID is sent as a byte, so IDs above 255 are cut down. A null grid sends
+                // nothing.
                 req.MapID = (byte)mCurrentGrid.MapID;
                 req.InitPosition = message.ProtoUtil.PackVector3(vPos);
                 GameFacade.Send(104u, req, 2);
@@ -183,8 +183,9 @@ namespace COW
             {// 只激活当前grid的供应商.同名东西都会被激活，因此频繁激活和卸载一些供应商，不考虑网络模式只是为了省事，
                 return;// 网络模式就不能激活和卸载grid，因为网游中不一定是神族求生大世界，很可能是贝古中，就五个方块组成.此时卸载了供应商就会找不到.
             }
-            Transform parent = grid.CachedTransform.parent;
-            parent.gameObject.SetActive(true);
+            Transform parent = grid != null ? grid.CachedTransform.parent : null;
+            if (parent != null)
+                parent.gameObject.SetActive(true);
             foreach (MatchGrid otherGrid in mMatchGrids)
             {
                 if (otherGrid == grid)

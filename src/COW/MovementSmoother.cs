@@ -426,8 +426,11 @@ namespace COW
             {
                 // Copies the newest values into the previous state so interpolation between the
                 // two holds still at the latest position.
-                PreviousShadowState.TargetPos = HeadValid.TargetPos;
-                PreviousShadowState.TargetVelocity = HeadValid.TargetVelocity;
+                if (PreviousShadowState != null)
+                {
+                    PreviousShadowState.TargetPos = HeadValid.TargetPos;
+                    PreviousShadowState.TargetVelocity = HeadValid.TargetVelocity;
+                }
                 SimTick = HeadValid.Tick;
                 RealTick = HeadValid.Tick;
             }

@@ -261,7 +261,7 @@ namespace COW
                 {
                     // The new speed is at most double the old one; the velocity is normalised by
                     // the old speed first so that its direction is kept.
-                    updateTime = destDist / m_speed;//跳过这么久
+                    updateTime = deltaTime;//跳过这么久
                     if (updateTime > 0.01f)
                     {
                         this.m_velocity /= this.m_speed;
@@ -320,18 +320,19 @@ namespace COW
                 updateTime = advanceMaxSkipDist / this.m_speed;
             }
             deltaTime -= updateTime;
+            float remainTime = m_distance2End / this.m_speed;
             // Only runs when lag remains and it is shorter than the flight time left, so the new
             // m_time stays positive.
-            if (deltaTime > 0.01f && deltaTime + 0.01f < m_time)
+            if (deltaTime > 0.01f && deltaTime + 0.01f < remainTime)
             {
-                // The old velocity and time give an effective gravity, which is then used to reset
-                // the vertical speed so the arc still lands within the shortened time.
-                float accelSpeed = -2f * m_velocity.y / m_time;
-                this.m_time -= deltaTime;
+                // The gravity and the current height are used to reset the vertical speed so the
+                // arc still lands within the shortened time.
+                float accelSpeed = m_acceleration.y;
+                this.m_time = remainTime - deltaTime;
                 this.m_velocity /= this.m_speed;
                 this.m_speed = m_distance2End / this.m_time;
                 this.m_velocity *= this.m_speed;
-                this.m_velocity.y = -0.5f * accelSpeed * this.m_time;
+                this.m_velocity.y = -(m_position.y - m_startPos.y) / this.m_time - 0.5f * accelSpeed * this.m_time;
             }
             // The catch-up jump is applied after the retiming, so it already moves at the new
             // speed.

@@ -977,6 +977,11 @@ namespace COW
             if(type == Winter.EGlobalUniqueIDType.Animal)
             {
                 Winter.Animal animal = Winter.BarnManager.instance.GetAnimal(msg.UniqueID);
+                if (animal == null)
+                {
+                    BSLog.GeneralError("[OnSetNickName]can't find animal {0}", msg.UniqueID);
+                    return;
+                }
                 animal.SetNickName(msg.NickName, false);
             }
             else

@@ -2928,8 +2928,7 @@ namespace COW
         #region TrailSmoke
 
         /// <summary>
-        /// Uses the root particle system or a child. The loop stops at the first child without one,
-        /// so only a first child with a system is found.
+        /// Uses the root particle system or a child. The loop stops at the first child with one.
         /// </summary>
         protected void InitTrailSmoke()
         {
@@ -2941,7 +2940,7 @@ namespace COW
                 foreach (var child in ps.transform)
                 {
                     m_TrailSmokeEffect = ((Transform)child).GetComponent<ParticleSystem>();
-                    if (m_TrailSmokeEffect == null)
+                    if (m_TrailSmokeEffect != null)
                     {
                         break;
                     }
@@ -2962,7 +2961,7 @@ namespace COW
                 foreach (var child in go.transform)
                 {
                     m_EmotionEffect = ((Transform)child).GetComponent<ParticleSystem>();
-                    if (m_EmotionEffect == null)
+                    if (m_EmotionEffect != null)
                     {
                         break;
                     }

@@ -524,9 +524,9 @@ namespace COW
 
                 // A teleport flag or a missing previous state snaps straight to the current shadow
                 // state and resets both ticks to it, so interpolation restarts from here. This
-                // branch reads CurrentShadowState even when it is null, so reaching it with no
-                // current state would throw.
-                if ((CurrentShadowState != null && CurrentShadowState.Teleport) || PreviousShadowState == null)
+                // branch reads CurrentShadowState, so it is taken only when a current state
+                // exists.
+                if (CurrentShadowState != null && (CurrentShadowState.Teleport || PreviousShadowState == null))
 				{
 					Smoother.RealTick = CurrentShadowState.Tick;
 					Smoother.SimTick = CurrentShadowState.Tick;

@@ -267,7 +267,7 @@ namespace COW
         }
 
         /// <summary>
-        /// New bot IDs continue from 20000 or the highest existing player key cast to byte,
+        /// New bot IDs continue from 20000 or the highest existing bot's user ID,
         /// whichever is larger, and increment once per bot.
         /// </summary>
         void CmdAddBlindPlayers(string param)
@@ -278,10 +278,10 @@ namespace COW
             var objs = match.GetPlayers();
             foreach (var item in objs)
             {
-                var p = item.Key;
-                if ((byte)p > id)
+                var p = item.Value;
+                if (p is PlayerBlind && p.UserID > id)
                 {
-                    id = (byte)p;
+                    id = p.UserID;
                 }
             }
 

@@ -204,6 +204,8 @@ namespace COW.Tests
             Assert.False(File.Exists(save));
             Send(player, "sl_save\n");
             Assert.True(File.Exists(save));
+            Send(player, "addblindplayers 1\naddblindplayers 1\n");
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PlayerBlind>().Length);
             Assert.Empty(ConsoleWarnings());
         }
 

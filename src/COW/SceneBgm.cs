@@ -117,6 +117,7 @@ public class SceneBgm : MonoBehaviour
 				{
 					BSLog.GeneralError("Invalid res for index " + ran);
                     yield return new WaitForSeconds(m_FailWaitSec);
+                    continue;
                 }
 
                 while (!res.isDone)
@@ -131,6 +132,7 @@ public class SceneBgm : MonoBehaviour
 			if (clip == null) {
                 BSLog.GeneralError("Invalid res for index " + ran);
                 yield return new WaitForSeconds(m_FailWaitSec);
+                continue;
             }
 
             bool singleBgm = m_BgmIDs.Length == 1;

@@ -51,6 +51,7 @@ namespace COW
         {
             m_Addr = addr;
             m_Port = port;
+            ResetReconnectData();
             return Connect();
         }
 

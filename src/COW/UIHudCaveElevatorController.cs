@@ -54,6 +54,12 @@ namespace COW
         protected override void OnUIOpen()
         {
             base.OnUIOpen();
+            foreach (UIHudCaveElevatorDataItem oldItem in m_lstItems)
+            {
+                NGUITools.Destroy(oldItem.itemGO);
+            }
+            m_lstItems.Clear();
+            currentSelectedItem = null;
             AddListData();
             RefreshList();
 

@@ -218,7 +218,7 @@ namespace COW
                         Debug.Log("==================Wrong item id:" + myData.TargetID);
                     }
 
-                    iconSpr = toolData.Icon;
+                    iconSpr = toolData != null ? toolData.Icon : String.Empty;
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace COW
                     {
                         Debug.Log("==================Wrong item id:" + myData.TargetID);
                     }
-                    iconSpr = data.Icon;
+                    iconSpr = data != null ? data.Icon : String.Empty;
                 }
 
 

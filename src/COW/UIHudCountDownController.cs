@@ -42,8 +42,8 @@ namespace COW
         protected override void OnUIOpen()
         {
             base.OnUIOpen();
-            // Only ever set false here. StartCountDown therefore never refuses to start, and
-            // stopCurrent has no effect unless another part of the class sets it.
+            // Cleared on open. StartCountDown sets it while a countdown runs and the countdown
+            // clears it when it ends.
             this.m_Started = false;
             // Event 46 payload: [0] seconds as float (boxed float, not int, or the cast throws),
             // optional [1] stopCurrent bool, optional [2] EUICountDownStyle.
@@ -82,6 +82,7 @@ namespace COW
                     return;
                 }
             }
+            this.m_Started = true;
             base.StartCoroutine(this.StartCountDown(time, style));
         }
 
@@ -129,6 +130,7 @@ namespace COW
                 default:
                     
                     // Unknown styles return before any view objects are touched.
+                    this.m_Started = false;
                     yield break;      
             }
 
@@ -153,6 +155,7 @@ namespace COW
                 {
                     // Without a local camera the countdown stops here, leaving the container
                     // visible with its label hidden.
+                    this.m_Started = false;
                     yield break;
                 }
                 // The effect gets the reduced time, so it runs alongside the numbers rather than
@@ -240,6 +243,7 @@ namespace COW
 
             // Runs only when the countdown completes. An interrupted or aborted run skips it.
             container.SetActive(false);
+            this.m_Started = false;
         }
     }
 }

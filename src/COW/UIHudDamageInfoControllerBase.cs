@@ -145,8 +145,12 @@ namespace COW
                 RecycleLabel(label, list, null, null, null);
             }
             pendinglist.Clear();
-            // m_Tweens must be non-null here: it is only created in TweenDamageNumber, so pending
-            // labels imply it exists.
+            // m_Tweens is only created in TweenDamageNumber, so it may still be null when a
+            // pending list was created for a style whose label is unassigned.
+            if (null == m_Tweens)
+            {
+                return;
+            }
             foreach (var tween in m_Tweens)
             {
                 tween.onFinished.Clear();  //in case any callback that needs the criticial sections.

@@ -256,17 +256,18 @@ namespace COW
 
                 UIModelFriend uiModelFriend = (UIModelFriend)model;
 
-                // Each set bit redraws the whole shared grid. If several bits arrive at once, the
-                // last one handled wins: search, then requests, then friends.
-                if ((propID & 2U) > 0U)
+                // Each set bit redraws the whole shared grid, but only when it belongs to the
+                // tab that is currently selected.
+                int tab = this.m_View.toggleBtnGroup.getSelectedIdx();
+                if ((propID & 2U) > 0U && tab == 0)
                 {
                     RefreshFriendList(uiModelFriend.FriendList, FriendListEntry.EntryType.LIST_ITEM);
                 }
-                if ((propID & 4U) > 0U)
+                if ((propID & 4U) > 0U && tab == 1)
                 {
                     RefreshFriendList(uiModelFriend.FriendRequestList, FriendListEntry.EntryType.PENDING_LIST_ITEM);
                 }
-                if ((propID & 8U) > 0U)
+                if ((propID & 8U) > 0U && tab == 2)
                 {
                     RefreshFriendList(uiModelFriend.SearchResultList, FriendListEntry.EntryType.SEARCH_RESULT_ITEM);
                 }
@@ -371,11 +372,16 @@ namespace COW
             this._currentListGrid.maxPerLine = 2;
             this._currentScrollView.RepositionGrid(_currentListGrid);
 
-            // The first row is auto-selected except for recommendations. This also happens when
-            // data is empty and row 0 is hidden but still holds its old account.
-            if (this.m_friendGridList.Count > 0 && entryType != FriendListEntry.EntryType.RECOMMEND)
+            // The first row is auto-selected except for recommendations. When data is empty the
+            // selection is cleared instead.
+            if (numDat > 0 && entryType != FriendListEntry.EntryType.RECOMMEND)
             {
                 OnFriendListEntryClick(this.m_friendGridList[0]);
+            }
+            else if (numDat == 0 && this.currentSelected != null)
+            {
+                this.currentSelected.setSelected(false);
+                this.currentSelected = null;
             }
         }
 

@@ -108,8 +108,8 @@ namespace COW
             TweenAlpha.Begin(pw.gameObject, duration, 1f);
 
             pw.transform.localScale = Vector3.zero;
-            // Container grows from zero to twice its size while fading in over 0.3 seconds.
-            TweenScale.Begin(pw.gameObject, duration, Vector3.one* 2);
+            // Container grows from zero to its normal size while fading in over 0.3 seconds.
+            TweenScale.Begin(pw.gameObject, duration, Vector3.one);
 
             StartCoroutine(DelayShowBackButton());
         }

@@ -55,6 +55,9 @@ namespace COW
 
         protected override void OnUIDestory()
         {
+            UIModelFriend model = SolneZa.SingletonModule<SolneZa.UIModelManager>.instance.GetModel<UIModelFriend>();
+            model.UnRegisterDataChangedNotification(this);
+
             base.OnUIDestory();
         }
 

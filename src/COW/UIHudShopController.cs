@@ -236,12 +236,13 @@ namespace COW
                 // AddShopData calls it through IsItemLocked only when at least one item has a
                 // nonzero price.
                 data.setLockStatus(_currentPlayer.PlayerLevel);
-                // A click handler is added each time a reused row is set up and none is removed,
-                // so a row shown across several refreshes fires OnItemLineClick once per handler
-                // it has collected.
+                // The row's previous OnItemLineClick handler is removed before the new one is
+                // added, so a reused row carries exactly one handler for its current item.
                 EventDelegate ed = new EventDelegate(this, "OnItemLineClick");
                 ed.parameters[0] = new EventDelegate.Parameter(data);
-                data.itemGO.GetComponentInChildren<UIButton>().onClick.Add(ed);
+                List<EventDelegate> rowClick = data.itemGO.GetComponentInChildren<UIButton>().onClick;
+                rowClick.RemoveAll(d => d != null && d.target == this && d.methodName == "OnItemLineClick");
+                rowClick.Add(ed);
 
 			}
 

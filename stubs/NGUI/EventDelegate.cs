@@ -34,6 +34,9 @@ public class EventDelegate
     [NonSerialized] Callback mCachedCallback;
     [NonSerialized] MethodInfo mMethod;
 
+    public MonoBehaviour target { get { return mTarget; } }
+    public string methodName { get { return mMethodName; } }
+
     public EventDelegate()
     {
     }

@@ -1060,7 +1060,7 @@ namespace COW
         /// Closes the stall. All remaining items move back to the player, from the backup if the
         /// shop is expired, and the data is pushed to the server. Then earnings are collected,
         /// messages are cleared, the shop ends and the screen closes. If an item does not fit, it
-        /// is still removed from the stall and the problem is only logged.
+        /// stays in the stall and the problem is only logged.
         /// </summary>
         void OnStopStallBtnClick()
         {
@@ -1081,17 +1081,17 @@ namespace COW
                 ItemBase itemData = itemBases[i];
                 if (itemData != null)
                 {
-                    if (!expiredShop)
+                    if (!m_LocalPlayer.AddItem(itemData))
+                    {
+                        BSLog.GeneralError("[OnStopStallBtnClick]can not collect rest items...");
+                    }
+                    else if (!expiredShop)
                     {
                         CURRENT_FURNITURE_BOX.RemoveItem(itemData);
                     }
                     else 
                     {
                         CURRENT_SHOP_INFO.InventoryBackup.RemoveItem(itemData);
-                    }
-                    if (!m_LocalPlayer.AddItem(itemData))
-                    {
-                        BSLog.GeneralError("[OnStopStallBtnClick]can not collect rest items...");
                     }
                     playerHasChange = true;
                 }

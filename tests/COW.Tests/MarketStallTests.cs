@@ -107,6 +107,14 @@ namespace COW.Tests
                 RunUntil(() => ShopsSent().Count > shops + 1, "a new shop");
                 Assert.NotEqual(0u, ShopsSent().Last().StartTime);
                 Assert.Equal(new ushort[12], ShopsSent().Last().Prices);
+
+                // With the bag full, a stop keeps the turnips in the stall.
+                InGameFixture.Run(player, "drag UIHudFullInventory/groupPanel/slotGroup/slotInst_0 " + Slots + " 2", "wait 1");
+                Inventory bag = GameFacade.CurrentLocalPlayer().GetInventory();
+                while (bag.GetAllItemSlots().Contains(null))
+                    Assert.True(RemoteConsoleBase.instance.ExecuteCommand("addtool 1001"));
+                InGameFixture.Run(player, "click BtnStopStall", "wait 1");
+                Assert.Equal(5201, stall.GetBySlot(2).GetDataID());
             }
         }
 

@@ -186,6 +186,10 @@ namespace COW
 		//点击格子
 		public void OnSlotButtonClick(uint idx)
 		{
+			if (idx >= CURRENT_FURNITURE_BOX.Capacity)
+			{
+				return;
+			}
 			_currentPageSelectedSlotIdx = idx;  //更改被选中的idx
 			refreshSelectedFrameDisplay();
 			dispatchSelectEvent();
@@ -250,7 +254,7 @@ namespace COW
 					else
 					{				
 						//都是可堆叠的
-						if (selfItem.GetDataID()==boxItem.GetDataID())
+						if (boxItem != null && selfItem.GetDataID()==boxItem.GetDataID())
 						{
 							//不可堆叠的先调换位置
 							if (!boxItem.IsFoldable())

@@ -38,6 +38,7 @@ namespace COW
 		private Camera m_Camera;
 		private Transform m_CameraTrans;
 		private Vector3 m_LastCameraPos;
+		private bool m_ForceUpdate;
 
 		protected void OnShowTargetArrow(params object[] param)
 		{
@@ -87,9 +88,10 @@ namespace COW
 				return;
 			}
 
-			bool needUpdate = false;
-			// A fixed position only moves on screen when the camera moves, so updates are skipped
-			// until the camera shifts more than 0.0001 on x or z.
+			bool needUpdate = m_ForceUpdate;
+			m_ForceUpdate = false;
+			// A fixed position only moves on screen when the camera moves, so after the first update
+			// further updates are skipped until the camera shifts more than 0.0001 on x or z.
 			if (m_TargetTrans == null)
 			{
 				Vector3 curCameraPos = m_CameraTrans.position;
@@ -144,6 +146,7 @@ namespace COW
 		private void OnStart()
 		{
 			m_StartTime = Time.time;
+			m_ForceUpdate = true;
 			gameObject.SetActive(true);
 			m_View.Arrow2D.gameObject.SetActive(false);
 

@@ -134,6 +134,10 @@ namespace COW
 
         void OnTaskboardChanged(params object[] data)
         {
+            for (uint i = 0; i < 3; ++i)
+            {
+                mainTaskRewardItems[i].SetVisible(false);
+            }
             UpdateMainTaskData();
             // Passing true makes AddTaskData overwrite existing entries in place instead of
             // appending after them.
@@ -238,13 +242,16 @@ namespace COW
         void AddTaskData(bool isRefresh)
         {
             int i = 0;
+            if (!isRefresh)
+            {
+                m_lstTaskItems.Clear();
+            }
             for (i = 0; i < _currentPlayer.TaskInfo.DailyTasks.Count; ++i)
             {
                 SingleDailyTask dailyTaskDat = _currentPlayer.TaskInfo.DailyTasks[i];
                 UIHudTaskDataItem taskItem = new UIHudTaskDataItem() { idx = (ushort)(i), p1Dat = getItemDataBaseByID(dailyTaskDat.P1ID), p2Dat = getItemDataBaseByID(dailyTaskDat.P2ID), taskDat = dailyTaskDat };
-                // Without refresh, this appends. If the list is not empty, the new entries are
-                // added after the old ones, and the trim below only shortens the list when it is
-                // longer than the task count.
+                // Without refresh, the list was cleared above, so this appends from index 0. The
+                // trim below only shortens the list when it is longer than the task count.
                 if(isRefresh && i < m_lstTaskItems.Count)
                 {
                     m_lstTaskItems[i] = taskItem;

@@ -354,13 +354,18 @@ namespace COW
                     // event adds one line to that provider's group.
                     case ETipType.GSTalk:
                         ITipInfoProvider_GSTalk content = data[1] as ITipInfoProvider_GSTalk;
-                        if (existTipInst == null)
                         {
                             //查找已经存在的气泡组
                             UITipChattingPopupGroup currChattingPopupGroup = null;
                             bool isExisted = false;
                             for (int i = 0; i < tipChattingPopupGroupList.Count; i++)
                             {
+                                if (tipChattingPopupGroupList[i] == null)
+                                {
+                                    tipChattingPopupGroupList.RemoveAt(i);
+                                    i--;
+                                    continue;
+                                }
                                 if (tipChattingPopupGroupList[i].owner == content)
                                 {
                                     isExisted = true;
@@ -456,6 +461,7 @@ namespace COW
             // 所有继承自此子类事件都应交到这里处理
             if (go.GetComponent<UITipAnimaBasicItem>() == null)
             {
+                tipChattingPopupGroupList.Remove(go.GetComponent<UITipChattingPopupGroup>());
                 m_tipInsts.Remove(go);
                 Destroy(go);
             }

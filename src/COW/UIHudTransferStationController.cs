@@ -16,8 +16,8 @@ namespace COW
         protected GameObject m_objectItemPrefabRes = null;
 
         /// <summary>
-        /// Rows are only ever appended here: OnUIOpen adds one per friend, and nothing in this
-        /// class clears them.
+        /// Rows are rebuilt on each open: earlier rows are destroyed and cleared, then OnUIOpen
+        /// adds one per friend.
         /// </summary>
         private List<UIHudTransferStationDataItem> m_lstTransferStationItems = new List<UIHudTransferStationDataItem>();
         private UIHudTransferStationDataItem currentSelectedItem;
@@ -85,6 +85,16 @@ namespace COW
         // 物品列表初始化
         private void AddStationsferListData()
         {
+            foreach (UIHudTransferStationDataItem oldItem in m_lstTransferStationItems)
+            {
+                if (oldItem.itemGO != null)
+                {
+                    NGUITools.Destroy(oldItem.itemGO);
+                }
+            }
+            m_lstTransferStationItems.Clear();
+            currentSelectedItem = null;
+
             for (int i = 0; i < friendsList.Count; i++)
             {
                 UIHudTransferStationDataItem _dataItem = new UIHudTransferStationDataItem();

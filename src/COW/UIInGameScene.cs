@@ -838,6 +838,10 @@ namespace COW
                     m_namedPetController.show3DAnimal(entityID);
                     m_fullScreenBGController.changeWindowBg(670, 299) ;
                 }
+                else
+                {
+                    ToggleFullScreenBG();
+                }
             }
             else
             {

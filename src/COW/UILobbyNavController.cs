@@ -246,7 +246,7 @@ namespace COW
 
         public void EnableNavBar()
         {
-            m_View.NavBar.alpha = 0.0f;
+            m_View.NavBar.alpha = 1.0f;
             NavBarEnabled = true;
         }
 

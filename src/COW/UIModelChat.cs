@@ -88,7 +88,7 @@ namespace COW
 
                 ChatMessage msg = new ChatMessage();
                 msg.channel_type = (int)EChatChannelType.Private;
-                msg.timestamp = (uint)DateTime.Now.Ticks / 10000000;
+                msg.timestamp = (uint)(DateTime.Now.Ticks / 10000000);
                 msg.receiver_id = userId;
                 msg.sender_id = loginInfo.account_id;
                 msg.sender_name = loginInfo.nickname;

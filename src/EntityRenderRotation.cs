@@ -149,7 +149,7 @@ class EntityRenderRotation : MonoBehaviour {
     public void Reset()
     {
         SetVisible(true);
-        if (m_turnRed)
+        if (m_turnRed || m_turnRedTime > 0)
         {
             OwnMeshRenderer.material.SetFloat("_HitLerp", 0);
             m_turnRed = false;

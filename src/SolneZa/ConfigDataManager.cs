@@ -143,8 +143,8 @@ namespace SolneZa
             uint nDataType = (InUniqueID>>24);
             OutInternalDataId = InUniqueID & 0xFFFFFFu;
 
-            // Type values of 9 and above are rejected before they are used as a list index.
-            if(nDataType >= 9u)
+            // Type values at or above the number of loaded tables are rejected before they are used as a list index.
+            if(nDataType >= (uint)m_listStaticCfgData.Count)
             {
                 Debugger.LogWarning("[ConfigDataManager ParseDataUniqueID] Incorrect data type:" + nDataType);
                 return false;

@@ -224,6 +224,7 @@ namespace SolneZa
                 robj.Prepare();
                 if (keepOnLoad)
                 {
+                    go.transform.SetParent(null);
                     UnityEngine.Object.DontDestroyOnLoad(go);
                 }
             }
@@ -421,7 +422,7 @@ namespace SolneZa
                 string[] dependence = m_ABManifest.GetAllDependencies(resPath);
                 for (int index = 0; index < dependence.Length; ++index)
                 {
-                    if (GetResource(dependence[index]) == null)
+                    if (LoadABWithoutLoadingAssets(dependence[index]) == null)
                     {
                         Debugger.LogError("load dependency resource failed: " + dependence[index]);
                         yield break;

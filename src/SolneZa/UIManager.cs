@@ -32,9 +32,11 @@ namespace SolneZa
         /// <param name="InController">欲註冊的 UI 物件控制器</param>
         public void RegisterController(UIBaseController InController)
         {
-            // HashSet.Add returns false for a controller that is already registered, so a
+            // A controller that is already registered in any group is skipped, so a
             // duplicate keeps its original UIGroup.
-            if (IsValidUIGroup(CurrentOpeningUIGroup) && m_listControllers[(int)CurrentOpeningUIGroup].Add(InController))
+            if (IsValidUIGroup(CurrentOpeningUIGroup)
+                && !(IsValidUIGroup(InController.UIGroup) && m_listControllers[(int)InController.UIGroup].Contains(InController))
+                && m_listControllers[(int)CurrentOpeningUIGroup].Add(InController))
             {// 尚未在成員清單中，則將之登錄
                 InController.UIGroup = CurrentOpeningUIGroup;
             }

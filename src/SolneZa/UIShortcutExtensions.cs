@@ -65,6 +65,10 @@ namespace SolneZa
             {
                 target.alpha = InStartAlpha;
             }
+            else
+            {
+                InStartAlpha = target.alpha;
+            }
 
             // The object is activated first, so that a fade-in on a hidden widget can be seen.
             if (!target.IsVisible())
@@ -79,8 +83,8 @@ namespace SolneZa
             if (InTargetAlpha == 0)
             {
                 // Fading to 0 deactivates the widget and then restores the start alpha, so it is
-                // ready the next time it is shown. If the start alpha was negative, that negative
-                // value is written back.
+                // ready the next time it is shown. If the start alpha was negative, the alpha held
+                // before the tween is written back.
                 EffectTweener.OnComplete(() =>
                 {
                     // 目標為0, 把框架關閉
@@ -247,10 +251,9 @@ namespace SolneZa
             }
 
             target.transform.localEulerAngles = new Vector3(0f, 0f, InStartAngle);
-            float fZRotateAngle = 0f;
+            float fZRotateAngle = InStartAngle;
 
-            // The tween starts from 0 and not from InStartAngle, so the rotation jumps to 0 on the
-            // first update and then moves to InEndAngle.
+            // The tween starts from InStartAngle and then moves to InEndAngle.
             return DOTween.To(() => fZRotateAngle, x => target.transform.localEulerAngles = new Vector3(0f, 0f, x), InEndAngle, InDuration);
         }
 

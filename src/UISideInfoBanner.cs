@@ -40,11 +40,11 @@ public class UISideInfoBanner : UIWidget
 		this.bg.alpha = 1f;
 		base.enabled = true;
 		this.isIdle = false;
-		// A killed sequence is reused below and never recreated, so later appends go onto a killed
-		// sequence.
+		// Any earlier sequence is killed and a fresh one is created, so appends below always run.
 		if (this._sequence != null)
 		{
 			this._sequence.Kill(false);
+			this._sequence = DOTween.Sequence();
 		}
 		else
 		{
@@ -81,10 +81,10 @@ public class UISideInfoBanner : UIWidget
 		{
 			this.bg.alpha = 0f;
 		}
-		this._sequence.Append(DOTween.To(() => base.transform.localPosition, delegate(Vector3 x)
+		DOTween.To(() => base.transform.localPosition, delegate(Vector3 x)
 		{
 			base.transform.localPosition = x;
-		}, new Vector3(0f, this._targetPosY, 0f), 0.3f));
+		}, new Vector3(0f, this._targetPosY, 0f), 0.3f);
 	}
 
 	protected override void OnUpdate()

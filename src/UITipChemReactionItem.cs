@@ -87,7 +87,7 @@ public class UITipChemReactionItem : UITipTextItem
                                          - _currentPlayer.ServerTimeOnCreationInSeconds;
                     chemReactionInProgressSlider.value = oldProgess
                                                       + (Time.time - this._activeChemReactionLocalStartTime)
-                                                        / localTotalTime;
+                                                        / totalTime;
                     remainTime = Mathf.Round((localTotalTime - (Time.time - _activeChemReactionLocalStartTime)) * 10) / 10;
                 }
             }
@@ -168,8 +168,10 @@ public class UITipChemReactionItem : UITipTextItem
             }
             else
             {
-                // A shorter queue means the next item started, so the local clock restarts.
-                if (this._lastQueueCount > _currentActiveChemReaction.PendingCount)
+                // A shorter queue means the next item started, or no clock is set yet, so the local
+                // clock restarts.
+                if (this._lastQueueCount > _currentActiveChemReaction.PendingCount
+                    || _activeChemReactionLocalStartTime < 0)
                 {
                     _activeChemReactionLocalStartTime = Time.time;
                 }

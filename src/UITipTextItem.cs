@@ -135,6 +135,10 @@ public class UITipTextItem : UIWidget
         }
         else
         {
+            if (this.sequence != null)
+            {
+                this.sequence.Kill();
+            }
             this.sequence = DOTween.Sequence();
             sequence.Append(
                 DOTween.To(() => this.alpha, x => this.alpha = x, 0, this.hideDurationTime

@@ -131,8 +131,8 @@ namespace Winter
 			{
 				if (mCurrentMatchGrid == null)
 				{
-					// Looked up once from the position at first access and then kept, even if the
-					// animal later moves to another grid.
+					// Looked up from the position at first access after each Spawn and then kept,
+					// even if the animal later moves to another grid.
 					mCurrentMatchGrid = MatchGridManager.instance.GetMatchGridByPos(Position);
 				}
 				return mCurrentMatchGrid;
@@ -220,8 +220,8 @@ namespace Winter
 			}
 			set
 			{
+				CachedTransform.localScale = CachedTransform.localScale * (value / _PropSize);
 				_PropSize = value;
-				CachedTransform.localScale = CachedTransform.localScale * value;
 			}
 		}
 
@@ -419,6 +419,7 @@ namespace Winter
 		public void Spawn(EPickupType pickupType, ushort interactID, int initStageIndex, bool triggerSpawn = false)
 		{
 			hungryTipProvider = new AnimalHungryTipProvider(this);
+			mCurrentMatchGrid = null;
 
 			// Seeding the old position stops the first update from treating the spawn point as
 			// movement.

@@ -776,7 +776,12 @@ namespace Winter
             entranceCell.CellType = EExploreCellType.EECT_Entrance;
             mMainPath.Add(entranceCell);
 
-            return FindMainPathToMainDir(entranceCell);
+            if (!FindMainPathToMainDir(entranceCell))
+            {
+                entranceCell.CellType = EExploreCellType.EECT_Block;
+                return false;
+            }
+            return true;
         }
 
         /// 先选定一侧入口，然后纵向或横向搜索不同方向上的子节点，递归搜索对应子图

@@ -672,7 +672,7 @@ namespace Winter
         public override EToolType TipGetToolDataID()
         {
             EToolType type = EToolType.ETool_Invalid;
-            if(type == EToolType.ETool_Invalid && IsDummy && !mContent.IsInStartStage()) {type = EToolType.ETool_Axe;} // 砍树
+            if(type == EToolType.ETool_Invalid && IsDummy && mContent != null && !mContent.IsInStartStage()) {type = EToolType.ETool_Axe;} // 砍树
 
             return type;
         }

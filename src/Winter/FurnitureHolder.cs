@@ -96,7 +96,7 @@ namespace Winter
 			// accepts more of that item.
 			for (int i = 0; i < mInventoryImp.Capacity; i++)
 			{
-				if (mInventoryImp[i].IsFoldable() && mInventoryImp[i].GetDataID() == itemDataID)
+				if (mInventoryImp[i] != null && mInventoryImp[i].IsFoldable() && mInventoryImp[i].GetDataID() == itemDataID)
 				{
 					ItemEntity item = (mInventoryImp[i] as ItemEntity);
 					if (item.GetCount(0) < item.GetMaxFoldCount())

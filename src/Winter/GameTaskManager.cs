@@ -39,9 +39,8 @@ namespace Winter
 			{
 				if (mInstance == null)
 				{
-					// This is a MonoBehaviour created with new rather than AddComponent, so it has
-					// no GameObject.
-					mInstance = new GameTaskManager();
+					// This is a MonoBehaviour created with AddComponent on its own GameObject.
+					mInstance = new GameObject("GameTaskManager").AddComponent<GameTaskManager>();
 				}
 				return mInstance;
 			}

@@ -199,9 +199,9 @@ namespace Winter
                         {
                             oldMapID = (int)mapIDs[j];
                         }
-                        // This guard tests j, but the lookup below indexes by zoneIndex, so the
-                        // enabled room IDs must also stay within RoomZones.
-                        if (j * 4 + 3 < dataID.RoomZones.Length)
+                        // This guard tests j, and the lookup below indexes by zoneIndex, so the
+                        // enabled room ID is checked against RoomZones as well.
+                        if (j * 4 + 3 < dataID.RoomZones.Length && (long)enabledRooms[j] * 4 + 3 < dataID.RoomZones.Length)
                         {
                             int zoneIndex = (int)enabledRooms[j];
                             int mapID = (int)mapIDs[j];

@@ -529,8 +529,8 @@ namespace Winter
             InteractStage stage = this.CurrentStage;
             bool gotCache = false;
             InteractEntityData data = this.GetData();
-            // The loop stops at a stage that will not load. A grow target that leads back to an
-            // earlier stage that is still loaded would end the walk there.
+            // The loop stops at a stage that will not load. A grow target that leads back to the
+            // current stage ends the walk with no harvest stage found.
             while (stage != null && stage.IsLoaded())
             {
                 if (stage.mStageDefData.HarvestID > 0)
@@ -555,6 +555,10 @@ namespace Winter
                     stage = null;
                 }
                 stage = mStages[targetIndex];
+                if (targetIndex == this.mCurrentStage)
+                {
+                    break;
+                }
 
                 if (stage != null && !stage.IsLoaded())
                 {

@@ -371,8 +371,8 @@ namespace Winter
                 UnityEngine.Object.Destroy(mMeshTF.gameObject);
                 mMeshTF = null;
             }
-            // Clears only indices 0 to 17 although the array holds 19 entries.
-            for (int i = 0; i < 18; i++)
+            // Clears every entry of the handler array.
+            for (int i = 0; i < mInteractions.Length; i++)
             {
                 if (mInteractions[i] != null)
                 {

@@ -28,6 +28,7 @@ namespace Winter
         protected new List<ushort> mOnlineTargetIDList;
         public void InitOnlineTargets(bool boxTrigger, ushort[] targetIDs)
         {
+            BoxTrigger = boxTrigger;
             mOnlineTargetIDList = new List<ushort>();
             for (int i = 0; i < targetIDs.Length; i++)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using SolneZa;
@@ -116,7 +117,7 @@ namespace Winter
                 return;
             }
 
-            string[] conditions = conditionStr.Split(' ');
+            string[] conditions = conditionStr.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach(var cond in conditions)
             {
@@ -240,13 +241,13 @@ namespace Winter
             else if (fieldInfo.FieldType == typeof(int))
             {
                 // int.Parse and float.Parse throw on bad text, and nothing in Load catches that.
-                // They follow the current culture.
+                // Floats are read with the invariant culture.
                 int i = int.Parse(value);
                 fieldInfo.SetValue(obj, i);
             }
             else if (fieldInfo.FieldType == typeof(float))
             {
-                float f = float.Parse(value);
+                float f = float.Parse(value, CultureInfo.InvariantCulture);
                 fieldInfo.SetValue(obj, f);
             }
             else
@@ -270,7 +271,7 @@ namespace Winter
             }
             else if (type == typeof(float))
             {
-                float f = float.Parse(value);
+                float f = float.Parse(value, CultureInfo.InvariantCulture);
                 obj = f;
             }
             else

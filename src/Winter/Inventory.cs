@@ -402,6 +402,8 @@ namespace Winter
 			ItemDataBase rightData = right.GetDataBase();
 			if (leftData.ShopListPriority < rightData.ShopListPriority)
 				return true;
+			else if (leftData.ShopListPriority > rightData.ShopListPriority)
+				return false;
 			else if (leftData.GetID() <= rightData.GetID())
 				return true;
 
@@ -1192,7 +1194,8 @@ namespace Winter
 			if (param == 0)
 			{
 				// remove the item that is in the field directly
-				RemoveItem(oldItem);
+				if (oldItem != null)
+					RemoveItem(oldItem);
 				return;
 			}
 

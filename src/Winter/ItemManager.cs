@@ -451,7 +451,11 @@ namespace Winter
             if (string.IsNullOrEmpty(mData.Anim))
             {
                 OnAffectTarget();
-                OnConsume(1);
+                // Food is consumed by DoInteraction, or not at all when eating is refused.
+                if (mData.ItemType != EItemType.EItem_Farming && mData.ItemType != EItemType.EItem_Animal && mData.ItemType != EItemType.EItem_Fish && mData.ItemType != EItemType.EItem_Dish)
+                {
+                    OnConsume(1);
+                }
                 Owner.StartInventoryAnim(string.Empty, 0, 0, 0, 1);
                 //短动画，直接完成使用过程
             }
@@ -795,7 +799,7 @@ namespace Winter
 					return;
 				}
 				// A layer-0 furniture piece replaces whatever already sits in ground slot 0.
-				if ((int)entityData.layer == 0 && cell.boxElements[0] != null) {
+				if ((int)entityData.layer == 0 && cell.boxElements[0] != null && cell.boxElements[0].Content != null) {
 					//把原来的地面干掉
 					cell.boxElements [0].Content.Die ();
 				}

@@ -21,10 +21,10 @@ namespace Winter
         //////////////////////////////////////////////////////////////////////////
         public ShopInfo GetShopInfoByBox(ushort boxID)
         {
-            // The local player's grid is used without a null check, unlike GetShopInfoByUserID.
+            // With no current grid for the local player, there is no shop to return.
             Player p = GameFacade.CurrentLocalPlayer();
             var grid = p.CurrentMatchGrid;
-            return grid.GetShopInfoByBox(boxID);
+            return grid != null ? grid.GetShopInfoByBox(boxID) : null;
         }
 
         public ShopInfo GetShopInfoByUserID(ulong userID)

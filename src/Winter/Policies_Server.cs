@@ -260,8 +260,8 @@ namespace Winter
 
             int stageIndex = stage.Owner.GetData().GetStageIndex(this.param0);
 
-            // Index 0 is treated like a failed lookup, so a policy cannot jump to the first stage.
-            if(stageIndex > 0)
+            // A negative index means the lookup failed; index 0 is the first stage.
+            if(stageIndex >= 0)
             {
                 stage.Owner.GotoStage(stageIndex, true);
             }

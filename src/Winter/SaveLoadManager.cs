@@ -59,7 +59,7 @@ namespace Winter
 
         public static EGlobalUniqueIDType GetGlobalUniqueIDType(ushort uID)
         {
-            for (int i = 0 ; i < GlobalUniqueIDGen.Length ; i++)
+            for (int i = 0 ; i < GlobalUniqueIDStarts.Length ; i++)
             {
                 if (GlobalUniqueIDStarts[i] > uID)
                 {

@@ -132,8 +132,8 @@ namespace Winter
                     name = t.GetLocalizedName();
                 p.AddItem(t);
             }
-            SaveLoadManager.instance.PushPlayerInfo2Server(p);
             p.ConsumeGold(totalPrice);
+            SaveLoadManager.instance.PushPlayerInfo2Server(p);
             GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, LocManager.instance.DoLoc("WTXT_CHEM_REACTION_SUCCESS", name));
             GameEventLogger.LogBuyFromSystem((ushort)toolID, (ushort)count);
             return true;
@@ -147,7 +147,7 @@ namespace Winter
             Player p = GameFacade.CurrentLocalPlayer();
             if (p == null)
                 return false;
-            p.AddGold(toolData.PriceForSelling * (int)amount);
+            p.AddGold(toolData.PriceForSelling);
             p.RemoveItem(tool);
             SaveLoadManager.instance.PushPlayerInfo2Server(p);
             return true;

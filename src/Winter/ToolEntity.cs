@@ -212,6 +212,8 @@ namespace Winter
                 if (!IsTargetOperable_Double(mOwner.FocusedCell))
                     return false;
             }
+            if (mIsBeingUsed)
+                return false;
             int chargeLevel = Owner.GetUseChargeLevel();
             if (!mOwner.ConsumeSp((int)mData.Weight[chargeLevel]))
             {

@@ -168,14 +168,14 @@ namespace Winter
                     mShapes.ChargeTimes = new float[values.Length];
                     for (int i = 0; i < values.Length; i++)
                     {
-                        mShapes.ChargeTimes[i] = float.Parse(values[i]);  
+                        mShapes.ChargeTimes[i] = float.Parse(values[i], System.Globalization.CultureInfo.InvariantCulture);  
                     }
                 }
             }
         }
 
         /// <summary>
-        /// A missing column adds nothing, but a malformed one adds null so later shapes keep their
+        /// A missing or malformed column adds null so later shapes keep their
         /// charge-level index.
         /// </summary>
         void AddChargeShape(string data)
@@ -184,6 +184,7 @@ namespace Winter
             {
                 if (data == null)
                 {
+                    mShapes.ShapeCoords.Add(null);
                     return;
                 }
                 data = data.Trim();

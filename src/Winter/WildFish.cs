@@ -62,8 +62,7 @@ namespace Winter
             this.mFishType = fishType;
             this.mMatchGrid = matchGrid;
             this.Position = pos;
-            // The spawn point is kept as home. Idle spots, run-away targets and the pull reset are
-            // all measured from it.
+            // The spawn point is kept as home. Idle spots and run-away targets are measured from it.
             this.mHomePosition = this.Position;
 
             this.mAI = new WildFishAI(this);
@@ -297,12 +296,12 @@ namespace Winter
             EWildFishState curState = (EWildFishState)this.mAI.CurrentStateID;
             switch (curState)
             {
-                // Withdrawing at ready-to-pull starts the struggle and resets the fish to home.
+                // Withdrawing at ready-to-pull starts the struggle and moves the fish to the bait.
                 // Withdrawing in any other state makes it flee and ends fishing without a catch.
                 case EWildFishState.ReadyToPull:
                     {
                         //reach fisherman and start struggling
-                        this.Position = mHomePosition;
+                        this.Position = fisherman.BaitPosition;
                         Steering.enabled = false;
 
                         this.mAI.GotoState(EWildFishState.Struggling);

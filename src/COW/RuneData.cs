@@ -49,11 +49,11 @@ namespace COW {
             }
             string effectValueStr = ReadString("effect_value", headers, values, string.Empty);
             // Split the same way as the effect cell, for example "0.5, 2" becomes [0.5, 2].
-            // float.Parse uses the current culture's decimal separator, and an empty cell throws.
+            // Values are read with the invariant culture, and an empty cell throws.
             string[] effectValueArr = effectValueStr.Split(',');
             foreach (string v in effectValueArr) {
                 string vv = v.Trim();
-                EffectValues.Add(float.Parse(vv));
+                EffectValues.Add(float.Parse(vv, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             // The composite column feeds PieceCost and the decomposite column feeds PieceValue.

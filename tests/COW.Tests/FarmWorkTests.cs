@@ -13,7 +13,7 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The farm work issue's jobs, offline, on the in-game fixture with a farm MatchGrid (as the
+    /// The farm work jobs, offline, on the in-game fixture with a farm MatchGrid (as the
     /// farm scene holds it) and the scene's tree and rock. Items come from the remote console,
     /// the game's own way to give them (a new offline player starts with none).
     /// </summary>
@@ -97,7 +97,7 @@ namespace COW.Tests
             Run("click slotInst_" + slot, "wait 0.2");
         }
 
-        /// <summary>Job 1's way to a field ahead: the sickle (slot 0) cuts the grass, the hoe (slot 1) tills.</summary>
+        /// <summary>The way to a field ahead: the sickle (slot 0) cuts the grass, the hoe (slot 1) tills.</summary>
         Field HoeAhead(Player local)
         {
             Slot(0);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace COW.Tests
 {
-    /// <summary>The in-game panels issue's jobs, each on the offline game over the in-game fixture.</summary>
+    /// <summary>The in-game panels' jobs, each on the offline game over the in-game fixture.</summary>
     [Collection("Player")]
     public class InGamePanelTests : IDisposable
     {
@@ -138,7 +138,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job1_BagOpensWithItemInfo_SortSplitOneSelectAndClose()
+        public void BagOpensWithItemInfo_SortSplitOneSelectAndClose()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
@@ -175,7 +175,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_ShopBuysOneAndFiveSellsOneAndAllFromTheBagAndDisablesWhatTheGoldCannotPay()
+        public void ShopBuysOneAndFiveSellsOneAndAllFromTheBagAndDisablesWhatTheGoldCannotPay()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.Shop, Ahead));
@@ -212,7 +212,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_ShopUnlocksAHouseRoomOffline_TheButtonRefusesARoomTheGoldCannotPay()
+        public void ShopUnlocksAHouseRoomOffline_TheButtonRefusesARoomTheGoldCannotPay()
         {
             InGameFixture fixture;
             // the farm scene's house building (building 1 of Building.csv), which a new offline farm spawns with its first room
@@ -247,7 +247,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job6_TaskBoardListsTheMainAndDailyTasks_ClaimAndRefreshSendNothingOffline()
+        public void TaskBoardListsTheMainAndDailyTasks_ClaimAndRefreshSendNothingOffline()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Trigger(EMenuID.TaskBoard, Ahead));
@@ -276,7 +276,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job2_CharacterTabOfTheItemInfoShowsTheHeroStatsAndLevels()
+        public void CharacterTabOfTheItemInfoShowsTheHeroStatsAndLevels()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture);
@@ -294,7 +294,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job4_StorageBoxTakesAnItemFromTheBagAndGivesItBack_KeepsItAcrossASaveAndLoad()
+        public void StorageBoxTakesAnItemFromTheBagAndGivesItBack_KeepsItAcrossASaveAndLoad()
         {
             const string Box = "UIHudStorageBox/groupPanel/slotGroup/";
             InGameFixture fixture;
@@ -328,7 +328,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job5_CookerMakesTheChosenRecipeInTheChosenAmountTakingMaterialsAndGold()
+        public void CookerMakesTheChosenRecipeInTheChosenAmountTakingMaterialsAndGold()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, f => Furniture(302, EMenuID.Cooker, Ahead));
@@ -391,7 +391,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job7_OnlineRankingsAndAnnouncementsFromTheSideButtons_AddAFriendFromARow_TheAccountAskedSeesTheNotice()
+        public void OnlineRankingsAndAnnouncementsFromTheSideButtons_AddAFriendFromARow_TheAccountAskedSeesTheNotice()
         {
             var backends = new System.Collections.Generic.List<DevConfig.GameServerInfo>(DevConfig.Instance().BackendServers);
             using (var server = new LoginJobTests.LoginServer())

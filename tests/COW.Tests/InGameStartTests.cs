@@ -9,7 +9,7 @@ using Xunit;
 
 namespace COW.Tests
 {
-    /// <summary>The in-game start issue's jobs: the offline game from the dev helper's button, on the fixture's scene.</summary>
+    /// <summary>The in-game start's jobs: the offline game from the dev helper's button, on the fixture's scene.</summary>
     [Collection("Player")]
     public class InGameStartTests : IDisposable
     {

@@ -84,7 +84,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job1_TheDropButtonLeavesTheMatchForTheNavBarAndTheGameModesOfMapDef()
+        public void TheDropButtonLeavesTheMatchForTheNavBarAndTheGameModesOfMapDef()
         {
             EnterMain();
             Assert.Equal(ELobbyStage.ELobbyStage_Main, LobbyManager.instance.LobbyStageId);
@@ -101,7 +101,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job2_EachNavButtonShowsItsPageAndOnlyIt()
+        public void EachNavButtonShowsItsPageAndOnlyIt()
         {
             GamePlayer player = EnterMain();
             Assert.Equal(ELobbyStage.ELobbyStage_Main, LobbyManager.instance.LobbyStageId);
@@ -139,7 +139,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_TheFarmMapStartsTheOfflineGameAgainAndOnlineAMapGoesThroughMatchmaking()
+        public void TheFarmMapStartsTheOfflineGameAgainAndOnlineAMapGoesThroughMatchmaking()
         {
             InGameFixture fixture;
             GamePlayer player = EnterMain(out fixture);
@@ -168,7 +168,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job4_SettingsChangeAndSaveTheLanguageLinkFacebookAndSetTheAimStickMove()
+        public void SettingsChangeAndSaveTheLanguageLinkFacebookAndSetTheAimStickMove()
         {
             GamePlayer player = EnterMain();
             Run(player, "click BtnSetting", "wait 1");
@@ -202,7 +202,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job5_TheLeaderboardOfAMapShowsTheNoContentMessageWhileTheServiceServesNone()
+        public void TheLeaderboardOfAMapShowsTheNoContentMessageWhileTheServiceServesNone()
         {
             GamePlayer player = EnterMain();
             Run(player, "click BtnSocial", "wait 1");

@@ -19,7 +19,7 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The login issue's jobs, each against a login service of its own (in-process, free ports),
+    /// The login jobs, each against a login service of its own (in-process, free ports),
     /// the game pointed at it through Dev.json's backend entry, which the server select reads.
     /// </summary>
     [Collection("Player")]
@@ -179,7 +179,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job1_ServerSelectOffersDevJsonServersAndTheChoiceSetsBackendAndGameServerPrefs()
+        public void ServerSelectOffersDevJsonServersAndTheChoiceSetsBackendAndGameServerPrefs()
         {
             using (var server = new LoginServer())
             {
@@ -207,7 +207,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job2_GuestLoginOfANewDeviceCreatesTheCharacterRegistersAndLogsIn()
+        public void GuestLoginOfANewDeviceCreatesTheCharacterRegistersAndLogsIn()
         {
             using (var server = new LoginServer())
             {
@@ -227,7 +227,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_GuestLoginOfAKnownDeviceGoesStraightInAndTheNicknameShowsAtTheNextStart()
+        public void GuestLoginOfAKnownDeviceGoesStraightInAndTheNicknameShowsAtTheNextStart()
         {
             using (var server = new LoginServer())
             {
@@ -248,7 +248,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job4_CharacterCreationRefusesBadNamesRandomisesAndTurnsAndChangesTheAvatar()
+        public void CharacterCreationRefusesBadNamesRandomisesAndTurnsAndChangesTheAvatar()
         {
             using (var server = new LoginServer())
             {
@@ -315,7 +315,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job5_FacebookLoginRegistersThenLogsInLinkSignsInAndLogoutSignsOut()
+        public void FacebookLoginRegistersThenLogsInLinkSignsInAndLogoutSignsOut()
         {
             using (var server = new LoginServer())
             {
@@ -351,7 +351,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job6_ABannedAccountGetsTheBannedDialog()
+        public void ABannedAccountGetsTheBannedDialog()
         {
             using (var server = new LoginServer(null, "Evil"))
             {
@@ -366,7 +366,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job6_AnOldClientGetsTheUpdateMessageBox()
+        public void AnOldClientGetsTheUpdateMessageBox()
         {
             using (var server = new LoginServer(new Version(99, 0)))
             {
@@ -380,7 +380,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job6_AServiceThatIsDownGivesTheNetworkErrorDialog()
+        public void AServiceThatIsDownGivesTheNetworkErrorDialog()
         {
             GamePlayer player;
             using (var server = new LoginServer())

@@ -12,7 +12,7 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The market stall issue, online: the farm scene's booth stands at the stall that the game
+    /// The market stall, online: the farm scene's booth stands at the stall that the game
     /// server's new home holds (furniture 55 at (3, 0, 5)).
     /// </summary>
     public partial class OnlinePlayTests
@@ -52,7 +52,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Stall1_TheOwnerLaysOutPricesOpensPausesAndStopsItsStall_TheNextWalkInStartsANewShop()
+        public void TheOwnerLaysOutPricesOpensPausesAndStopsItsStall_TheNextWalkInStartsANewShop()
         {
             using (var online = new Online())
             {
@@ -125,7 +125,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Stall2_TheOwnersBoardShowsTheNotesLeftForIt_AMessageTypedThereJoinsThem_TheDeleteEmptiesItForGood()
+        public void TheOwnersBoardShowsTheNotesLeftForIt_AMessageTypedThereJoinsThem_TheDeleteEmptiesItForGood()
         {
             const string BoardText = "UIHudStall/detailAndMsgContainer/msgBoardGroup/chatAreaTextList";
             // Olga's own phone: a data folder of its own, whose device is Olga's account.
@@ -219,7 +219,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Stall3_AVisitorSeesTheOpenStallsItemAndPrice_BuysWithGoldEnoughOnly_APausedStallIsClosedToIt()
+        public void AVisitorSeesTheOpenStallsItemAndPrice_BuysWithGoldEnoughOnly_APausedStallIsClosedToIt()
         {
             TextWriter console = Console.Out;
             var log = new StringWriter();

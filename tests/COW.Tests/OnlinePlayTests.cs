@@ -16,7 +16,7 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The online play issue: MatchGameClient's framing against a bare UDP socket, then the jobs
+    /// Online play: MatchGameClient's framing against a bare UDP socket, then the jobs
     /// against the stand-in login service and game server (in-process, free ports).
     /// </summary>
     [Collection("Player")]
@@ -259,7 +259,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job1_AGuestLoginFindsTheGameServerAndJoinsItsHome()
+        public void AGuestLoginFindsTheGameServerAndJoinsItsHome()
         {
             using (var online = new Online())
             {
@@ -272,7 +272,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job2_EnterGameMGJoinsTheChosenServerWithTheDevHelpersRoomAndUser()
+        public void EnterGameMGJoinsTheChosenServerWithTheDevHelpersRoomAndUser()
         {
             using (var online = new Online())
             using (var peer = new Peer(online))
@@ -291,7 +291,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_TwoPlayersInOneRoomSeeEachOtherJoinMoveChatDanceAndLeave()
+        public void TwoPlayersInOneRoomSeeEachOtherJoinMoveChatDanceAndLeave()
         {
             using (var online = new Online())
             using (var peer = new Peer(online))
@@ -350,7 +350,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job4_AVisitorGetsTheOwnersHomeAndItsOwnPlayer()
+        public void AVisitorGetsTheOwnersHomeAndItsOwnPlayer()
         {
             using (var online = new Online())
             using (var owner = new Peer(online))
@@ -397,7 +397,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job5_AFullRoomRefusesTheJoinWithTheRoomFullDialogAndGoesBack()
+        public void AFullRoomRefusesTheJoinWithTheRoomFullDialogAndGoesBack()
         {
             using (var online = new Online(1))
             using (var peer = new Peer(online))
@@ -418,7 +418,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job5_AServerGoneSilentDropsTheSessionWithTheNetworkDialog()
+        public void AServerGoneSilentDropsTheSessionWithTheNetworkDialog()
         {
             using (var online = new Online())
             {

@@ -109,7 +109,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job1_LoginScreenCommandsChangeLanguageDialogsButtonsAndPrefs()
+        public void LoginScreenCommandsChangeLanguageDialogsButtonsAndPrefs()
         {
             GamePlayer player = Boot();
 
@@ -150,7 +150,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job2_OfflineGameCommandsShowOnTheHudAndInTheSave()
+        public void OfflineGameCommandsShowOnTheHudAndInTheSave()
         {
             InGameFixture fixture;
             GamePlayer player = InGameFixture.StartOfflineGame(m_Data, out fixture, FarmGrid);
@@ -210,7 +210,7 @@ namespace COW.Tests
         }
 
         [Fact]
-        public void Job3_OnlineOnlyCommandsDoNothingOffline()
+        public void OnlineOnlyCommandsDoNothingOffline()
         {
             GamePlayer player = Boot();
             string ui = GamePlayer.DescribeUI();

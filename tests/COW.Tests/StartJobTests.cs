@@ -10,7 +10,7 @@ using Xunit;
 namespace COW.Tests
 {
     /// <summary>
-    /// The start issue's jobs, each from a boot of its own on a fresh data folder.
+    /// The start's jobs, each from a boot of its own on a fresh data folder.
     /// </summary>
     [Collection("Player")]
     public class StartJobTests : IDisposable

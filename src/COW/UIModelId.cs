@@ -7,7 +7,7 @@ namespace COW
     {
         Match = 0,
         Login = 1,
-        Chat = 2,
-        Friend = 3,
+        Friend = 2,
+        Chat = 3,
     }
 }

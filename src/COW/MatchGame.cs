@@ -39,7 +39,7 @@ internal abstract class MatchGame : COWGameBase
     {
     }
 
-    public override bool LoadAddictive { get { return true; } }
+    public override bool LoadAdditive { get { return true; } }
 
     public Match GetMatch()
     {

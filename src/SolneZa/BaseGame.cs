@@ -39,7 +39,7 @@ namespace SolneZa
         /// <summary>
         /// True when the game's scene is loaded over the loading scene instead of replacing it.
         /// </summary>
-        public virtual bool LoadAddictive
+        public virtual bool LoadAdditive
         {
             get { return false; }
         }

@@ -122,7 +122,7 @@ namespace SolneZa
             ResourceID sceneID = game.GetSceneResourceID();
             if (sceneID != ResourceID.INVALID)
             {
-                AsyncOperation sceneOp = ResourceManager.instance.StartLoadingSceneAsync(sceneID, game.LoadAddictive);
+                AsyncOperation sceneOp = ResourceManager.instance.StartLoadingSceneAsync(sceneID, game.LoadAdditive);
                 if (sceneOp != null)
                 {
                     yield return sceneOp;

@@ -523,14 +523,14 @@ namespace SolneZa
             return SceneManager.LoadSceneAsync(sceneName, mode);
         }
 
-        public AsyncOperation StartLoadingSceneAsync(ResourceID id, bool addictive)
+        public AsyncOperation StartLoadingSceneAsync(ResourceID id, bool additive)
         {
             string resPath;
             if (!m_ResourceMapping.TryGetValue(id, out resPath))
             {
                 return null;
             }
-            return StartLoadingSceneAsync(resPath, addictive ? LoadSceneMode.Additive : LoadSceneMode.Single);
+            return StartLoadingSceneAsync(resPath, additive ? LoadSceneMode.Additive : LoadSceneMode.Single);
         }
 
         public void FinishedLoadingResource(string resPath)

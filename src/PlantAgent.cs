@@ -51,11 +51,11 @@ public class PlantAgent : behaviac.Agent
         }
     }
 
-    bool InitBehavic()
+    bool InitBehaviac()
     {
         behaviac.Debug.LogWarning("InitBehavic");
         // The workspace path and format must be set before btload in InitPlayer, which is why
-        // Awake calls InitBehavic first.
+        // Awake calls InitBehaviac first.
         behaviac.Workspace.Instance.FilePath = ExportedFilePath;
         behaviac.Workspace.Instance.FileFormat = behaviac.Workspace.EFileFormat.EFF_xml;
 
@@ -78,7 +78,7 @@ public class PlantAgent : behaviac.Agent
 
     void Awake()
     {
-        InitBehavic();
+        InitBehaviac();
 
         InitPlayer();
 

@@ -10,8 +10,8 @@ namespace COW
     public abstract class COWGameBase : BaseGame
     {
         /// <summary>
-        /// Kind of game, also the names of Resconf's preload lists. GameFacade reads 1 as the
-        /// multiplayer game.
+        /// Kind of game, also the names of Resconf's preload lists. GameFacade reads Win_Multiple as
+        /// the multiplayer game.
         /// </summary>
         public enum GameType
         {

@@ -358,7 +358,7 @@ namespace COW
         protected float mTargetDistance;
         protected float mCurAngle;
         protected float mCurDistance;
-        protected int mViewStyleIdx = 0;
+        protected int mViewStyleIdx = VIEWSTYLE_GENERAL;
 
         private bool isViewStyleChanging = false;
 
@@ -407,13 +407,13 @@ namespace COW
             _viewStyleCompleteCallback = viewStyleCompleteCallback;
             EHudPartState hudPartState = EHudPartState.NotSet;
             float targetfov = GeneralFov;
-            // Stays Vector3.one for an index outside 0–3, and angle, distance and HUD state then
-            // keep their previous values.
+            // Stays Vector3.one for an index matching no VIEWSTYLE_ const, and angle, distance and
+            // HUD state then keep their previous values.
             Vector3 targetOffsetPos = Vector3.one;
 
             switch (mViewStyleIdx)
             {
-                case 0:
+                case VIEWSTYLE_GENERAL:
                     {
                         ChangeTiltShift(false);
                         mTargetAngle = PitchDegree;
@@ -423,7 +423,7 @@ namespace COW
                         targetfov = GeneralFov;
                         break;
                     }
-                case 1:
+                case VIEWSTYLE_BIRDVIEW:
                     {
                         ChangeTiltShift(false);
                         mTargetAngle = BirdViewDegree;
@@ -437,7 +437,7 @@ namespace COW
                         targetfov = BirdViewFov;
                         break;
                     }
-                case 2:
+                case VIEWSTYLE_CLOSEUP:
                     {
                         ChangeTiltShift(true);
 
@@ -448,7 +448,7 @@ namespace COW
                         targetfov = CloseupViewFov;
                         break;
                     }
-                case 3:
+                case VIEWSTYLE_INDOOR:
                     {
                         ChangeTiltShift(false);
 

@@ -191,7 +191,7 @@ namespace COW
 
         public static MatchGameClient CurretOnlineMatchClient()
         {
-            if (CurrentGame.GetGameType() == 1)
+            if (CurrentGame.GetGameType() == (int)COWGameBase.GameType.Win_Multiple)
             {
                 return (CurrentGame as MultiplePlayerGame).GetOnlineMatchClient();
             }
@@ -200,7 +200,7 @@ namespace COW
 
         public static float CurrentServerTime()
         {
-            if (CurrentGame.GetGameType() == 1)
+            if (CurrentGame.GetGameType() == (int)COWGameBase.GameType.Win_Multiple)
             {
                 return (CurrentGame as MultiplePlayerGame).GetServerGameTime();
             }
@@ -209,7 +209,7 @@ namespace COW
 
         public static bool ServerTickCountArrived()
         {
-            if (CurrentGame.GetGameType() == 1)
+            if (CurrentGame.GetGameType() == (int)COWGameBase.GameType.Win_Multiple)
             {
                 return (CurrentGame as MultiplePlayerGame).ServerTickCountArrived();
             }
@@ -378,7 +378,7 @@ namespace COW
                 MsgID = (byte)msgID,
             };
 
-            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_SEND_MESSAGE, req, 2);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_SEND_MESSAGE, req, (byte)message.ChannelType.ReliableSequenced);
         }
 
         public static float GetRespawnTime()

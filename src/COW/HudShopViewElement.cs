@@ -55,8 +55,8 @@ namespace COW {
         private UIToggle _currentToggleBtn;
         /// <summary>
         /// Only the toggle being switched on is handled, and the switch-off events are ignored. The
-        /// first toggle that turns on is only recorded, so event 115 fires only when a different
-        /// category becomes active.
+        /// first toggle that turns on is only recorded, so SHOP_CATEGORY_CHANGE fires only when a
+        /// different category becomes active.
         /// </summary>
         private void OnToggleCategoryChange() {
 
@@ -81,7 +81,7 @@ namespace COW {
                     } else if (_currentToggleBtn == categoryBtn_resource) {
                         toggleCategory = EShopCategory.EShop_Resource;
                     }
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(115u, toggleCategory);
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.SHOP_CATEGORY_CHANGE, toggleCategory);
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace COW
 			public object[] RaiseEventParams;
 		}
 
-		SNetState[] m_arrNetEvtState = new SNetState[1];
+		SNetState[] m_arrNetEvtState = new SNetState[(int)ENetEventType.MAX];
 		bool m_bIsFatal = false;
 		int m_iTcpReconnectTriedTimes = 0;
 		float m_fTcpReconnectElapsedTime = 0;

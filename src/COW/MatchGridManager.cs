@@ -174,7 +174,7 @@ namespace COW
                 // nothing.
                 req.MapID = (byte)mCurrentGrid.MapID;
                 req.InitPosition = message.ProtoUtil.PackVector3(vPos);
-                GameFacade.Send(104u, req, 2);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_MAP_CHANGE, req, (int)message.ChannelType.ReliableSequenced);
             }
 
             // Offline without save loading, every grid stays active. Otherwise only the target

@@ -74,13 +74,13 @@ namespace COW
         {
             base.OnSceneLoaded();
             LobbyManager.instance.OnNotifyGameSceneLoaded(this);
-            GameEventDispatcher.RegisterEvent(3u, OnGameServerJoinMatch);
+            GameEventDispatcher.RegisterEvent((uint)EventID.ON_JOIN_MATCH_RES, OnGameServerJoinMatch);
         }
 
         #region ISessionHanlder
         public void OnConnected(bool result)
         {
-            GameEventDispatcher.DispatchEvent(8u, result);
+            GameEventDispatcher.DispatchEvent((uint)EventID.CONNECT_GS_RESULT, result);
             if (result)
             {
                 //连接成功，还原心跳超时次数
@@ -133,9 +133,9 @@ namespace COW
             {
                 if (joinResult.Reason == MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL)
                 {
-                    GameEventDispatcher.DispatchEvent(2u, 4f, LocManager.instance.DoLoc("UITXT_GENERAL_ROOM_FULL", joinResult.Reason));
+                    GameEventDispatcher.DispatchEvent((uint)EventID.RETURN_TO_LOBBY, 4f, LocManager.instance.DoLoc("UITXT_GENERAL_ROOM_FULL", joinResult.Reason));
                 }
-                GameEventDispatcher.DispatchEvent(2u, 2f, LocManager.instance.DoLoc("TXT_INGAME_JOINROOM_FAILED", joinResult.Reason));
+                GameEventDispatcher.DispatchEvent((uint)EventID.RETURN_TO_LOBBY, 2f, LocManager.instance.DoLoc("TXT_INGAME_JOINROOM_FAILED", joinResult.Reason));
                 return;
             }
 
@@ -328,9 +328,9 @@ namespace COW
            
             //Language
             joinMatch.Language = (byte)login.Language;
-            // The request is sent with message ID 100; the reply arrives through event 3, which
+            // The request is sent as RUDP_JOIN_MATCH; the reply arrives through ON_JOIN_MATCH_RES, which
             // OnGameServerJoinMatch handles.
-            m_GameClient.Send(100u, joinMatch, 2);
+            m_GameClient.Send((uint)MatchUDPMessageID.RUDP_JOIN_MATCH, joinMatch, (int)ChannelType.ReliableSequenced);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace COW
 			GraphCurrent = new SolneZa.RingBuffer<float>(avgSize, true);
 			GraphReal = new SolneZa.RingBuffer<float>(avgSize, true);
 			GraphLatest = new SolneZa.RingBuffer<float>(avgSize, true);
-			GameFacade.CurrentGameEventDispatcher().RegisterEvent(50, OnCutSceneEnterGame);
+			GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)SolneZa.EventID.CUT_SCENE_ENTER_MATCH, OnCutSceneEnterGame);
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace COW
 			{
 				var req = new message.C2S_RUDP_Inventory_Current_Slot();
 				req.Slot = (byte)mInventory.CurrentSelect;
-				GameFacade.Send(502, req, 2);
+				GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_INVENTORY_CURRENT_SLOT, req, (int)message.ChannelType.ReliableSequenced);
 			}
 		}
 
@@ -451,7 +451,7 @@ namespace COW
 			if (IsLocalHosted)
 			{
 				mInventory.Select(slot);
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(59, (uint)slot);
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.EventID.INVENTORY_CHANGE_SELECT, (uint)slot);
 			}
 		}
 
@@ -588,7 +588,7 @@ namespace COW
 				var reqPickup = new message.C2S_RUDP_Fire_Pickup_Req();
 				reqPickup.PickupID = TargetPickup.GlobalUniqueID;
 				var msgID = message.MatchUDPMessageID.RUDP_FIRE_PICKUP;
-				GameFacade.Send((uint)msgID, reqPickup, 2);
+				GameFacade.Send((uint)msgID, reqPickup, (int)message.ChannelType.ReliableSequenced);
 				return true;
 			}
 			return false;
@@ -615,7 +615,7 @@ namespace COW
 						req.OwnerID = TargetPickup.AttachingHolder.GlobalUniqueID;
 						req.Slot = (byte) TargetPickup.SlotInInventory;
 						var msgID = message.MatchUDPMessageID.RUDP_INVENTORY_ITEM_PICK_END;
-						GameFacade.Send((uint)msgID, req, 2);
+						GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 					}
 					else
 					{
@@ -623,7 +623,7 @@ namespace COW
 						reqPickEnd.PlayerID = (byte)this.PlayerID;
 						reqPickEnd.PickupID = TargetPickup.GlobalUniqueID;
 						var msgID = message.MatchUDPMessageID.RUDP_PICKUP_PICK_END;
-						GameFacade.Send((uint)msgID, reqPickEnd, 2);
+						GameFacade.Send((uint)msgID, reqPickEnd, (int)message.ChannelType.ReliableSequenced);
 					}
 				}
 				else if (TargetPickup.PickupType == Winter.EPickupType.EAnimal)
@@ -637,7 +637,7 @@ namespace COW
 						ItemCount = 0,
 					};
 					var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-					GameFacade.Send((uint)msgID, msg, 2);
+					GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 					TargetPickup.OnInteract(Winter.EInteractType.OnCollect, this, null);
 				}
 
@@ -664,7 +664,7 @@ namespace COW
 				var req = new message.C2S_RUDP_Fire_Drop_Req();
 				req.IsFar = mActionType == EActionType.DropFar;
 				var msgID = message.MatchUDPMessageID.RUDP_FIRE_DROP;
-				GameFacade.Send((uint)msgID, req, 2);
+				GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
 				return true;
 			}
@@ -715,7 +715,7 @@ namespace COW
                             };
 
                             var msgID = message.MatchUDPMessageID.RUDP_INVENTORY_ITEM_DROP_END;
-                            GameFacade.Send((uint)msgID, msg, 2);
+                            GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 
                             packed = true;
                         }
@@ -746,11 +746,11 @@ namespace COW
                                     ItemCount = countAte
                                 };
                                 var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                                GameFacade.Send((uint)msgID, msg, 2);
+                                GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 
                                 // sync 3p
                                 mInventory.Select(mInventory.CurrentSelect);
-                                GameFacade.CurrentGameEventDispatcher().DispatchEvent(58, mInventory.CurrentSelect);
+                                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.EventID.ITEM_INVENTORY_SLOT_CHANGE, mInventory.CurrentSelect);
                                 Winter.SaveLoadManager.instance.PushPlayerInfo2Server(this);
 
                                 packed = true;
@@ -766,7 +766,7 @@ namespace COW
                         req.IsFar = mActionType == EActionType.DropFar;
                         req.Position = message.ProtoUtil.PackVector3(dropPos);
                         var msgID = message.MatchUDPMessageID.RUDP_PICKUP_DROP_END;
-                        GameFacade.Send((uint)msgID, req, 2);
+                        GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
                         if (mActionType == EActionType.DropFar)
                         {
@@ -817,7 +817,7 @@ namespace COW
                             ItemCount = 0
                         };
                         var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                        GameFacade.Send((uint)msgID, msg, 2);
+                        GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
                         DropInteractEntity(he);
                     }
                 }
@@ -835,7 +835,7 @@ namespace COW
 			{
 				var req = new message.C2S_RUDP_Fire_Collect_Req();
 				var msgID = message.MatchUDPMessageID.RUDP_FIRE_COLLECT;
-				GameFacade.Send((uint)msgID, req, 2);
+				GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
 				return true;
 			}
@@ -865,7 +865,7 @@ namespace COW
 					};
 
 					var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-					GameFacade.Send((uint)msgID, msg, 2);
+					GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 
 					// 调用原来的方法
 					base.CollectImmediately();
@@ -882,7 +882,7 @@ namespace COW
 				var req = new message.C2S_RUDP_Fire_Use_Req();
 				req.InventorySlot = (byte)mInventory.CurrentSelect;
 				var msgID = message.MatchUDPMessageID.RUDP_FIRE_USE;
-				GameFacade.Send((uint)msgID, req, 2);
+				GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
 				return true;
 			}
@@ -917,7 +917,7 @@ namespace COW
 			req.FishingState = (byte) FishingState;
 			req.Position = message.ProtoUtil.PackVector3(m_vFishingPos);
 			var msgID = message.MatchUDPMessageID.RUDP_FIRE_FISHING;
-			GameFacade.Send((uint)msgID, req, 2);
+			GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
 			SolneZa.BSLog.GeneralLog("Sending fishing req: state:{0}", FishingState);
 		}
@@ -932,7 +932,7 @@ namespace COW
 				var req = new message.C2S_RUDP_Fire_Use_Req();
 				req.InventorySlot = 255;
 				var msgID = message.MatchUDPMessageID.RUDP_FIRE_USE;
-				GameFacade.Send((uint)msgID, req, 2);
+				GameFacade.Send((uint)msgID, req, (int)message.ChannelType.ReliableSequenced);
 
 				return true;
 			}
@@ -959,7 +959,7 @@ namespace COW
 						};
 
 						var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER;
-						GameFacade.Send((uint)msgID, msg, 2);
+						GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 
 						base.FreeHandAffect();
 						return;
@@ -975,7 +975,7 @@ namespace COW
 						};
 						
 						var msgID = message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER;
-						GameFacade.Send((uint)msgID, msg, 2);
+						GameFacade.Send((uint)msgID, msg, (int)message.ChannelType.ReliableSequenced);
 
 						base.FreeHandAffect();
 						return;
@@ -1093,7 +1093,7 @@ namespace COW
             {
                 var msg = new message.C2S_RUDP_PlayerShow_Face();
                 msg.FaceName = faceName;
-                GameFacade.Send(566, msg, 2);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PlayerShow_Face, msg, (int)message.ChannelType.ReliableSequenced);
             }
 
             base.changeFaceByName(faceName);
@@ -1105,7 +1105,7 @@ namespace COW
             {
                 var msg = new message.C2S_RUDP_PlayerShow_Dance();
                 msg.DanceID = (ushort)idx;
-                GameFacade.Send(565, msg, 2);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PlayerShow_Dance, msg, (int)message.ChannelType.ReliableSequenced);
             }
 
             base.PlayBoredAnim(idx);

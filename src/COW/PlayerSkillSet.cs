@@ -60,7 +60,7 @@ namespace COW
 		{
 			if (bLevelChanged)
 			{
-				GameFacade.CurrentGameEventDispatcher().DispatchEvent(97u,
+				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.PLAYER_LEVEL_UP,
 					new object[] {
 						Skills[iSkillIndex].Level,      // 新technical等级
 						(int)iSkillIndex

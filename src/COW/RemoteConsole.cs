@@ -31,7 +31,7 @@ namespace COW
                 message.C2S_RUDP_DBG_Remote_Console proto = new message.C2S_RUDP_DBG_Remote_Console();
                 proto.RemoteCommand = param;
 
-                GameFacade.Send(2000u, proto, 2);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_DBG_REMOTE_CONSOLE, proto, (int)message.ChannelType.ReliableSequenced);
             }
         }
 

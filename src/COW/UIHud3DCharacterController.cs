@@ -67,9 +67,9 @@ namespace COW {
 			// Ratios of current to max; a max of 0 gives NaN or infinity here.
 			m_View.hpBarSlider.value = GetCurrentPlayer ().CurHP / (float)GetCurrentPlayer ().MaxHP;
 			m_View.spBarSlider.value = GetCurrentPlayer ().CurSP / (float)GetCurrentPlayer ().MaxSP;
-			m_View.expBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress (0, level);
+			m_View.expBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Character, level);
 			// Floor keeps the label from showing 100% before the bar is full; 0.999 shows 99%.
-			m_View.currentExpLabel.text = System.Math.Floor (GetCurrentPlayer ().SkillSet.GetLevelExpProgress (0, level) * 100).ToString ()+"%";
+			m_View.currentExpLabel.text = System.Math.Floor (GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Character, level) * 100).ToString ()+"%";
 			
 			int fruitLevel = GetCurrentPlayer ().SkillSet.GetSkillLevel (EPlayerSkillType.Fruit);
 			int veggieLevel = GetCurrentPlayer ().SkillSet.GetSkillLevel (EPlayerSkillType.Veggies);
@@ -79,10 +79,10 @@ namespace COW {
 			m_View.skillLvLabelVeggies.text = "Lv." + veggieLevel.ToString ();
 			m_View.skillLvLabelTree.text = "Lv." + treeLevel.ToString ();
 			m_View.skillLvLabelFlower.text = "Lv." + flowerLevel.ToString ();
-			m_View.fruitBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress (2, fruitLevel);
-			m_View.veggiesBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress (1, veggieLevel);
-			m_View.treeBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress (3, treeLevel);
-			m_View.flowerBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress (4, flowerLevel);
+			m_View.fruitBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Fruit, fruitLevel);
+			m_View.veggiesBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Veggies, veggieLevel);
+			m_View.treeBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Tree, treeLevel);
+			m_View.flowerBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Flower, flowerLevel);
 			
 			//3D模型
 			List<HeroData> mHeroData = TsiU.TSingleton<ConfigDataManager>.instance.GetDataList<HeroData>();

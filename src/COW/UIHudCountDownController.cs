@@ -45,9 +45,9 @@ namespace COW
             // Cleared on open. StartCountDown sets it while a countdown runs and the countdown
             // clears it when it ends.
             this.m_Started = false;
-            // Event 46 payload: [0] seconds as float (boxed float, not int, or the cast throws),
+            // COUNT_DOWN payload: [0] seconds as float (boxed float, not int, or the cast throws),
             // optional [1] stopCurrent bool, optional [2] EUICountDownStyle.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(46u, new EventDispatcher.EventHandler(this.OnStartCountDown));
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.COUNT_DOWN, new EventDispatcher.EventHandler(this.OnStartCountDown));
             // Resets the game-over number to the centre each time the panel opens.
             m_View.gameover_count.transform.localPosition = Vector3.zero;
         }

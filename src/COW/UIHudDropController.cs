@@ -38,9 +38,9 @@ namespace COW
         {
             if (InResult == EUIDialogResult.UIDialogResult_YES)
             {
-                // Event 2 is dispatched with a 0f float argument before the farm state is reset.
+                // RETURN_TO_LOBBY is dispatched with a 0f float argument before the farm state is reset.
                 // The order is kept as is.
-                GameFacade.CurrentGameEventDispatcher().DispatchEvent(2u, new object[]
+                GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.RETURN_TO_LOBBY, new object[]
                 {
                     0f
                 });

@@ -238,11 +238,11 @@ namespace COW
 
         public uint GetInterestedPropID(UIBaseModel model)
         {
-            if (model.GetModelType() == 2U)
+            if (model.GetModelType() == (uint)UIModelId.Friend)
             {
-                // Interest mask for model type 2 (the friend model): 14 = 2|4|8, the friend-list,
-                // request and search-result bits tested in OnDataChanged.
-                return 14U;
+                // Interest mask for the friend model: the friend-list, request and search-result
+                // bits tested in OnDataChanged.
+                return UIModelFriend.PropID_FriendListUpdate | UIModelFriend.PropID_FriendRequestListUpdate | UIModelFriend.PropID_SearchResultListUpdate;
             }
             
             return 0;
@@ -251,7 +251,7 @@ namespace COW
         public void OnDataChanged(UIBaseModel model, uint propID, params object[] param)
         {
             var modelType = model.GetModelType();
-            if (modelType == 2U)
+            if (modelType == (uint)UIModelId.Friend)
             {
 
                 UIModelFriend uiModelFriend = (UIModelFriend)model;
@@ -259,15 +259,15 @@ namespace COW
                 // Each set bit redraws the whole shared grid, but only when it belongs to the
                 // tab that is currently selected.
                 int tab = this.m_View.toggleBtnGroup.getSelectedIdx();
-                if ((propID & 2U) > 0U && tab == 0)
+                if ((propID & UIModelFriend.PropID_FriendListUpdate) > 0U && tab == 0)
                 {
                     RefreshFriendList(uiModelFriend.FriendList, FriendListEntry.EntryType.LIST_ITEM);
                 }
-                if ((propID & 4U) > 0U && tab == 1)
+                if ((propID & UIModelFriend.PropID_FriendRequestListUpdate) > 0U && tab == 1)
                 {
                     RefreshFriendList(uiModelFriend.FriendRequestList, FriendListEntry.EntryType.PENDING_LIST_ITEM);
                 }
-                if ((propID & 8U) > 0U && tab == 2)
+                if ((propID & UIModelFriend.PropID_SearchResultListUpdate) > 0U && tab == 2)
                 {
                     RefreshFriendList(uiModelFriend.SearchResultList, FriendListEntry.EntryType.SEARCH_RESULT_ITEM);
                 }
@@ -458,8 +458,8 @@ namespace COW
 
         private void OnCloseClicked()
         {
-            // Event 73 with no arguments asks for the panel to close.
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(73u, new object[0]);
+            // ToggleFriend with no arguments asks for the panel to close.
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleFriend, new object[0]);
         }
     }
 }

@@ -438,8 +438,8 @@ namespace COW
 					_lastHp = _currentPlayer.CurHP;
 					_lastSp = _currentPlayer.CurSP;
 					_lastLV = _currentPlayer.SkillSet.GetSkillLevel(EPlayerSkillType.Character);
-					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp(0);
-					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress(0, _lastLV);
+					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp((int)EPlayerSkillType.Character);
+					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress((int)EPlayerSkillType.Character, _lastLV);
 					m_View.playerNameLabel.text = _currentPlayer.NickName;
 					// Bar fill is current/max as floats. For example, 30 HP of 120 gives 0.25.
 					m_View.hpBarSlider.value = (float)_lastHp / (float)_currentPlayer.MaxHP;
@@ -503,13 +503,13 @@ namespace COW
 				if (_lastLV != _currentPlayer.SkillSet.GetSkillLevel(EPlayerSkillType.Character))
 				{
 					_lastLV = _currentPlayer.SkillSet.GetSkillLevel(EPlayerSkillType.Character);
-					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp(0);
-					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress(0, _lastLV);
+					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp((int)EPlayerSkillType.Character);
+					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress((int)EPlayerSkillType.Character, _lastLV);
 				}
-				if (_lastExp != (int)_currentPlayer.SkillSet.GetSkillExp(0))
+				if (_lastExp != (int)_currentPlayer.SkillSet.GetSkillExp((int)EPlayerSkillType.Character))
 				{
-					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp(0);
-					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress(0, _lastLV);
+					_lastExp = (int)_currentPlayer.SkillSet.GetSkillExp((int)EPlayerSkillType.Character);
+					m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress((int)EPlayerSkillType.Character, _lastLV);
 				}
 			}
 		}
@@ -1064,7 +1064,7 @@ namespace COW
 				.SetDelay(0.75f).SetEase(Ease.InBack).OnComplete(onPlayerLevelUpSeqComplete));
 
 			// Uses _lastLV from UpdateInfo, which may not yet reflect this level-up.
-			m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress(0, _lastLV);
+			m_View.expBarSlider.value = _currentPlayer.SkillSet.GetLevelExpProgress((int)EPlayerSkillType.Character, _lastLV);
 
 			AudioManager.instance.PlayOneShot(levelUpSFXresID);
 		}

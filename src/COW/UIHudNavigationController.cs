@@ -44,12 +44,12 @@ namespace COW
 		
 		private void OnCloseClick()
 		{
-			// Event 111 fires only when the slide-out ends, so the next step starts after the
+			// INGAME_TUTORIAL_GetRespond fires only when the slide-out ends, so the next step starts after the
 			// panel has left the screen.
 			m_View.tutrialInfoGroup.transform.DOLocalMoveY (1300, 0.4f).OnComplete (onCloseTweenComplete);
 		}	
 		private void onCloseTweenComplete(){
-			GameFacade.CurrentGameEventDispatcher ().DispatchEvent (111);
+			GameFacade.CurrentGameEventDispatcher ().DispatchEvent ((uint)EventID.INGAME_TUTORIAL_GetRespond);
 		}
 	}
 }

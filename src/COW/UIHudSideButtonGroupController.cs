@@ -89,9 +89,9 @@ namespace COW
 
             // Every event registered here must be unregistered with the same handler in
             // OnUIDestory, or the dispatcher keeps calling into a destroyed view.
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(81u, OnPlayerControllerLock);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(60u, OnPlayerControllerLimit);
-            GameFacade.CurrentGameEventDispatcher().RegisterEvent(93u, OnAddSideInfoHandle);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.INVENTORY_SELECT_TOGGLE, OnPlayerControllerLimit);
+            GameFacade.CurrentGameEventDispatcher().RegisterEvent((uint)EventID.ADD_SIDE_INFO, OnAddSideInfoHandle);
             GameFacade.CurrentGameEventDispatcher().RegisterEvent(103u, OnTogglerChattingUIHandle);
 
             m_View.debugGroup.SetActive(false);
@@ -101,9 +101,9 @@ namespace COW
         {
             base.OnUIDestory();
 
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(81u, OnPlayerControllerLock);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(60u, OnPlayerControllerLimit);
-            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(93u, OnAddSideInfoHandle);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.INVENTORY_SELECT_TOGGLE, OnPlayerControllerLimit);
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ADD_SIDE_INFO, OnAddSideInfoHandle);
             GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(103u, OnTogglerChattingUIHandle);
         }
         #endregion
@@ -159,12 +159,12 @@ namespace COW
         #region handle follow manager data
         private void OnInventoryBtnClick()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(65u, true);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleFullInventory, true);
         }
 
         private void OnViewStyleBtnClick()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(62u);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleViewStyle);
         }
 
         private void OnGameInfoBtnClick()
@@ -174,7 +174,7 @@ namespace COW
 
         private void OnRankinglistBtnClick()
         {
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(122u);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ToggleRankinglist);
         }
 
         private void OnFacebookBtnClick()
@@ -197,7 +197,7 @@ namespace COW
         {
             // Sends the last read index together with the queue length so the receiver can work
             // out which announcements are unread.
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(118u,
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.ANNOUNCEMENT_FETCHED,
                 FarmManager.instance.mLastReadAnnouncementIndex,
                 FarmManager.instance.mAnnoucementQueue.Count);
         }

@@ -125,10 +125,10 @@ namespace COW
 			SolneZa.AudioManager.instance.BGMLowPass (false);
 			SolneZa.AudioManager.instance.PlayOneShot(SFXresID, 1f);
 			
-			// A click on the last line ends the story with event 111 instead of moving on.
+			// A click on the last line ends the story with INGAME_TUTORIAL_GetRespond instead of moving on.
 			if (CurrentStoryLineIndex == StoryLines.Length - 1) {
 				m_View.BtnClose.SetVisible (false);
-				GameFacade.CurrentGameEventDispatcher ().DispatchEvent (111, new object[]{});
+				GameFacade.CurrentGameEventDispatcher ().DispatchEvent ((uint)EventID.INGAME_TUTORIAL_GetRespond, new object[]{});
 			}
 			else
 				GotClick = true;

@@ -417,12 +417,12 @@ namespace COW
             movingJoystickUI.GetScreenPos(out origin, out radius);
 
             float axisMarginScale = 1.2f;
-            SolneZa.UserControlAxisData axisLeftData = userControl.GetAxisData(0);
+            SolneZa.UserControlAxisData axisLeftData = userControl.GetAxisData((int)ControlAxis.Axis_Move);
             // The margin is 20% larger than the joystick radius and rounded up. For example, a
             // radius of 100 gives a margin of 120.
             axisLeftData.ScreenMargin = Mathf.CeilToInt(radius * axisMarginScale);
 
-            SolneZa.UserControlAxisData axisRightData = userControl.GetAxisData(1);
+            SolneZa.UserControlAxisData axisRightData = userControl.GetAxisData((int)ECustomAxisType.BtnRight);
             axisRightData.MoveType = SolneZa.UserControlConfigs.RightAxisMoveType;
             // The aim radius is 180 UI units times the aim joystick's scale. The value is stored
             // globally in the config before it is copied to the axis.

@@ -82,7 +82,7 @@ namespace COW
 
         public override uint GetModelType()
         {
-            return 1u;
+            return (uint)UIModelId.Login;
         }
 
         protected override void OnCleanup()
@@ -365,9 +365,9 @@ namespace COW
                 LobbyManager.instance.SetLobbyLoginInfo(loginRes);
                 ProcessSuccessfulLogin(loginRes);
                 LobbyManager.instance.LocalSaveUserInfo();
-                // Listeners get PropID_LoginRetOK (2) with the location_id as the single argument.
+                // Listeners get PropID_LoginRetOK with the location_id as the single argument.
                 // They use it to decide where the player lands.
-                NotifyDataChanged(2u, new object[]
+                NotifyDataChanged(PropID_LoginRetOK, new object[]
                 {
                     loginRes.location_id
                 });
@@ -375,9 +375,9 @@ namespace COW
             else if (errorCode == HttpErrorCode.NotFound)
             {
                 // NotFound means the server has no account for this identity.
-                // PropID_LoginRetNewUser (4) tells the UI to start registration, which ends by
+                // PropID_LoginRetNewUser tells the UI to start registration, which ends by
                 // calling RequestLogin again.
-                NotifyDataChanged(4u, new object[0]);
+                NotifyDataChanged(PropID_LoginRetNewUser, new object[0]);
             }
             else if (errorCode == HttpErrorCode.Forbidden)
             {

@@ -48,7 +48,7 @@ namespace COW
 
 		public override uint GetModelType()
 		{
-			return 0u;
+			return (uint)UIModelId.Match;
 		}
 
 		public void UpdateMatchTime(int timeMS)
@@ -57,7 +57,7 @@ namespace COW
 			// per-tick updates with the same value are dropped.
 			if (this.m_MatchTimeMS != timeMS) {
 				this.m_MatchTimeMS = timeMS;
-				this.NotifyDataChanged(2u, new object[0]);
+				this.NotifyDataChanged(PropID_MatchTime, new object[0]);
 			}
 		}
 
@@ -78,14 +78,14 @@ namespace COW
 			// A self-kill does not raise the counter.
 			if (player != null && killerID == player.PlayerID && beKilledID != player.PlayerID) {
 				this.m_LocalPlayerKillCount++;
-				this.NotifyDataChanged(4u, new object[0]);
+				this.NotifyDataChanged(PropID_LocalPlayerKillCount, new object[0]);
 			}
 			Player player2 = GameFacade.CurrentMatch().GetPlayer(killerID);
 			Player player3 = GameFacade.CurrentMatch().GetPlayer(beKilledID);
 			// The kill feed event is only raised when both players are still known to the current
 			// match.
 			if (player2 != null && player3 != null) {
-				this.NotifyDataChanged(16u, new object[]
+				this.NotifyDataChanged(PropID_KillOccurs, new object[]
 				{
 					player2,
 					player3,
@@ -101,7 +101,7 @@ namespace COW
 				return;
 			}
 			// A quit is reported as a kill event with the same player as both killer and victim.
-			this.NotifyDataChanged(16u, new object[]
+			this.NotifyDataChanged(PropID_KillOccurs, new object[]
 			{
 				player,
 				player,
@@ -112,7 +112,7 @@ namespace COW
 		public void OnAlivePlayerCountChanged(int remainingPlayer)
 		{
 			this.m_RemainingPlayer = remainingPlayer;
-			this.NotifyDataChanged(8u, new object[0]);
+			this.NotifyDataChanged(PropID_RemainingPlayer, new object[0]);
 		}
 	}
 }

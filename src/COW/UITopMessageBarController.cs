@@ -49,7 +49,7 @@ namespace COW
                 case ENetUIStatus.TryConnecting:
                     {
                         DOTween.Kill(StrNetFlushTweenID, false);
-                        m_View.SpriteConnectStatus.color = NetStatusColor[3];
+                        m_View.SpriteConnectStatus.color = NetStatusColor[(uint)ENetUIStatus.TryConnecting];
                         FlushUIRepeatedly();
                     } break;
             }

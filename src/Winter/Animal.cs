@@ -58,7 +58,7 @@ namespace Winter
 			msg.UniqueID = GlobalUniqueID;
 			msg.NickName = _NickName;
 
-			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_SET_NICK_NAME_NTF, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_SET_NICK_NAME_NTF, msg, (byte)message.ChannelType.ReliableSequenced);
 		}
 
 		/////////////////////////////////////
@@ -301,7 +301,7 @@ namespace Winter
 				msg.UniqueID = GlobalUniqueID;
 				msg.Impression = message.ProtoUtil.PackFloat(newImp);
 				msg.Method = (byte)method;
-				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_IMPRESSION, msg, 0);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_IMPRESSION, msg, (byte)message.ChannelType.Unreliable);
 			}
 			else
 			{
@@ -612,7 +612,7 @@ namespace Winter
 			}
 			message.C2S_RUDP_Interact_Identity msg = new message.C2S_RUDP_Interact_Identity();
 			msg.UniqueID = GlobalUniqueID;
-			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_START, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_START, msg, (byte)message.ChannelType.ReliableSequenced);
 
 		}
 
@@ -624,7 +624,7 @@ namespace Winter
 			}
 			message.C2S_RUDP_Interact_Identity msg = new message.C2S_RUDP_Interact_Identity();
 			msg.UniqueID = GlobalUniqueID;
-			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_STOP, msg, 2);
+			GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_SET_FREE_STOP, msg, (byte)message.ChannelType.ReliableSequenced);
 		}
 
 		private bool CheckSetFreeFacility()
@@ -717,7 +717,7 @@ namespace Winter
 				message.C2S_RUDP_AI_Move_INFO msg = new message.C2S_RUDP_AI_Move_INFO();
 				msg.AI_UniqueID = GlobalUniqueID;
 				msg.Target = message.ProtoUtil.PackVector3(vDest);
-				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_MOVE_TO_NTF, msg, 2);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_MOVE_TO_NTF, msg, (byte)message.ChannelType.ReliableSequenced);
 			}
 		}
 
@@ -1073,7 +1073,7 @@ namespace Winter
 				message.C2S_RUDP_AI_Move_INFO msg = new message.C2S_RUDP_AI_Move_INFO();
 				msg.AI_UniqueID = GlobalUniqueID;
 				msg.Target = message.ProtoUtil.PackVector3(Position);
-				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_SYNC_POSITION, msg, 2);
+				GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_AI_SYNC_POSITION, msg, (byte)message.ChannelType.ReliableSequenced);
 			}
 		}
 

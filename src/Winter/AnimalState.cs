@@ -319,7 +319,7 @@ namespace Winter
             msg.AnimalUniqueID = OwnerAnimal.GlobalUniqueID;
             msg.Position = message.ProtoUtil.PackVector3(OwnerAnimal.Position);
             // Sent whether or not the game is online or the animal is locally hosted.
-            GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_OUTPUT_START, msg, 2);
+            GameFacade.Send((ushort)message.MatchUDPMessageID.RUDP_ANIMAL_OUTPUT_START, msg, (byte)message.ChannelType.ReliableSequenced);
         }
     }
 }

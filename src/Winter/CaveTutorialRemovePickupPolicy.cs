@@ -36,7 +36,7 @@ namespace Winter
                 var pickup = item as ItemEntity;
                 // The whole front stack of a non-tool item is removed, not a single unit.
                 pickup.RemoveFromFront((int)pickup.GetCount(0));
-                COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent(112);
+                COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.INGAME_CAVE_ADDNEWITEM);
             }
 
             // The resource name is looked up once; a failed lookup stays INVALID and is retried on

@@ -22,7 +22,7 @@ namespace Winter
 				InteractStage stage = owner as InteractStage;
 				if (stage.Owner.DataID == 111)
 				{
-					COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent(113);
+					COW.GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)SolneZa.EventID.INGAME_CAVE_TUTORIALDONE);
 				}
             }
             return EInteractType.None;

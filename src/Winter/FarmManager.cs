@@ -528,7 +528,7 @@ namespace Winter
                     float countFactor = Mathf.Max(UnityEngine.Random.Range(1f - data.CountJitter, 1f + data.CountJitter), 0f);
                     itemCount = (uint)(((float)data.ItemCounts[currentIndex]) * countFactor);
                     ItemData itemData = ItemManager.instance.GetItemData(data.ItemIDs[currentIndex]);
-                    if ((int)itemData.SubType >= 1 && (int)itemData.SubType < 4) {
+                    if (itemData.SubType >= EItemSubType.Farming_Veggies && itemData.SubType < EItemSubType.Farming_Flower) {
                         isTool = true;
                     }
                 }

@@ -193,7 +193,7 @@ namespace Winter
                 FocusCellX = (sbyte)cell.x,
                 FocusCellZ = (sbyte)cell.z,
             };
-            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_USE_AFFECT_NTF, ntf, 2);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_USE_AFFECT_NTF, ntf, (byte)message.ChannelType.ReliableSequenced);
             return true;
         }
 
@@ -213,7 +213,7 @@ namespace Winter
                 MapID = (byte)grid.MapID,
                 FocusCellCoords = coords,
             };
-            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_USE_AFFECT_LIST_NTF, ntf, 2);
+            GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_PLAYER_USE_AFFECT_LIST_NTF, ntf, (byte)message.ChannelType.ReliableSequenced);
             return true;
         }
 

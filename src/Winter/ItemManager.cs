@@ -327,7 +327,7 @@ namespace Winter
                     {
                         if (!isOwner && !mOwner.IsInFriendZone)
                         {
-                            GameFacade.CurrentGameEventDispatcher().DispatchEvent(94u, TSingleton<LocManager>.instance.DoLoc("WTXT_USE_NOTHOST"));
+                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TSingleton<LocManager>.instance.DoLoc("WTXT_USE_NOTHOST"));
                             return false;
                         }
                     }
@@ -336,12 +336,12 @@ namespace Winter
                     {
                         if (!isOwner || currentGrid == null || currentGrid.MapType != EMapType.Barn)
                         {
-                            GameFacade.CurrentGameEventDispatcher().DispatchEvent(94u, TSingleton<LocManager>.instance.DoLoc("WTXT_CANNOT_HATCH_EEGS"));
+                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TSingleton<LocManager>.instance.DoLoc("WTXT_CANNOT_HATCH_EEGS"));
                             return false;
                         }
                         var currentCell = mOwner.FocusedCell;
-                        // Slot 2 of the focused cell must be empty for an egg to be used.
-                        if (currentCell.boxElements[2] != null)
+                        // The Normal layer slot of the focused cell must be empty for an egg to be used.
+                        if (currentCell.boxElements[(int)EBoxElementLayer.Normal] != null)
                         {
                             return false;
                         }
@@ -351,7 +351,7 @@ namespace Winter
                     {
                         if (!isOwner || currentGrid == null || currentGrid.MapType != EMapType.House)
                         {
-                            GameFacade.CurrentGameEventDispatcher().DispatchEvent(94u, TSingleton<LocManager>.instance.DoLoc("WTXT_CANNOT_USE"));
+                            GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TSingleton<LocManager>.instance.DoLoc("WTXT_CANNOT_USE"));
                             return false;
                         }
                         return true;
@@ -507,7 +507,7 @@ namespace Winter
 
                 if (!_addHP && !_addSP)
                 {
-                    GameFacade.CurrentGameEventDispatcher().DispatchEvent(94u, TSingleton<LocManager>.instance.DoLoc("WTXT_EAT_ON_MAXHP"));
+                    GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.FLOATING_TEXT, TSingleton<LocManager>.instance.DoLoc("WTXT_EAT_ON_MAXHP"));
                     return;
                 }
 
@@ -798,10 +798,10 @@ namespace Winter
 				if (cell == null) {
 					return;
 				}
-				// A layer-0 furniture piece replaces whatever already sits in ground slot 0.
-				if ((int)entityData.layer == 0 && cell.boxElements[0] != null && cell.boxElements[0].Content != null) {
+				// A layer-None furniture piece replaces whatever already sits in the None (ground) slot.
+				if (entityData.layer == EBoxElementLayer.None && cell.boxElements[(int)EBoxElementLayer.None] != null && cell.boxElements[(int)EBoxElementLayer.None].Content != null) {
 					//把原来的地面干掉
-					cell.boxElements [0].Content.Die ();
+					cell.boxElements [(int)EBoxElementLayer.None].Content.Die ();
 				}
 
                 EBoxRotType rotType = BoxElement.GetRotTypeByForward(pos - Owner.Position);

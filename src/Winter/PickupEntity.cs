@@ -427,9 +427,9 @@ namespace Winter
 
         public bool OnTouchOtherTransform(Transform target)
         {
-            // Only type 0 pickups with a real item and a positive count can be handed to a target,
+            // Only EItem pickups with a real item and a positive count can be handed to a target,
             // and never while flying to a gatherer.
-            if ((int)PickupType != 0 || mItemID == 0 || Count <= 0 || AutoGatherer != null)
+            if (PickupType != EPickupType.EItem || mItemID == 0 || Count <= 0 || AutoGatherer != null)
                 return false;
 
             // A temporary item carries the pickup's stack into the target; whatever it leaves

@@ -337,7 +337,7 @@ namespace Winter
                 {
                     return true;
                 }
-                BoxElement box = cell.boxElements[2];
+                BoxElement box = cell.boxElements[(int)EBoxElementLayer.Normal];
                 if (box == null || box.BoxType != EBoxElementType.PlantField)
                 {
                     return true;

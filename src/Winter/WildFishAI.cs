@@ -81,7 +81,7 @@ namespace Winter
             message.PWildFish_State_Change stateChange = new message.PWildFish_State_Change();
             stateChange.FishID = OwnerWildFish.GlobalUniqueID;
             stateChange.StateID = (byte)state;
-            COW.GameFacade.Send(528u, stateChange, 2);
+            COW.GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_WILDFISH_STATE, stateChange, (byte)message.ChannelType.ReliableSequenced);
         }
     }
 

@@ -380,7 +380,7 @@ namespace Servers
             {
                 playerID++;
             }
-            if (room.Players.Count >= m_RoomSize || playerID > 127)
+            if (room.Players.Count >= m_RoomSize || playerID > (byte)COW.PlayerID.MAXPLAYERID)
             {
                 SendReliable(session, (uint)MatchUDPMessageID.RUDP_JOIN_MATCH,
                     Bytes(new S2C_RUDP_JoinMatch_Res { Reason = MatchUDPMessageErrorCode.ERR_JOINMATCH_FAILED_ROOM_FULL }));

@@ -48,12 +48,11 @@ namespace DG.Tweening
         {
             Quaternion from = Quaternion.identity;
             Quaternion to = Quaternion.Euler(endValue);
-            TweenerCore<float> t = DOTween.To(() =>
+            return Targeted(DOTween.To(() =>
             {
                 from = target.localRotation;
                 return 0f;
-            }, x => target.localRotation = Quaternion.SlerpUnclamped(from, to, x), 1f, duration);
-            return Targeted(t, target);
+            }, x => target.localRotation = Quaternion.SlerpUnclamped(from, to, x), 1f, duration), target);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace TextFx
         [NonSerialized] bool m_Playing;
         [NonSerialized] Action m_OnFinish;
 
-        [NonSerialized] int LettersShown;
+        [NonSerialized] int m_LettersShown;
 
         public LetterAnimation GetAnimation(int index)
         {
@@ -61,7 +61,7 @@ namespace TextFx
         /// <summary>Gets the animations ready for the current text.</summary>
         public void PrepareAnimationData(ANIMATION_DATA_TYPE type)
         {
-            LettersShown = Math.Min(LettersShown, m_LetterCount);
+            m_LettersShown = Math.Min(m_LettersShown, m_LetterCount);
         }
 
         /// <summary>Back to no letter shown, not playing.</summary>
@@ -69,7 +69,7 @@ namespace TextFx
         {
             m_Playing = false;
             m_Timer = 0f;
-            LettersShown = 0;
+            m_LettersShown = 0;
         }
 
         public void PlayAnimation(float delay = 0f)
@@ -86,7 +86,7 @@ namespace TextFx
         {
             m_Delay = delay;
             m_Timer = 0f;
-            LettersShown = 0;
+            m_LettersShown = 0;
             m_OnFinish = onFinish;
             m_Playing = true;
         }
@@ -103,8 +103,8 @@ namespace TextFx
             {
                 return;
             }
-            LettersShown = Math.Min(m_LetterCount, (int)(t * LettersPerSecond * m_animation_speed_factor));
-            if (LettersShown >= m_LetterCount)
+            m_LettersShown = Math.Min(m_LetterCount, (int)(t * LettersPerSecond * m_animation_speed_factor));
+            if (m_LettersShown >= m_LetterCount)
             {
                 m_Playing = false;
                 Action done = m_OnFinish;

@@ -63,7 +63,7 @@ namespace UnityEngine
                 Lifecycle.suspended--;
             }
             Lifecycle.Activate(root);
-            return original is GameObject ? (Object)root : map[original];
+            return original is GameObject ? root : map[original];
         }
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
@@ -91,10 +91,10 @@ namespace UnityEngine
             foreach (Transform child in src.transform.children)
             {
                 if (child.go.destroyed) continue;
-                GameObject cc = CopyTree(child.go, map);
-                cc.transform.parentInternal = go.transform;
-                go.transform.children.Add(cc.transform);
-                EngineLoop.RemoveRoot(cc);
+                GameObject childCopy = CopyTree(child.go, map);
+                childCopy.transform.parentInternal = go.transform;
+                go.transform.children.Add(childCopy.transform);
+                EngineLoop.RemoveRoot(childCopy);
             }
             return go;
         }

@@ -13,22 +13,22 @@ namespace UnityEngine
 
         // The named method of the behaviour's class or its bases (private ones too) taking the given number of
         // parameters (0 or 1); with a negative count, one taking |count|-1 parameters is preferred, else the other.
-        internal static MethodInfo Find(Type type, string name, int parameters = -1)
+        internal static MethodInfo Find(Type type, string name, int parameterCount = -1)
         {
-            if (parameters < 0)
+            if (parameterCount < 0)
             {
-                int first = -parameters - 1;
+                int first = -parameterCount - 1;
                 return Find(type, name, first) ?? Find(type, name, 1 - first);
             }
             Dictionary<string, MethodInfo> byName;
             if (!cache.TryGetValue(type, out byName)) cache[type] = byName = new Dictionary<string, MethodInfo>();
-            string key = parameters == 0 ? name : name + "/1";
+            string key = parameterCount == 0 ? name : name + "/1";
             MethodInfo found;
             if (byName.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters && !m.IsGenericMethodDefinition);
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameterCount && !m.IsGenericMethodDefinition);
             }
             byName[key] = found;
             return found;
@@ -44,8 +44,7 @@ namespace UnityEngine
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
             try
             {
-                object result = m.Invoke(mb, args);
-                IEnumerator routine = result as IEnumerator;
+                IEnumerator routine = m.Invoke(mb, args) as IEnumerator;
                 if (routine != null) mb.StartCoroutine(routine);
             }
             catch (TargetInvocationException e)

@@ -165,7 +165,7 @@ namespace UnityEngine
             return null;
         }
 
-        static float F(JsonElement a, int i) { return a.GetArrayLength() > i ? a[i].GetSingle() : 0f; }
+        static float FloatAt(JsonElement a, int i) { return a.GetArrayLength() > i ? a[i].GetSingle() : 0f; }
 
         static object Convert(JsonElement v, Type t, GameObject root)
         {
@@ -184,8 +184,8 @@ namespace UnityEngine
             }
             if (v.ValueKind == JsonValueKind.Array && t.IsValueType && t.Assembly == typeof(Object).Assembly)
             {
-                if (t == typeof(Vector3)) return new Vector3(F(v, 0), F(v, 1), F(v, 2));
-                if (t == typeof(Color)) return new Color(F(v, 0), F(v, 1), F(v, 2), v.GetArrayLength() > 3 ? F(v, 3) : 1f);
+                if (t == typeof(Vector3)) return new Vector3(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2));
+                if (t == typeof(Color)) return new Color(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2), v.GetArrayLength() > 3 ? FloatAt(v, 3) : 1f);
             }
             if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t, root);
             if (t.IsArray)

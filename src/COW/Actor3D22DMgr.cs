@@ -138,7 +138,7 @@ namespace COW
 			m_tex2WorldScale = new Vector2(1f/offset.y, 1f/offset.x);
 			m_tex2WorldScale *= 1f/m_landscapeRate;
 
-			m_3D22DScale = (float)Screen.height/(float)Height;
+			m_3D22DScale = (float)Screen.height/Height;
 			// Above the 1920 reference the sprite world size grows; below it the slot size shrinks
 			// instead.
 			if (m_screenScale > 1f)
@@ -221,9 +221,9 @@ namespace COW
 			
 			//from 0 to 1
 			Vector4 uv = Vector4.zero;
-			uv.x = (float)atlasWidth/(float)Width;
-			uv.y = (float)atlasHigth/(float)Height;
-			uv.z = (float)outXf/Width;
+			uv.x = (float)atlasWidth/Width;
+			uv.y = (float)atlasHigth/Height;
+			uv.z = outXf/Width;
 			// AtlasHeightOffset is a fraction of slot height shifting the actor up inside its
 			// slot.
 			float hightOffset = actor.AtlasHeightOffset * atlasHigth;

@@ -284,9 +284,8 @@ namespace COW
 
 		private void UpdateMaterialProperties()
 		{
-			Vector4 uv = m_atlasUVOffset;
 			// UV offset is written every frame, tint only when it changed.
-			m_spriteMatProps.SetVector("_uvOffset", uv);
+			m_spriteMatProps.SetVector("_uvOffset", m_atlasUVOffset);
 
 			if (m_updateTint)
 			{

@@ -202,8 +202,7 @@ namespace COW
 
             // The event array has 4 slots, so AttackableEventType values used as indices must be
             // 0..3.
-            int count = 4;
-            m_attackableEvents = new AttackableEvent[count];
+            m_attackableEvents = new AttackableEvent[4];
         }
 
         protected virtual void SetMeshVisible( bool visible ) { }

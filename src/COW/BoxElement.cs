@@ -349,23 +349,23 @@ namespace COW
                 Vector3 center = grid.GetCellCenter(cell.x, cell.z);
                 float x = center.x;
                 float z = center.z;
-                bool xx = data.CenterAtCrossX();
-                bool zz = data.CenterAtCrossZ();
+                bool centerAtCrossX = data.CenterAtCrossX();
+                bool centerAtCrossZ = data.CenterAtCrossZ();
                 // A 90 or 270 degree turn swaps the footprint's axes, so the cross-centering flags
                 // are swapped too.
                 if (RotType == EBoxRotType.Rot_90 || RotType == EBoxRotType.Rot_270)
                 {
-                    bool t = xx;
-                    xx = zz;
-                    zz = t;
+                    bool t = centerAtCrossX;
+                    centerAtCrossX = centerAtCrossZ;
+                    centerAtCrossZ = t;
                 }
                 // Footprints centered on a grid line snap to the nearest cell cross on that axis
                 // instead of the cell center.
-                if (xx)
+                if (centerAtCrossX)
                 {
                     x = grid.GetNearestCrossAtX(transform.position);
                 }
-                if (zz)
+                if (centerAtCrossZ)
                 {
                     z = grid.GetNearestCrossAtZ(transform.position);
                 }
@@ -626,8 +626,7 @@ namespace COW
         /// </summary>
         public bool IsFeedingTrough()
         {
-            int harvestID = mContent.HarvestItemID;
-            ItemData itemData = ItemManager.instance.GetItemData((uint)harvestID);
+            ItemData itemData = ItemManager.instance.GetItemData((uint)mContent.HarvestItemID);
             return itemData != null && itemData.SubType == EItemSubType.Furniture_Crib;
         }
         public virtual bool TipIsValid(ETipType tipType)

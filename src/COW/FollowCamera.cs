@@ -16,7 +16,7 @@ namespace COW
 		
 		private Transform m_Target;                                     // 镜头跟随的目标  
 		
-		private Transform m_mainCameraTF;                               // camera的transform
+		private Transform m_cameraPivotTF;                               // camera的transform
 		
 		private Transform m_CachedTransform;                            // 镜头的transform
 		
@@ -26,7 +26,7 @@ namespace COW
 
 		private ScreenEffectPlayer m_screenEffectPlayer;
 
-		private Vector3 landscapeViewSize;
+		private Vector3 landscapeViewOffset;
 
 		private CameraShaker m_CameraShaker;
         
@@ -117,7 +117,7 @@ namespace COW
             {
                 if (m_mainCamera == null)
                 {
-                    m_mainCamera = m_mainCameraTF.GetComponent<Camera>();
+                    m_mainCamera = m_cameraPivotTF.GetComponent<Camera>();
                 }
                 return m_mainCamera;
             }
@@ -128,7 +128,7 @@ namespace COW
         {
             get
             {
-                return m_mainCameraTF.position;
+                return m_cameraPivotTF.position;
             }
         }
         #endregion
@@ -154,7 +154,7 @@ namespace COW
             {
                 // The pivot that takes pitch and distance is the camera's parent, not the camera.
                 // SnapToTarget and the debug methods depend on that parent.
-                m_mainCameraTF = m_mainCamera.transform.parent;
+                m_cameraPivotTF = m_mainCamera.transform.parent;
             }
 
             // Runs even when no child Camera was found, so a rig without one fails here.
@@ -173,13 +173,13 @@ namespace COW
 
         void Init()
         {
-            landscapeViewSize = Vector3.zero;
+            landscapeViewOffset = Vector3.zero;
             // Copies only x, y, z from the config. This is the offset general view returns to.
             for (int i = 0; i < 3; ++i)
             {
-                landscapeViewSize[i] = GameFacade.GetGameConfig().LandscapeViewOffset[i];
+                landscapeViewOffset[i] = GameFacade.GetGameConfig().LandscapeViewOffset[i];
             }
-            m_DestPositionOffset = landscapeViewSize;
+            m_DestPositionOffset = landscapeViewOffset;
 
             // Current and target start equal, so no transition is pending until ToggleViewStyle
             // runs.
@@ -206,8 +206,8 @@ namespace COW
             // Pitch is written before the local position because the position is taken along the
             // new forward vector. The camera pivot sits mCurDistance back along its view direction
             // from the rig.
-            m_mainCameraTF.eulerAngles = new Vector3(mCurAngle, 0, 0);
-            m_mainCameraTF.localPosition = -m_mainCameraTF.forward * mCurDistance;			
+            m_cameraPivotTF.eulerAngles = new Vector3(mCurAngle, 0, 0);
+            m_cameraPivotTF.localPosition = -m_cameraPivotTF.forward * mCurDistance;			
         }		
 		
         /// 按照m_MoveSmoothing跟随目标
@@ -295,9 +295,9 @@ namespace COW
         {
             // The distance is read back from the pivot's local position, which SnapToTarget keeps
             // at exactly mCurDistance.
-            float dist = m_mainCameraTF.localPosition.magnitude;
+            float dist = m_cameraPivotTF.localPosition.magnitude;
 
-            return string.Format("fov={0};dist={1};pitch={2}", Cam.fieldOfView, dist, m_mainCameraTF.eulerAngles.x);
+            return string.Format("fov={0};dist={1};pitch={2}", Cam.fieldOfView, dist, m_cameraPivotTF.eulerAngles.x);
         }
 
         public void Dbg_SetCurrentSettings(string setting)
@@ -418,7 +418,7 @@ namespace COW
                         ChangeTiltShift(false);
                         mTargetAngle = PitchDegree;
                         mTargetDistance = FollowDistance;
-                        targetOffsetPos = landscapeViewSize;
+                        targetOffsetPos = landscapeViewOffset;
                         hudPartState = EHudPartState.Enable;
                         targetfov = GeneralFov;
                         break;

@@ -142,10 +142,10 @@ namespace COW
 
         public static ETeamID LocalTeamID()
         {
-            var matchGame = CurrentMatch();
-            if (matchGame != null)
+            var match = CurrentMatch();
+            if (match != null)
             {
-                return matchGame.LocalTeamID;
+                return match.LocalTeamID;
             }
             return ETeamID.Invalid;
         }

@@ -55,7 +55,7 @@ namespace COW
                 gmap.ModeType = type;
                 gmap.Name = name;
                 gmap.ResID = resID;
-                gmap.ServerID = (uint)0;
+                gmap.ServerID = 0;
                 // GetConfig compares map Names, so a config is reused only from an earlier map
                 // whose Name equals this mode string. Otherwise a new one is built from "default"
                 // overlaid by the mode's section.

@@ -116,7 +116,7 @@ namespace COW
         public int TreeZoneOffset = 1;
         public int DayUpdateHour = 5;
 
-        public int PushNTFMinInterval = (int)(60 * 30); // 30 minutes
+        public int PushNTFMinInterval = 60 * 30; // 30 minutes
         public float DefaultPlantEliteRatio = 0.1f;
         public float RequestAnnouncementInterval = 60 * 5;
 

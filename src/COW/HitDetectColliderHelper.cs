@@ -143,13 +143,13 @@ namespace COW
     public class PhysicsUtil
     {
         //触发检测Layer，不含Pickup  
-        public static readonly int TraceFlag_Scene = (1 << (int)Layers.Scene);
-        public static readonly int TraceFlag_Static = (1 << (int)Layers.Static);
-        public static readonly int TraceFlag_Dynamic = (1 << (int)Layers.Dynamic);
-        public static readonly int TraceFlag_Hero = (1 << (int)Layers.Hero);
-        public static readonly int TraceFlag_Ally = (1 << (int)Layers.Ally);
-        public static readonly int TraceFlag_Enemy = (1 << (int)Layers.Enemy);
-        public static readonly int TraceFlag_Pickup = (1 << (int)Layers.Pickup);
+        public static readonly int TraceFlag_Scene = (1 << Layers.Scene);
+        public static readonly int TraceFlag_Static = (1 << Layers.Static);
+        public static readonly int TraceFlag_Dynamic = (1 << Layers.Dynamic);
+        public static readonly int TraceFlag_Hero = (1 << Layers.Hero);
+        public static readonly int TraceFlag_Ally = (1 << Layers.Ally);
+        public static readonly int TraceFlag_Enemy = (1 << Layers.Enemy);
+        public static readonly int TraceFlag_Pickup = (1 << Layers.Pickup);
         public static readonly int TraceFlag_Character = TraceFlag_Hero | TraceFlag_Ally | TraceFlag_Enemy;
         public static readonly int TraceFlag_GroundLike = TraceFlag_Scene | TraceFlag_Static;
         /// <summary>
@@ -157,7 +157,7 @@ namespace COW
         /// </summary>
         public static readonly int TraceFlag_PickupCollide = ~TraceFlag_Pickup;
         public static readonly int TraceFlag_All = -1;
-        public static readonly int TraceFlag_Occluder = (1 << (int)Layers.Occluder);
+        public static readonly int TraceFlag_Occluder = (1 << Layers.Occluder);
 
         public static readonly float GRAVITY = -9.8f;
 
@@ -388,16 +388,16 @@ namespace COW
         /// the ray. A start inside the sphere reports distance 0, with the normal pointing from the
         /// centre toward the start.
         /// </summary>
-        public static bool RaycastSphere(Vector3 Origin, float Radius, Vector3 Start, Vector3 Dir, float Length, ref HitResult hitObjectInfo)
+        public static bool RaycastSphere(Vector3 Origin, float Radius, Vector3 Start, Vector3 Dir, float Length, ref HitResult hitResult)
         {
             Vector3 diff = Origin - Start;
             float ds = diff.sqrMagnitude;
             float radsqr = Radius * Radius;
             if (ds < radsqr)
             {
-                hitObjectInfo.HitLocation = Start;
-                hitObjectInfo.Distance = 0;
-                hitObjectInfo.HitNormal = -(diff.normalized);
+                hitResult.HitLocation = Start;
+                hitResult.Distance = 0;
+                hitResult.HitNormal = -(diff.normalized);
                 return true;
             }
             else if (Length < 0.0001f)
@@ -427,9 +427,9 @@ namespace COW
                 return false;
             }
 
-            hitObjectInfo.HitLocation = Start + Dir * f;
-            hitObjectInfo.Distance = f;
-            hitObjectInfo.HitNormal = (hitObjectInfo.HitLocation - Origin).normalized;
+            hitResult.HitLocation = Start + Dir * f;
+            hitResult.Distance = f;
+            hitResult.HitNormal = (hitResult.HitLocation - Origin).normalized;
             return true;
         }
 
@@ -447,7 +447,7 @@ namespace COW
         /// space, the cap and side parts it crosses are tested in the order top, bottom, cylinder,
         /// and the result is moved back to world space. Result == false means a hit was found.
         /// </summary>
-        public static bool RaycastCapsule(Vector3 center, Quaternion rot, float height, float Radius, Vector3 Start, Vector3 End, ref HitResult hitObjectInfo)
+        public static bool RaycastCapsule(Vector3 center, Quaternion rot, float height, float Radius, Vector3 Start, Vector3 End, ref HitResult hitResult)
         {
             Quaternion invrot = Quaternion.Inverse(rot);
             Vector3 start = invrot * (Start - center);
@@ -504,12 +504,12 @@ namespace COW
             if (topcap)
             {
                 offset.z = halfheight;
-                result = !RaycastSphere(offset, Radius, start, diff, l, ref hitObjectInfo);
+                result = !RaycastSphere(offset, Radius, start, diff, l, ref hitResult);
                 if (!result)
                 {
                     // A sphere hit counts only on the outer hemisphere. A hit below the top plane
                     // belongs to the cylinder, so testing continues.
-                    if (!(hitObjectInfo.HitLocation.z >= halfheight))
+                    if (!(hitResult.HitLocation.z >= halfheight))
                         result = true;
                 }
             }
@@ -517,10 +517,10 @@ namespace COW
             if (beneathcap && result)
             {
                 offset.z = -halfheight;
-                result = !RaycastSphere(offset, Radius, start, diff, l, ref hitObjectInfo);
+                result = !RaycastSphere(offset, Radius, start, diff, l, ref hitResult);
                 if (!result)
                 {
-                    if (!(hitObjectInfo.HitLocation.z <= -halfheight))
+                    if (!(hitResult.HitLocation.z <= -halfheight))
                         result = true;
                 }
             }
@@ -531,9 +531,9 @@ namespace COW
                 // the location stays in world space, unlike the other results.
                 if (Square2D(start) <= radsqr && start.z <= halfheight && start.z >= -halfheight)
                 {
-                    hitObjectInfo.HitLocation = Start;
-                    hitObjectInfo.Distance = 0;
-                    hitObjectInfo.HitNormal = -(diff);
+                    hitResult.HitLocation = Start;
+                    hitResult.Distance = 0;
+                    hitResult.HitNormal = -(diff);
                     return true;
                 }
                 else
@@ -555,16 +555,16 @@ namespace COW
                             && (z <= halfheight)
                             && (z >= -halfheight))
                         {
-                            hitObjectInfo.Distance = f;
+                            hitResult.Distance = f;
 
-                            hitObjectInfo.HitLocation.x = start.x + f * diff.x;
-                            hitObjectInfo.HitLocation.y = start.y + f * diff.y;
-                            hitObjectInfo.HitLocation.z = z;
+                            hitResult.HitLocation.x = start.x + f * diff.x;
+                            hitResult.HitLocation.y = start.y + f * diff.y;
+                            hitResult.HitLocation.z = z;
 
-                            hitObjectInfo.HitNormal.x = hitObjectInfo.HitLocation.x;
-                            hitObjectInfo.HitNormal.y = hitObjectInfo.HitLocation.y;
-                            hitObjectInfo.HitNormal.z = 0;
-                            hitObjectInfo.HitNormal.Normalize();
+                            hitResult.HitNormal.x = hitResult.HitLocation.x;
+                            hitResult.HitNormal.y = hitResult.HitLocation.y;
+                            hitResult.HitNormal.z = 0;
+                            hitResult.HitNormal.Normalize();
 
                             result = false;
                         }
@@ -574,8 +574,8 @@ namespace COW
 
             if (result == false)
             {
-                hitObjectInfo.HitLocation = rot * hitObjectInfo.HitLocation + center;
-                hitObjectInfo.HitNormal = rot * hitObjectInfo.HitNormal;
+                hitResult.HitLocation = rot * hitResult.HitLocation + center;
+                hitResult.HitNormal = rot * hitResult.HitNormal;
                 return true;
             }
             else
@@ -589,7 +589,7 @@ namespace COW
         /// larger of the X and Z scale, and the cylinder length is height minus two radii. Both are
         /// clamped to at least 0.00001 so that they never reach zero.
         /// </summary>
-        public static bool RaycastCapsule(CapsuleCollider coll, Transform trans, Vector3 Start, Vector3 End, ref HitResult hitObjectInfo)
+        public static bool RaycastCapsule(CapsuleCollider coll, Transform trans, Vector3 Start, Vector3 End, ref HitResult hitResult)
         {
             Vector3 lossScale = trans.lossyScale;
             float height = Mathf.Max(Mathf.Abs(coll.height * lossScale.y), 0);
@@ -613,7 +613,7 @@ namespace COW
                     break;
             }
 
-            return RaycastCapsule(center, rot, cylHeight, radius, Start, End, ref hitObjectInfo);
+            return RaycastCapsule(center, rot, cylHeight, radius, Start, End, ref hitResult);
         }
 
         /// <summary>

@@ -165,11 +165,9 @@ namespace COW {
                     // 工具
                     case EItemType.EItem_Tool:
                         itemPlusInfoTitleLabel.text = LocManager.instance.DoLoc("UITXT_ITEM_ATTACK_POWER"); // #Attack Power:
-                        string attackPower = string.Empty;
                         // Only the first strength entries are shown, for example min 3 and max 7
                         // give "3 ~ 7".
-                        attackPower = tool.MinStrenth[0].ToString() + " ~ " + tool.MaxStrenth[0].ToString();
-                        itemPlusInfoLabel.text = attackPower;
+                        itemPlusInfoLabel.text = tool.MinStrenth[0].ToString() + " ~ " + tool.MaxStrenth[0].ToString();
 
                         itemPlusInfoTitleLabel2.text = LocManager.instance.DoLoc("UITXT_ITEM_DURABILITY"); // #Durability
                         itemPlusInfoLabel2.text = tool.Durability.ToString();

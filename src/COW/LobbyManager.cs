@@ -358,7 +358,6 @@ namespace COW
                 if (m_scheduleNextLobbyInfo.NextGameType != null && 
                     (LobbyGameIns == null || LobbyGameIns.GetType() != m_scheduleNextLobbyInfo.NextGameType))
                 {
-                    object param = null;
                     if(m_scheduleNextLobbyInfo.NextGameType.IsSubclassOf(typeof(MatchGame)) && 
                         UserSelectedHeroData == null)
                     {
@@ -366,7 +365,7 @@ namespace COW
                         UserSelectedHeroData = listHeroData[1];
                     }
                     
-                    GameFacade.CutInAndLoad(m_scheduleNextLobbyInfo.NextGameType, param);
+                    GameFacade.CutInAndLoad(m_scheduleNextLobbyInfo.NextGameType, null);
 
                     m_scheduleNextLobbyInfo.LobbyStageIdForPostLoad = m_scheduleNextLobbyInfo.NextLobbyStageId;
                     m_scheduleNextLobbyInfo.NextLobbyStageId = ELobbyStage.ELobbyStage_None;

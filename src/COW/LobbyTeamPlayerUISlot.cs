@@ -68,10 +68,10 @@ namespace COW
 
             // This matches the new item's widget depth to the container, so it draws at the
             // container's layer and not at the prefab's own depth.
-            UIWidget popListWidget = InItemContainerGO.GetComponent<UIWidget>();
-            if(popListWidget)
+            UIWidget containerWidget = InItemContainerGO.GetComponent<UIWidget>();
+            if(containerWidget)
             {
-                NGUITools.AdjustDepth(newItemGO, popListWidget.depth);
+                NGUITools.AdjustDepth(newItemGO, containerWidget.depth);
             }
             newItem.Init(InItemContainerGO, InShowNameLabel, InStrSlotId);
             return newItem;

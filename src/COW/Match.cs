@@ -108,9 +108,7 @@ namespace COW
 		/// <summary> Static creation function </summary>
 		public static Match CreateMatch<T>() where T : Match, new()
 		{
-			Match newMatch = new T();
-			
-			return newMatch;
+			return new T();
 		}
 		
 		/// <summary> Interface beginning the match </summary>

@@ -222,7 +222,7 @@ internal abstract class MatchGame : COWGameBase
             ResourceID lastDeathSound = ResourceID.INVALID;
             ResourceID lastRespawnSound = ResourceID.INVALID;
             foreach (var hero in heros) {
-                var h = hero as HeroData;
+                var h = hero;
                 if (h.ID == heroID) {
                     list.Add(h.ResID);
 

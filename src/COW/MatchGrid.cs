@@ -185,8 +185,7 @@ namespace COW {
             }
         
             public bool IsAnimalSetFreeFacility() {
-                BoxElement[] arrBox = boxElements;
-                foreach (BoxElement box in arrBox) {
+                foreach (BoxElement box in boxElements) {
                     if (box != null && box.BoxType == EBoxElementType.FurnitureHolder) {
                         FurnitureHolder fh = box as FurnitureHolder;
                         // Cast via 'as' after checking BoxType. A FurnitureHolder BoxType on a
@@ -779,7 +778,7 @@ namespace COW {
 
             List<Vector3> ret = new List<Vector3>();
             if (data != null) {
-                for (int i = 0; i < (int)data.GetBoxCount(); ++i) {
+                for (int i = 0; i < data.GetBoxCount(); ++i) {
                     sbyte x = 0;
                     sbyte z = 0;
                     if (data.GetBoxAt(i, ref x, ref z)) {

@@ -149,7 +149,7 @@ namespace COW
         {
             if (HeadFree != null)
             {
-                ShadowState news = HeadFree.next;
+                ShadowState newFreeHead = HeadFree.next;
                 ShadowState result = HeadFree;
                 // Unlink the node before handing it out. Its old field values are kept, so callers
                 // have to overwrite all of them.
@@ -157,7 +157,7 @@ namespace COW
 
                 result.Tick = newTickCount;
 
-                HeadFree = news;
+                HeadFree = newFreeHead;
                 return result;
             }
 

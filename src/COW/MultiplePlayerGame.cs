@@ -293,15 +293,15 @@ namespace COW
             joinMatch.UserID = GameFacade.LocalPlayerUserID;
             joinMatch.RoomID = GameConfig.GameServerMatchID;
             //Winter rpg leaderbord进入好友牧场，传入现在牧场主ID
-            ulong fishOwner = FarmManager.instance.TargetUserIDOverride;
+            ulong hostUserID = FarmManager.instance.TargetUserIDOverride;
             // A nonzero override from the farm manager wins; otherwise the match owner ID is used,
             // and with no owner the local player hosts.
-            if (fishOwner == 0)
+            if (hostUserID == 0)
             {
                 //如果有HISHOOWER，取HISHOOWER
-                fishOwner = GameConfig.GameServerMatchOwnerID == 0 ? GameFacade.LocalPlayerUserID : GameConfig.GameServerMatchOwnerID;
+                hostUserID = GameConfig.GameServerMatchOwnerID == 0 ? GameFacade.LocalPlayerUserID : GameConfig.GameServerMatchOwnerID;
             }
-            joinMatch.HostUserID = fishOwner;
+            joinMatch.HostUserID = hostUserID;
             joinMatch.NickName = LobbyManager.instance.UserNickname;
             joinMatch.Key = GameConfig.GameServerBattleToken;
 			joinMatch.MapID = (byte)GetSelectedMapID();

@@ -93,14 +93,14 @@ namespace COW
         /// </summary>
         int GetSpAddOnByLevel(byte level)
         {
-            int defaultLevelAddons = HeroData.LevelAddonSP.Length;
-            if (level - 1 < defaultLevelAddons)
+            int levelAddOnLen = HeroData.LevelAddonSP.Length;
+            if (level - 1 < levelAddOnLen)
             {
                 return HeroData.LevelAddonSP[(int)level - 1];
             }
             else
             {
-                return HeroData.LevelAddonSP[defaultLevelAddons - 1];
+                return HeroData.LevelAddonSP[levelAddOnLen - 1];
             }
         }
 
@@ -548,9 +548,8 @@ namespace COW
                 heroID = (ushort)randHero.ID;
             }
 
-            foreach (HeroData _hd in heroList)
+            foreach (HeroData heroData in heroList)
             {
-                HeroData heroData = _hd;
                 if (heroData.ID == heroID)
                 {
                     modelResID = heroData.ResID;
@@ -1274,28 +1273,28 @@ namespace COW
             Forward = vDirection;
 
             Vector3 vCurrentPos = Position;
-            MatchGrid.Cell nLastGridPosIndex = StandingCell;
+            MatchGrid.Cell lastStandingCell = StandingCell;
             StandingCell = null;
 
             Vector3 vMovement = m_PhysXData.Velocity * deltaTime;
             m_MCInfo.Start(CachedTransform.position);
-            Vector3 vMovementAsup = vMovement;
+            Vector3 intendedMovement = vMovement;
             vMovement.y -= 0.1f; // 保证角色一定和地面接触，否则IsGrounded会出错
             m_CharacterController.Move(vMovement);
 
             // Slides along a wall only when the hit faces more than 5° away from the move, so
             // head-on pushes aren't turned sideways. The slide uses the distance the blocked move
             // lost (for 0.1 asked and 0.04 moved, 0.06 along the wall).
-            if (m_MCInfo.enabled && m_MCInfo.hit != null && !IsBlindPlayer() && Vector3.Angle(-m_MCInfo.hit.normal, vMovementAsup) > 5f)
+            if (m_MCInfo.enabled && m_MCInfo.hit != null && !IsBlindPlayer() && Vector3.Angle(-m_MCInfo.hit.normal, intendedMovement) > 5f)
             {
                 Vector3 passed = CachedTransform.position - m_MCInfo.startPosition;
                 Vector3 normal = Vector3.Cross(m_MCInfo.hit.normal, Vector3.up);
-                float diff = vMovementAsup.magnitude - passed.magnitude;
+                float diff = intendedMovement.magnitude - passed.magnitude;
 
                 Vector3 fn = normal.normalized;
                 // The wall tangent is flipped to point with the move so the slide never goes
                 // backward.
-                if (Vector3.Dot(fn, vMovementAsup) < 0f) fn *= -1f;
+                if (Vector3.Dot(fn, intendedMovement) < 0f) fn *= -1f;
                 normal = fn * diff;
 
                 Forward = fn;
@@ -1310,9 +1309,9 @@ namespace COW
                 StandingCell = CurrentMatchGrid.GetCellByPosition(Position);
                 // Entering a blocked cell first tries sliding along one axis; if that also ends in
                 // a blocked cell, or no axis works, the move is undone.
-                if (nLastGridPosIndex != StandingCell && StandingCell != null && StandingCell.CanWalk() == false)
+                if (lastStandingCell != StandingCell && StandingCell != null && StandingCell.CanWalk() == false)
                 {
-                    Vector3 vSlideUnit = GetSlideDir(nLastGridPosIndex, vCurrentPos, vMovement);
+                    Vector3 vSlideUnit = GetSlideDir(lastStandingCell, vCurrentPos, vMovement);
 
                     if (vSlideUnit != Vector3.zero)
                     {
@@ -1326,13 +1325,13 @@ namespace COW
                         if (StandingCell.CanWalk() == false)
                         {
                             Position = vCurrentPos;
-                            StandingCell = nLastGridPosIndex;
+                            StandingCell = lastStandingCell;
                         }
                     }
                     else
                     {
                         Position = vCurrentPos;
-                        StandingCell = nLastGridPosIndex;
+                        StandingCell = lastStandingCell;
                     }
                 }
             }
@@ -1961,8 +1960,7 @@ namespace COW
         /// </summary>
         public void PlayCollectAnimation()
         {
-            string anim = "Pick";
-            StartInventoryAnim(anim, m_HeroData.PickTime[2], m_HeroData.PickTime[0], m_HeroData.PickTime[1], 1f);
+            StartInventoryAnim("Pick", m_HeroData.PickTime[2], m_HeroData.PickTime[0], m_HeroData.PickTime[1], 1f);
         }
 
         public void PlayPickAnimation()
@@ -3359,7 +3357,7 @@ namespace COW
                 }
             }
 
-            List<MatchGrid.Cell> emptyAreas = new List<MatchGrid.Cell>();
+            List<MatchGrid.Cell> treeZoneCells = new List<MatchGrid.Cell>();
             for (int treeIndex = 0; treeIndex < trees.Count; ++treeIndex)
             {
                 MatchGrid.Cell treeCell = trees[treeIndex];
@@ -3368,16 +3366,16 @@ namespace COW
                     for (int offsetZ = -zoneOffset; offsetZ <= zoneOffset; ++offsetZ)
                     {
                         MatchGrid.Cell gridCell = mFocusedGrid.GetCellWithGridCoord(treeCell.x + offsetX, treeCell.z + offsetZ);
-                        if (gridCell != null && gridCell != cell && !emptyAreas.Contains(gridCell))
+                        if (gridCell != null && gridCell != cell && !treeZoneCells.Contains(gridCell))
                         {
-                            emptyAreas.Add(gridCell);
+                            treeZoneCells.Add(gridCell);
                         }
                     }
                 }
             }
 
             int index = mCellIndicatorsPool.Count;
-            int count = emptyAreas.Count + 1;
+            int count = treeZoneCells.Count + 1;
             for (int i = index; i < count; ++i)
             {
                 SpawnOneCellIndicator();
@@ -3385,8 +3383,8 @@ namespace COW
             int j = 1;
             for (; j < count; ++j)
             {
-                MatchGrid.Cell safeCell = emptyAreas[j - 1];
-                Vector3 pos = mFocusedGrid.GetCellCenter(safeCell);
+                MatchGrid.Cell zoneCell = treeZoneCells[j - 1];
+                Vector3 pos = mFocusedGrid.GetCellCenter(zoneCell);
                 mCellIndicatorsPool[j].gameObject.SetActive(true);
                 mCellIndicatorsPool[j].position = pos;
                 mCellIndicatorsPool[j].parent = null;
@@ -3880,8 +3878,8 @@ namespace COW
 
             if (index == -1)
             {
-                TargetPickup.Count = (uint)item.GetCount(0);
-                countLeft = (uint)item.GetCount(0);
+                TargetPickup.Count = item.GetCount(0);
+                countLeft = item.GetCount(0);
             }
             else
             {
@@ -4409,14 +4407,14 @@ namespace COW
                 Vector3 vOffset = Forward * tool.AttackDistance;
                 Vector3 right_v = Vector3.Cross(Forward, Vector3.up);
                 right_v = right_v.normalized * tool.AttackWidth;
-                Vector3 leftBack = Position; // towards Forward
-                Vector3 rightBack = Position + vOffset;
-                Vector3 rightFront = leftBack + right_v;
-                Vector3 leftFront = leftBack - right_v;
-                Vector3 leftBackFix = rightBack - right_v;
-                Vector3 rightBackFix = rightBack + right_v;
+                Vector3 backCenter = Position; // towards Forward
+                Vector3 frontCenter = Position + vOffset;
+                Vector3 backRight = backCenter + right_v;
+                Vector3 backLeft = backCenter - right_v;
+                Vector3 frontLeft = frontCenter - right_v;
+                Vector3 frontRight = frontCenter + right_v;
 
-                rectangle = new OrientedRectangle(rightFront, leftFront, leftBackFix, rightBackFix);
+                rectangle = new OrientedRectangle(backRight, backLeft, frontLeft, frontRight);
             }
 
             // Pickup Actor  Attackable
@@ -4929,7 +4927,7 @@ namespace COW
                 ToolEntity tool = mInventory.GetCurrentSelectTool();
                 // Cast distance is 2 plus the pole's first width value times the charge ratio
                 // (width 4 at half charge → 4).
-                m_FishPoeDistance = (float)2.0f + tool.GetData().AttackWidth[0] * this.GetChargeRatio();
+                m_FishPoeDistance = 2.0f + tool.GetData().AttackWidth[0] * this.GetChargeRatio();
             }
 
             SetFishingState(EFishingState.Cast);
@@ -5253,13 +5251,13 @@ namespace COW
         {
             get
             {
-                return mTaskInfo as PlayerTaskInfo;
+                return mTaskInfo;
             }
         }
 
         public ushort GetMainTaskID()
         {
-            return (mTaskInfo as PlayerTaskInfo).MainTaskID;
+            return mTaskInfo.MainTaskID;
         }
 
         public string GetMainTaskName()
@@ -5285,7 +5283,7 @@ namespace COW
 
         public void SetMainTask(ushort id)
         {
-            (mTaskInfo as PlayerTaskInfo).MainTaskID = id;
+            mTaskInfo.MainTaskID = id;
             GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.GAME_TASK_ADD, new object[] { });
         }
 
@@ -5295,9 +5293,9 @@ namespace COW
         /// </summary>
         public void AddDailyTask(int index, ushort p1ID, byte p1Count, byte p1Level, ushort p2ID, byte p2Count, byte p2Level, ushort rewardGold, ushort rewardExp)
         {
-            if (index >= 0 && index < (mTaskInfo as PlayerTaskInfo).DailyTasks.Count)
+            if (index >= 0 && index < mTaskInfo.DailyTasks.Count)
             {
-                SingleDailyTask task = (mTaskInfo as PlayerTaskInfo).DailyTasks[index];
+                SingleDailyTask task = mTaskInfo.DailyTasks[index];
                 task.P1ID = p1ID; task.P2ID = p2ID;
                 task.P1Count = p1Count; task.P2Count = p2Count;
                 task.P1Level = p1Level; task.P2Level = p2Level;
@@ -5306,25 +5304,25 @@ namespace COW
             else
             {
                 SingleDailyTask task = new SingleDailyTask(p1ID, p1Count, p1Level, p2ID, p2Count, p2Level, rewardGold, rewardExp);
-                (mTaskInfo as PlayerTaskInfo).DailyTasks.Add(task);
+                mTaskInfo.DailyTasks.Add(task);
             }
             GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.GAME_TASK_ADD, new object[] { });
         }
 
         public void RemoveDailyTask(int idx)
         {
-            (mTaskInfo as PlayerTaskInfo).DailyTasks.RemoveAt(idx);
+            mTaskInfo.DailyTasks.RemoveAt(idx);
             GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.GAME_TASK_ADD, new object[] { });
         }
 
         public int GetDailyTaskForceRefreshTokenCount()
         {
-            return (mTaskInfo as PlayerTaskInfo).ForceRefreshTokenCount;
+            return mTaskInfo.ForceRefreshTokenCount;
         }
 
         public void SetDailyTaskForceRefreshTokenCount(int count)
         {
-            (mTaskInfo as PlayerTaskInfo).ForceRefreshTokenCount = count;
+            mTaskInfo.ForceRefreshTokenCount = count;
         }
 
         /// <summary>
@@ -5333,7 +5331,7 @@ namespace COW
         /// </summary>
         public bool IsMainTaskReadyToFinish()
         {
-            GameTaskData mainTask = ConfigDataManager.instance.GetDataItemById<GameTaskData>((mTaskInfo as PlayerTaskInfo).MainTaskID);
+            GameTaskData mainTask = ConfigDataManager.instance.GetDataItemById<GameTaskData>(mTaskInfo.MainTaskID);
             if(mainTask.ContentConsumeIDArray.Length > 0)
             {
                 for(int i=0; i<mainTask.ContentConsumeIDArray.Length; ++i)
@@ -5365,7 +5363,7 @@ namespace COW
 
         public bool IsDailyTaskReadyToFinish(int taskIdx)
         {
-            SingleDailyTask task = (mTaskInfo as PlayerTaskInfo).DailyTasks[taskIdx];
+            SingleDailyTask task = mTaskInfo.DailyTasks[taskIdx];
             if(task.P1ID > 0)
             {
                 if(!mInventory.ContainsItem(task.P1ID, task.P1Count, task.P1Level, true))
@@ -5388,7 +5386,7 @@ namespace COW
         public void FinishMainTask()
         {
             message.C2S_RUDP_MAIN_TASK_NTF req = new message.C2S_RUDP_MAIN_TASK_NTF();
-            req.TaskID = (mTaskInfo as PlayerTaskInfo).MainTaskID;
+            req.TaskID = mTaskInfo.MainTaskID;
             GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_FINISH_MAIN_TASK, req, (int)message.ChannelType.ReliableSequenced);
         }
 

@@ -297,7 +297,7 @@ namespace COW
 					}
 					if (!string.IsNullOrEmpty(toolData.Anim))
 					{
-						StartInventoryAnim(toolData.Anim, toolData.Duration[(int)CurrentToolChargeLevel], toolData.CDDruation, toolData.QueueDuration, toolSpeed);
+						StartInventoryAnim(toolData.Anim, toolData.Duration[CurrentToolChargeLevel], toolData.CDDruation, toolData.QueueDuration, toolSpeed);
 					}
 					if (toolData.ToolType == Winter.EToolType.ETool_WaterCan)
 					{
@@ -483,7 +483,7 @@ namespace COW
 
 				m_PhysXData.VSpeed = CurrentShadowState.TargetVSpeed;
 				m_PhysXData.HSpeed = CurrentShadowState.TargetHSpeed;
-				m_PhysXData.PhysXState = (EPhysXState)CurrentShadowState.TargetPhysXState;
+				m_PhysXData.PhysXState = CurrentShadowState.TargetPhysXState;
 			}
 		}
 

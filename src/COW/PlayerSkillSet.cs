@@ -63,7 +63,7 @@ namespace COW
 				GameFacade.CurrentGameEventDispatcher().DispatchEvent((uint)EventID.PLAYER_LEVEL_UP,
 					new object[] {
 						Skills[iSkillIndex].Level,      // 新technical等级
-						(int)iSkillIndex
+						iSkillIndex
 					});
 
 			}

@@ -213,7 +213,7 @@ namespace COW
 				Player[] otherPlayers = UnityEngine.Object.FindObjectsOfType<Player>();
 				foreach (var otherPlayer in otherPlayers)
 				{
-					Player p = otherPlayer as Player;
+					Player p = otherPlayer;
 					if (p != null && p != player)
 					{
 						Vector3 distance = player.transform.position - p.transform.position;
@@ -287,7 +287,7 @@ namespace COW
 
 			int numBots = Int32.Parse(param);
 			Player player = GameFacade.CurrentLocalPlayer();
-			Vector3 existing = player.CachedTransform.position;
+			Vector3 spawnPos = player.CachedTransform.position;
 
 			ulong objID = id;
 			for (int i = 0; i < numBots; i++)
@@ -305,14 +305,14 @@ namespace COW
                     ushort.MaxValue);
 
 				// Every bot is placed on the local player's current position.
-				bot.CachedTransform.position = existing;
+				bot.CachedTransform.position = spawnPos;
 			}
         }
 
         void CmdSetBlindFireInterval(string param)
         {
-            float mag = Single.Parse(param);
-            PlayerBlind.FIRE_INTERVAL = mag;
+            float interval = Single.Parse(param);
+            PlayerBlind.FIRE_INTERVAL = interval;
         }
 
         /// <summary>
@@ -365,10 +365,10 @@ namespace COW
                 Player[] otherPlayers = UnityEngine.GameObject.FindObjectsOfType<Player>();
                 foreach (var otherPlayer in otherPlayers)
                 {
-                    Player p = otherPlayer as Player;
+                    Player p = otherPlayer;
                     if (p != null && p.IsLocalPlayer() == false)
                     {
-                        PlayerNetwork otherPlayerNet = (object)p as PlayerNetwork;
+                        PlayerNetwork otherPlayerNet = p as PlayerNetwork;
                         
 						graph2d.SetGraph(otherPlayerNet);
 						return;
@@ -878,8 +878,7 @@ namespace COW
 
 		void CmdSetPlayerSpeed(string param)
 		{
-			float v = Single.Parse(param);
-			GameConfig.PlayerSpeedFactor = v;
+			GameConfig.PlayerSpeedFactor = Single.Parse(param);
 		}
 
 		void CmdPlayerPrefsClear(string param)

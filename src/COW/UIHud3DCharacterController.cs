@@ -85,17 +85,17 @@ namespace COW {
 			m_View.flowerBarSlider.value = GetCurrentPlayer ().SkillSet.GetLevelExpProgress ((int)EPlayerSkillType.Flower, flowerLevel);
 			
 			//3D模型
-			List<HeroData> mHeroData = TsiU.TSingleton<ConfigDataManager>.instance.GetDataList<HeroData>();
+			List<HeroData> heroList = TsiU.TSingleton<ConfigDataManager>.instance.GetDataList<HeroData>();
 			int index = 0;
 			// If no HeroData matches, index ends equal to Count and the lookup below throws.
-			for(; index < mHeroData.Count; index++)
+			for(; index < heroList.Count; index++)
 			{
-				if(mHeroData[index].GetID() == GetCurrentPlayer().HeroID)
+				if(heroList[index].GetID() == GetCurrentPlayer().HeroID)
 				{
 					break;
 				}
 			}
-			mCharacterModel = TsiU.TSingleton<ResourceManager>.instance.PoolGetRes(mHeroData[index].ResShowModel, false) as GameObject;
+			mCharacterModel = TsiU.TSingleton<ResourceManager>.instance.PoolGetRes(heroList[index].ResShowModel, false) as GameObject;
 			mCharacterModel.transform.position = currentModel.transform.position;
 			mCharacterModel.transform.rotation = currentModel.transform.rotation;
 			mCharacterModel.transform.parent = m_View.modelContainer.transform;
@@ -105,8 +105,8 @@ namespace COW {
 			UIModelLogin modelLogin = SolneZa.SingletonModule<UIModelManager>.instance.GetModel<UIModelLogin>();
 			
 			if (avatar.bodyMesh != null && avatar.faceMesh != null) {
-				ResourceID skinID = Winter.FarmManager.instance.GetClothesMat(modelLogin.AvatarClothesID);
-				Material curEquipMaterial = ResourceManager.instance.CreateResInstance<Material>(skinID, null);
+				ResourceID clothesMatID = Winter.FarmManager.instance.GetClothesMat(modelLogin.AvatarClothesID);
+				Material curEquipMaterial = ResourceManager.instance.CreateResInstance<Material>(clothesMatID, null);
 				avatar.changeCloth (curEquipMaterial);
 				
 				avatar.changeEyeColor (Winter.FarmManager.instance.GetEyeColor(modelLogin.AvatarEyeID));

@@ -161,7 +161,7 @@ namespace COW {
 				// repeated handlers.
 				EventDelegate onItemClick = new EventDelegate (this, "OnItemLineClick");
 				onItemClick.parameters [0] = new EventDelegate.Parameter (item);
-				((UIButton)item.itemGO.GetComponentInChildren<UIButton> ()).onClick.Add (onItemClick);
+				item.itemGO.GetComponentInChildren<UIButton> ().onClick.Add (onItemClick);
 			}
 			
 			

@@ -19,7 +19,7 @@ namespace COW
         private float m_TimePassed = 0;
         private float m_TotalTime = 1;
 
-        private bool sp = false;
+        private bool m_NeedResetScale = false;
         private float m_LandscalpeScale = 0.5f;
 
         public static ResourceID GetResourceID()
@@ -59,7 +59,7 @@ namespace COW
                 m_TotalTime = timeRemains;
 
                 // Tells LateUpdate to reapply the landscape scale once, on the next frame it runs.
-                sp = true;
+                m_NeedResetScale = true;
 
                 gameObject.SetActive(true);
 
@@ -76,7 +76,7 @@ namespace COW
         {
             float timePassed = 0;
             Vector3 scale = transform.localScale;
-            bool sp = true;
+            bool needResetScale = true;
 
             while (timePassed < timeRemains)
             {
@@ -84,10 +84,10 @@ namespace COW
                 yield return null;
                 timePassed += Time.deltaTime;
 
-                if (sp)
+                if (needResetScale)
                 {
                     transform.localScale = scale;
-                    sp = false;
+                    needResetScale = false;
                 }
             }
 
@@ -96,10 +96,10 @@ namespace COW
 
         void LateUpdate()
         {
-            if (sp)
+            if (m_NeedResetScale)
             {
                 transform.localScale =  Vector3.one * m_LandscalpeScale ;
-                sp = false;
+                m_NeedResetScale = false;
             }
 
 

@@ -105,9 +105,9 @@ namespace COW
                 item.SetupItem(m_View.Grid);
                 // NGUI resolves this handler by name through reflection. Renaming OnItemLineClick
                 // or changing its single parameter breaks the click without a compile error.
-                EventDelegate IncDelegate = new EventDelegate(this, "OnItemLineClick");
-                IncDelegate.parameters[0] = new EventDelegate.Parameter(item);
-                item.itemGO.GetComponentInChildren<UIButton>().onClick.Add(IncDelegate);
+                EventDelegate clickDelegate = new EventDelegate(this, "OnItemLineClick");
+                clickDelegate.parameters[0] = new EventDelegate.Parameter(item);
+                item.itemGO.GetComponentInChildren<UIButton>().onClick.Add(clickDelegate);
             }
 
             // One entry per row, so the grid becomes a vertical list.

@@ -97,10 +97,10 @@ namespace COW
                 for (UInt32 i = 0; i < m_RecipeItemSlots.Count; i++)
                 {
                     UIInventorySlot item = m_RecipeItemSlots[ (int)i];
-                    EventDelegate IncDelegate = new EventDelegate(this, "OnRecipeSlotBtnClick");
-                    IncDelegate.parameters[0] = new EventDelegate.Parameter(i);
-                    IncDelegate.parameters[1] = new EventDelegate.Parameter(item);
-                    item.GetComponent<UIButton>().onClick.Add(IncDelegate);
+                    EventDelegate clickDelegate = new EventDelegate(this, "OnRecipeSlotBtnClick");
+                    clickDelegate.parameters[0] = new EventDelegate.Parameter(i);
+                    clickDelegate.parameters[1] = new EventDelegate.Parameter(item);
+                    item.GetComponent<UIButton>().onClick.Add(clickDelegate);
                 }
             }
 
@@ -256,9 +256,9 @@ namespace COW
             {
                 item.itemGO = NGUITools.AddChild(m_View.Grid.gameObject, m_objectItemPrefabRes);
                 item.SetupItem(m_View.Grid);
-                EventDelegate IncDelegate = new EventDelegate(this, "OnItemLineClick");
-                IncDelegate.parameters[0] = new EventDelegate.Parameter(item);
-                item.itemGO.GetComponentInChildren<UIButton>().onClick.Add(IncDelegate);
+                EventDelegate clickDelegate = new EventDelegate(this, "OnItemLineClick");
+                clickDelegate.parameters[0] = new EventDelegate.Parameter(item);
+                item.itemGO.GetComponentInChildren<UIButton>().onClick.Add(clickDelegate);
             }
             m_View.ItemListScrollView.RepositionGrid(m_View.Grid);
         }
@@ -428,12 +428,9 @@ namespace COW
                 case Winter.EItemType.EItem_Tool:
 
                     m_View.itemPlusInfoTitleLabel.text = LocManager.instance.DoLoc("UITXT_ITEM_ATTACK_POWER");
-                    string itemPlusInfo = string.Empty;
                     // Shows only the first strength entry. Example: MinStrenth[0] 10 and
                     // MaxStrenth[0] 15 give "10 ~ 15".
-                    itemPlusInfo = toolData.MinStrenth[0].ToString() + " ~ " + toolData.MaxStrenth[0].ToString();
-
-                    m_View.itemPlusInfoLabel.text = itemPlusInfo;
+                    m_View.itemPlusInfoLabel.text = toolData.MinStrenth[0].ToString() + " ~ " + toolData.MaxStrenth[0].ToString();
                     break;
             }
 
@@ -567,20 +564,20 @@ namespace COW
             {
                 string sources = String.Empty;
                 // Source names go one per line in the tip.
-                string[] aa = slot.itemData.GetSourceLocalizedNames();
+                string[] sourceNames = slot.itemData.GetSourceLocalizedNames();
 
-                for (int i = 0; i < aa.Length; i++)
+                for (int i = 0; i < sourceNames.Length; i++)
                 {
                     if (i > 0)
                     {
                         sources += "\n";
                     }
 
-                    sources += aa[i];
+                    sources += sourceNames[i];
                 }
 
                 // The tip grows by 33 per source line. Example: 3 sources give 47 + 99 = 146.
-                m_View.tipBg.height = 47 + 33 * aa.Length;
+                m_View.tipBg.height = 47 + 33 * sourceNames.Length;
 
                 m_View.tipItem.setName(sources);
             }

@@ -279,8 +279,7 @@ namespace COW
             string filter = this.m_View.SearchFriendInput.value;
             // Searches only with at least 3 characters. Shorter input is ignored without a
             // message.
-            bool flag = filter.Length > 2;
-            if (flag)
+            if (filter.Length > 2)
             {
                 SingletonModule<UIModelManager>.instance.GetModel<UIModelFriend>().RequestFindFriends(filter);
             }

@@ -490,15 +490,15 @@ namespace COW
 				return;
 			}
 			
-			ItemEntity item_to_favour = _currentPlayer.GetInventory().GetCurrentSelectItem ();
+			ItemEntity selectedItem = _currentPlayer.GetInventory().GetCurrentSelectItem ();
 			
 			// A stack of one is left alone, because splitting it would leave a stack of zero.
-			if (item_to_favour == null || item_to_favour.GetCount() == 1) 
+			if (selectedItem == null || selectedItem.GetCount() == 1) 
 			{
 				return;
 			}
 			
-			ItemEntity item_seperate = item_to_favour.SeperateFromFront (1);
+			ItemEntity item_seperate = selectedItem.SeperateFromFront (1);
 			
 			_currentPlayer.GetInventory().AddItemToEmpty(item_seperate);
 			

@@ -277,9 +277,7 @@ namespace COW
                         break;
                     case EItemType.EItem_Tool:
                         m_View.itemPlusInfoTitleLabel.text = SolneZa.LocManager.instance.DoLoc("UITXT_ITEM_ATTACK_POWER");
-                        string powerRange = string.Empty;
-                        powerRange = (toolData.MinStrenth[0].ToString()) + " ~ " + (toolData.MaxStrenth[0].ToString());
-                        m_View.itemPlusInfoLabel.text = powerRange;
+                        m_View.itemPlusInfoLabel.text = (toolData.MinStrenth[0].ToString()) + " ~ " + (toolData.MaxStrenth[0].ToString());
                         m_View.itemLevelTitleLabel.text = SolneZa.LocManager.instance.DoLoc("UITXT_ITEM_DURABILITY");
                         // Remaining durability as a floored percentage: 37 of 50 gives 74%.
                         m_View.itemLevelListLabel.text = System.Math.Floor(100f * ((float)(item as Winter.ToolEntity).Durability / toolData.Durability)) + "%";

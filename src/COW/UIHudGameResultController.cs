@@ -245,9 +245,9 @@ namespace COW
 				Texture portrait = LobbyManager.instance.GetMyPortrait();
                 m_View.TexturePortrait.mainTexture = portrait;
 				// Falls back to the sprite portrait when no texture is loaded.
-				bool texture = portrait != null;
-                m_View.TexturePortrait.gameObject.SetActive(texture);
-				m_View.SpritePortrait.gameObject.SetActive(!texture);
+				bool hasPortraitTexture = portrait != null;
+                m_View.TexturePortrait.gameObject.SetActive(hasPortraitTexture);
+				m_View.SpritePortrait.gameObject.SetActive(!hasPortraitTexture);
 
 				StartCoroutine(StartBlur());
 			}

@@ -732,9 +732,9 @@ namespace COW
 
 			// The loop stops at MAX_SLOTS_LV0, so a last page with fewer items leaves its
 			// remaining slots as they were.
-			for (UInt32 i = _currentPage * (UInt32) m_inventorySlotGroup.slot_per_group;
+			for (UInt32 i = _currentPage * m_inventorySlotGroup.slot_per_group;
 				i < Inventory.MAX_SLOTS_LV0
-				&& i < (1 + _currentPage) * (UInt32) m_inventorySlotGroup.slot_per_group;
+				&& i < (1 + _currentPage) * m_inventorySlotGroup.slot_per_group;
 				i++)
 			{
 				var item = _playerItemSlots[i];
@@ -1252,14 +1252,14 @@ namespace COW
 				if (item != null)//確保抓魚動畫如果遇到特殊狀況（魚跑掉等等）也不會秀出了獎品
 				{
 					m_View.fishingResultGroup.SetVisible(true);
-					uint _length = (uint)data[2];
-					float _length2 = FishingManager.instance.GetFishLength(item.ID, (byte)_length);
+					uint fishLevel = (uint)data[2];
+					float fishLength = FishingManager.instance.GetFishLength(item.ID, (byte)fishLevel);
 					m_View.fishingResultTitleLabel.text = TSingleton<LocManager>.instance.DoLoc("UITXT_FISHING_SUCCESS");
 					m_View.fishIcon.SetVisible(true);
 					m_View.fishNameLabel.SetVisible(true);
 					m_View.fishSizeLabel.SetVisible(true);
 					m_View.fishNameLabel.text = item.GetLocalizedName();
-					m_View.fishSizeLabel.text = TSingleton<LocManager>.instance.DoLoc("UITXT_FISHING_FISH_LENGTH", _length2.ToString("f2"));
+					m_View.fishSizeLabel.text = TSingleton<LocManager>.instance.DoLoc("UITXT_FISHING_FISH_LENGTH", fishLength.ToString("f2"));
 					m_View.fishIcon.spriteName = item.Icon;
 				}
 			}

@@ -107,12 +107,12 @@ namespace COW
         /// </summary>
         private void OnPlayerControllerLock(params object[] data)
         {
-            uint evtID = (uint)data[0];
-            EHudPartState enable = (EHudPartState)data[1];
+            uint partsMask = (uint)data[0];
+            EHudPartState state = (EHudPartState)data[1];
 
-            if (HUDParts.HasFlag(evtID, HUDParts.MoveAxis))
+            if (HUDParts.HasFlag(partsMask, HUDParts.MoveAxis))
             {
-                if (enable == EHudPartState.Appearing)
+                if (state == EHudPartState.Appearing)
                 {
                     m_JoyStickBgSprite.enabled = true;
                     m_JoyStickSprite.enabled = true;

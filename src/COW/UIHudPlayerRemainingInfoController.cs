@@ -43,12 +43,12 @@ namespace COW
             if (model.GetModelType() == (uint)UIModelId.Match)
             {
 
-                if (BitArray.HasFlag(propID, (uint)UIModelMatch.PropID_RemainingPlayer))
+                if (BitArray.HasFlag(propID, UIModelMatch.PropID_RemainingPlayer))
                 {
                     m_View.RemainingCountText.text = m_MatchModel.RemainingPlayer.ToString();
                 }
 
-                if (BitArray.HasFlag(propID, (uint)UIModelMatch.PropID_LocalPlayerKillCount))
+                if (BitArray.HasFlag(propID, UIModelMatch.PropID_LocalPlayerKillCount))
                 {
                     m_View.KillCountText.text = m_MatchModel.LocalPlayerKillCount.ToString();
                 }
@@ -60,7 +60,7 @@ namespace COW
             if (model.GetModelType() == (uint)UIModelId.Match)
             {
                 // Flags are OR-ed so one observer gets both properties.
-                return (uint)UIModelMatch.PropID_RemainingPlayer | (uint)UIModelMatch.PropID_LocalPlayerKillCount;
+                return UIModelMatch.PropID_RemainingPlayer | UIModelMatch.PropID_LocalPlayerKillCount;
             }
             return 0;
         }

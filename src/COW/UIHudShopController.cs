@@ -338,14 +338,14 @@ namespace COW
                 // Both buttons need the player's level to be at least the item level. Buy 5 also
                 // needs five times the price and a foldable item. For example, at price 20 with 90
                 // gold, Buy 1 is enabled and Buy 5 is not.
-                bool s1 = PlayertGold >= currentSelectedItem.data.PriceForBuying;
-                bool s2 = PlayerLevel >= currentSelectedItem.data.Level;
-                bool serverRes = s1 && s2;
-                m_View.BtnPurchase.isEnabled = serverRes;
-                s1 = PlayertGold >= 5 * currentSelectedItem.data.PriceForBuying;
+                bool hasEnoughGold = PlayertGold >= currentSelectedItem.data.PriceForBuying;
+                bool levelReached = PlayerLevel >= currentSelectedItem.data.Level;
+                bool canBuy = hasEnoughGold && levelReached;
+                m_View.BtnPurchase.isEnabled = canBuy;
+                hasEnoughGold = PlayertGold >= 5 * currentSelectedItem.data.PriceForBuying;
                 // Only foldable items can be bought five at a time.
-                serverRes = s1 && s2 && currentSelectedItem.isFoldAble; //单个物品不能批量买五个 
-                m_View.BtnPurchase5.isEnabled = serverRes;
+                canBuy = hasEnoughGold && levelReached && currentSelectedItem.isFoldAble; //单个物品不能批量买五个 
+                m_View.BtnPurchase5.isEnabled = canBuy;
             }
         }
 
@@ -547,7 +547,7 @@ namespace COW
             m_View.selectedRoomArrow.transform.localPosition = unlockRoomBtns[currentRoom].transform.localPosition + new Vector3(0, 40, 0);
 
 
-            int priceServer = FarmManager.instance.GetHomeRoomPrice(currentFloor, currentRoom);
+            int price = FarmManager.instance.GetHomeRoomPrice(currentFloor, currentRoom);
             bool unlocked = FarmManager.instance.IsHomeRoomEnabled(currentFloor, currentRoom);
             if (unlocked)
             {
@@ -555,12 +555,12 @@ namespace COW
             }
             else
             {
-                m_View.unlockPriceLabel.text = priceServer.ToString();
+                m_View.unlockPriceLabel.text = price.ToString();
             }
 
             // Enabled only for a locked room the player can afford. Gold equal to the price is
             // enough.
-            m_View.BtnUnlockMyHouseRoom.isEnabled = !unlocked && !(_currentPlayer.Gold < priceServer);
+            m_View.BtnUnlockMyHouseRoom.isEnabled = !unlocked && !(_currentPlayer.Gold < price);
         }
 
         /// <summary>
@@ -604,7 +604,7 @@ namespace COW
                 m_View.selectedRoomArrow_barn.transform.localPosition = m_View.btnUnLock1_barn.transform.localPosition + new Vector3(0, 40, 0);
             }
 
-            int priceServer = FarmManager.instance.GetBarnRoomPrice(currentRoom);
+            int price = FarmManager.instance.GetBarnRoomPrice(currentRoom);
             bool unlocked = FarmManager.instance.IsBarnRoomEnabled(currentRoom);
             if (unlocked)
             {
@@ -612,12 +612,12 @@ namespace COW
             }
             else
             {
-                m_View.unlockPriceLabel.text = priceServer.ToString();
+                m_View.unlockPriceLabel.text = price.ToString();
             }
-            Debug.Log("=[=================" + unlocked + "//" + _currentPlayer.Gold + "//" + priceServer);
+            Debug.Log("=[=================" + unlocked + "//" + _currentPlayer.Gold + "//" + price);
             // The barn shares the house purchase button. OnUnlockRoomPurchaseClick picks the
             // building from isUnlockMyHouse.
-            m_View.BtnUnlockMyHouseRoom.isEnabled = !unlocked && !(_currentPlayer.Gold < priceServer);
+            m_View.BtnUnlockMyHouseRoom.isEnabled = !unlocked && !(_currentPlayer.Gold < price);
         }
 
 

@@ -150,10 +150,10 @@ namespace COW
         {
             // data[0] must be a bool; a false value hides the inventory button and the whole spec
             // group.
-            bool IsSchoolOpenStatus = (bool)data[0];
-            m_View.InventoryBtn.gameObject.SetActive(IsSchoolOpenStatus);
-            m_View.btnSpec.gameObject.SetActive(IsSchoolOpenStatus);
-            m_View.btnSpecContainer.gameObject.SetActive(IsSchoolOpenStatus);
+            bool isInventoryUsable = (bool)data[0];
+            m_View.InventoryBtn.gameObject.SetActive(isInventoryUsable);
+            m_View.btnSpec.gameObject.SetActive(isInventoryUsable);
+            m_View.btnSpecContainer.gameObject.SetActive(isInventoryUsable);
         }
 
         #region handle follow manager data

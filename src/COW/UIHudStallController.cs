@@ -571,32 +571,32 @@ namespace COW
                 }
                 if (IsShopExpired)
                 {
-                    ItemBase itemData = m_LocalPlayer.GetInventory().GetBySlot(targetIdx);
-                    ItemBase itemData1 = CURRENT_SHOP_INFO.InventoryBackup[(int)idx];
-                    if (itemData == null)
+                    ItemBase inventoryItem = m_LocalPlayer.GetInventory().GetBySlot(targetIdx);
+                    ItemBase stallItem = CURRENT_SHOP_INFO.InventoryBackup[(int)idx];
+                    if (inventoryItem == null)
                     {
-                        CURRENT_SHOP_INFO.InventoryBackup.RemoveItem(itemData1);
+                        CURRENT_SHOP_INFO.InventoryBackup.RemoveItem(stallItem);
                         // The event makes OnStorageboxDataChange redraw the now empty stall slot
                         // from the backup.
                         GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, (int)idx);
 
-                        m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
+                        m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
                     }
-                    else if (itemData.GetDataID() == itemData1.GetDataID())
+                    else if (inventoryItem.GetDataID() == stallItem.GetDataID())
                     {
-                        if (!itemData1.IsFoldable())
+                        if (!stallItem.IsFoldable())
                         {
-                            m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
-                            CURRENT_SHOP_INFO.SetItemDirect(itemData, (int)idx);
-                            Debug.Log("add :" + itemData.ToString() + "--->" + idx);
+                            m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
+                            CURRENT_SHOP_INFO.SetItemDirect(inventoryItem, (int)idx);
+                            Debug.Log("add :" + inventoryItem.ToString() + "--->" + idx);
                         }
                         else
                         {
-                            ItemEntity itemEntity = itemData1 as ItemEntity;
-                            ItemEntity itemEntity1 = itemData as ItemEntity;
+                            ItemEntity stallEntity = stallItem as ItemEntity;
+                            ItemEntity inventoryEntity = inventoryItem as ItemEntity;
                             // Fold merges the stall stack into the inventory stack. The slots are
                             // redrawn only when the merge happened.
-                            if (itemEntity1.Fold(itemEntity))
+                            if (inventoryEntity.Fold(stallEntity))
                             {
                                 GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.STORAGE_BOX_DATA_CHANGED, (int)idx);
                                 GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, targetIdx);
@@ -605,38 +605,38 @@ namespace COW
                     }
                     else
                     {
-                        m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
-                        CURRENT_SHOP_INFO.SetItemDirect(itemData, (int)idx);
+                        m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
+                        CURRENT_SHOP_INFO.SetItemDirect(inventoryItem, (int)idx);
                     };
                 }
                 else
                 {
-                    ItemBase itemData = m_LocalPlayer.GetInventory().GetBySlot(targetIdx);
-                    ItemBase itemData1 = CURRENT_FURNITURE_BOX.GetBySlot((int)idx);
-                    if(itemData == null)
+                    ItemBase inventoryItem = m_LocalPlayer.GetInventory().GetBySlot(targetIdx);
+                    ItemBase stallItem = CURRENT_FURNITURE_BOX.GetBySlot((int)idx);
+                    if(inventoryItem == null)
                     {
-                        CURRENT_FURNITURE_BOX.RemoveItem(itemData1);
-                        m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
+                        CURRENT_FURNITURE_BOX.RemoveItem(stallItem);
+                        m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
                     }
-                    else if (itemData.GetDataID() == itemData1.GetDataID())
+                    else if (inventoryItem.GetDataID() == stallItem.GetDataID())
                     {
-                        if (!itemData1.IsFoldable())
+                        if (!stallItem.IsFoldable())
                         {
-                            m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
-                            CURRENT_FURNITURE_BOX.SetItemDirect(itemData, (int)idx);
-                            Debug.Log("add :" + itemData.ToString() + "--->" + idx);
+                            m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
+                            CURRENT_FURNITURE_BOX.SetItemDirect(inventoryItem, (int)idx);
+                            Debug.Log("add :" + inventoryItem.ToString() + "--->" + idx);
                         }
                         else
                         {
-                            ItemEntity itemEntity = itemData1 as ItemEntity;
-                            ItemEntity itemEntity1 = itemData as ItemEntity;
-                            if(itemEntity1.Fold(itemEntity))
+                            ItemEntity stallEntity = stallItem as ItemEntity;
+                            ItemEntity inventoryEntity = inventoryItem as ItemEntity;
+                            if(inventoryEntity.Fold(stallEntity))
                             {
                                 // A fully merged stack leaves a count of 0 and must be removed
                                 // from the box. A partial merge only needs a redraw.
-                                if (itemEntity.GetCount() == 0)
+                                if (stallEntity.GetCount() == 0)
                                 {
-                                    CURRENT_FURNITURE_BOX.RemoveItem(itemData1);
+                                    CURRENT_FURNITURE_BOX.RemoveItem(stallItem);
                                 }
                                 else
                                 {
@@ -648,8 +648,8 @@ namespace COW
                     }
                     else
                     {
-                        m_LocalPlayer.GetInventory().SetItemDirect(itemData1, targetIdx);
-                        CURRENT_FURNITURE_BOX.SetItemDirect(itemData, (int)idx);
+                        m_LocalPlayer.GetInventory().SetItemDirect(stallItem, targetIdx);
+                        CURRENT_FURNITURE_BOX.SetItemDirect(inventoryItem, (int)idx);
                     };
                 }
             }
@@ -934,13 +934,13 @@ namespace COW
             int price = CURRENT_SHOP_INFO.Prices[soltIdx];
 
             int gap = Mathf.Max((int)Mathf.Floor(currentSelectSlotInst.getData().GetSellPrice_All() * 0.1f), 1);
-            int minus = price - gap;
-            if (minus < 1)
+            int newPrice = price - gap;
+            if (newPrice < 1)
             {
-                minus = 1;
+                newPrice = 1;
             }
-            currentSelectSlotInst.setPrice((ushort)minus);
-            MarketManager.instance.SetPrice(CURRENT_FURNITURE_BOX.GlobalUniqueID, (int)currentSelectSlotInst.slotIdx, minus);
+            currentSelectSlotInst.setPrice((ushort)newPrice);
+            MarketManager.instance.SetPrice(CURRENT_FURNITURE_BOX.GlobalUniqueID, (int)currentSelectSlotInst.slotIdx, newPrice);
         }
 
         /// <summary>
@@ -957,13 +957,13 @@ namespace COW
             int price = CURRENT_SHOP_INFO.Prices[soltIdx];
 
             int gap = Mathf.Max((int)Mathf.Floor(currentSelectSlotInst.getData().GetSellPrice_All() * 0.1f), 1);
-            int plus = price + gap;
-            if (plus > 9999)
+            int newPrice = price + gap;
+            if (newPrice > 9999)
             {
-                plus = 9999;
+                newPrice = 9999;
             }
-            currentSelectSlotInst.setPrice((ushort)plus);
-            MarketManager.instance.SetPrice(CURRENT_FURNITURE_BOX.GlobalUniqueID, (int)currentSelectSlotInst.slotIdx, plus);
+            currentSelectSlotInst.setPrice((ushort)newPrice);
+            MarketManager.instance.SetPrice(CURRENT_FURNITURE_BOX.GlobalUniqueID, (int)currentSelectSlotInst.slotIdx, newPrice);
         }
 
         void OnTakebackBtnClick()

@@ -122,8 +122,8 @@ namespace COW
 							}
 							// posIdx and the slot index both equal the data index, which drag-drop
 							// reads back as the origin slot.
-							uInventorySlot.posIdx = (uint)slot_idx;		//the position of the items is the same with the index of slot, if there is no item, the index is increasecd as normal
-							uInventorySlot.setIndex((uint)slot_idx);		//注入脚本是个全局变量，点击时需要显示目前点击的是哪个slot，index 就是哪个slot
+							uInventorySlot.posIdx = slot_idx;		//the position of the items is the same with the index of slot, if there is no item, the index is increasecd as normal
+							uInventorySlot.setIndex(slot_idx);		//注入脚本是个全局变量，点击时需要显示目前点击的是哪个slot，index 就是哪个slot
 							uInventorySlot.name = "slotInst_" + slot_idx;
 
 							//物品可以拖动至储物柜
@@ -335,9 +335,9 @@ namespace COW
 				if (idx != -1)
 				{
 					ItemBase[] items = CURRENT_FURNITURE_BOX.GetAllItemSlots();
-					ItemBase slot = items[idx];
+					ItemBase item = items[idx];
 					UIInventorySlot slotInst = m_slotInsts[idx];
-					slotInst.setData(slot);
+					slotInst.setData(item);
 				}
 				else
 				{

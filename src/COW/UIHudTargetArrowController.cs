@@ -42,30 +42,30 @@ namespace COW
 
 		protected void OnShowTargetArrow(params object[] param)
 		{
-			int argSorted = 0;
+			int argIndex = 0;
 			// Parameter order: active flag, time in ms, useVector3 flag, then either a Vector3 or
 			// a Transform.
-			bool active = (bool)param[argSorted++];
+			bool active = (bool)param[argIndex++];
 			if (!active)
 			{
 				OnStop();
 				return;
 			}
 
-			int time = (int)param[argSorted++];
+			int time = (int)param[argIndex++];
 			// The duration comes in milliseconds. A value of 0 or less never expires, because
 			// LateUpdate checks m_Time > 0.
 			m_Time = time / 1000f;
 
-			bool useVector3 = (bool)param[argSorted++];
+			bool useVector3 = (bool)param[argIndex++];
 			if (useVector3)
 			{
 				m_TargetTrans = null;
-				m_TargetPos = (Vector3)param[argSorted++];
+				m_TargetPos = (Vector3)param[argIndex++];
 			}
 			else
 			{
-				m_TargetTrans = (Transform)param[argSorted++];
+				m_TargetTrans = (Transform)param[argIndex++];
 				m_TargetPos = m_TargetTrans.position;
 			}
 

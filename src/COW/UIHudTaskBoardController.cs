@@ -278,7 +278,7 @@ namespace COW
             bool addItemButtonClick = false;
             for (int i = 0; i < m_lstTaskItems.Count; ++i)
             {
-                UIHudTaskDataItem invItem = m_lstTaskItems[i];
+                UIHudTaskDataItem taskItem = m_lstTaskItems[i];
                 GameObject item;
                 if (i < m_View.Grid.gameObject.transform.childCount)
                 {
@@ -294,16 +294,16 @@ namespace COW
                     addItemButtonClick = true;
                     item = NGUITools.AddChild(m_View.Grid.gameObject, m_objectItemPrefabRes);
                 }
-                invItem.itemGO = item;
-                invItem.SetupItem(m_View.Grid);
+                taskItem.itemGO = item;
+                taskItem.SetupItem(m_View.Grid);
 
                 if (addItemButtonClick)
                 {
                     // NGUI resolves this handler by method name, so OnItemLineClick must keep that
                     // name.
                     EventDelegate onSelectThisItemBtnClick = new EventDelegate(this, "OnItemLineClick");
-                    onSelectThisItemBtnClick.parameters[0] = new EventDelegate.Parameter(invItem);
-                    invItem.itemGO.GetComponentInChildren<UIButton>().onClick.Add(onSelectThisItemBtnClick);
+                    onSelectThisItemBtnClick.parameters[0] = new EventDelegate.Parameter(taskItem);
+                    taskItem.itemGO.GetComponentInChildren<UIButton>().onClick.Add(onSelectThisItemBtnClick);
                 }
             }
 
@@ -329,7 +329,7 @@ namespace COW
             // task is selected and its frame is showing.
             if (lastSelectItem != null)
             {
-                _currentPlayer.FinishDailyTask((ushort)lastSelectItem.idx);
+                _currentPlayer.FinishDailyTask(lastSelectItem.idx);
             }
             else if (m_View.mainTaskSelectedFrame.isVisible)
             {
@@ -392,7 +392,7 @@ namespace COW
             m_View.LabelRewardExp.text = lastSelectItem.taskDat.RewardExp.ToString();
             // The claim button is enabled only when the player reports this daily task as ready to
             // finish.
-            m_View.BtnGetReward.isEnabled = _currentPlayer.IsDailyTaskReadyToFinish((ushort)lastSelectItem.idx);
+            m_View.BtnGetReward.isEnabled = _currentPlayer.IsDailyTaskReadyToFinish(lastSelectItem.idx);
         }
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace COW
         {
             if (lastSelectItem != null)
             {
-                _currentPlayer.RefreshDailyTask((ushort)lastSelectItem.idx);
+                _currentPlayer.RefreshDailyTask(lastSelectItem.idx);
             }
         }
 

@@ -10,13 +10,13 @@ namespace COW
 
         public static SolneZa.ResourceID GetResourceID()
         {
-            return (SolneZa.ResourceID)ResourceIDDef.UIHUDTIMER;
+            return ResourceIDDef.UIHUDTIMER;
         }
 
         protected override void OnUIInit()
         {
             base.OnUIInit();
-            m_View = (UIHudTimerViewExt)CreateView<UIHudTimerViewExt>();
+            m_View = CreateView<UIHudTimerViewExt>();
             m_View.Time.text = string.Empty;
             m_MatchModel = SingletonModule<UIModelManager>.instance.GetModel<UIModelMatch>();
             m_MatchModel.RegisterDataChangedNotification(this);

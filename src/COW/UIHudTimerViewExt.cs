@@ -7,8 +7,7 @@ namespace COW {
         public void SetTime(int time) {
             // The value is shown as minutes:seconds, for example 125 gives "02:05". Minutes above
             // 99 take more digits.
-            string ret = string.Format("{0:00}:{1:00}", time / 60, time % 60);
-            Time.text = ret;
+            Time.text = string.Format("{0:00}:{1:00}", time / 60, time % 60);
         }
     }
 }

@@ -428,7 +428,7 @@ namespace COW
         {
             // The instance is added to m_tipInsts before it is shown, so OnTipActive and
             // OnTipDestroy can find it right away.
-            GameObject go = NGUITools.AddChild(m_View.tipGroup.gameObject, prefabGO) as GameObject;
+            GameObject go = NGUITools.AddChild(m_View.tipGroup.gameObject, prefabGO);
             m_tipInsts.Add(go);
             UITipTextItem tipTextItem = go.GetComponent<UITipTextItem>();
             tipTextItem.init();

@@ -66,7 +66,7 @@ namespace COW
             {
                 // Data items must exist before RefreshList, which creates one row object for each
                 // of them.
-                AddStationsferListData();
+                AddTransferStationListData();
                 RefreshList();
                 if (m_lstTransferStationItems.Count > 0)
                 {
@@ -83,7 +83,7 @@ namespace COW
         }
 
         // 物品列表初始化
-        private void AddStationsferListData()
+        private void AddTransferStationListData()
         {
             foreach (UIHudTransferStationDataItem oldItem in m_lstTransferStationItems)
             {

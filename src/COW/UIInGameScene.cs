@@ -156,8 +156,7 @@ namespace COW
         /// </summary>
         private Vector3 GetUIScale()
         {
-            Vector3 scale = Vector3.one;
-            return scale;
+            return Vector3.one;
         }
 
         /// <summary>
@@ -180,7 +179,7 @@ namespace COW
                     uiRootPanel.alpha = 0.0f;
                 }
             }
-            Transform parentUIDraggable = UIBaseScene.SceneUIRoot.Find("UIHudPanel");
+            Transform uiHudPanel = UIBaseScene.SceneUIRoot.Find("UIHudPanel");
             Transform uiHudPanelDynamic = UIBaseScene.SceneUIRoot.Find("UIHudPanelDynamic");
             Vector3 uiScale = GetUIScale();
             /*
@@ -193,7 +192,7 @@ namespace COW
             // the in-game normal group.
             TSingleton<UIManager>.instance.CurrentOpeningUIGroup = EUIGroup.UIGroup_InGameNormal;
             // common UIs
-            OpenUI<UIHudDropController>(parentUIDraggable, new Vector3(-33, -30, 0), EUIAnchor.Top);
+            OpenUI<UIHudDropController>(uiHudPanel, new Vector3(-33, -30, 0), EUIAnchor.Top);
             OpenUI<UIHudSideButtonGroupController>(uiHudPanelDynamic, Vector3.zero, EUIAnchor.Center);
             OpenUI<UIHudTargetArrowController>(uiHudPanelDynamic);
             UIBaseController controller = OpenUI<UIHudInventoryController>(uiHudPanelDynamic, Vector3.zero, EUIAnchor.Center);
@@ -374,10 +373,10 @@ namespace COW
                 {
                     if (!m_dictOutOfScreenInfos.ContainsKey(playerID))
                     {
-                        UIHudOutofScreenController newOtherPlayerController =
+                        UIHudOutofScreenController newOutOfScreenController =
                             OpenUI<UIHudOutofScreenController>(uiHudPanel);
-                        newOtherPlayerController.BindPlayer(playerID);
-                        m_dictOutOfScreenInfos.Add(playerID, newOtherPlayerController);
+                        newOutOfScreenController.BindPlayer(playerID);
+                        m_dictOutOfScreenInfos.Add(playerID, newOutOfScreenController);
                     }
                 }
             }

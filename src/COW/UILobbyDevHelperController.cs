@@ -263,15 +263,13 @@ namespace COW
 
         private void OnTaiwanBtnClick()
         {
-            LocLang lang = LocLang.TraditionalChinese;
-            SetUIByLang(lang);
+            SetUIByLang(LocLang.TraditionalChinese);
         }
 
 
         private void OnIndonesiaBtnClick()
         {
-            LocLang lang = LocLang.Indonesia;
-            SetUIByLang(lang);
+            SetUIByLang(LocLang.Indonesia);
         }
         
 
@@ -328,8 +326,8 @@ namespace COW
                 if (BitArray.HasFlag(propID, UIModelLogin.PropID_LoginRetOK))
                 {
                     // param[0] must be a boxed UInt64, or the unboxing cast throws.
-                    UInt64 webServerAddr = (UInt64) param[0];
-                    vLoginModel.LoadAndConnectToGameServer(webServerAddr);
+                    UInt64 locationId = (UInt64) param[0];
+                    vLoginModel.LoadAndConnectToGameServer(locationId);
                 }
 
                 // login server success, but new user

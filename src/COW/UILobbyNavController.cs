@@ -417,14 +417,14 @@ namespace COW
             for (int i = 0; i < m_lstNavButtons.Count; ++i)
             {
                 NavButton btn = m_lstNavButtons[i];
-                float gap = btn.spriteBg.width;
-                float gapHalf = gap / 2.0f;
+                float width = btn.spriteBg.width;
+                float halfWidth = width / 2.0f;
 
-                accPos += gapHalf;
+                accPos += halfWidth;
                 btn.widgetContainer.transform.localPosition = new Vector2(accPos, btn.widgetContainer.transform.localPosition.y);
-                btn.widgetContainer.width = Mathf.CeilToInt(gap);
+                btn.widgetContainer.width = Mathf.CeilToInt(width);
                 btn.widgetContainer.height = (int)NavBarHeight;
-                accPos += gapHalf;
+                accPos += halfWidth;
             }
         }
 

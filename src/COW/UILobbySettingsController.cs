@@ -244,8 +244,7 @@ namespace COW
             pl.Clear();
             string curLabel = LocManager.instance.DoLoc(LanguageKeys[m_LanguageIndex]);
             m_View.CurrentLanguage.text = curLabel;
-            var label = curLabel;
-            pl.AddItem(label);
+            pl.AddItem(curLabel);
             for (int i = 0; i < LanguageCount; i++)
             {
                 LanguageLabels[i] = LocManager.instance.DoLoc(LanguageKeys[i]);

@@ -243,8 +243,8 @@ namespace COW
                 // example, a Facebook login dialog that was dismissed) would otherwise block every
                 // later login. At 10 seconds or less the new call is dropped and the pending login
                 // keeps the platform it started with.
-                float num = Time.time - m_LoginAt;
-                if (num > 10f)
+                float elapsed = Time.time - m_LoginAt;
+                if (elapsed > 10f)
                 {
                     m_IsLoginInProgress = false;
                     Debugger.LogError("login lock not reset, last login at " + m_LoginAt + ", last platform " + m_CurrentPlatform);
@@ -584,11 +584,11 @@ namespace COW
             if (errorCode == HttpErrorCode.None)
             {
                 HTTP_FindGameServerRes findGameServerRes = (HTTP_FindGameServerRes)res;
-                string text;
+                string serverAddr;
                 int serverPort;
-                if (NetworkUtils.ParseUrlAddrAndPort(findGameServerRes.server_addr, out text, out serverPort))
+                if (NetworkUtils.ParseUrlAddrAndPort(findGameServerRes.server_addr, out serverAddr, out serverPort))
                 {
-                    GameConfig.GameServerAddr = text;
+                    GameConfig.GameServerAddr = serverAddr;
                     GameConfig.GameServerPort = serverPort;
                     GameConfig.GameServerMatchID = findGameServerRes.match_id;
                     if (findGameServerRes.match_user_id > 0uL)
@@ -606,7 +606,7 @@ namespace COW
                     Debugger.Log(string.Concat(new object[]
                     {
                         "enter game, addr ",
-                        text,
+                        serverAddr,
                         "current player ",
                         GameFacade.LocalPlayerUserID,
                         ", home owner ",

@@ -80,15 +80,15 @@ namespace COW
 				this.m_LocalPlayerKillCount++;
 				this.NotifyDataChanged(PropID_LocalPlayerKillCount, new object[0]);
 			}
-			Player player2 = GameFacade.CurrentMatch().GetPlayer(killerID);
-			Player player3 = GameFacade.CurrentMatch().GetPlayer(beKilledID);
+			Player killer = GameFacade.CurrentMatch().GetPlayer(killerID);
+			Player victim = GameFacade.CurrentMatch().GetPlayer(beKilledID);
 			// The kill feed event is only raised when both players are still known to the current
 			// match.
-			if (player2 != null && player3 != null) {
+			if (killer != null && victim != null) {
 				this.NotifyDataChanged(PropID_KillOccurs, new object[]
 				{
-					player2,
-					player3,
+					killer,
+					victim,
 					string.Empty
 				});
 			}

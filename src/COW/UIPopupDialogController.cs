@@ -38,8 +38,8 @@ namespace COW
 
         protected override void OnUIInit()
         {
-            spriteBackdrop = UIShortcutExtensions.FindUIWidgetInChildren<UISprite>(this.transform, "Backdrop") as UISprite;
-            widgetDialogBody = UIShortcutExtensions.FindUIWidgetInChildren<UIWidget>(transform, "DialogPanel") as UIWidget;
+            spriteBackdrop = UIShortcutExtensions.FindUIWidgetInChildren<UISprite>(this.transform, "Backdrop");
+            widgetDialogBody = UIShortcutExtensions.FindUIWidgetInChildren<UIWidget>(transform, "DialogPanel");
         }
 
         /// <summary>

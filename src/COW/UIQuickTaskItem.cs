@@ -24,7 +24,7 @@ namespace COW {
             // The first count containers are shown. A count above the container count shows them
             // all, and 0 hides them all.
             for (int i = 0; i < itemContainers.Count; i++) {
-                bool toDisplay = (i < count) ? true : false;
+                bool toDisplay = i < count;
                 itemContainers[i].SetActive(toDisplay);
             }
         }

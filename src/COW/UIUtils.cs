@@ -51,13 +51,13 @@ namespace COW
         {
             Quaternion ret = inValue;
             //小数点后len位
-            float parma = 1;
+            float scale = 1;
             for (int i = 0; i < len; i++)
-                parma *= 10;
-            ret.x = Mathf.Round(inValue.x * parma) / parma;
-            ret.y = Mathf.Round(inValue.y * parma) / parma;
-            ret.z = Mathf.Round(inValue.z * parma) / parma;
-            ret.w = Mathf.Round(inValue.w * parma) / parma;
+                scale *= 10;
+            ret.x = Mathf.Round(inValue.x * scale) / scale;
+            ret.y = Mathf.Round(inValue.y * scale) / scale;
+            ret.z = Mathf.Round(inValue.z * scale) / scale;
+            ret.w = Mathf.Round(inValue.w * scale) / scale;
             return ret;
         }
 

@@ -840,7 +840,6 @@ namespace Winter
 			{
 				if (IsAttackableTargetInRange())
 				{
-					int damage = mInteractEntity.Damage;
 					AttackableTarget.TakeDamage(mInteractEntity.Damage);
 				}
 			}

@@ -69,10 +69,10 @@ namespace Winter
     {
       get
       {
-        string[] _ids = new string[AnimalInventoryList.Count];
+        string[] _names = new string[AnimalInventoryList.Count];
         for (int i = 0; i < AnimalInventoryList.Count; i++)
-          _ids[i] = AnimalInventoryList[i].NickName;
-        return _ids;
+          _names[i] = AnimalInventoryList[i].NickName;
+        return _names;
       }
     }
     public short[] AnimalInventoryMaxImpressions
@@ -133,8 +133,7 @@ namespace Winter
         MapID = (byte)(p.CurrentMatchGrid.MapID),
         SpawnPos = p.FocusPos.PackVector3()
       };
-      MatchUDPMessageID id = MatchUDPMessageID.RUDP_EGG_SPAWN_ANIMAL;
-      GameFacade.Send((uint)id, data, (byte)ChannelType.ReliableSequenced);
+      GameFacade.Send((uint)MatchUDPMessageID.RUDP_EGG_SPAWN_ANIMAL, data, (byte)ChannelType.ReliableSequenced);
     }
 
     /// <summary>
@@ -245,13 +244,13 @@ namespace Winter
       _obj.transform.position = vPos;
       bool _isPet = IsPetID(interactID);
       // The pet-dog ID gets the AnimalPet component so that it follows its owner.
-      Animal _animalPet = _isPet ? _obj.AddComponent<AnimalPet>() : _obj.AddComponent<Animal>();
-      _animalPet.Spawn(pickupType, interactID, initStageIndex);
-      _animalPet.PropImpressionMax = maxImpression;
-      _animalPet.PropSize = size;
-      _animalPet.GlobalUniqueID = uniqueID;
-      AddAnimal(_animalPet);
-      return _animalPet;
+      Animal animal = _isPet ? _obj.AddComponent<AnimalPet>() : _obj.AddComponent<Animal>();
+      animal.Spawn(pickupType, interactID, initStageIndex);
+      animal.PropImpressionMax = maxImpression;
+      animal.PropSize = size;
+      animal.GlobalUniqueID = uniqueID;
+      AddAnimal(animal);
+      return animal;
     }
 
 		public Animal SpawnAnimal(Vector3 vPos, EPickupType pickupType, ushort interactID, float maxImpression = 15.0f, float size = 1.0f, int initStageIndex = -1)
@@ -306,9 +305,9 @@ namespace Winter
         sumPossibilities += p;
       }
 
-      // The float Range is cast down to an int in 0..sum-1, and 1 is added so the roll falls in
-      // 1..sum to match the cumulative sums.
-      int randValue = (int)UnityEngine.Random.Range(0, sumPossibilities)+1;
+      // The int Range gives 0..sum-1, and 1 is added so the roll falls in 1..sum to match the
+      // cumulative sums.
+      int randValue = UnityEngine.Random.Range(0, sumPossibilities)+1;
       int accumulated = 0;
       int curPossibilityInd = -1;
       for (int i = 0; i < possibilities.Length; i++)
@@ -323,7 +322,7 @@ namespace Winter
 
       if (curPossibilityInd >= 0)
       {
-        float val = start + (float)curPossibilityInd * step;
+        float val = start + curPossibilityInd * step;
         if (snapToStep)
         {
           return val;
@@ -331,7 +330,7 @@ namespace Winter
         else
         {
           float leftBound = start;
-          float rightBound = start + (float)(possibilities.Length-1) * step;
+          float rightBound = start + (possibilities.Length-1) * step;
 
           float lb = Mathf.Max(val - step / 2f, leftBound);
           float rb = Mathf.Min(val + step / 2f, rightBound);

@@ -88,11 +88,11 @@ namespace Winter
       {
         if (house.DoorList.Length > i)
         {
-          DoorEntity co = house.DoorList[i];
-          co.Target = this.mDoorList[i];
-          co.SetEnter(false);
+          DoorEntity houseDoor = house.DoorList[i];
+          houseDoor.Target = this.mDoorList[i];
+          houseDoor.SetEnter(false);
 
-          this.mDoorList[i].Target = co;
+          this.mDoorList[i].Target = houseDoor;
           this.mDoorList[i].SetEnter(true);
         }
       }

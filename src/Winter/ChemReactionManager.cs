@@ -356,13 +356,13 @@ namespace Winter
                 // would throw here. Each item's LevelList and CountList are read pairwise by
                 // index.
                 ItemEntity item_entity = (ItemEntity)item;
-                var liet_ = item_entity.LevelList;
+                var levels = item_entity.LevelList;
                 var count_list = item_entity.CountList;
-                for (int i = 0; i < liet_.Count; i++)
+                for (int i = 0; i < levels.Count; i++)
                 {
                     var count_ = count_list[i];
                     total_count += count_;
-                    total_weight += liet_[i] * count_;
+                    total_weight += levels[i] * count_;
                 }
             }
             // With no counted materials, the level defaults to 1 instead of dividing by zero.
@@ -429,7 +429,7 @@ namespace Winter
         {
             SL_ChemReaction_ID message = new SL_ChemReaction_ID();
             message.WorkStationID = workStationID;
-            message.ChemReactionID = (ushort)chemReactionID;
+            message.ChemReactionID = chemReactionID;
 
             GameFacade.Send((ushort)MatchUDPMessageID.RUDP_CHEM_REACTION_FINISH, message, (int)ChannelType.ReliableSequenced);
             return true;

@@ -114,7 +114,7 @@ namespace Winter
             } else {
                 // The int overload of Random.Range excludes its maximum, so EED_Count itself is
                 // never picked. Any of the four real directions can be drawn.
-                mMainDir = (EExploreDirection)UnityEngine.Random.Range((int) 0, (int) EExploreDirection.EED_Count);
+                mMainDir = (EExploreDirection)UnityEngine.Random.Range(0, (int) EExploreDirection.EED_Count);
             }
 
             bool bRet = GenerateMainPath();
@@ -883,10 +883,10 @@ namespace Winter
                 if(mIsTutorial && from.CellType == EExploreCellType.EECT_Entrance) {
                     dirSet.Add(mMainDir);
                 } else {
-                    EExploreDirection nextDir = GetOppositeDir(mMainDir);
+                    EExploreDirection backDir = GetOppositeDir(mMainDir);
                     for (EExploreDirection dir = EExploreDirection.EED_Up; dir < EExploreDirection.EED_Count; ++dir)
                     {
-                        if (dir == nextDir)
+                        if (dir == backDir)
                         {
                             continue;
                         }

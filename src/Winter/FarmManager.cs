@@ -224,9 +224,9 @@ namespace Winter
                     mDayTimeMgr = gameObject.AddComponent<DayTimeManager>();
                     mDayTimeMgr.enabled = false;
 
-                    var tag = GameObject.FindGameObjectWithTag("MainLight");
-                    if (tag != null) {
-                        var light = tag.GetComponent<Light>();
+                    var mainLightObject = GameObject.FindGameObjectWithTag("MainLight");
+                    if (mainLightObject != null) {
+                        var light = mainLightObject.GetComponent<Light>();
                         mDayTimeMgr.StartTicking(light, System.DateTime.UtcNow.Millisecond);
 
                     }
@@ -518,7 +518,7 @@ namespace Winter
                 }
 
                 uint itemCount = 0;
-                bool isTool = false;
+                bool isCrop = false;
                 if (ItemBase.IsToolID(data.ItemIDs[currentIndex])) {
                     itemCount = 1;
                 } else {
@@ -526,24 +526,24 @@ namespace Winter
                     // clamped at 0. For example, a count of 8 with jitter 0.25 gives 6 to 10,
                     // truncated toward zero. A result of 0 means no pickup is made.
                     float countFactor = Mathf.Max(UnityEngine.Random.Range(1f - data.CountJitter, 1f + data.CountJitter), 0f);
-                    itemCount = (uint)(((float)data.ItemCounts[currentIndex]) * countFactor);
+                    itemCount = (uint)(data.ItemCounts[currentIndex] * countFactor);
                     ItemData itemData = ItemManager.instance.GetItemData(data.ItemIDs[currentIndex]);
                     if (itemData.SubType >= EItemSubType.Farming_Veggies && itemData.SubType < EItemSubType.Farming_Flower) {
-                        isTool = true;
+                        isCrop = true;
                     }
                 }
 
                 // A count of 0 produces no pickup and returns null.
                 if (itemCount > 0) {
-                    byte[] statLevelTypes = null;
-                    byte[] statLevels = null;
-                    if (isTool) {
+                    byte[] levelList = null;
+                    byte[] countList = null;
+                    if (isCrop) {
 
-                        statLevelTypes =new byte[]{level};
-                        statLevels = new byte[]{(byte)itemCount};
+                        levelList =new byte[]{level};
+                        countList = new byte[]{(byte)itemCount};
                     }
 
-                    PickupEntity pickup = PickupEntity.CreatePickup(0, data.ItemIDs[currentIndex], itemCount, statLevelTypes, statLevels);
+                    PickupEntity pickup = PickupEntity.CreatePickup(0, data.ItemIDs[currentIndex], itemCount, levelList, countList);
                     // The pickup is only placed at pos, not thrown as in DropTreasuresLocal.
                     // Non-exclusive drop data always yields null here.
                     pickup.Position = pos;
@@ -578,7 +578,7 @@ namespace Winter
                     itemCount = 1;
                 } else {
                     float countFactor = Mathf.Max(UnityEngine.Random.Range(1f - data.CountJitter, 1f + data.CountJitter), 0f);
-                    itemCount = (uint)(((float)data.ItemCounts[currentIndex]) * countFactor);
+                    itemCount = (uint)(data.ItemCounts[currentIndex] * countFactor);
                 }
 
                 if (itemCount > 0) {
@@ -602,7 +602,7 @@ namespace Winter
                             itemCount = 1;
                         } else {
                             float countFactor = Mathf.Max(UnityEngine.Random.Range(1f - data.CountJitter, 1f + data.CountJitter), 0f);
-                            itemCount = (uint)(((float)data.ItemCounts[i]) * countFactor);
+                            itemCount = (uint)(data.ItemCounts[i] * countFactor);
                         }
 
                         if (itemCount > 0) {
@@ -716,8 +716,7 @@ namespace Winter
                             RoomIndex = (byte)roomIndex,
                             RoomCenter = roomCenter.PackVector3(), 
                         };
-                        MatchUDPMessageID id = MatchUDPMessageID.RUDP_ENABLE_HOUSE_ROOM;
-                        GameFacade.Send((uint)id, rpcBody);
+                        GameFacade.Send((uint)MatchUDPMessageID.RUDP_ENABLE_HOUSE_ROOM, rpcBody);
                     }
                 }
             } else {
@@ -875,8 +874,7 @@ namespace Winter
             // Only Tutorial_0 completion is reported to the server, and only in online games.
             if (tutorialType == ETutorialType.Tutorial_0 && GameFacade.IsOnlineGame()) {
                 C2S_RUDP_End_Tutorial_NTF rpcBody = new C2S_RUDP_End_Tutorial_NTF();
-                MatchUDPMessageID id = MatchUDPMessageID.RUDP_END_TUTORIAL_NTF;
-                GameFacade.Send((uint)id, rpcBody);
+                GameFacade.Send((uint)MatchUDPMessageID.RUDP_END_TUTORIAL_NTF, rpcBody);
             }
 
             SetTutorialDone(tutorialType);

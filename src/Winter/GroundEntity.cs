@@ -360,8 +360,8 @@ namespace Winter
                 return ERoadDir.Horizontal;
             }
 
-                // Despite its name, this holds the left neighbour at (-1,0).
-                string upperName = GetNeighbourRoadName(cell, -1, 0);
+                // This holds the left neighbour at (-1,0).
+                string leftName = GetNeighbourRoadName(cell, -1, 0);
             string rightName = GetNeighbourRoadName(cell, 1, 0);
             string topName = GetNeighbourRoadName(cell, 0, 1);
             string downName = GetNeighbourRoadName(cell, 0, -1);
@@ -369,30 +369,30 @@ namespace Winter
             directionNeighbour[0] = spriteName.Equals(topName); 
             directionNeighbour[1] = spriteName.Equals(rightName);
             directionNeighbour[2] = spriteName.Equals(downName);
-            directionNeighbour[3] = spriteName.Equals(upperName);
+            directionNeighbour[3] = spriteName.Equals(leftName);
 
-            List<int> trueIndex = new List<int>();
+            List<int> matchingSides = new List<int>();
             for (int i = 0; i < 4; i++)
             {
                 if (directionNeighbour[i])
                 {
-                    trueIndex.Add(i);
+                    matchingSides.Add(i);
                 }
             }
 
             // No matching neighbour leaves a horizontal piece with 0 degrees.
             ERoadDir dir = ERoadDir.Horizontal;
             degree = 0;
-            if (trueIndex.Count == 4)
+            if (matchingSides.Count == 4)
             {
                 dir = ERoadDir.Cross;
             }
-            else if (trueIndex.Count == 3)
+            else if (matchingSides.Count == 3)
             {
                 dir = ERoadDir.T;
                 for (int i = 0; i < 4; i++)
                 {//四个方向，少了谁，就是谁是起始方向
-                    if(trueIndex.Contains(i) == false)
+                    if(matchingSides.Contains(i) == false)
                     {
                         switch (i)
                         {
@@ -413,15 +413,15 @@ namespace Winter
                     }
                 }
             }
-            else if(trueIndex.Count == 2)
+            else if(matchingSides.Count == 2)
             {
-                int f = trueIndex[0];
-                int s = trueIndex[1];
-                // trueIndex is ascending, so the only opposite pairs are (0,2), which is vertical,
+                int first = matchingSides[0];
+                int second = matchingSides[1];
+                // matchingSides is ascending, so the only opposite pairs are (0,2), which is vertical,
                 // and (1,3), which is horizontal.
-                if (s == f + 2)
+                if (second == first + 2)
                 {//完全反向的两段路
-                    if (f == 0)
+                    if (first == 0)
                     {
                         dir = ERoadDir.Vertical;
                     }
@@ -434,15 +434,15 @@ namespace Winter
                 {
                     dir = ERoadDir.RightAngle;
                     //Right angle the must be continuous
-                    if (s == 1)
+                    if (second == 1)
                     {
                         degree = 90;
                     }
-                    else if (s == 2)
+                    else if (second == 2)
                     {
                         degree = 180;
                     }
-                    else if(s == 3 && f == 2)
+                    else if(second == 3 && first == 2)
                     {
                         degree = 270;
                     }
@@ -452,9 +452,9 @@ namespace Winter
                     }
                 }
             }
-            else if(trueIndex.Count == 1)
+            else if(matchingSides.Count == 1)
             {
-                if (trueIndex[0] == 0 || trueIndex[0] == 2)
+                if (matchingSides[0] == 0 || matchingSides[0] == 2)
                 {
                     dir = ERoadDir.Vertical;
                 }

@@ -59,7 +59,7 @@ namespace Winter
 
         public bool IsHoldingSpecial()
         {
-            return IsHolding && mItemID == (int)-1;
+            return IsHolding && mItemID == -1;
         }
 
 
@@ -97,7 +97,7 @@ namespace Winter
                         // Item meshes are owned by this group and destroyed. A directly held
                         // entity, such as a building or an animal, is only reset, because it lives
                         // on outside the group.
-                        if (mItemID != (int)-1)
+                        if (mItemID != -1)
                         {
                             GameObject.Destroy(HoldList[i].gameObject);
                         }
@@ -225,8 +225,8 @@ namespace Winter
 
             // 3 is the max level
             int sourceLeft = itemCount;
-            int helpLeft = itemCount;
-            int stacktemp = itemCount;
+            int remaining = itemCount;
+            int remainingBeforeLevel = itemCount;
             int[] largeStacks = new int[3] { 0, 0, 0 };
             int tempMaxEntityCount = MaxEntityCount;
 
@@ -238,15 +238,15 @@ namespace Winter
                 {
                     continue;
                 }
-                stacktemp = helpLeft;
+                remainingBeforeLevel = remaining;
                 // This is the number of level-i entities that fit the remaining count, and the
                 // modulo keeps what is left for the levels below. For example, with HoldCounts
                 // {1,10,100} and 234 items, level 2 gets 2, level 1 gets 3 and level 0 gets 4.
-                sourceLeft = helpLeft / data.HoldCounts[i];
-                helpLeft = helpLeft % data.HoldCounts[i];
+                sourceLeft = remaining / data.HoldCounts[i];
+                remaining = remaining % data.HoldCounts[i];
                 // At level 0 a partial remainder rounds up to one more entity, so a leftover
                 // fraction still shows a mesh.
-                if (i == 0 && helpLeft > 0)
+                if (i == 0 && remaining > 0)
                 {
                     ++sourceLeft;
                 }
@@ -255,12 +255,12 @@ namespace Winter
                 // the lower levels can be capped to zero.
                 sourceLeft = Mathf.Min(tempMaxEntityCount, sourceLeft);
 
-                ResourceID resourceID = (ResourceID)data.HoldIDs[i];
+                ResourceID resourceID = data.HoldIDs[i];
                 if (resourceID == ResourceID.INVALID)
                 {//HoldIDs配置错误
                     // If the resource ID is invalid, the count taken by this level is handed back,
                     // so the lower levels still display those items.
-                    helpLeft = stacktemp;
+                    remaining = remainingBeforeLevel;
                     continue;
                 }
 
@@ -275,7 +275,7 @@ namespace Winter
             {
                 if (largeStacks[i] > 0 && data.HoldIDs.Length > i)
                 {
-                    var resourceID = (ResourceID)data.HoldIDs[i];
+                    var resourceID = data.HoldIDs[i];
                     if (resourceID != ResourceID.INVALID)
                     {
                         AddLevelEntity(i, largeStacks[i], resourceID);
@@ -525,7 +525,7 @@ namespace Winter
         {
             // Buildings and animals are held directly, so their interact ID comes from the
             // entity's own component rather than from item data.
-            if (this.mItemID == (int)-1 && IsHoldingSpecial())
+            if (this.mItemID == -1 && IsHoldingSpecial())
             {
                 var entity = HoldList[0];
                 if (IsHoldingBuilding())

@@ -161,11 +161,11 @@ namespace Winter
         {
             if (GetMapType() == EMapType.Barn)
             {
-                int cows = GetNumAnimalsCount();
+                int animalCount = GetNumAnimalsCount();
                 int level = (int)this.Level;
                 int max = GameFacade.GetGameConfig().GetBarnAnimalCountMax(level);
                 // This can go negative if the barn holds more animals than its level allows.
-                return max - cows;
+                return max - animalCount;
             }
             else
                 return 0;
@@ -173,13 +173,13 @@ namespace Winter
 
         public int GetNumFeedingTrough()
         {
-            BuildingData dataID = this.GetData();
+            BuildingData buildingData = this.GetData();
             int troughCount = 0;
             foreach (var floor in FloorList)
             {
                 List<uint> enabledRooms = floor.GetEnabledRoomList();
                 List<uint> mapIDs = floor.GetRoomMapIDList();
-                if (dataID.RoomZones == null || dataID.RoomZones.Length == 0)
+                if (buildingData.RoomZones == null || buildingData.RoomZones.Length == 0)
                 {
                     for (int j = 0; j < mapIDs.Count; ++j)
                     {
@@ -201,7 +201,7 @@ namespace Winter
                         }
                         // This guard tests j, and the lookup below indexes by zoneIndex, so the
                         // enabled room ID is checked against RoomZones as well.
-                        if (j * 4 + 3 < dataID.RoomZones.Length && (long)enabledRooms[j] * 4 + 3 < dataID.RoomZones.Length)
+                        if (j * 4 + 3 < buildingData.RoomZones.Length && (long)enabledRooms[j] * 4 + 3 < buildingData.RoomZones.Length)
                         {
                             int zoneIndex = (int)enabledRooms[j];
                             int mapID = (int)mapIDs[j];
@@ -210,8 +210,8 @@ namespace Winter
                                 mapID = oldMapID;
                             }
                             troughCount += SaveLoadManager.instance.GetNumFeedingTroughInMap_Zone(mapID,
-                                dataID.RoomZones[zoneIndex * 4], dataID.RoomZones[zoneIndex * 4 + 1],
-                                dataID.RoomZones[zoneIndex * 4 + 2], dataID.RoomZones[zoneIndex * 4 + 3]);
+                                buildingData.RoomZones[zoneIndex * 4], buildingData.RoomZones[zoneIndex * 4 + 1],
+                                buildingData.RoomZones[zoneIndex * 4 + 2], buildingData.RoomZones[zoneIndex * 4 + 3]);
                         }
                     }
                 }
@@ -234,18 +234,18 @@ namespace Winter
         public int GetRoomByCellCoordinate(byte mapID, int cellX, int cellZ, out int floorIndex)
         {
             int roomIndex = GetRoomByMapID(mapID, out floorIndex);
-            var dataID = GetData();
-            if (dataID == null || dataID.RoomZones == null)
+            var buildingData = GetData();
+            if (buildingData == null || buildingData.RoomZones == null)
             {
                 return roomIndex;
             }
             roomIndex = 0;
             // The first zone whose inclusive rectangle contains the cell wins, and its index is
             // returned. If no zone matches, the result is -1.
-            for (int j = 0; j < dataID.RoomZones.Length; j += 4)
+            for (int j = 0; j < buildingData.RoomZones.Length; j += 4)
             {
-                if ((cellX >= dataID.RoomZones[j 
-                    ] && cellZ >= dataID.RoomZones[j + 1]) && (cellX <= dataID.RoomZones[j + 2] && cellZ <= dataID.RoomZones[j + 3]))
+                if ((cellX >= buildingData.RoomZones[j 
+                    ] && cellZ >= buildingData.RoomZones[j + 1]) && (cellX <= buildingData.RoomZones[j + 2] && cellZ <= buildingData.RoomZones[j + 3]))
                 {
                     return roomIndex;
                 }

@@ -87,7 +87,7 @@ namespace Winter
             //生成起始特效
             if (!SaveLoadManager.instance.IsLoadingGrid && mData.BuffSpawnEffect != ResourceID.INVALID)
             {
-                var preEffect = Entity.SpawnEffectPool((ResourceID)mData.BuffSpawnEffect, Position, null);
+                var preEffect = Entity.SpawnEffectPool(mData.BuffSpawnEffect, Position, null);
                 if (preEffect != null)
                 {
                     preEffect.Play();
@@ -97,7 +97,7 @@ namespace Winter
             //生成持续特效
             if (mData.BuffEffect != ResourceID.INVALID)
             {
-                mEffect = Entity.SpawnEffectPool((ResourceID)mData.BuffEffect, Position, CachedTransform);
+                mEffect = Entity.SpawnEffectPool(mData.BuffEffect, Position, CachedTransform);
                 if (mEffect != null)
                 {
                     mEffect.Play();
@@ -177,7 +177,7 @@ namespace Winter
             //生成逝去特效
             if (mData.BuffDieEffect != ResourceID.INVALID)
             {
-                var preEffect = Entity.SpawnEffectPool((ResourceID)mData.BuffDieEffect, Position, null);
+                var preEffect = Entity.SpawnEffectPool(mData.BuffDieEffect, Position, null);
                 if (preEffect != null)
                 {
                     preEffect.Play();
@@ -209,8 +209,8 @@ namespace Winter
 
         public static IInteractBuffCarrier GetInteractBuffCarrier(ushort uniqueID)
         {
-            EGlobalUniqueIDType id = SaveLoadManager.GetGlobalUniqueIDType(uniqueID);
-            switch (id)
+            EGlobalUniqueIDType idType = SaveLoadManager.GetGlobalUniqueIDType(uniqueID);
+            switch (idType)
             {
                 case EGlobalUniqueIDType.UniqueIDType_Field:
                 case EGlobalUniqueIDType.UniqueIDType_Furniture:

@@ -517,12 +517,12 @@ namespace Winter
                 buff = growField.TryGetBuff((ushort)EInteractType.OnSpawnPickup);
             }
 
-            float param1 = 0;
-            float param2 = 1.0f;
+            float boostSecondsLeft = 0;
+            float boostGrowSpeed = 1.0f;
             if(buff != null)
             {
-                param1 = (float)buff.LifeTimeLeftS;
-                param2 = growField.GetGrowSpeed();
+                boostSecondsLeft = (float)buff.LifeTimeLeftS;
+                boostGrowSpeed = growField.GetGrowSpeed();
             }
 
             float totalLifeTimeLeft = this.mCurStageLifeTimeLeft;
@@ -571,19 +571,20 @@ namespace Winter
 
             if (gotCache)
             {
-                if (param1 > 0)
+                if (boostSecondsLeft > 0)
                 {
-                    // With a boost of param1 s at speed param2: if the boost covers the whole
-                    // remaining time, it all runs at that speed. For example, 100 s at ×2 with 60
-                    // s of boost gives 50 s. Otherwise the boost covers param1·param2 of growth in
-                    // param1 s, e.g. 200 s with 60 s at ×2 gives 60+200−120 = 140.
-                    if (param2 > 0 && param1 * param2 >= totalLifeTimeLeft)
+                    // With a boost of boostSecondsLeft s at speed boostGrowSpeed: if the boost covers
+                    // the whole remaining time, it all runs at that speed. For example, 100 s at ×2
+                    // with 60 s of boost gives 50 s. Otherwise the boost covers
+                    // boostSecondsLeft·boostGrowSpeed of growth in boostSecondsLeft s, e.g. 200 s with
+                    // 60 s at ×2 gives 60+200−120 = 140.
+                    if (boostGrowSpeed > 0 && boostSecondsLeft * boostGrowSpeed >= totalLifeTimeLeft)
                     {
-                        totalLifeTimeLeft /= param2;
+                        totalLifeTimeLeft /= boostGrowSpeed;
                     }
                     else
                     {
-                        totalLifeTimeLeft = param1 + totalLifeTimeLeft - param1 * param2;
+                        totalLifeTimeLeft = boostSecondsLeft + totalLifeTimeLeft - boostSecondsLeft * boostGrowSpeed;
                     }
                 }
 

@@ -68,14 +68,13 @@ namespace Winter
             {//send online interaction event
                 message.C2S_RUDP_Interaction_Item_Req req = new message.C2S_RUDP_Interaction_Item_Req()
                 {
-                    UniqueID = (ushort)box.GlobalUniqueID,
+                    UniqueID = box.GlobalUniqueID,
                     OperatorID = (byte)Owner.PlayerID,
                     InteractionType = (byte)InteractType,
                     ItemDataID = 0,
                     ItemCount = 0,
                 };
-                var id = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                GameFacade.Send((uint)id, req, (byte)ChannelType.ReliableSequenced);
+                GameFacade.Send((uint)message.MatchUDPMessageID.RUDP_INTERACTION_ITEM, req, (byte)ChannelType.ReliableSequenced);
             }
         }
         public override void Activate()

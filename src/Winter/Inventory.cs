@@ -972,7 +972,7 @@ namespace Winter
 		{
 			mImp.Clear();
 			this.HoldSelected();
-			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)-1);
+			GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, -1);
 		}
 
 		// Swap two items' position in inventory.
@@ -1360,7 +1360,7 @@ namespace Winter
             mImp.Sort();
             Select(mCurrentSelect);
 
-            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, (int)-1);
+            GameFacade.CurrentGameEventDispatcher().DispatchEvent(EventID.ITEM_INVENTORY_SLOT_CHANGE, -1);
         }
 
         // Find a specified by name item index in this inventory.

@@ -234,13 +234,13 @@ namespace Winter
 		public override int GetAverageLevel()
 		{
 			int totalCount = 0;
-			int totalNeisuu = 0;
+			int levelSum = 0;
 			for (int i = 0; i < mLevelList.Count; i++) {
 				int count = mCountList [i];
 				totalCount += count;
-				totalNeisuu += mLevelList [i] * count;
+				levelSum += mLevelList [i] * count;
 			}
-			return totalNeisuu/totalCount;
+			return levelSum/totalCount;
 		}
 
 		public override bool IsFoldable()
@@ -1173,10 +1173,10 @@ namespace Winter
 		public ToolEntity CreateTool(uint toolID,Player owner,uint durablity = 0,uint size = 0)
 		{
 			ToolData data = null;
-			List<ToolData> daList = TSingleton<ConfigDataManager>.instance.GetDataList<ToolData>();
-			foreach (var ii in daList) {
-				if (ii.ID == toolID) {
-					data = ii;
+			List<ToolData> toolDataList = TSingleton<ConfigDataManager>.instance.GetDataList<ToolData>();
+			foreach (var toolData in toolDataList) {
+				if (toolData.ID == toolID) {
+					data = toolData;
 					break;
 				}
 			}

@@ -787,7 +787,7 @@ namespace Winter
                 data = itemData;
                 pickupID = itemData.DropID;
             }
-            GameObject go = ResourceManager.instance.CreateResInstance<GameObject>(pickupID) as GameObject;
+            GameObject go = ResourceManager.instance.CreateResInstance<GameObject>(pickupID);
 
             if (go == null)
                 return null;
@@ -822,10 +822,10 @@ namespace Winter
             Transform meshtarget = TransformComponent.GetMeshContainer(go);
             if (meshtarget != null && !ItemBase.IsToolID(data.ID))
             {
-                ItemData id = data as ItemData;
+                ItemData itemData = data as ItemData;
                 // The spawn scale uses the last level in the list.
                 int level = pe.LevelList[pe.LevelList.Count - 1];
-                float spawnScale = id.GetSpawnScale(level);
+                float spawnScale = itemData.GetSpawnScale(level);
                 meshtarget.localScale *= spawnScale;
             }
             if (GameFacade.IsOnlineGame())

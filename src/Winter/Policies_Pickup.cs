@@ -36,37 +36,37 @@ namespace Winter
             {
                 // Animal, pickup and hold components live on the parent of the interact entity and
                 // are cached after the first lookup.
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                this.mAnimal = mt.GetComponent<Animal>();
+                this.mAnimal = parent.GetComponent<Animal>();
                 if(this.mAnimal == null)
                     return EInteractType.None;
             }
 
             if(this.mPickupEntity == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                this.mPickupEntity = mt.GetComponent<PickupEntity>();
+                this.mPickupEntity = parent.GetComponent<PickupEntity>();
                 if(this.mPickupEntity == null)
                     return EInteractType.None;
             }
 
             if(this.mHoldEntity == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                this.mHoldEntity = mt.GetComponent<HoldEntity>();
+                this.mHoldEntity = parent.GetComponent<HoldEntity>();
                 if(this.mHoldEntity == null)
                 {
                     // The hold component is added on demand when the prefab lacks one.
-                    this.mHoldEntity = mt.gameObject.AddComponent<HoldEntity>();
+                    this.mHoldEntity = parent.gameObject.AddComponent<HoldEntity>();
                 }
             }
 
@@ -115,22 +115,22 @@ namespace Winter
 
             if(this.mPickupEntity == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                this.mPickupEntity = mt.GetComponent<PickupEntity>();
+                this.mPickupEntity = parent.GetComponent<PickupEntity>();
                 if(this.mPickupEntity == null)
                     return EInteractType.None;
             }
 
             if(this.mAnimal == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                this.mAnimal = mt.GetComponent<Animal>();
+                this.mAnimal = parent.GetComponent<Animal>();
                 if(this.mAnimal == null)
                     return EInteractType.None;
             }
@@ -226,11 +226,11 @@ namespace Winter
 
             if(mAnimal == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return EInteractType.None;
 
-                mAnimal = mt.GetComponent<Animal>();
+                mAnimal = parent.GetComponent<Animal>();
                 if(mAnimal == null)
                     return EInteractType.None;
             }
@@ -284,11 +284,11 @@ namespace Winter
 
             if(mMonster == null)
             {
-                Transform mt = entity.CachedTransform.parent;
-                if(mt == null)
+                Transform parent = entity.CachedTransform.parent;
+                if(parent == null)
                     return null;
 
-                mMonster = mt.GetComponent<Animal>();
+                mMonster = parent.GetComponent<Animal>();
                 if(mMonster == null)
                     return null;
             }
@@ -335,10 +335,10 @@ namespace Winter
 
             // Integer Range excludes 99, so the roll is 0 to 98; with param0 20, param1 10 and two
             // misses the chance is a roll under 40.
-            int isHp = UnityEngine.Random.Range(0, 99);
+            int roll = UnityEngine.Random.Range(0, 99);
             int hitValue = (isAdvanced ? this.param2 + this.param3 * this.mHitCount : this.param0 + this.param1 * this.mHitCount);
-            Debug.Log("probability " + isHp + ", count " + this.mHitCount + ", hit value " + hitValue);
-            if(isHp < hitValue)
+            Debug.Log("probability " + roll + ", count " + this.mHitCount + ", hit value " + hitValue);
+            if(roll < hitValue)
             {
                 Debug.Log("got it");
                 // A catch grants the full impression and resets the miss count.

@@ -305,7 +305,7 @@ namespace Winter
 			List<Animal> al=null;
 			if (AnimalLists.ContainsKey(mapID))
 			{
-				al = (List<Animal>)AnimalLists[mapID];
+				al = AnimalLists[mapID];
                 map.Animals = new SL_Animal[al.Count];
 			}
 			else
@@ -342,7 +342,7 @@ namespace Winter
 			List<PickupEntity> pl = null;
 			if (PickupLists.ContainsKey(mapID))
 			{
-				pl = (List<PickupEntity>)PickupLists[mapID];
+				pl = PickupLists[mapID];
                 map.Pickups = new SL_Pickup[pl.Count];
 			}
 			else
@@ -368,7 +368,7 @@ namespace Winter
             List<BoxElement> fl = null;
             if (FieldList.ContainsKey(mapID))
             {
-                fl = (List<BoxElement>)FieldList[mapID];
+                fl = FieldList[mapID];
                 map.Fields = new SL_Field[fl.Count];
             }
             else
@@ -408,7 +408,7 @@ namespace Winter
             List<BoxElement> fl = null;
             if (FurnitureList.ContainsKey(mapID))
             {
-                fl = (List<BoxElement>)FurnitureList[mapID];
+                fl = FurnitureList[mapID];
                 map.Furnitures = new SL_Furniture[fl.Count];
             }
             else
@@ -437,7 +437,7 @@ namespace Winter
             List<BoxElement> fl = null;
             if (MineralList.ContainsKey(mapID))
             {
-                fl = (List<BoxElement>)MineralList[mapID];
+                fl = MineralList[mapID];
                 map.Minerals = new SL_Mineral[fl.Count];
             }
             else
@@ -466,7 +466,7 @@ namespace Winter
             List<BoxElement> fl = null;
             if (BuildingList.ContainsKey(mapID))
             {
-                fl = (List<BoxElement>)BuildingList[mapID];
+                fl = BuildingList[mapID];
                 map.Buildings = new SL_Building[fl.Count];
             }
             else
@@ -642,7 +642,7 @@ namespace Winter
                 field.Level = sl_field.Level;
 				for (int bi = 0; bi < sl_field.BoxElementInfo.BuffList.Length; ++bi)
 				{
-					field.AddInteractBuff(sl_field.BoxElementInfo.BuffList[bi].BuffDataID,(EInteractBuffSource)EInteractBuffSource.NotSet,0);
+					field.AddInteractBuff(sl_field.BoxElementInfo.BuffList[bi].BuffDataID,EInteractBuffSource.NotSet,0);
 				}
                 field.OnCreationDone();
                 MatchGrid.Cell destCell = matchGrid.GetCellWithGridCoord(field.mGridX, field.mGridZ);
@@ -748,7 +748,7 @@ namespace Winter
             float maxImpression = ProtoUtil.UnPackFloat(sl_animal.PropMaxImpression);
             float size = ProtoUtil.UnPackFloat(sl_animal.PropSize);
             Animal animal = BarnManager.instance.SpawnAnimalUnchecked(pos, EPickupType.EAnimal, interactDataID
-                , maxImpression, size, stageIndex, sl_animal.UniqueID) as Animal;
+                , maxImpression, size, stageIndex, sl_animal.UniqueID);
             animal.SetNickName(nickName, false);
             animal.Impression = ProtoUtil.UnPackFloat(sl_animal.Impression);
             animal.IsHungry = (sl_animal.IsHungry!=0);
@@ -913,7 +913,7 @@ namespace Winter
 			SL_Map sl_map = null;
 			if (Maps.ContainsKey(mapID))
 			{
-				sl_map = (SL_Map)Maps[mapID];
+				sl_map = Maps[mapID];
 			}
 			else
 			{
@@ -969,7 +969,7 @@ namespace Winter
 				List<Animal> animals = new List<Animal>();
 				AnimalLists.Add(mapID, animals);
 			}
-			((List<Animal>)AnimalLists[mapID]).Add(animal);
+			AnimalLists[mapID].Add(animal);
 		}
 
 		public void RemoveAnimal(int mapID, Animal animal)
@@ -978,7 +978,7 @@ namespace Winter
 			{
 				return;
 			}
-			((List<Animal>)AnimalLists[mapID]).Remove(animal);
+			AnimalLists[mapID].Remove(animal);
 		}
 
 		public void AddPickup(int mapID, PickupEntity pickup)
@@ -988,7 +988,7 @@ namespace Winter
 				List<PickupEntity> pickups = new List<PickupEntity>();
 				PickupLists.Add(mapID, pickups);
 			}
-			((List<PickupEntity>)PickupLists[mapID]).Add(pickup);
+			PickupLists[mapID].Add(pickup);
 		}
 
 		public void RemovePickup(int mapID, PickupEntity pickup)
@@ -997,7 +997,7 @@ namespace Winter
 			{
 				return;
 			}
-			((List<PickupEntity>)PickupLists[mapID]).Remove(pickup);
+			PickupLists[mapID].Remove(pickup);
 		}
 
 		public void AddBoxElement(int mapID, BoxElement box)
@@ -1010,7 +1010,7 @@ namespace Winter
 						List<BoxElement> elements = new List<BoxElement>();
 						FieldList.Add(mapID, elements);
 					}
-					((List<BoxElement>)FieldList[mapID]).Add(box);
+					FieldList[mapID].Add(box);
 					break;
 				case EBoxElementType.FurnitureHolder:
 					if (!FurnitureList.ContainsKey(mapID))
@@ -1018,7 +1018,7 @@ namespace Winter
 						List<BoxElement> elements = new List<BoxElement>();
 						FurnitureList.Add(mapID, elements);
 					}
-					((List<BoxElement>)FurnitureList[mapID]).Add(box);
+					FurnitureList[mapID].Add(box);
 					break;
 				case EBoxElementType.Mineral:
 					if (!MineralList.ContainsKey(mapID))
@@ -1026,7 +1026,7 @@ namespace Winter
 						List<BoxElement> elements = new List<BoxElement>();
 						MineralList.Add(mapID, elements);
 					}
-					((List<BoxElement>)MineralList[mapID]).Add(box);
+					MineralList[mapID].Add(box);
 					break;
                 case EBoxElementType.Building:
                     if (!BuildingList.ContainsKey(mapID))
@@ -1034,7 +1034,7 @@ namespace Winter
                         List<BoxElement> elements = new List<BoxElement>();
                         BuildingList.Add(mapID, elements);
                     }
-                    ((List<BoxElement>)BuildingList[mapID]).Add(box);
+                    BuildingList[mapID].Add(box);
                     break;
 				default:
 					break;
@@ -1050,7 +1050,7 @@ namespace Winter
 					{
 						return;
 					}
-					((List<BoxElement>)FieldList[mapID]).Remove(box);
+					FieldList[mapID].Remove(box);
 					break;
 				case EBoxElementType.FurnitureHolder:
 					{
@@ -1058,7 +1058,7 @@ namespace Winter
 						{
 							return;
 						}
-						((List<BoxElement>)FurnitureList[mapID]).Remove(box);
+						FurnitureList[mapID].Remove(box);
 						break;
 					}
 				case EBoxElementType.Mineral:
@@ -1067,7 +1067,7 @@ namespace Winter
 						{
 							return;
 						}
-						((List<BoxElement>)MineralList[mapID]).Remove(box);
+						MineralList[mapID].Remove(box);
 						break;
 					}
                 case EBoxElementType.Building:
@@ -1076,7 +1076,7 @@ namespace Winter
                         {
                             return;
                         }
-                        ((List<BoxElement>)BuildingList[mapID]).Remove(box);
+                        BuildingList[mapID].Remove(box);
                         break;
                     }
 				default:
@@ -1236,7 +1236,7 @@ namespace Winter
             slPlayer.Position = ProtoUtil.PackVector3(p.Position);
 
             PlayerSkillSet skillSet = p.SkillSet;
-            int numSkills = (int)skillSet.SkillCount;
+            int numSkills = skillSet.SkillCount;
             slPlayer.SkillsExp = new UInt32[numSkills];
             for (int i = 0 ; i < numSkills ; i++)
             {
@@ -1564,7 +1564,7 @@ namespace Winter
                 List<InteractTrigger> triggers = new List<InteractTrigger>();
                 InteractTriggerList.Add(mapID, triggers);
             }
-            ((List<InteractTrigger>)InteractTriggerList[mapID]).Add(trigger);
+            InteractTriggerList[mapID].Add(trigger);
         }
 
         public void SaveInteractTriggers(int mapID)
@@ -1577,7 +1577,7 @@ namespace Winter
             List<InteractTrigger> l = null;
             if (InteractTriggerList.ContainsKey(mapID))
             {
-                l = (List<InteractTrigger>)InteractTriggerList[mapID];
+                l = InteractTriggerList[mapID];
                 map.InteractTriggers = new SL_InteractTrigger[l.Count];
             }
             else
@@ -1587,7 +1587,7 @@ namespace Winter
             }
             for (int i = 0; i < map.InteractTriggers.Length; i++)
             {
-                InteractTrigger trigger = l[i] as InteractTrigger;
+                InteractTrigger trigger = l[i];
                 map.InteractTriggers[i] = new SL_InteractTrigger();
                 map.InteractTriggers[i].LocalID = (byte)(trigger.LocalID);
                 map.InteractTriggers[i].BoxElementIDs = new UInt16[trigger.InteractTargetsReal.Count];
@@ -1603,7 +1603,7 @@ namespace Winter
             int mapID = matchGrid.MapID;
             for (int i = 0; i < InteractTriggerList[mapID].Count; ++i)
             {
-                InteractTrigger trigger = (InteractTrigger)InteractTriggerList[mapID][i];
+                InteractTrigger trigger = InteractTriggerList[mapID][i];
                 if (trigger.LocalID == sl_interactTrigger.LocalID)
                 {
                     trigger.InitOnlineTargets(false, sl_interactTrigger.BoxElementIDs);

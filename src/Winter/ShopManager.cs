@@ -200,7 +200,7 @@ namespace Winter
                 return false;
             int price = item.GetSellPrice_Front((int)amount);
             p.AddGold(price);
-            uint leftCount = item.GetCount(0) - (uint)amount;
+            uint leftCount = item.GetCount(0) - amount;
             if (leftCount > 0)
                 p.ConsumeItemBase(item, (int)amount);
             else

@@ -225,8 +225,7 @@ namespace Winter
 
         int GetChargeLevel()
         {
-            int level = Owner.GetUseChargeLevel();
-            return level;
+            return Owner.GetUseChargeLevel();
         }
 
         public override void OnUse()
@@ -469,8 +468,7 @@ namespace Winter
                                 req.InteractionType = (byte)1;
                                 req.ItemDataID = (ushort)mData.ID;
                                 req.ItemCount = 1;
-                                message.MatchUDPMessageID messageID = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                                GameFacade.Send((UInt32)messageID, req);
+                                GameFacade.Send((UInt32)message.MatchUDPMessageID.RUDP_INTERACTION_ITEM, req);
                                 targetAnimal.GetInteractEntity().OnInteract(EInteractType.OnGeneral, Owner, this);
                                 return;
                             }
@@ -488,14 +486,13 @@ namespace Winter
                         Animal targetAnimal2 = Owner.TargetAnimal;
                         if (mData.ID == 21 && targetAnimal2 != null && !targetAnimal2.IsMonster && targetAnimal2.CanGetWool())
                         {
-                            message.C2S_RUDP_Interaction_Item_Req reqs = new message.C2S_RUDP_Interaction_Item_Req();
-                            reqs.UniqueID = targetAnimal2.GlobalUniqueID;
-                            reqs.OperatorID = (byte)Owner.PlayerID;
-                            reqs.InteractionType = (byte)1;
-                            reqs.ItemDataID = (ushort)mData.ID;
-                            reqs.ItemCount = 1;
-                            message.MatchUDPMessageID messageIDs = message.MatchUDPMessageID.RUDP_INTERACTION_ITEM;
-                            GameFacade.Send((UInt32)messageIDs, reqs);
+                            message.C2S_RUDP_Interaction_Item_Req req = new message.C2S_RUDP_Interaction_Item_Req();
+                            req.UniqueID = targetAnimal2.GlobalUniqueID;
+                            req.OperatorID = (byte)Owner.PlayerID;
+                            req.InteractionType = (byte)1;
+                            req.ItemDataID = (ushort)mData.ID;
+                            req.ItemCount = 1;
+                            GameFacade.Send((UInt32)message.MatchUDPMessageID.RUDP_INTERACTION_ITEM, req);
                             targetAnimal2.GetInteractEntity().OnInteract(EInteractType.OnGeneral, Owner, this);
                         }
                         break;
@@ -509,13 +506,13 @@ namespace Winter
                 Owner.ReduceDurability(this, mDurability);
                 AudioManager.instance.Play3DShot(ResourceIDDef.SFX_WATERING, mOwner.Position);
             }
-            List<ushort> mUnqiueIDs = new List<ushort>();
+            List<ushort> uniqueIDs = new List<ushort>();
             foreach (MatchGrid.Cell cell in cellList)
             {
                 if (cell.boxElement != null)
-                    mUnqiueIDs.Add(cell.boxElement.GlobalUniqueID);
+                    uniqueIDs.Add(cell.boxElement.GlobalUniqueID);
             }
-            SendInteractionReq(mUnqiueIDs.ToArray());
+            SendInteractionReq(uniqueIDs.ToArray());
 
             Owner.InteractIdxInGroup = 0;
             foreach (MatchGrid.Cell cell in cellList)
@@ -553,8 +550,7 @@ namespace Winter
                 message.C2S_RUDP_Interaction_Player_Req req = new message.C2S_RUDP_Interaction_Player_Req();
                 req.UniqueID = unqiueID;
                 req.InventorySlotID = (byte)Owner.GetInventory().CurrentSelect;
-                message.MatchUDPMessageID messageID = message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER;
-                GameFacade.Send((UInt32)messageID, req);
+                GameFacade.Send((UInt32)message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER, req);
             }
         }
 
@@ -565,8 +561,7 @@ namespace Winter
                 message.C2S_RUDP_Interaction_PlayerList_Req req = new message.C2S_RUDP_Interaction_PlayerList_Req();
                 req.UniqueIDs = unqiueIDs;
                 req.InventorySlotID = (byte)Owner.GetInventory().CurrentSelect;
-                message.MatchUDPMessageID messageID = message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER_LIST;
-                GameFacade.Send((UInt32)messageID, req);
+                GameFacade.Send((UInt32)message.MatchUDPMessageID.RUDP_INTERACTION_PLAYER_LIST, req);
             }
         }
 

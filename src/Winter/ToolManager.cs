@@ -456,7 +456,7 @@ namespace Winter
                 }
             }
             MaxFoldCount = (short)ReadInt("maxfoldcount", headers, values, 1);
-            Inventory_MaxFoldCount = (int)ReadInt("inventory_maxfold", headers, values, -1);
+            Inventory_MaxFoldCount = ReadInt("inventory_maxfold", headers, values, -1);
 
             AddHP = (short)ReadInt("addhps", headers, values, 0);
             AddStamina = (short)ReadInt("addstaminas", headers, values, 0);

@@ -90,13 +90,11 @@ public class DevConfig
         string api_host = BackendServers[0].ip;
         if (port == 80 || port == 443)
         {
-            var ret = api_host + "/";
-            return ret;
+            return api_host + "/";
         }
         else
         {
-            var ret = "http://" + api_host + ":" + port + "/";
-            return ret;
+            return "http://" + api_host + ":" + port + "/";
         }
     }
 

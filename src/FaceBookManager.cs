@@ -81,14 +81,14 @@ public class FaceBookManager {
     /// </summary>
     public void Login()
     {
-        List<string> TsiPurchaseItemDataList = new List<string>();
-        TsiPurchaseItemDataList.Add("public_profile");
-        TsiPurchaseItemDataList.Add("email");
-        TsiPurchaseItemDataList.Add("user_friends");
+        List<string> permissions = new List<string>();
+        permissions.Add("public_profile");
+        permissions.Add("email");
+        permissions.Add("user_friends");
 
         // The result is reported through UI_FB_LOG_IN_DONE with reason Login, whatever the
         // outcome. m_EState holds the outcome.
-        FB.LogInWithReadPermissions(TsiPurchaseItemDataList, HandleLoginResult);
+        FB.LogInWithReadPermissions(permissions, HandleLoginResult);
     }
 
     /// <summary>
@@ -104,14 +104,14 @@ public class FaceBookManager {
     /// </summary>
 	public void LinkFacebook()
 	{
-		List<string> TsiPurchaseItemDataList = new List<string> ();
-		TsiPurchaseItemDataList.Add ("public_profile");
-        TsiPurchaseItemDataList.Add("email");
-        TsiPurchaseItemDataList.Add("user_friends");
+		List<string> permissions = new List<string> ();
+		permissions.Add ("public_profile");
+        permissions.Add("email");
+        permissions.Add("user_friends");
 
         // This is the same login request as Login, but the result is tagged LinkFacebook and sent
         // through LobbyManager.
-        FB.LogInWithReadPermissions(TsiPurchaseItemDataList, HandleLinkFacebookResult);
+        FB.LogInWithReadPermissions(permissions, HandleLinkFacebookResult);
 	}
     /// <summary>
     /// get my profile picture from local cache or from remote

@@ -29,8 +29,7 @@ public class UIBaseDragDropContainer : UIDragDropContainer
     {
         get
         {
-            bool rtn = true;
-            return rtn;
+            return true;
         }
         set
         {

@@ -35,7 +35,7 @@ public class UIInventoryDragSlot : UIDragDropItem
 			    // The source is dimmed to 30% while dragging and restored to full in OnDragEnd.
 			    UIInventoryDragSlot.DRAG_SOURCE.alpha = 0.3f;
 			
-			    UIInventorySlot ojbsss = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
+			    UIInventorySlot sourceSlot = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
 
 
 			    EventDelegate.Execute(UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponent<UIInventoryDragSlot>().onDragStart);
@@ -51,7 +51,7 @@ public class UIInventoryDragSlot : UIDragDropItem
                 UIInventoryDragSlot.DRAG_SOURCE = base.GetComponentInChildren<UIWidget>();
                 UIInventoryDragSlot.DRAG_SOURCE.alpha = 0.3f;
 
-                UIStallItemSlot ojbsss = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIStallItemSlot>();
+                UIStallItemSlot sourceSlot = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIStallItemSlot>();
 
 
                 EventDelegate.Execute(UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponent<UIInventoryDragSlot>().onDragStart);
@@ -72,7 +72,7 @@ public class UIInventoryDragSlot : UIDragDropItem
 		base.OnDragEnd();
 		if (UIInventoryDragSlot.DRAG_SOURCE != null)
 		{
-            UIInventorySlot ojbss = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
+            UIInventorySlot sourceSlot = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
 
 			EventDelegate.Execute(UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponent<UIInventoryDragSlot>().onDragEnd);
 			UIInventoryDragSlot.DRAG_SOURCE.alpha = 1f;
@@ -133,7 +133,7 @@ public class UIInventoryDragSlot : UIDragDropItem
 				UIInventoryDragSlot.DRAG_TARGET.dragOut(null);
                 if (UIInventoryDragSlot.DRAG_TARGET.dropAble)
                 {
-                    UIInventorySlot ss = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
+                    UIInventorySlot sourceSlot = UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponentInChildren<UIInventorySlot>();
                     EventDelegate.Execute(UIInventoryDragSlot.DRAG_SOURCE.gameObject.GetComponent<UIInventoryDragSlot>().onItemDrop);
                 }
 			}

@@ -209,7 +209,7 @@ namespace SolneZa
                     UnityEngine.Object newobj = GetResource(id);
                     if (newobj != null)
                     {
-                        obj = UnityEngine.Object.Instantiate(newobj, PooledGameObjectRootTF) as UnityEngine.Object;
+                        obj = UnityEngine.Object.Instantiate(newobj, PooledGameObjectRootTF);
                     }
                 }
             }
@@ -595,14 +595,14 @@ namespace SolneZa
         /// A field value of 0 means the config never assigned that name. Names with no field at all
         /// fall back to the anonymous mapping.
         /// </summary>
-        public ResourceID GetResourceIDByName(Type ResID, string strResid, bool InLogErr = true)
+        public ResourceID GetResourceIDByName(Type resIDDefType, string strResid, bool InLogErr = true)
         {
             if (strResid == null)
             {
                 return ResourceID.INVALID;
             }
             ResourceID resResult = 0;
-            FieldInfo fileinfo = ResID.GetField(strResid);
+            FieldInfo fileinfo = resIDDefType.GetField(strResid);
             if (null == fileinfo)
             {
                 if (m_ResourceAnoymousMapping.TryGetValue(strResid, out resResult))
@@ -613,7 +613,7 @@ namespace SolneZa
                 return ResourceID.INVALID;
             }
 
-            resResult = (ResourceID)fileinfo.GetValue(ResID);
+            resResult = (ResourceID)fileinfo.GetValue(resIDDefType);
             if (resResult == 0)
             {
                 if (InLogErr) { Debugger.LogError(@"Unload Resource Name: " + strResid); }
@@ -626,7 +626,7 @@ namespace SolneZa
         /// The group name itself takes the group's first ID, so members start one higher. For
         /// example, with startID 100, "res" gets 100 and the first member gets 101.
         /// </summary>
-        bool ParseResData(Type ResID, JsonData JObjRoot, string resGroup)
+        bool ParseResData(Type resIDDefType, JsonData JObjRoot, string resGroup)
         {
             int startres = (int)JObjRoot[resGroup]["startID"];
             startID = (ResourceID)(uint)startres;
@@ -646,12 +646,12 @@ namespace SolneZa
                 tagres = JObjRes[i];
                 resID = 0;
                 string  staticfield = tagres[@"name"].ToString();
-                fileinfo = ResID.GetField(staticfield);
+                fileinfo = resIDDefType.GetField(staticfield);
                 if (fileinfo != null)
                 {
                     // Static field, so the target object is ignored. A non-zero value means the
                     // name was already assigned and the entry is skipped.
-                    resID = (ResourceID)fileinfo.GetValue((object)ResID);
+                    resID = (ResourceID)fileinfo.GetValue((object)resIDDefType);
                     if (resID != 0)
                     {
                         Debugger.LogError(@"Already Defined ID Name: " + tagres[@"name"].ToString());
@@ -662,16 +662,16 @@ namespace SolneZa
                 string url = (string)tagres[@"url"];
                 if (((System.Collections.IDictionary)tagres).Contains(@"modifier"))
                 {
-                    // An optional "modifier" names a static method on the ResID type that rewrites
+                    // An optional "modifier" names a static method on the resIDDefType type that rewrites
                     // the url before it is mapped.
-                    MethodInfo medinfo = ResID.GetMethod((string)tagres[@"modifier"]);
+                    MethodInfo medinfo = resIDDefType.GetMethod((string)tagres[@"modifier"]);
                     url = (string)medinfo.Invoke(null, new object[] { url });
                 }
                 if (fileinfo != null)
                 {
                     // The field is set before AddResourceMapping advances startID, so it receives
                     // the same ID as the path.
-                    fileinfo.SetValue(ResID, startID);
+                    fileinfo.SetValue(resIDDefType, startID);
                 }
                 else
                 {
@@ -687,7 +687,7 @@ namespace SolneZa
         /// <summary>
         /// Parses only once. Later calls return true without re-reading the config.
         /// </summary>
-        public bool ParseResourceConf(Type ResID, Type EnumGame, string jsonPath)
+        public bool ParseResourceConf(Type resIDDefType, Type EnumGame, string jsonPath)
         {
             if (m_HasParsed)
             {
@@ -709,11 +709,11 @@ namespace SolneZa
 
             // Both groups are parsed before the preload lists, so preload entries can name members
             // of either group.
-            if (!ParseResData(ResID, JObjRoot, "res"))
+            if (!ParseResData(resIDDefType, JObjRoot, "res"))
             {
                 return false;
             }
-            if (!ParseResData(ResID, JObjRoot, "res_buffs"))
+            if (!ParseResData(resIDDefType, JObjRoot, "res_buffs"))
             {
                 return false;
             }
@@ -737,7 +737,7 @@ namespace SolneZa
                     JsonData tagres = item["resource"][j];
                     resID = 0;
                     string staticfield = tagres.ToString();
-                    fileinfo = ResID.GetField(staticfield);
+                    fileinfo = resIDDefType.GetField(staticfield);
                     if (fileinfo == null)
                     {
                         // Names that resolve to no ID are logged and left out of the list rather
@@ -750,7 +750,7 @@ namespace SolneZa
                     }
                     else
                     {
-                        resID = (ResourceID)fileinfo.GetValue((object)ResID);
+                        resID = (ResourceID)fileinfo.GetValue((object)resIDDefType);
                         if (resID == 0)
                         {
                             Debugger.LogError(@"Undefined ResID Name: " + staticfield);
@@ -779,20 +779,15 @@ namespace SolneZa
 
         public JsonData LoadJsonResouce(ResourceID resID)
         {
-            string textPath = GetResource(resID).ToString();
-            string strContent = textPath;
-            JsonData JObjRoot = JsonMapper.ToObject(strContent);
-            return JObjRoot;
+            string text = GetResource(resID).ToString();
+            return JsonMapper.ToObject(text);
         }
 
         public JsonData LoadJsonResouce(string path)
         {
-            string textPath = GetResource(path).ToString();
+            string text = GetResource(path).ToString();
 
-            string strContent = textPath;
-            JsonData JObjRoot = JsonMapper.ToObject(strContent);
-
-            return JObjRoot;
+            return JsonMapper.ToObject(text);
         }
 
         /// <summary>

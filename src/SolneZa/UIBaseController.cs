@@ -42,7 +42,7 @@ namespace SolneZa
                 return null;
             }
 
-            GameObject go = (InParent != null ? UnityEngine.Object.Instantiate(prefab, InParent) : UnityEngine.Object.Instantiate(prefab)) as GameObject;
+            GameObject go = InParent != null ? UnityEngine.Object.Instantiate(prefab, InParent) : UnityEngine.Object.Instantiate(prefab);
             go.name = prefab.name;
             T controller = go.GetComponent<T>();
             if (controller == null)

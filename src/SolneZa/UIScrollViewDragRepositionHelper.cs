@@ -44,7 +44,7 @@ namespace SolneZa
             UIScrollView refScollView = GetComponent<UIScrollView>();
             // The list is returned to the top only when the content does not need vertical
             // scrolling and there is a vertical bar. The bar value is tweened to 0 over 0.6s.
-            if ((bool)refScollView && !refScollView.shouldMoveVertically && (bool)refScollView.verticalScrollBar)
+            if (refScollView && !refScollView.shouldMoveVertically && refScollView.verticalScrollBar)
             {
                 m_tweenerReposition = DOTween.To(() => refScollView.verticalScrollBar.value, (float Speed) => refScollView.verticalScrollBar.value = Speed, 0.0f, 0.6f);
             }

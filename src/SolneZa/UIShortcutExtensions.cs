@@ -413,7 +413,7 @@ namespace SolneZa
         public static void RepositionGrid(this UIScrollView InScollView, UIGrid InGrid)
         {
             // 列表重新頂到最上方
-            if (!(bool)InScollView || !(bool)InGrid)
+            if (!InScollView || !InGrid)
             {
                 return;
             }
@@ -436,7 +436,7 @@ namespace SolneZa
         public static void SetLocLable(this UILabel InLabel, string InTextLocID)
         {
             LocComponent refLocComp = InLabel.gameObject.GetComponent<LocComponent>();
-            if ((bool)refLocComp)
+            if (refLocComp)
             {// 語系更換功能擬制時，重取 LabelID 並且轉換語系字串
                 refLocComp.StringID = InTextLocID;
                 refLocComp.Process();
@@ -450,13 +450,13 @@ namespace SolneZa
 
         public static void SetButtonSpriteName(this UIButton InButton, string InSpriteName)
         {
-            if (!(bool)InButton)
+            if (!InButton)
             {
                 return;
             }
 
             UISprite refSprite = InButton.GetComponent<UISprite>();
-            if ((bool)refSprite)
+            if (refSprite)
             {
                 refSprite.spriteName = InSpriteName;
             }
@@ -468,13 +468,13 @@ namespace SolneZa
         public static T FindUIWidgetInChildren<T>(this Transform InTransform, string InChildName) where T : UIWidget
         {// 從這個節點找 子節點
             // Find accepts a path, so a nested child can be named as "a/b".
-            if (!(bool)InTransform || InChildName == null || InChildName == string.Empty)
+            if (!InTransform || InChildName == null || InChildName == string.Empty)
             {
                 return null;
             }
 
             Transform refChildTransform = InTransform.Find(InChildName);
-            return (bool)refChildTransform ? refChildTransform.GetComponent<T>() : null;
+            return refChildTransform ? refChildTransform.GetComponent<T>() : null;
         }
     }
 }

@@ -34,26 +34,26 @@ public class UIAutoScale : MonoBehaviour
     private void ScaleScreen()
     {
         // Compares the device aspect ratio with the 1280:720 design ratio. A screen narrower than
-        // that keeps the design height and widens the virtual width to match the device, so 720 x
-        // 1440/1080 gives a width of 960.
+        // that keeps the design width and grows the virtual height to match the device, so 1280 x
+        // 1080/1440 gives a height of 960.
         if (((float)Screen.width / Screen.height) < ((float)SCREEN_WIDTH / SCREEN_HEIGHT))
         {
             root.fitWidth = true;
             root.fitHeight = false;
 
-            root.manualWidth = SCREEN_HEIGHT * Screen.width / Screen.height;
-            root.manualHeight = SCREEN_HEIGHT;
+            root.manualWidth = SCREEN_WIDTH;
+            root.manualHeight = SCREEN_WIDTH * Screen.height / Screen.width;
         }
         else
         {
             root.fitWidth = false;
             root.fitHeight = true;
 
-            root.manualWidth = SCREEN_WIDTH;
-            // On screens at least as wide as the design ratio the design width is kept and the
-            // height follows the device. On 2400x1080 this gives 1280 x 1080/2400 = 576, using
+            // On screens at least as wide as the design ratio the design height is kept and the
+            // width follows the device. On 2400x1080 this gives 720 x 2400/1080 = 1600, using
             // integer division.
-            root.manualHeight = SCREEN_WIDTH * Screen.height / Screen.width;
+            root.manualWidth = SCREEN_HEIGHT * Screen.width / Screen.height;
+            root.manualHeight = SCREEN_HEIGHT;
         }
     }
 }

@@ -498,10 +498,14 @@ namespace COW
             {
                 m_traceRepickTime = m_traceInterval;
                 float minDist = float.MaxValue;
-                // The closest player within range in 2D is picked; team filtering relies on what
-                // IteratePlayerInRange returns.
+                // The closest player within range in 2D is picked, skipping the source's team and
+                // dead or hidden players.
                 GameFacade.CurrentMatch().IteratePlayerInRange(m_position, m_traceRadius, (Player p) =>
                 {
+                    if (p.TeamID == m_traceIgnoreTeam || p.IsDead || !p.IsVisible())
+                    {
+                        return;
+                    }
                     float dist = SolneZa.MathUnity.GetDistance2D(p.Position, m_position);
                     if (dist < minDist)
                     {

@@ -250,27 +250,25 @@ namespace COW
                         string levels = string.Empty;
                         if (item.GetItemType() == EItemType.EItem_Fish)
                         {
-                            // Fish show a size taken from their first level only, and the split
-                            // slot buttons are left as they were.
+                            // Fish show a size taken from their first level only; the split slot
+                            // buttons below still get every level.
                             levels = UIUtils.GetFishSize(item.GetDataID(), _itemEntity.LevelList[0]);
                         }
-                        else
+                        int levelSlot = 0;
+                        for (; levelSlot < _itemEntity.LevelList.Count; ++levelSlot)
                         {
-                            int levelSlot = 0;
-                            for (; levelSlot < _itemEntity.LevelList.Count; ++levelSlot)
-                            {
-                                // Builds one entry per quality level, e.g. levels 1 and 3 with
-                                // counts 4 and 2 give "Lv.1x4 Lv.3x2 ".
+                            // Builds one entry per quality level, e.g. levels 1 and 3 with
+                            // counts 4 and 2 give "Lv.1x4 Lv.3x2 ".
+                            if (item.GetItemType() != EItemType.EItem_Fish)
                                 levels += "Lv." + _itemEntity.LevelList[levelSlot].ToString() + "x" + _itemEntity.CountList[levelSlot].ToString() + " ";
-                                _splitItemSlotBtns[levelSlot].SetVisible(true);
-                                _splitItemSlotBtns[levelSlot].setDat(_itemEntity.LevelList[levelSlot], _itemEntity.CountList[levelSlot], item.GetIcon());
-                            }
-                            // Continues from the last filled slot to hide the rest, so buttons
-                            // from a previous item never stay visible.
-                            for (; levelSlot < _splitItemSlotBtns.Count; ++levelSlot)
-                            {
-                                _splitItemSlotBtns[levelSlot].SetVisible(false);
-                            }
+                            _splitItemSlotBtns[levelSlot].SetVisible(true);
+                            _splitItemSlotBtns[levelSlot].setDat(_itemEntity.LevelList[levelSlot], _itemEntity.CountList[levelSlot], item.GetIcon());
+                        }
+                        // Continues from the last filled slot to hide the rest, so buttons
+                        // from a previous item never stay visible.
+                        for (; levelSlot < _splitItemSlotBtns.Count; ++levelSlot)
+                        {
+                            _splitItemSlotBtns[levelSlot].SetVisible(false);
                         }
                         m_View.itemLevelListLabel.text = levels;
                         m_View.BtnOpenSplitPanel.SetVisible(item.GetCount(0) > 1);

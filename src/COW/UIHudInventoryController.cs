@@ -196,6 +196,7 @@ namespace COW
 
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ITEM_INVENTORY_SLOT_CHANGE, OnInventoryDataChange);
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_JOIN_DONE, OnAddPlayer);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.INVENTORY_CHANGE_SELECT, OnSelectedItemChange);
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.HUD_PART_LOCK, OnPlayerControllerLock);
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.INVENTORY_SELECT_TOGGLE, OnToggleHomeControllerLimit);
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.ToggleTiltShift, OnToggleTiltShift);
@@ -217,6 +218,8 @@ namespace COW
 			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.EXPLORE_LEVEL_GENERATED, OnShowExploreLevelHandle);
 			 GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.TIP_ACTIVE, OnTipActive);
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.TIP_DESTROY, OnTipDestroy);
+
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.PLAYER_FISHING_STRUGGLING, OnPlayerFishingStruggling);
 			
 			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.STALL_SHOW_END, OnPlayerShopOwnerStateChanged);
 			
@@ -329,15 +332,13 @@ namespace COW
 		}
 
 		/// <summary>
-		/// data[0] is a bool for home mode. The player is looked up lazily here, and a null player
-		/// at this point throws on GetHoldGroup.
+		/// data[0] is a bool for home mode. The player is looked up lazily here, through
+		/// initPlayerInfo so the HUD is seeded too, and a null player at this point throws on
+		/// GetHoldGroup.
 		/// </summary>
 		private void OnToggleHomeControllerLimit(object[] data)
 		{
-			if (_currentPlayer == null)
-			{
-				_currentPlayer = GameFacade.CurrentLocalPlayer();
-			}
+			initPlayerInfo();
 
 			bool isHoldingBuilding = _currentPlayer.GetHoldGroup().IsHoldingBuilding();
 			bool isHoldingAnimal = _currentPlayer.GetHoldGroup().IsHoldingAnimal();
@@ -861,11 +862,14 @@ namespace COW
 				}
 					
 				// The tween starts from the value currently shown, so a change during a running
-				// count continues from mid-count.
-				var tempTween = DOTween.To(() => { return _currentGold; }, x => _currentGold = x, _targetGold, time);
-				tempTween.OnUpdate(() => UpdateTween(_currentGold));
+				// count continues from mid-count; the running count stops there.
+				_goldTween.Kill();
+				_goldTween = DOTween.To(() => { return _currentGold; }, x => _currentGold = x, _targetGold, time);
+				_goldTween.OnUpdate(() => UpdateTween(_currentGold));
 			}
 		}
+
+		private Tweener _goldTween;
 
 		private void UpdateTween(int num)
 		{

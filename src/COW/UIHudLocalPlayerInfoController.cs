@@ -63,6 +63,12 @@ namespace COW
 		override protected void OnUIDestory()
 		{
 			base.OnUIDestory();
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.USE_CHARGE_STATUS, OnToolChargeStatus);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.USE_CHARGE_START, OnToolChargeStart);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.USE_CHARGE_STOP, OnToolChargeStop);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE_START, OnRaiseItemChargeStart);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE_STOP, OnRaiseItemChargeStop);
+			GameFacade.CurrentGameEventDispatcher().UnRegisterEvent((uint)EventID.BOX_ELEMENT_RAISE_CHARGE, OnRaiseItemChargeChange);
 		}
 
 		override protected void OnUIOpen()

@@ -30,7 +30,7 @@ namespace COW
 
         /// <summary>
         /// Reacts only to match model changes that carry the time flag or the all flag, then shows
-        /// the current match time in milliseconds.
+        /// the current match time, kept in milliseconds, in whole seconds.
         /// </summary>
         public void OnDataChanged(SolneZa.UIBaseModel model, uint propID, params object[] param)
         {
@@ -38,7 +38,7 @@ namespace COW
             {
                 if (BitArray.HasFlag(propID, (uint)(SolneZa.EMATCH_DATA_TYPE.ENM_MATCH_DATA_TYPE__TIME_MS | SolneZa.EMATCH_DATA_TYPE.ENM_MATCH_DATA_TYPE__ALL)))
                 {
-                    m_View.SetTime(m_MatchModel.MatchTimeMS);
+                    m_View.SetTime(m_MatchModel.MatchTimeMS / 1000);
                 }
             }
         }

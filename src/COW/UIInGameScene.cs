@@ -245,12 +245,76 @@ namespace COW
         {
             base.OnDestory();
             m_otherPlayerInfos.Clear();
+            m_dictOutOfScreenInfos.Clear();
             GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
                 (uint)EventID.PLAYER_ADD,
                 new EventDispatcher.EventHandler(OnAddPlayer));
             GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
                 (uint)EventID.PLAYER_DEL,
                 new EventDispatcher.EventHandler(OnRemovePlayer));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleViewStyle,
+                new EventDispatcher.EventHandler(OnToggleViewStyle));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleTiltShift,
+                new EventDispatcher.EventHandler(OnToggleTiltShift));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleFullInventory,
+                new EventDispatcher.EventHandler(OnToggleFullInventory));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleMinInventory,
+                new EventDispatcher.EventHandler(OnToggleMiniInventory));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleCharacterInfo,
+                new EventDispatcher.EventHandler(OnToggleCharacterInfo));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleChemicalReaction,
+                new EventDispatcher.EventHandler(OnToggleChemreaction));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ShowChemicalReaction,
+                new EventDispatcher.EventHandler(OnToggleChemreaction));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleStorageBox,
+                new EventDispatcher.EventHandler(OnToggleStorageBox));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleShop,
+                new EventDispatcher.EventHandler(OnToggleShop));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleStall,
+                new EventDispatcher.EventHandler(OnToggleMarketBooth));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleTaskBoard,
+                new EventDispatcher.EventHandler(OnToggleTaskBoard));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.TOGGLE_NAMEDPET,
+                new EventDispatcher.EventHandler(OnToggleNamedPet));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleCaveElevator,
+                new EventDispatcher.EventHandler(OnToggleCaveElevator));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleTransferStation,
+                new EventDispatcher.EventHandler(OnToggleTransferStation));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleFriend,
+                new EventDispatcher.EventHandler(OnToggleFriendHud));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.INGAME_TUTORIAL_GetRespond,
+                new EventDispatcher.EventHandler(OnTutrialUIJobDone));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.INGAME_TUTORIAL_SetUIOperation,
+                new EventDispatcher.EventHandler(OnTutorialUIJobStart));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ANNOUNCEMENT_FETCHED,
+                new EventDispatcher.EventHandler(OnAnnouncementReceived));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.UI_CLOSE_ANNOUNCEMENT,
+                new EventDispatcher.EventHandler(OnCloseAnnouncement));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleRankinglist,
+                new EventDispatcher.EventHandler(OnToggleRankinglist));
+            GameFacade.CurrentGameEventDispatcher().UnRegisterEvent(
+                (uint)EventID.ToggleAchievement,
+                new EventDispatcher.EventHandler(OnToggleAchievement));
         }
 
         protected override Transform FindUIRoot()

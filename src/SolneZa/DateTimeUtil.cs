@@ -14,5 +14,13 @@ namespace SolneZa
         {
             s_ServerTimeDelta = (long)serverTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
+
+        /// <summary>
+        /// The service's current time, in Unix seconds.
+        /// </summary>
+        public static long ServerNow()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + s_ServerTimeDelta;
+        }
     }
 }

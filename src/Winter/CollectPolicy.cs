@@ -60,12 +60,12 @@ namespace Winter
             {
                 PickupEntity pe = PickupEntity.CreatePickup(0,
                     (uint)pickup.GetDataID(), pickup.GetCount(0), pickup.LevelList.ToArray(), pickup.CountList.ToArray());
-                pe.OwnerEntity = stage.Owner.gameObject;
                 if (pe == null)
                 {
                     SolneZa.BSLog.GeneralError("[InteractStage] SpawnOnePickup failed!");
                     return EInteractType.None;
                 }
+                pe.OwnerEntity = stage.Owner.gameObject;
                 Vector3 upperYPos = stage.Owner.Position;
                 upperYPos.y += 1;
                 // The drop direction is random over a full circle, so the player's facing has no

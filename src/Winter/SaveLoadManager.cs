@@ -319,14 +319,14 @@ namespace Winter
 
 				SL_Animal sl_animal = new SL_Animal();
 				sl_animal.UniqueID = animal.GlobalUniqueID;
-                sl_animal.NickName = string.Empty;
+                sl_animal.NickName = animal.GetNickName();
                 sl_animal.SetFreeStartTime = 0;
                 sl_animal.Impression = ProtoUtil.PackFloat(animal.Impression);
                 sl_animal.PropMaxImpression = ProtoUtil.PackFloat(animal.PropImpressionMax);
                 sl_animal.PropSize = ProtoUtil.PackFloat(animal.PropSize);
                 sl_animal.InteractEntityInfo = new SL_InteractEntity();
                 sl_animal.Position = ProtoUtil.PackVector3(animal.Position - animal.GetMatchGrid().CoordinateCenter);
-                sl_animal.IsHungry = 0;
+                sl_animal.IsHungry = (byte)(animal.IsHungry ? 1 : 0);
                 SL_SaveInteractEntity(animal.GetInteractEntity(), sl_animal.InteractEntityInfo);
                 map.Animals[i] = sl_animal;
 			}

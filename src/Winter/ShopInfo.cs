@@ -32,20 +32,23 @@ namespace Winter
         public bool IsOpen;
 
         /// <summary>
-        /// Any nonzero start and end time counts as expired; the current time is never compared.
+        /// A shop with nonzero start and end times is expired once the service's clock reaches its
+        /// end time.
         /// </summary>
-        public bool IsShopExpired { get { return StartTime != 0 && EndTime != 0; } }
+        public bool IsShopExpired { get { return StartTime != 0 && EndTime != 0 && EndTime <= SolneZa.DateTimeUtil.ServerNow(); } }
 
         /// <summary>
         /// Sets a slot in the backup inventory and keeps Count equal to the number of filled slots.
         /// </summary>
         public void SetItemDirect(ItemBase itemBase, int slot)
         {
-            // Filling an empty slot adds one. Writing null to a slot that is already empty still
-            // adds one.
+            // Filling an empty slot adds one; writing null to an empty slot changes nothing.
             if (InventoryBackup[slot] == null)
             {
-                InventoryBackup.Count++;
+                if (itemBase != null)
+                {
+                    InventoryBackup.Count++;
+                }
             }
             else if (itemBase == null)
             {

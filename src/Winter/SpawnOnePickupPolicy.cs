@@ -25,14 +25,12 @@ namespace Winter
             }
 
             uint uid = (uint)param0;
-            // The pickup is used before its null check, so a failed creation throws before the
-            // error is logged.
             PickupEntity pe = PickupEntity.CreatePickup(0, uid, 1, null, null);
-            pe.OwnerEntity = stage.Owner.gameObject;
             if (pe == null) {
                 SolneZa.BSLog.GeneralError("[InteractStage] SpawnOnePickup failed!");
                 return EInteractType.None;
             }
+            pe.OwnerEntity = stage.Owner.gameObject;
 
             ItemData itemData = SolneZa.ConfigDataManager.instance.GetDataItemById<ItemData>(uid);
             if(itemData.ItemType == EItemType.EItem_Egg){

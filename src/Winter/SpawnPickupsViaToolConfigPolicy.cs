@@ -27,13 +27,12 @@ namespace Winter
 			int dropCount = data.ChargeDropCount[chargeLevel];
 
 			for (int i = 0; i < dropCount; ++i) {
-				// Each pickup is used before its null check, so a failed creation throws first.
 				PickupEntity pe = PickupEntity.CreatePickup(0, (uint)param0, 1, null, null);
-				pe.OwnerEntity = stage.Owner.gameObject;
 				if (pe == null) {
 					SolneZa.BSLog.GeneralError("[InteractStage] SpawnPickupsViaToolConfigPolicy failed!");
 					return EInteractType.None;
 				}
+				pe.OwnerEntity = stage.Owner.gameObject;
 				Vector3 upperYPos = stage.Owner.Position;
 				upperYPos.y += 1;
 				Vector3 throwForward = Quaternion.AngleAxis(

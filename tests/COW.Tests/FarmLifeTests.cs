@@ -318,6 +318,15 @@ namespace COW.Tests
             }
             Assert.Equal(1u, local.GetInventory().GetItemCount(productID, false));
             Assert.Equal("grown", animal.GetInteractEntity().CurrentStage.mStageDefData.name);
+
+            // saved again, the animal keeps its name
+            RemoteCommand(player, "sl_save");
+            var saved = new message.SL_Map();
+            using (var r = new BinaryReader(File.OpenRead(Path.Combine(m_Data, "Data", "farm", "Farm.s"))))
+            {
+                saved.UnSerialize(r);
+            }
+            Assert.Equal("Daisy", saved.Animals.Single().NickName);
         }
 
         [Fact]

@@ -168,6 +168,14 @@ namespace COW.Tests
             Assert.Equal("x1", Slot(1));
             Assert.Null(Local.GetInventory().GetBySlot(2));
 
+            // a fish shown after a crop splits by its own levels
+            Console("additem 5101 2 2", "additem 5301 1 1", "additem 5301 2 3");
+            Run(player, "click slotInst_0", "wait 1", "click slotInst_2", "wait 1", "click BtnOpenSplitPanel", "click splitItemSlotBtn_1", "click BtnSplitSelected", "wait 1");
+            ItemEntity split = (ItemEntity)Local.GetInventory().GetBySlot(3);
+            Assert.Equal(5301, split.GetDataID());
+            Assert.Equal(new byte[] { 3 }, split.LevelList);
+            Assert.Equal(new byte[] { 2 }, split.CountList);
+
             Assert.NotNull(GamePlayer.FindWidget("UIHudFullInventory"));
             Run(player, "click BtnClose", "wait 1");
             Assert.Null(GamePlayer.FindWidget("UIHudFullInventory"));

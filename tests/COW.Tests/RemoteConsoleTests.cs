@@ -160,6 +160,10 @@ namespace COW.Tests
             Send(player, "addgold 100\nadditem 5101 3\naddexp 0 50\n");
             InGameFixture.Run(player, "wait 2");
             Assert.Equal("100", Text("UIHudInventory/moneyLabel"));
+            // a small change counts faster than the big one before it, and the label ends on the total
+            Send(player, "addgold 20\naddgold -10\n");
+            InGameFixture.Run(player, "wait 2");
+            Assert.Equal("110", Text("UIHudInventory/moneyLabel"));
             Assert.Equal("x3", Text("itemSlotGroup/slotInst_0/amountLabel"));
             Assert.Equal("+3", Text("sideInfoBanner/countLabel"));
             Assert.Equal(0.5f, Slider("UIHudInventory/expBarSlider"));
